@@ -1,0 +1,32 @@
+using UnityEngine;
+
+using BellaRo.Entity.AdventureBook.Data;
+
+namespace BellaRo.Entity.AdventureBook.DailyTasks {
+  /// <summary>
+  /// Reports the pirate task type, so it is treated as a pirate ship task wherever the type is
+  /// checked.
+  /// </summary>
+  public class DestroyWolfShipsDailyTask : DestroyShipsDailyTask {
+    public DestroyWolfShipsDailyTask() {
+    }
+    public DestroyWolfShipsDailyTask(DailyTaskTierMatrixTierInfo tierInfo) : base(tierInfo) {
+    }
+    public override AdventureBookDailyTaskTypeEnum TaskType {
+      get {
+        return AdventureBookDailyTaskTypeEnum.DestroyPirateShip;
+      }
+    }
+
+    /// <summary>
+    /// Same 255 cap as the base; only the log text differs.
+    /// </summary>
+    public override void IncreaseNumberOfDestroyedShip() {
+      int old = (int)this.mNumberOfShipsHaveBeenDestroyed;
+      if (this.mNumberOfShipsHaveBeenDestroyed < 255) {
+        this.mNumberOfShipsHaveBeenDestroyed ++;
+      }
+      Debug.Log(string.Format("Increase number of destroyed Wolf ships from {0} to {1}", old, this.mNumberOfShipsHaveBeenDestroyed));
+    }
+  }
+}

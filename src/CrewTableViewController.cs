@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base table view behaviour unchanged.
+/// </summary>
+public class CrewTableViewController : JALRATOTableViewController
+{
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Marked obsolete, so every use raises a compiler warning.
+/// </summary>
+[Obsolete]
+public enum DieDirection
+{
+    Forward,
+    Backward,
+}

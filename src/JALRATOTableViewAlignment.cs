@@ -1,0 +1,9 @@
+/// <summary>
+/// Left is 0, so it is the default alignment.
+/// </summary>
+public enum JALRATOTableViewAlignment
+{
+    Left,
+    Right,
+    Center,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using BellaRo.Common;
+
+/// <summary>
+/// Empty placeholder component.
+/// </summary>
+public class ShipController : MonoBehaviour
+{
+}
