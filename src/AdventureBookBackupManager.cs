@@ -271,7 +271,7 @@ public class AdventureBookBackupManager : MonoBehaviour
         }
 
         adventureBookBackup["data"] = SerializeAdventureBookData();
-        Task saveTask = adventureBookBackup.SaveAsync();
+        System.Threading.Tasks.Task saveTask = adventureBookBackup.SaveAsync();
 
         while (!saveTask.IsCompleted)
         {

@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 using BellaRo.Utilities;
+using BellaRo;
 
 /// <summary>
 /// Moves the camera to a start beacon once the galaxy exists, and again after every later galaxy

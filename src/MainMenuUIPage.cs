@@ -188,7 +188,7 @@ public class MainMenuUIPage : UIPage
 
         // Cargo, crew and module install are locked while the current team is in maintenance; the
         // Team null check skips this when there is no team.
-        if (BellaRo.Game.Current.Team != null && BellaRo.MaintenanceManager.Current.IsTeamInMaintenance (Game.Current.Team.ReferenceGuid)) 
+        if (Game.Current.Team != null && BellaRo.MaintenanceManager.Current.IsTeamInMaintenance (Game.Current.Team.ReferenceGuid)) 
         {
             DisableButton (BttnCargo);
             DisableButton (BttnCrew);

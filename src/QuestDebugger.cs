@@ -107,7 +107,7 @@ public class QuestDebugger : MonoBehaviour
         
         Log("Begin debug: {0}", this.QuestName);
         
-        SceneManager.LoadScene("QuestDebuggerPlayScene");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("QuestDebuggerPlayScene");
         // Fixed five second wait for the play scene to be ready; nothing checks that it actually
         // is.
         yield return new WaitForSeconds(5.0f);
@@ -170,7 +170,7 @@ public class QuestDebugger : MonoBehaviour
         }
 
         mHasBeenStarted = false;
-        SceneManager.LoadScene("QuestDebuggerMainScene");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("QuestDebuggerMainScene");
     }
 
     void ClearAllObjectInPlayScene()

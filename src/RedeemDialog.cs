@@ -264,7 +264,7 @@ public class RedeemDialog : MonoBehaviour
 
         // A successful result of any other kind leaves the dialog in the progress state, with no
         // success or failure shown.
-        if (redeemResult.redeem.itemKind == RedeemItemKind.Gem)
+        if (redeemResult.redeem.itemKind == Redeem.RedeemItemKind.Gem)
         {
             int amount = redeemResult.redeem.item["amount"].AsInt;
 

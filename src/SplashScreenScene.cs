@@ -45,6 +45,6 @@ public class SplashScreenScene: MonoBehaviour
 			Debug.LogFormat("[SplashScreen] finished evaluating... all required permissions granted");
 		}
 
-		SceneManager.LoadScene(NextScene);
+		UnityEngine.SceneManagement.SceneManager.LoadScene(NextScene);
 	}
 }

@@ -201,7 +201,7 @@ public class TestParseIOS : MonoBehaviour
         newUSer.Username = username;
         newUSer.SetPassword(password);
 
-        Task signupTask = newUSer.SignUpAsync();
+        System.Threading.Tasks.Task signupTask = newUSer.SignUpAsync();
         // Polls the task once per frame so the Unity main thread is never blocked while Parse
         // works in the background.
         while (!signupTask.IsCompleted)
@@ -261,7 +261,7 @@ public class TestParseIOS : MonoBehaviour
     /// </summary>
     IEnumerator Test_Login (string username, string password)
     {
-        Task loginTask = ParseUser.LogInAsync(username, password);        
+        System.Threading.Tasks.Task loginTask = ParseUser.LogInAsync(username, password);        
         while (!loginTask.IsCompleted)
         {
             yield return null;
@@ -325,7 +325,7 @@ public class TestParseIOS : MonoBehaviour
         user.FriendListAsJson = string.Format("[\"{0}\"]", System.Guid.NewGuid().ToString());
         user.FacebookID = "tester@mail.example";
         user.DisplayName = "Tester";
-        Task saveUserTask = user.SaveAsync();
+        System.Threading.Tasks.Task saveUserTask = user.SaveAsync();
         while (!saveUserTask.IsCompleted)
         {
             yield return null;
@@ -467,7 +467,7 @@ public class TestParseIOS : MonoBehaviour
         // Stores the raw bytes as a string field. Test_LoadingRemoteTeamByUsername reverses this
         // with ConvertStringToByteArrayWithoutEncoding, so both sides must use the matching pair.
         remoteTeam.RawData = Utility.ConvertByteArrayToStringWithoutEncoding(teamData);
-        Task saveTask = remoteTeam.SaveAsync();
+        System.Threading.Tasks.Task saveTask = remoteTeam.SaveAsync();
         while (!saveTask.IsCompleted)
         {
             yield return null;
@@ -626,7 +626,7 @@ public class TestParseIOS : MonoBehaviour
         remoteUserSaveData.GameProgress = overallProgress;
         remoteUserSaveData.Gold = gold;
         remoteUserSaveData.Gems = gems;
-        Task saveTask = remoteUserSaveData.SaveAsync();
+        System.Threading.Tasks.Task saveTask = remoteUserSaveData.SaveAsync();
         while (!saveTask.IsCompleted)
         {
             yield return null;
@@ -698,7 +698,7 @@ public class TestParseIOS : MonoBehaviour
         remoteUserSaveData.GameProgress = newProgress;
         remoteUserSaveData.Gold = gold;
         remoteUserSaveData.Gems = gems;
-        Task saveTask = remoteUserSaveData.SaveAsync();
+        System.Threading.Tasks.Task saveTask = remoteUserSaveData.SaveAsync();
         while (!saveTask.IsCompleted)
         {
             yield return null;
@@ -794,7 +794,7 @@ public class TestParseIOS : MonoBehaviour
         double uploadFileProgresss = 0;
         // The progress callback stores the latest fraction in a local variable. The loop below
         // logs it every half second; for example, 0.42 is shown as 42.
-        Task saveUserDataFileTask = pFile.SaveAsync((new System.Progress<ParseUploadProgressEventArgs>(e => { uploadFileProgresss = e.Progress; })));
+        System.Threading.Tasks.Task saveUserDataFileTask = pFile.SaveAsync((new System.Progress<ParseUploadProgressEventArgs>(e => { uploadFileProgresss = e.Progress; })));
         while (!saveUserDataFileTask.IsCompleted)
         {
             DebugWindow.Log("Uploading ... {0}", uploadFileProgresss * 100);
@@ -811,7 +811,7 @@ public class TestParseIOS : MonoBehaviour
         // The uploaded file is attached to the user only after its upload succeeds, so the user
         // never points at a file that failed to save.
         currentUser.CloudUserDataFile = pFile;
-        Task saveUserTask = currentUser.SaveAsync();
+        System.Threading.Tasks.Task saveUserTask = currentUser.SaveAsync();
         DebugWindow.Log("Begin save user {0} with associate UserData file", currentUser.Username);
         while (!saveUserTask.IsCompleted)
         {

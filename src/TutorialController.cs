@@ -2372,7 +2372,7 @@ public class TutorialController : MonoBehaviour
 
     public void ForceArenaOpen()
     {
-        Entity.ArenaManager.Instance.MakeAvailableNow();
+        BellaRo.Entity.ArenaManager.Instance.MakeAvailableNow();
     }
 
     /// <summary>

@@ -110,7 +110,7 @@ namespace BellaRo.Entity.Online
 			newUser.SetPassword(password);
 			newUser.AppleGameCenterID = gameCenterID;
 			FileManager.CreateBlankUserDataForRemoteUserIfNotExist(newUser);
-			Task signupTask = newUser.SignUpAsync();
+			System.Threading.Tasks.Task signupTask = newUser.SignUpAsync();
 			while (!signupTask.IsCompleted) {
 				yield return null;
 			}
@@ -168,7 +168,7 @@ namespace BellaRo.Entity.Online
 		[Obsolete("Not support since version 1.6.0")]
 		public IEnumerator LoginParseUser(string username, string password, Action<bool, string> callback)
 		{
-			Task loginTask = ParseUser.LogInAsync(username, password);
+			System.Threading.Tasks.Task loginTask = ParseUser.LogInAsync(username, password);
 			while (!loginTask.IsCompleted) {
 				yield return null;
 			}
@@ -383,7 +383,7 @@ namespace BellaRo.Entity.Online
 				}
 				Game.Current.ReloadCurrentRemoteUserWithParseAuthenUser();
 				Game.Current.CurrentRemoteUser.BackupDeviceID = Game.GetBackupDeviceID();
-				Task t = Game.Current.CurrentRemoteUser.SaveAsync();
+				System.Threading.Tasks.Task t = Game.Current.CurrentRemoteUser.SaveAsync();
 				while (!t.IsCompleted) {
 					yield return null;
 				}

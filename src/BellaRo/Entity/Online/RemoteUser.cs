@@ -133,7 +133,7 @@ namespace BellaRo.Entity.Online
         /// This hides rather than overrides the base method, so the anonymous check runs only when
         /// called through a RemoteUser reference.
         /// </summary>
-        public Task SignUpAsync(CancellationToken cancellationToken)
+        public System.Threading.Tasks.Task SignUpAsync(CancellationToken cancellationToken)
         {
             Debug.LogWarning("Self-defined SignUpAsync");
             if (this.IsAnonymous())

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Beacon;
+using static BellaRo.Beacon;
 using UnityEngine;
 
 namespace BellaRo.Entity.Quest.Data
@@ -271,7 +271,7 @@ namespace BellaRo.Entity.Quest.Data
 		/// Every dead end falls back to a random fallback quest: an unknown sector, an unknown
 		/// planet kind, no eligible group, no group picked, or an empty group.
 		/// </summary>
-		public string GetRandomQuest(int sector, Beacon.Beacon beacon)
+		public string GetRandomQuest(int sector, Beacon beacon)
 		{
 			var planetType = beacon.BeaconBlankPlanetGroup;
 			RQuestSectorInfo sectorInfo = null;
