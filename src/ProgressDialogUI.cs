@@ -55,7 +55,7 @@ public class ProgressDialogUI : BellaRoBaseMonoBehavior
     /// <summary>
     /// Show and Hide use mInstance and throw when no dialog has woken yet.
     /// </summary>
-    public static void Show(float initialProgress, string header, string message, bool isAutoHideWhenProgressCompleted)
+    public static void Show(float initialProgress, string header, string message, bool isAutoHideWhenProgressCompleted = false)
     {
         // A null or empty header falls back to DEFAULT_HEADER.
         if (!string.IsNullOrEmpty(header))

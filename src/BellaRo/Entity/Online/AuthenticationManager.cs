@@ -233,7 +233,7 @@ namespace BellaRo.Entity.Online
 		/// Result codes match the AFTER_AUTHEN_RESULT constants: 1 require restart, 2 failed, 3
 		/// continue.
 		/// </summary>
-		public IEnumerator ManageParseUserAuthentication(Action<int, string> callback, Action<float> progressUpdateCallback)
+		public IEnumerator ManageParseUserAuthentication(Action<int, string> callback, Action<float> progressUpdateCallback = null)
 		{
 			ConfirmDialogUI.ConfirmDialogResult loginGameCenterProgressionConfirmResult;
 			loginGameCenterProgressionConfirmResult.Answer = false;
