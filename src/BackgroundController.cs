@@ -6,7 +6,6 @@ using BellaRo.Utilities;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using BellaRo;
-using BellaRo.Narrator.Functions;
 
 /// <summary>
 /// Builds the backdrop from Seed and Size in Awake, then lays location props on demand through

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using BellaRo;
-using BellaRo.Weapons;
 using BellaRo.Entity;
 using BellaRo.Entity.AdventureBook;
 

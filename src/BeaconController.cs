@@ -1,5 +1,4 @@
 using BellaRo;
-using BellaRo.Narrator.Functions;
 using UnityEngine;
 
 public class BeaconController : MonoBehaviour, ResourcePoolElement

@@ -1,4 +1,3 @@
-using HMDialog;
 using BellaRo;
 using UnityEngine;
 

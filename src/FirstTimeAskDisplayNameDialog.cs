@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BellaRo;
-using BellaRo.Resource;
-using BellaRo.Helpers;
 using UnityEngine;
 
 public class FirstTimeAskDisplayNameDialog : BellaRoBaseMonoBehavior

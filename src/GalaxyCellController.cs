@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ParseAsset;
 using BellaRo;
-using BellaRo.Events;
 
 /// <summary>
 /// Galaxy Cell Controller is a class wrapping the cell

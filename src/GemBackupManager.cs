@@ -1,6 +1,5 @@
 using Parse;
 using BellaRo.Entity.Online;
-using BellaRo.Entity.Security;
 using System.Collections;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using TileGame;
 
 /// <summary>
 /// Plays the intro comic animation with music, and offers a skip button that a tap anywhere fades

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using BellaRo.Forge;
-using BellaRo.GameModule;
 using BellaRo.Utilities;
 using BellaRo;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TileGame;
 
 using UnityEngine.SceneManagement;
 using BellaRo;
@@ -8,7 +7,6 @@ using BellaRo.Entity;
 using BellaRo.Entity.Online;
 using BellaRo.Utilities;
 
-using TileGame.Battle;
 
 /// <summary>
 /// First scene after the title. It loads the save, asks for a display name once, resets daily

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BellaRo.CommandKit;
 using Parse;
 using System;
 using System.Net.Mail;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BellaRo.Common;
 
 public class ShipBodyController : MonoBehaviour
 {

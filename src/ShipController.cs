@@ -1,5 +1,4 @@
 using UnityEngine;
-using BellaRo.Common;
 
 /// <summary>
 /// Empty placeholder component.

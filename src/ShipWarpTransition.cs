@@ -1,5 +1,4 @@
 using System.Collections;
-using TileGame;
 
 using UnityEngine;
 using BellaRo;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using BellaRo;
 using BellaRo.Utilities;
-using BellaRo.Components;
 
 /// <summary>
 /// Star map screen controller. It moves through idle, confirm and moving states, owns the travel

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Space.TouchWrapper;
 using System.Text;
 using System;
 using System.Linq;

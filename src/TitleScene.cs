@@ -6,7 +6,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using BellaRo;
 using BellaRo.Entity.Online;
 using BellaRo.Entity.AdventureBook;
-using BellaRo.Util;
 
 public class TitleScene : MonoBehaviour {    
     public GameObject TitleSceneUI;

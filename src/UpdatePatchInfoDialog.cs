@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Persistence;
 
 /// <summary>
 /// Patch-notes dialog that closes on its button, on the back button, or on a tap outside the box.

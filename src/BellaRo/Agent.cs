@@ -1,5 +1,4 @@
 using UnityEngine;
-using BellaRo.Data;
 
 
 namespace BellaRo

@@ -4,7 +4,6 @@ namespace BellaRo
     using System.Collections.Generic;
     using System.IO;
     using ICSharpCode.SharpZipLib.Zip;
-    using BellaRo.Data;
 
     using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using System.IO;
-using Commons.Caltelix;
 using BellaRo.Entity.AdventureBook;
 using BellaRo.Entity.Online;
 using BellaRo.Entity.Quest.Data;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 
-using PantheraFrontierSupport;
-using PantheraFrontierItemSupport;
 
 namespace BellaRo
 {

@@ -1,5 +1,3 @@
-using BellaRo.Entity.Config;
-using BellaRo.Entity.DataStorage;
 using BellaRo.Utilities;
 using System;
 using System.Collections;
