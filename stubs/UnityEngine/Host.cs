@@ -1,0 +1,112 @@
+// Stand-in of the Unity player's host side: Time, and UnityEngine.Host, the API by which the player program and tests drive the engine.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		internal static float sTime, sUnscaledTime, sDeltaTime, sUnscaledDeltaTime, sLevelLoadTime;
+		internal static int sFrameCount;
+		public const float FrameLength = 1f / 30f;
+
+		public static float deltaTime { get { return sDeltaTime; } }
+		public static float unscaledDeltaTime { get { return sUnscaledDeltaTime; } }
+		public static float smoothDeltaTime { get { return sDeltaTime; } }
+		public static float fixedDeltaTime { get { return FrameLength; } set { } }
+		public static float time { get { return sTime; } }
+		public static float unscaledTime { get { return sUnscaledTime; } }
+		public static float realtimeSinceStartup { get { return sUnscaledTime; } }
+		public static float timeSinceLevelLoad { get { return sTime - sLevelLoadTime; } }
+		public static int frameCount { get { return sFrameCount; } }
+		public static float timeScale { get; set; } = 1f;
+	}
+
+	/// <summary>The stand-in's own API, for the player program and tests only: scenes, frames, input.</summary>
+	public static class Host
+	{
+		static Stopwatch sClock = Stopwatch.StartNew();
+
+		/// <summary>True once Application.Quit was called (after OnApplicationQuit has been sent).</summary>
+		public static bool QuitRequested { get; internal set; }
+		internal static bool sQuitPending;
+
+		/// <summary>The build's scene list, in build order: each scene's name and the root scripts it creates.</summary>
+		public static void RegisterScenes(IList<KeyValuePair<string, Type[]>> scenes) { SceneManagement.SceneManager.sScenes = new List<KeyValuePair<string, Type[]>>(scenes); }
+
+		/// <summary>Loads scene 0 at once.</summary>
+		public static void LoadFirstScene() { SceneManagement.SceneManager.Load(0); }
+
+		/// <summary>Runs the given number of frames of 1/30 s of game time (stops early when the game quits).</summary>
+		public static void Step(int frames = 1)
+		{
+			for (int i = 0; i < frames && !QuitRequested; i++) Frame();
+		}
+
+		/// <summary>Runs frames until the given game time (unscaled seconds) has passed.</summary>
+		public static void Wait(float seconds) { Step(Math.Max(1, (int)Math.Ceiling(seconds / Time.FrameLength - 1e-4))); }
+
+		/// <summary>Sends OnApplicationPause(paused) to every behaviour.</summary>
+		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused, true); }
+
+		/// <summary>Forgets every object, coroutine, scene, input and time, as a fresh start (for tests).</summary>
+		public static void Reset()
+		{
+			Engine.Reset();
+			Time.sTime = Time.sUnscaledTime = Time.sDeltaTime = Time.sUnscaledDeltaTime = Time.sLevelLoadTime = 0;
+			Time.sFrameCount = 0;
+			Time.timeScale = 1f;
+			QuitRequested = sQuitPending = false;
+			Input.Reset();
+			Resources.Reset();
+			PlayerPrefs.Reset();
+		}
+
+		static void Frame()
+		{
+			if (WWW.sPending > 0) while (sClock.Elapsed.TotalSeconds < Time.FrameLength) System.Threading.Thread.Sleep(1);
+			sClock.Restart();
+			Time.sFrameCount++;
+			Time.sUnscaledDeltaTime = Time.FrameLength;
+			Time.sDeltaTime = Time.FrameLength * Time.timeScale;
+			Time.sUnscaledTime += Time.sUnscaledDeltaTime;
+			Time.sTime += Time.sDeltaTime;
+			Input.BeginFrame();
+			Engine.RunStarts();
+			Engine.Broadcast("FixedUpdate", null, false);
+			Coroutines.Resume(Coroutines.Phase.Fixed);
+			Engine.RunStarts();
+			Engine.Broadcast("Update", null, false);
+			Coroutines.Resume(Coroutines.Phase.Update);
+			Engine.RunStarts();
+			Engine.Broadcast("LateUpdate", null, false);
+			foreach (Event e in Input.GuiEvents())
+			{
+				Event.current = e;
+				Engine.Broadcast("OnGUI", null, false);
+			}
+			Event.current = null;
+			Coroutines.Resume(Coroutines.Phase.EndOfFrame);
+			Engine.ProcessDestroyQueue();
+			SceneManagement.SceneManager.LoadPending();
+			if (sQuitPending)
+			{
+				Engine.Broadcast("OnApplicationQuit", null, false);
+				PlayerPrefs.Save();
+				QuitRequested = true;
+			}
+		}
+
+		/// <summary>Mouse position in screen pixels (origin bottom left) from the next frame on.</summary>
+		public static void SetMousePosition(float x, float y) { Input.sMousePosition = new Vector3(x, y, 0); }
+		/// <summary>Holds (true) or releases (false) a mouse button from the next frame on.</summary>
+		public static void SetMouseButton(int button, bool held) { Input.sMouseNext[button] = held; }
+		/// <summary>Presses a key for the next frame (down that frame, up the frame after).</summary>
+		public static void PressKey(KeyCode key, char character = '\0') { Input.sKeyPresses.Add(new KeyValuePair<KeyCode, char>(key, character)); }
+		/// <summary>Holds (true) or releases (false) a key from the next frame on.</summary>
+		public static void SetKey(KeyCode key, bool held) { if (held) Input.sKeysNext.Add(key); else Input.sKeysNext.Remove(key); }
+		/// <summary>The touches that Input reports from the next frame on.</summary>
+		public static void SetTouches(params Touch[] touches) { Input.sTouches = touches ?? new Touch[0]; }
+	}
+}

@@ -1,0 +1,131 @@
+// Stand-in of Unity's scene and prefab data: serialized fields that no data fills get what Unity's deserializer would give.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	internal static class Placeholders
+	{
+		static Dictionary<Type, Component> sShared;
+		static int sContextDepth;
+		static Dictionary<Type, Type> sConcrete = new Dictionary<Type, Type>();
+
+		// The serialized fields of a type as Unity sees them: public or [SerializeField], not static, const, readonly or [NonSerialized].
+		internal static IEnumerable<FieldInfo> SerializedFields(Type type, bool all = false)
+		{
+			for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (all || (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType, 0)))
+						yield return f;
+		}
+
+		static bool Serializable(Type t, int depth)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (depth > 0 && (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))) return false;
+			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), 1);
+			if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0], 1);
+			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) || t.IsValueType && t.Namespace == "UnityEngine";
+		}
+
+		// A scene load or an Instantiate: game scripts made for fields within it are shared by type.
+		internal static void BeginContext() { if (sContextDepth++ == 0) sShared = new Dictionary<Type, Component>(); }
+		internal static void EndContext() { if (--sContextDepth == 0) sShared = null; }
+		internal static void Share(Component c) { if (sShared != null && IsGameScript(c.GetType()) && !sShared.ContainsKey(c.GetType())) sShared[c.GetType()] = c; }
+
+		static bool IsGameScript(Type t)
+		{
+			if (t.Assembly == typeof(Object).Assembly) return false;
+			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring"));
+		}
+
+		// The type itself when it can be made, else the first concrete subclass in its assembly, else null.
+		internal static Type Concrete(Type type)
+		{
+			Type found;
+			if (sConcrete.TryGetValue(type, out found)) return found;
+			if (!type.IsAbstract && !type.IsInterface) found = type;
+			else if (!type.IsInterface)
+				found = type.Assembly.GetTypes().FirstOrDefault(t => !t.IsAbstract && t.IsSubclassOf(type) && !t.ContainsGenericParameters);
+			return sConcrete[type] = found;
+		}
+
+		internal static void Fill(Component c)
+		{
+			BeginContext();
+			Share(c);
+			Fill(c, c.gameObject, 0);
+			EndContext();
+		}
+
+		internal static void Fill(object target, GameObject owner, int depth)
+		{
+			foreach (FieldInfo f in SerializedFields(target.GetType()))
+			{
+				object value = f.GetValue(target);
+				if (value != null && !(value is Object && !(Object)value)) continue;
+				value = Make(f.FieldType, f.Name, owner, depth);
+				if (value != null) f.SetValue(target, value);
+			}
+		}
+
+		static object Make(Type type, string name, GameObject owner, int depth)
+		{
+			if (type == typeof(string)) return "";
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (type == typeof(GameObject)) return owner != null ? Child(owner, name) : null;
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				if (owner == null) return null;
+				if (IsGameScript(type) && sShared != null)
+					foreach (Component shared in sShared.Values)
+						if (type.IsInstanceOfType(shared) && shared) return shared;
+				Type concrete = Concrete(type);
+				if (concrete == null) return null;
+				Component c = Child(owner, name).GetComponent(concrete);
+				Share(c);
+				return c;
+			}
+			if (typeof(Object).IsAssignableFrom(type)) return Blank(type, name);
+			if (depth < 7 && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			{
+				object instance = Activator.CreateInstance(type, true);
+				Fill(instance, owner, depth + 1);
+				return instance;
+			}
+			return null;
+		}
+
+		static GameObject Child(GameObject owner, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.mPlaceholder = true;
+			child.layer = owner.layer;
+			child.transform.SetParent(owner.transform, false);
+			return child;
+		}
+
+		// A blank asset (texture, material, sprite, clip, data object) of the type or a concrete subclass of it.
+		internal static Object Blank(Type type, string name)
+		{
+			Type concrete = Concrete(type);
+			if (concrete == null || typeof(Component).IsAssignableFrom(concrete) || concrete == typeof(GameObject)) return null;
+			Object asset = typeof(ScriptableObject).IsAssignableFrom(concrete) ? ScriptableObject.CreateInstance(concrete) : (Object)Activator.CreateInstance(concrete, true);
+			asset.name = name;
+			if (asset is ScriptableObject) Fill(asset, null, 0);
+			return asset;
+		}
+
+		// GetComponent on a placeholder that lacks the component: the content is not there, so it is added.
+		internal static Component AddMissing(GameObject go, Type type)
+		{
+			if (!typeof(Component).IsAssignableFrom(type)) return null;
+			Type concrete = Concrete(type);
+			return concrete == null ? null : Engine.AddComponent(go, concrete, true);
+		}
+	}
+}

@@ -1,0 +1,120 @@
+// Stand-in of UnityEngine.Resources: reads Resources/ beside the program (text, binary, JSON .asset and .prefab files) and makes placeholders for the rest.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		static Dictionary<string, Object> sLoaded = new Dictionary<string, Object>();
+
+		internal static void Reset() { sLoaded.Clear(); }
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string key = systemTypeInstance.FullName + ":" + path;
+			Object asset;
+			if (sLoaded.TryGetValue(key, out asset) && asset) return asset;
+			asset = Read(path, systemTypeInstance);
+			if (asset != null) sLoaded[key] = asset;
+			return asset;
+		}
+
+		public static void UnloadAsset(Object assetToUnload) { }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+
+		static Object Read(string path, Type type)
+		{
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			string prefab = Find(path + ".prefab"), text = Find(path + ".bytes") ?? Find(path + ".txt"), asset = Find(path + ".asset");
+			bool any = type == typeof(Object);
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || any && prefab != null)
+			{
+				GameObject go = Prefab(name, prefab);
+				return type == typeof(GameObject) || any ? go : go.GetComponent(type);
+			}
+			if (text != null && (any || typeof(TextAsset).IsAssignableFrom(type))) return new TextAsset(File.ReadAllBytes(text)) { name = name };
+			if (asset != null && (any || typeof(ScriptableObject).IsAssignableFrom(type))) return Asset(asset, name, type);
+			if (any)
+			{
+				string folder = path.ToLowerInvariant();
+				type = TypeByName(folder.StartsWith("material") ? "UnityEngine.Material" : folder.StartsWith("sprite") ? "UnityEngine.Sprite"
+					: folder.StartsWith("audio") || folder.StartsWith("sound") ? "UnityEngine.AudioClip" : folder.StartsWith("texture") ? "UnityEngine.Texture2D" : "");
+				if (type == null) return Prefab(name, null);
+			}
+			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
+			return Placeholders.Blank(type, name);
+		}
+
+		// A ScriptableObject from JSON: {"$type": "Full.Type.Name", ...fields}.
+		static Object Asset(string file, string name, Type type)
+		{
+			Dictionary<string, object> tree = Json.Parse(File.ReadAllText(file)) as Dictionary<string, object>;
+			object typeName = null;
+			Type assetType = tree != null && tree.TryGetValue("$type", out typeName) ? TypeByName(typeName as string) : null;
+			if (assetType == null || !type.IsAssignableFrom(assetType) || !typeof(ScriptableObject).IsAssignableFrom(assetType))
+			{
+				Debug.LogError("Resources.Load: " + file + " names no ScriptableObject type " + typeName);
+				return null;
+			}
+			ScriptableObject so = ScriptableObject.CreateInstance(assetType);
+			Json.Assign(so, tree);
+			Placeholders.Fill(so, null, 0);
+			so.name = name;
+			return so;
+		}
+
+		// A prefab: the component types listed in its .prefab file, or else the game script named as the prefab.
+		static GameObject Prefab(string name, string file)
+		{
+			GameObject go = new GameObject(name);
+			go.mAsset = true;
+			go.mPlaceholder = true;
+			IEnumerable<string> names = file != null ? File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")) : new[] { name };
+			Placeholders.BeginContext();
+			foreach (string typeName in names)
+			{
+				Type type = TypeByName(typeName);
+				if (type != null && typeof(Component).IsAssignableFrom(type)) go.AddComponent(type);
+				else if (file != null) Debug.LogError("Resources.Load: no component type " + typeName + " for " + file);
+			}
+			Placeholders.EndContext();
+			return go;
+		}
+
+		static Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
+		internal static Type TypeByName(string name)
+		{
+			Type found = null;
+			if (name == null || sTypes.TryGetValue(name, out found)) return found;
+			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try { types = a.GetTypes(); }
+				catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+				found = types.FirstOrDefault(t => t.FullName == name) ?? types.FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
+				if (found != null) break;
+			}
+			return sTypes[name] = found;
+		}
+
+		// The file under Resources/ for the path, matched without regard to case as Unity does.
+		static string Find(string path)
+		{
+			string current = Path.Combine(Application.dataPath, "Resources");
+			foreach (string part in path.Split('/'))
+			{
+				if (!Directory.Exists(current)) return null;
+				string exact = Path.Combine(current, part);
+				if (File.Exists(exact) || Directory.Exists(exact)) { current = exact; continue; }
+				current = Directory.EnumerateFileSystemEntries(current).FirstOrDefault(e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase));
+				if (current == null) return null;
+			}
+			return File.Exists(current) ? current : null;
+		}
+	}
+}
