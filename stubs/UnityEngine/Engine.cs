@@ -35,7 +35,7 @@ namespace UnityEngine
 		}
 
 		// Calls a message method; a method with one parameter gets value, one without is called all the same.
-		internal static bool Invoke(object target, string name, object value, bool withValue)
+		internal static bool Invoke(object target, string name, object value)
 		{
 			MethodInfo m = FindMethod(target.GetType(), name);
 			if (m == null) return false;
@@ -49,14 +49,14 @@ namespace UnityEngine
 			catch (ArgumentException e) { Debug.LogException(e); }
 			return true;
 		}
-		internal static void Call(object target, string name) { Invoke(target, name, null, false); }
+		internal static void Call(object target, string name) { Invoke(target, name, null); }
 
 		internal static Component AddComponent(GameObject go, Type type, bool fill)
 		{
 			if (type == typeof(Transform)) return go.transform;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (required != null && go.GetComponent(required) == null) AddComponent(go, required, fill);
+					if (required != null && go.Has(required) == null) AddComponent(go, required, fill);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.mGameObject = go;
 			go.mComponents.Add(c);
@@ -155,11 +155,11 @@ namespace UnityEngine
 		}
 
 		// Sends a message with no parameter, or one value, to every live behaviour.
-		internal static void Broadcast(string name, object value, bool withValue)
+		internal static void Broadcast(string name, object value = null)
 		{
 			sBehaviours.RemoveAll(b => b.mDestroyed);
 			foreach (MonoBehaviour b in sBehaviours.ToArray())
-				if (Live(b) && b.mStarted) Invoke(b, name, value, withValue);
+				if (Live(b) && b.mStarted) Invoke(b, name, value);
 		}
 	}
 }

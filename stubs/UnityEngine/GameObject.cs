@@ -45,14 +45,14 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType, mPlaceholder); }
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		internal Component Find(Type type)
+		internal Component Has(Type type)
 		{
 			foreach (Component c in mComponents)
 				if (!c.mDestroyed && type.IsInstanceOfType(c)) return c;
-			return mPlaceholder && !mDestroyed ? Placeholders.AddMissing(this, type) : null;
+			return null;
 		}
-		public Component GetComponent(Type type) { return Find(type); }
-		public T GetComponent<T>() { return (T)(object)Find(typeof(T)); }
+		public Component GetComponent(Type type) { return Has(type) ?? (mPlaceholder && !mDestroyed ? Placeholders.AddMissing(this, type) : null); }
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T[] GetComponents<T>() { List<T> list = new List<T>(); Collect(this, list, false, true); return list.ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { T[] all = GetComponentsInChildren<T>(includeInactive); return all.Length > 0 ? all[0] : default(T); }
@@ -61,7 +61,10 @@ namespace UnityEngine
 		public T GetComponentInParent<T>()
 		{
 			for (Transform t = mTransform; t != null; t = t.mParent)
-				if (t.gameObject.activeInHierarchy || mAsset) { T c = t.gameObject.GetComponents<T>().Length > 0 ? t.gameObject.GetComponents<T>()[0] : default(T); if (c != null) return c; }
+			{
+				Component c = t.gameObject.Has(typeof(T));
+				if (c != null) return (T)(object)c;
+			}
 			return default(T);
 		}
 		static void Collect<T>(GameObject go, List<T> list, bool children, bool includeInactive)
@@ -80,7 +83,7 @@ namespace UnityEngine
 		{
 			bool received = false;
 			foreach (Component c in mComponents.ToArray())
-				if (c is MonoBehaviour && !c.mDestroyed) received |= Engine.Invoke(c, methodName, value, true);
+				if (c is MonoBehaviour && !c.mDestroyed) received |= Engine.Invoke(c, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
@@ -90,7 +93,7 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
 		{
 			foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>())
-				Engine.Invoke(b, methodName, value, true);
+				Engine.Invoke(b, methodName, value);
 		}
 
 		public static GameObject Find(string name)

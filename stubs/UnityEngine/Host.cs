@@ -44,11 +44,14 @@ namespace UnityEngine
 			for (int i = 0; i < frames && !QuitRequested; i++) Frame();
 		}
 
+		/// <summary>Runs frames until the game quits.</summary>
+		public static void Run() { while (!QuitRequested) Frame(); }
+
 		/// <summary>Runs frames until the given game time (unscaled seconds) has passed.</summary>
 		public static void Wait(float seconds) { Step(Math.Max(1, (int)Math.Ceiling(seconds / Time.FrameLength - 1e-4))); }
 
 		/// <summary>Sends OnApplicationPause(paused) to every behaviour.</summary>
-		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused, true); }
+		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 
 		/// <summary>Forgets every object, coroutine, scene, input and time, as a fresh start (for tests).</summary>
 		public static void Reset()
@@ -74,17 +77,17 @@ namespace UnityEngine
 			Time.sTime += Time.sDeltaTime;
 			Input.BeginFrame();
 			Engine.RunStarts();
-			Engine.Broadcast("FixedUpdate", null, false);
+			Engine.Broadcast("FixedUpdate");
 			Coroutines.Resume(Coroutines.Phase.Fixed);
 			Engine.RunStarts();
-			Engine.Broadcast("Update", null, false);
+			Engine.Broadcast("Update");
 			Coroutines.Resume(Coroutines.Phase.Update);
 			Engine.RunStarts();
-			Engine.Broadcast("LateUpdate", null, false);
+			Engine.Broadcast("LateUpdate");
 			foreach (Event e in Input.GuiEvents())
 			{
 				Event.current = e;
-				Engine.Broadcast("OnGUI", null, false);
+				Engine.Broadcast("OnGUI");
 			}
 			Event.current = null;
 			Coroutines.Resume(Coroutines.Phase.EndOfFrame);
@@ -92,7 +95,7 @@ namespace UnityEngine
 			SceneManagement.SceneManager.LoadPending();
 			if (sQuitPending)
 			{
-				Engine.Broadcast("OnApplicationQuit", null, false);
+				Engine.Broadcast("OnApplicationQuit");
 				PlayerPrefs.Save();
 				QuitRequested = true;
 			}

@@ -38,7 +38,7 @@ namespace UnityEngine
 			yield return new WaitForSeconds(time);
 			do
 			{
-				Engine.Invoke(this, methodName, null, false);
+				Engine.Invoke(this, methodName, null);
 				if (repeatRate >= 0) yield return new WaitForSeconds(repeatRate);
 			}
 			while (repeatRate >= 0);

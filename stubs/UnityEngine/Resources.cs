@@ -16,12 +16,14 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			string key = systemTypeInstance.FullName + ":" + path;
+			string key = path.ToLowerInvariant();
 			Object asset;
-			if (sLoaded.TryGetValue(key, out asset) && asset) return asset;
-			asset = Read(path, systemTypeInstance);
-			if (asset != null) sLoaded[key] = asset;
-			return asset;
+			if (!sLoaded.TryGetValue(key, out asset) || !asset || !(systemTypeInstance.IsInstanceOfType(asset) || asset is GameObject && typeof(Component).IsAssignableFrom(systemTypeInstance)))
+			{
+				asset = Read(path, typeof(Component).IsAssignableFrom(systemTypeInstance) ? typeof(GameObject) : systemTypeInstance);
+				if (asset != null) sLoaded[key] = asset;
+			}
+			return asset is GameObject && typeof(Component).IsAssignableFrom(systemTypeInstance) ? ((GameObject)asset).GetComponent(systemTypeInstance) : asset;
 		}
 
 		public static void UnloadAsset(Object assetToUnload) { }
@@ -32,19 +34,20 @@ namespace UnityEngine
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			string prefab = Find(path + ".prefab"), text = Find(path + ".bytes") ?? Find(path + ".txt"), asset = Find(path + ".asset");
 			bool any = type == typeof(Object);
-			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || any && prefab != null)
+			if (type == typeof(GameObject) || any && prefab != null)
 			{
-				GameObject go = Prefab(name, prefab);
-				return type == typeof(GameObject) || any ? go : go.GetComponent(type);
+				return Prefab(name, prefab);
 			}
 			if (text != null && (any || typeof(TextAsset).IsAssignableFrom(type))) return new TextAsset(File.ReadAllBytes(text)) { name = name };
 			if (asset != null && (any || typeof(ScriptableObject).IsAssignableFrom(type))) return Asset(asset, name, type);
 			if (any)
 			{
+				// Untyped and absent: the top folder tells a prefab or an art asset; anything else is data, absent.
 				string folder = path.ToLowerInvariant();
+				if (folder.StartsWith("prefab")) return Prefab(name, null);
 				type = TypeByName(folder.StartsWith("material") ? "UnityEngine.Material" : folder.StartsWith("sprite") ? "UnityEngine.Sprite"
 					: folder.StartsWith("audio") || folder.StartsWith("sound") ? "UnityEngine.AudioClip" : folder.StartsWith("texture") ? "UnityEngine.Texture2D" : "");
-				if (type == null) return Prefab(name, null);
+				if (type == null) return null;
 			}
 			if (typeof(TextAsset).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			return Placeholders.Blank(type, name);

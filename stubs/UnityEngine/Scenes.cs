@@ -71,9 +71,13 @@ namespace UnityEngine.SceneManagement
 			{
 				GameObject go = new GameObject(type.Name);
 				go.mActiveSelf = false;
-				go.mPlaceholder = true;
-				go.AddComponent(type);
+				Placeholders.Share(go.AddComponent(type));
 				roots.Add(go);
+			}
+			foreach (GameObject go in roots)
+			{
+				go.mPlaceholder = true;
+				foreach (Component c in go.mComponents.ToArray()) Placeholders.Fill(c);
 			}
 			Placeholders.EndContext();
 			foreach (GameObject go in roots) go.SetActive(true);
