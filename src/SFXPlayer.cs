@@ -65,7 +65,7 @@ public class SFXPlayer : MonoBehaviour
 		}
 
 		AudioSource source = GetFreeSource();
-		source.clip = (sfx.Clips != null && sfx.Clips.Length > 0) ? sfx.Clips[Random.Range(0, sfx.Clips.Length)] : null;
+		source.clip = (sfx.Clips != null && sfx.Clips.Length > 0) ? sfx.Clips[Random.Range(0, sfx.Clips.Length)] : sfx.Clip;
 		source.volume = sfx.Volume;
 		source.pitch = sfx.Pitch;
 		source.loop = sfx.Loop;
