@@ -75,6 +75,7 @@ public class UICamera : MonoBehaviour
 
 	void Update()
 	{
+		mList.RemoveAll(c => c == null);
 		if (mList.Count == 0 || mList[0] != this) return;
 		MouseOrTouch t = mMouse;
 		Vector2 pos = Input.mousePosition;
@@ -85,7 +86,7 @@ public class UICamera : MonoBehaviour
 		bool down = Input.GetMouseButtonDown(0);
 		if (t.pressed == null && !down) hoveredObject = t.current;
 		if (down) ProcessPress(t);
-		if (t.pressed != null && t.delta.sqrMagnitude > 0f) ProcessDrag(t);
+		else if (t.pressed != null && t.delta.sqrMagnitude > 0f) ProcessDrag(t);
 		if (Input.GetMouseButtonUp(0) && t.pressed != null) ProcessRelease(t);
 		currentTouch = null;
 	}
@@ -109,7 +110,7 @@ public class UICamera : MonoBehaviour
 			t.dragStarted = true;
 			Notify(t.dragged, "OnDragStart", null);
 		}
-		else if (t.last != t.current) Notify(t.last, "OnDragOut", t.dragged);
+		if (t.last != t.current) Notify(t.last, "OnDragOut", t.dragged);
 		t.last = t.current;
 		Notify(t.dragged, "OnDrag", t.delta);
 	}
@@ -147,20 +148,17 @@ public class UICamera : MonoBehaviour
 			GameObject best = null;
 			int bestDepth = 0;
 			float bestDistance = 0f;
-			foreach (RaycastHit hit in Physics.RaycastAll(ray, Mathf.Infinity))
+			foreach (RaycastHit hit in Physics.RaycastAll(ray, Mathf.Infinity, camera.cullingMask))
 			{
 				GameObject go = hit.collider.gameObject;
-				Vector3 at = hit.collider.transform.position;
-				if ((camera.cullingMask & (1 << go.layer)) == 0) continue;
 				UIWidget w = NGUITools.Get<UIWidget>(go);
-				if (w != null && w.panel != null && !w.panel.IsVisible(at)) continue;
+				if (w != null && w.panel != null && !w.panel.IsVisible(hit.point)) continue;
 				int depth = RaycastDepth(go);
-				float distance = Vector3.Dot(at - ray.origin, ray.direction);
-				if (best == null || depth > bestDepth || (depth == bestDepth && distance < bestDistance))
+				if (best == null || depth > bestDepth || (depth == bestDepth && hit.distance < bestDistance))
 				{
 					best = go;
 					bestDepth = depth;
-					bestDistance = distance;
+					bestDistance = hit.distance;
 				}
 			}
 			if (best != null) return best;

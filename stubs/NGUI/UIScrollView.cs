@@ -79,6 +79,7 @@ public class UIScrollView : MonoBehaviour
 		{
 			mPressed = true;
 			mDragStarted = false;
+			mCalculatedBounds = false;
 			SpringPanel sp = NGUITools.Get<SpringPanel>(gameObject);
 			if (sp != null) sp.enabled = false;
 			return;
