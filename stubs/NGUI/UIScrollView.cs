@@ -196,7 +196,8 @@ public class UIDragDropItem : MonoBehaviour
 	protected Transform mTrans;
 	protected Transform mParent;
 	protected Collider mCollider;
-	protected Collider2D mCollider2D;
+	// Collider2D in NGUI; the engine stand-in has no 2D physics, so this stays null.
+	protected Collider mCollider2D;
 	protected UIButton mButton;
 	protected UIRoot mRoot;
 	protected UIDragScrollView mDragScrollView;
@@ -209,7 +210,6 @@ public class UIDragDropItem : MonoBehaviour
 	{
 		mTrans = transform;
 		mCollider = NGUITools.Get<Collider>(gameObject);
-		mCollider2D = NGUITools.Get<Collider2D>(gameObject);
 		mButton = NGUITools.Get<UIButton>(gameObject);
 		mDragScrollView = NGUITools.Get<UIDragScrollView>(gameObject);
 	}

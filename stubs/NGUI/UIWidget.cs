@@ -95,7 +95,7 @@ public class UIWidget : UIRect
 	UIPanel mPanel;
 
 	public virtual Color color { get { return mColor; } set { mColor = value; } }
-	public override float alpha { get { return mColor.a; } set { mColor.a = value; } }
+	public override float alpha { get { return mColor.a; } set { mColor.a = Mathf.Clamp01(value); } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
 
 	public int width
