@@ -2278,7 +2278,7 @@ public class Battle : MonoBehaviour
         for (int i = 0; i < Game.Current.Tokens.Count; i++)
         {
             GalaxyToken token = Game.Current.Tokens[i];
-            if (token.TokenType == BellaRo.GalaxyTokenType.Enemy)
+            if (token.TokenType == Settings.TOKEN_TYPE_ENEMY)
             {
                 if (token.Beacon == Game.Current.PlayerToken.Beacon)
                 {
@@ -2287,7 +2287,7 @@ public class Battle : MonoBehaviour
                     break;
                 }
             }
-            else if (token.TokenType == BellaRo.GalaxyTokenType.MysteriousShip)
+            else if (token.TokenType == Settings.TOKEN_TYPE_REMOTE_USER)
             {
                 if (token.Beacon == Game.Current.PlayerToken.Beacon)
                 {
@@ -2936,7 +2936,7 @@ public class Battle : MonoBehaviour
             for (int i = Game.Current.Tokens.Count - 1; i >= 0; i--)
             {
                 GalaxyToken galaxyToken = Game.Current.Tokens[i];
-                if (galaxyToken.TokenType == BellaRo.GalaxyTokenType.Enemy)
+                if (galaxyToken.TokenType == Settings.TOKEN_TYPE_ENEMY)
                 {
                     if (galaxyToken.Beacon == beacon)
                     {
@@ -2949,7 +2949,7 @@ public class Battle : MonoBehaviour
                         break;
                     }
                 }
-                else if (galaxyToken.TokenType == BellaRo.GalaxyTokenType.MysteriousShip)
+                else if (galaxyToken.TokenType == Settings.TOKEN_TYPE_REMOTE_USER)
                 {
                     if (galaxyToken.Beacon == beacon)
                     {

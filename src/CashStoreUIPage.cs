@@ -170,10 +170,10 @@ public class CashStoreUIPage : UIPage, IStoreListener {
 	#endregion
 
 	void UpdateNewTagsVisibility() {
-		Game.Current.CurrentPlayerProfile.IsGeneralFlagSet(Player.PlayerGeneralFlag.SHOP_HAS_NEW_MODULES);
+		Game.Current.CurrentPlayerProfile.IsGeneralFlagSet(PlayerProfile.GENERAL_FLAG_ALREADY_VIEW_CASH_STORE_MODULES_TAB);
 		NewTagModulesTab.SetActive(false);
 
-		Game.Current.CurrentPlayerProfile.IsGeneralFlagSet(Player.PlayerGeneralFlag.SHOP_HAS_NEW_WEAPONS);
+		Game.Current.CurrentPlayerProfile.IsGeneralFlagSet(PlayerProfile.GENERAL_FLAG_ALREADY_VIEW_CASH_STORE_WEAPONS_TAB);
 		NewTagWeaponsTab.SetActive(false);
 	}
 

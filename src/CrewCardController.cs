@@ -194,7 +194,7 @@ public class CrewCardController : BellaRoBaseMonoBehavior {
         }
     }
 
-    CrewState mLastCrewState;
+    byte mLastCrewState;
 
     /// <summary>
     /// Assumes Crew is set; unlike DeferUpdate there is no null check here.

@@ -555,7 +555,7 @@ public class CrewTransferUIPage : UIPage
 		arg.previousPageType = MenuPageType.HangarCrewTransfer;
 		InGameMenuController.Current.Next(MenuPageType.CashStore, arg);
 
-		Game.Current.CurrentPlayerProfile.SetGeneralFlag(PlayerProfile.GeneralFlags.ClickedAddCrewSlot);
+		Game.Current.CurrentPlayerProfile.SetGeneralFlag(PlayerProfile.GENERAL_FLAG_CLICKED_ADD_CREW_SLOT);
 	}
 
 	private bool ShipDropCheck()

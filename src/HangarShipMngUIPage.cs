@@ -211,15 +211,15 @@ public class HangarShipMngUIPage : UIPage
 
         // The options are a bit mask. A job with both Hull and Missile bits is tracked once as the
         // combined event, not as two events.
-        if ((job.Options & (int)ModuleMaintenanceOption.Hull) > 0 && (job.Options & (int)ModuleMaintenanceOption.Missile) > 0)
+        if ((job.Options & TeamMaintenanceJob.OPTION_HULL) > 0 && (job.Options & TeamMaintenanceJob.OPTION_MISSILE) > 0)
         {
             JALRATOAdjustHelper.TRACK_EVENT_MAINTENANCE_HULL_MISSILE_WITH_AD_VIEW();
         }
-        else if ((job.Options & (int)ModuleMaintenanceOption.Missile) > 0)
+        else if ((job.Options & TeamMaintenanceJob.OPTION_MISSILE) > 0)
         {
             JALRATOAdjustHelper.TRACK_EVENT_MAINTENANCE_MISSILE_WITH_AD_VIEW();
         }
-        else if ((job.Options & (int)ModuleMaintenanceOption.Hull) > 0)
+        else if ((job.Options & TeamMaintenanceJob.OPTION_HULL) > 0)
         {
             JALRATOAdjustHelper.TRACK_EVENT_MAINTENANCE_HULL_WITH_AD_VIEW();
         }

@@ -119,11 +119,11 @@ public class ItemCardController : MonoBehaviour
         {
             // Price "#,#" adds group separators, e.g. 12500 shows as "12,500", and a price of 0
             // shows as empty text.
-            if (Item.Currency == GameItem.CurrencyType.Gold)
+            if (Item.Currency == Settings.PRICE_UNIT_GOLD)
             {
                 this.LblPriceTag.text = Item.Price.ToString("#,#");
             }
-            else if (Item.Currency == GameItem.CurrencyType.Gem)
+            else if (Item.Currency == Settings.PRICE_UNIT_GEM)
             {
                 // Gem prices go through GetPriceInGemUnit rather than the raw Price.
                 this.LblPriceTag.text = Item.GetPriceInGemUnit().ToString("#,#");
@@ -134,11 +134,11 @@ public class ItemCardController : MonoBehaviour
         // set.
         if (this.CurrencySprite != null)
         {
-            if (Item.Currency == GameItem.CurrencyType.Gold)
+            if (Item.Currency == Settings.PRICE_UNIT_GOLD)
             {
                 this.CurrencySprite.spriteName = "mainmenu_gold";
             }
-            else if (Item.Currency == GameItem.CurrencyType.Gem)
+            else if (Item.Currency == Settings.PRICE_UNIT_GEM)
             {
                 this.CurrencySprite.spriteName = "mainmenu_gem";
             }

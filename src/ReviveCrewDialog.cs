@@ -147,7 +147,7 @@ public class ReviveCrewDialog : BellaRoBaseMonoBehavior
             }
         });
 
-        ConfirmDialogUI.Instance.ShowConfirmPayment("REVIVE?", "Revive crew", 2000, TransactionCause.ReviveCrew, confirmPaymentDialogResult);
+        ConfirmDialogUI.Instance.ShowConfirmPayment("REVIVE?", "Revive crew", 2000, Settings.PRICE_UNIT_GOLD, confirmPaymentDialogResult);
     }
 
     IEnumerator ShowBankSettingUIWhenPlayerHasNotEnoughGem()

@@ -256,7 +256,7 @@ public class TitleSceneSettingsDialog : MonoBehaviour
             // Reload the whole app
             System.GC.Collect();
             // The top scene is loaded again so no object keeps state from before the reset.
-            UnityEngine.SceneManagement.SceneManager.LoadScene((int)SCENES.TOP_SCREEN);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         }
     }
 }

@@ -1530,7 +1530,7 @@ namespace BellaRo
                             SystemAudio.Instance.EventDamaged();
                             // The shown number is the floored damage. This matches what DamageShip
                             // applies.
-                            BattleUI.Current.ShowDamageDisplay(CameraSplit.Current.LeftCamera, Battle.Current.Team.Ship.transform.position, Mathf.FloorToInt(damageAtLeastOne), ShowingText.TEXT_WEAPON2);
+                            BattleUI.Current.ShowDamageDisplay(CameraSplit.Current.LeftCamera, Battle.Current.Team.Ship.transform.position, Mathf.FloorToInt(damageAtLeastOne), DamageDisplayController.STYLE_CRITICAL_01);
 
                             mState = 3;
                             mTimer = 0.0f;
@@ -1610,7 +1610,7 @@ namespace BellaRo
 
                             Battle.Current.ShakePlayerCamera();
                             SystemAudio.Instance.EventDamaged();
-                            BattleUI.Current.ShowDamageDisplay(CameraSplit.Current.LeftCamera, damagePosition, 0, ShowingText.TEXT_WEAPON2);
+                            BattleUI.Current.ShowDamageDisplay(CameraSplit.Current.LeftCamera, damagePosition, 0, DamageDisplayController.STYLE_CRITICAL_01);
 
                             mState = 3;
                             mTimer = 0.0f;
@@ -3063,6 +3063,7 @@ namespace BellaRo
                     break;
 
                 case COMMAND_DO_NOTHING:
+                case MissionSceneCommand.DisplayDemoMessage:
                     End();
                     break;
 

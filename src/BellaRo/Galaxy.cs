@@ -243,7 +243,7 @@ namespace BellaRo
             starGateBeacon = Beacon.Empty;
             for (int i = 0; i < planetBeacons.Length; ++i)
             {
-                if (planetBeacons[i].GetPlanetType() == VisualPlanetType.StarGate)
+                if (planetBeacons[i].GetPlanetType() == Settings.PLANET_STARGATE)
                 {
                     starGateBeacon = planetBeacons[i];
                     return true;
@@ -470,7 +470,7 @@ namespace BellaRo
 
             // Stargate, hangar and shop beacons never enter the history; TotalVisited counts them
             // through the unlock flags instead.
-            if (beacon.GetPlanetType() == VisualPlanetType.StarGate || beacon.GetPlanetType() == VisualPlanetType.Hangar || beacon.GetPlanetType() == VisualPlanetType.Shop)
+            if (beacon.GetPlanetType() == Settings.PLANET_STARGATE || beacon.GetPlanetType() == Settings.PLANET_HANGAR || beacon.GetPlanetType() == Settings.PLANET_SHOP)
             {
                 return false;
             }
@@ -698,7 +698,7 @@ namespace BellaRo
 
                     if (bacon.GetBeaconType() == 3)
                     {
-                        if (bacon.GetPlanetType() != VisualPlanetType.VisuallyNothing)
+                        if (bacon.GetPlanetType() != Settings.PLANET_BLANK)
                         {
                             continue;
                         }

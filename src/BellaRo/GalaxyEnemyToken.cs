@@ -15,7 +15,7 @@ namespace BellaRo
         /// Registered as an enemy-token beacon type; the title is resolved right away from the
         /// quest database.
         /// </summary>
-        public GalaxyEnemyToken(string questName) : base((int)BeaconType.ENEMY_TOKEN)
+        public GalaxyEnemyToken(string questName) : base(Settings.TOKEN_TYPE_ENEMY)
 		{
             QuestName = questName;
             IsAllowToMove = true;

@@ -221,7 +221,7 @@ namespace BellaRo
                     {
                         Beacon bc = GetCellBeacon(cellId, iBeacon);
 
-                        if (bc.GetBeaconType() == BeaconType.PLANET)
+                        if (bc.GetBeaconType() == Settings.BEACON_PLANET)
                         {
                             beaconList.Add(bc);
                         }

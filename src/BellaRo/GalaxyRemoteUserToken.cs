@@ -33,7 +33,7 @@ namespace BellaRo
         }
 
         public GalaxyRemoteUserToken(RemoteTeam remoteTeam, Guid questGuid, string questName)
-            : base((int)BeaconType.REMOTE_ENEMY_TOKEN)
+            : base(Settings.TOKEN_TYPE_REMOTE_USER)
         {
             this.mQuestName = questName;
             this.mRemoteTeam = remoteTeam;

@@ -30,7 +30,7 @@ namespace BellaRo
 
 			for(MissionScene scene = Scene; scene != null; scene = scene.Next)
 			{
-				if(scene.SceneType != SceneType.Command)
+				if(scene.SceneType != Settings.MISSION_SCENE_COMMAND)
 					continue;
 
 				CommandScene cmdScene = scene as CommandScene;

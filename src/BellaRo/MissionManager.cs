@@ -758,7 +758,7 @@ namespace BellaRo {
 							// command is handled.
 							mTimeCount = 0f;
 
-							if (this.Scene.SceneType == MissionSceneType.Command) {
+							if (this.Scene.SceneType == Settings.MISSION_SCENE_COMMAND) {
 								
 								CommandScene commandScene = this.Scene as CommandScene;
 

@@ -61,6 +61,7 @@ namespace BellaRo
         public const long GENERAL_FLAG_ALREADY_VIEW_CASH_STORE_MODULES_TAB = 1 << 0;
         public const long GENERAL_FLAG_ALREADY_VIEW_CASH_STORE_WEAPONS_TAB = 1 << 1;
         public const long GENERAL_FLAG_ALREADY_VIEW_MAINMENU_CASH_STORE = 1 << 2;
+        public const long GENERAL_FLAG_CLICKED_ADD_CREW_SLOT = 1 << 3;
 
         //Facebook social
         public string DefaultFacebookPostMessage;

@@ -88,7 +88,7 @@ namespace BellaRo {
 				Module assign = currentModuleList[mod];
 
 				// Check owner ship module has VIP or not
-				if (assign.Room.RoomType != RoomType_.History)
+				if (assign.Room.RoomType != Settings.ROOM_VIP)
 					continue;
 				
 				// The "as" cast gives null for a non-VIP module in a history room, so the next

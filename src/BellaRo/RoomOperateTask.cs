@@ -142,7 +142,7 @@ namespace BellaRo
             Crew[] dismissedCrew = new Crew[dropCount];
             for (int i = 0; i < dropCount; ++i)
             {
-                Crew crew = this.mCrews[TALREVEL.ZERO_INDEX];
+                Crew crew = this.mCrews[0];
 
                 this.mWaitingModulesForCrew.Add(this.mCrewModuleMapping[crew]);
                 this.mCrewModuleMapping.Remove(crew);

@@ -151,15 +151,15 @@ namespace BellaRo
             }
 
             // Planet types other than Arena, Hagar and Shop add to no per-type counter.
-            if (planetType == (int)PLANET_TYPE.Arena)
+            if (planetType == Settings.PLANET_ARENA)
             {
                 mNumberOfArenaVisited++;
             }
-            else if (planetType == (int)PLANET_TYPE.Hagar)
+            else if (planetType == Settings.PLANET_HANGAR)
             {
                 mNumberOfHagarVisited++;
             }
-            else if (planetType == (int)PLANET_TYPE.Shop)
+            else if (planetType == Settings.PLANET_SHOP)
             {
                 mNumberOfShopVisited++;
             }

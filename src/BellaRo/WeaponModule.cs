@@ -803,7 +803,7 @@ namespace BellaRo
 				bul = obj.GetComponent<Bullet>();
 			}
 
-			bul.Id = Game.Current.GetUniqueId(AgentType.BULLET);
+			bul.Id = Game.Current.GetUniqueId(Settings.FAMILY_BULLET);
 			bul.transform.position = this.mWeapon.MouthPoint.position;
 			bul.BulletType = this.BulletType;
 			bul.ElementType = this.ElementType;

@@ -187,7 +187,7 @@ namespace BellaRo
             Crew[] dismissedCrew = new Crew[dropCount];
             for (int i = 0; i < dropCount; ++i)
             {
-                Crew crew = this.mCrews[TALREVEL.ZERO_INDEX];
+                Crew crew = this.mCrews[0];
 
                 this.mWaitingWeaponModulesForCrew.Add(this.mCrewWeaponMapping[crew]);
                 this.mCrewWeaponMapping.Remove(crew);
