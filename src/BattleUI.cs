@@ -709,7 +709,7 @@ public class BattleUI : BellaRoBaseMonoBehavior
 		for (int i = 0; i < Game.Current.Team.Ship.Modules.Count; i++)
 		{
 			Module m = Game.Current.Team.Ship.Modules[i];
-			if (m.RoomType == (int)Room.TypeEnum.Weapon)
+			if (m.RoomType == Settings.ROOM_WEAPON)
 			{
 				if ((m as WeaponModule).HasDeployedWeapon && (m as WeaponModule).Room.GetConsoleBlock() != null)
 				{
@@ -720,7 +720,7 @@ public class BattleUI : BellaRoBaseMonoBehavior
 					weaponBarScalePosition.y = weaponInstalledCount * 91.25f;
 				}
 			}
-			else if (m.RoomType == (int)Room.TypeEnum.Cloaker)
+			else if (m.RoomType == Settings.ROOM_CLOAK)
 			{
 				if (m.Room.GetConsoleBlock() != null)
 				{
@@ -732,7 +732,7 @@ public class BattleUI : BellaRoBaseMonoBehavior
 					SkillPanelSprite.fillAmount = 1f;
 				}
 			}
-			else if (m.RoomType == (int)Room.TypeEnum.Bridge)
+			else if (m.RoomType == Settings.ROOM_BRIDGE)
 			{
 				mJumpCard.SetModule(m);
 				mJumpCard.gameObject.SetActive(true);
@@ -988,7 +988,7 @@ public class BattleUI : BellaRoBaseMonoBehavior
 			
 			if (Game.Current.Team.Ship != null)
 			{
-				var shield = Game.Current.Team.Ship.FindModule((int)Module.TypeEnum.ShipDefenseSystem);
+				var shield = Game.Current.Team.Ship.FindModule(Settings.ROOM_SHIELD);
 				if (shield != null)
 				{
 					// The manned marker shows only when the shield is manned and not broken. Its

@@ -6,6 +6,8 @@ using BellaRo;
 /// </summary>
 public class EmptySpaceModule : Module
 {
+	public const byte UNIVERSAL_ROOM_TYPE = Settings.ROOM_EMPTY;
+
 	public byte SubtitueRoomType
 	{
 		get { return Style; }

@@ -100,7 +100,7 @@ public class ItemCardController : MonoBehaviour
             ModuleItem mi = item as ModuleItem;
             // Weapon thumbnails are reset to their native pixel size and then cut to 60%, e.g. 200
             // by 80 becomes 120 by 48, overriding the fit above.
-            if (mi.GetModuleType() == Module.ModuleType.Weapon)
+            if (mi.GetModuleType() == Settings.ROOM_WEAPON)
             {
                 // Lets resize weapon only
                 this.ItemThumbnail.MakePixelPerfect();

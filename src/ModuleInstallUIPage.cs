@@ -1087,7 +1087,7 @@ public class ModuleInstallUIPage : UIPage
             GameObject newModuleObject = null;
             // The prefab is chosen at Quality1 only as a base. The item's data is copied in right
             // after, then applied to the module's stats and appearance.
-            prefabNewModuleObject = ShipDrawer.GetRoomPrefab(selectedEmptyModule.SubtitueRoomType, BellaRo.Room.Quality1);
+            prefabNewModuleObject = ShipDrawer.GetRoomPrefab(selectedEmptyModule.SubtitueRoomType, 1);
             newModuleObject = MonoBehaviour.Instantiate(
                 prefabNewModuleObject,
                 mSelectedModule.transform.position,
@@ -1507,7 +1507,7 @@ public class ModuleInstallUIPage : UIPage
                 BellaRo.Block block = mShip.FindBlock(mShip.WorldToShipPosition(p));
                 // Clicks on cells with no room are ignored, and room selection works only in ship
                 // view.
-                if (block != null && block.RoomType != BellaRo.Room.NOTHING)
+                if (block != null && block.RoomType != BellaRo.Settings.ROOM_NONE)
                 {
                     Debug.Log(string.Format("[ModuleInstallUI] Click on module: {0}", BellaRo.Room.GetRoomTypeAsString(block.Room.Module.RoomType)));
                     mSelectedModule = block.Room.Module;

@@ -1944,7 +1944,7 @@ namespace BellaRo
                         {
                             for (int i = 0; i < ship.Modules.Count; ++i)
                             {
-                                if (ship.Modules[i].RoomType == Room.CLOAK)
+                                if (ship.Modules[i].RoomType == Settings.ROOM_CLOAK)
                                 {
                                     (ship.Modules[i] as CloakModule).SetRemainRechargeInPercent(remainCharging);
                                 }
@@ -1977,7 +1977,7 @@ namespace BellaRo
                         for (int i = 0; i < ship.Modules.Count; ++i)
                         {
                             Module m = ship.Modules[i];
-                            if (m.RoomType == Room.WEAPON)
+                            if (m.RoomType == Settings.ROOM_WEAPON)
                             {
                                 WeaponModule wm = m as WeaponModule;
                                 wm.SetRechargeTimeTo(remainCharging);

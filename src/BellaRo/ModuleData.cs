@@ -15,6 +15,38 @@ namespace BellaRo
 		/// </summary>
 		public const int ATTRKEY_HP = 1;
 
+		// Module types are the room codes (Settings.ROOM_*).
+		public const byte BARRACK_MODULE = Settings.ROOM_BARRACK;
+		public const byte BRIDGE_MODULE = Settings.ROOM_BRIDGE;
+		public const byte WEAPON_MODULE = Settings.ROOM_WEAPON;
+		public const byte ENGINE_MODULE = Settings.ROOM_ENGINE;
+		public const byte CANTEEN_MODULE = Settings.ROOM_CANTEEN;
+		public const byte ENGINEERING_MODULE = Settings.ROOM_ENGINEERING;
+		public const byte CARGO_MODULE = Settings.ROOM_CARGO;
+		public const byte SHIELD_MODULE = Settings.ROOM_SHIELD;
+		public const byte RADAR_MODULE = Settings.ROOM_RADAR;
+		public const byte CLOAK_MODULE = Settings.ROOM_CLOAK;
+		public const byte TRAINING_MODULE = Settings.ROOM_TRAINING;
+		public const byte LIBRARY_MODULE = Settings.ROOM_LIBRARY;
+		public const byte INFIRMARY_MODULE = Settings.ROOM_INFIRMARY;
+		public const byte PRISON_MODULE = Settings.ROOM_PRISON;
+		public const byte VIP_MODULE = Settings.ROOM_VIP;
+		public const byte RESEARCH_MODULE = Settings.ROOM_RESEARCH;
+		public const byte FOUNDRY_MODULE = Settings.ROOM_FOUNDRY;
+		public const byte EMPTY_MODULE = Settings.ROOM_EMPTY;
+
+		/// <summary>
+		/// Rarity levels 1 (Prototype) to 7 (Unique), Settings.MODULE_ITEM_NUMBER_OF_TOTAL_RARITY_LEVELS in all;
+		/// 0 reads as Normal.
+		/// </summary>
+		public const int RARITY_LEVEL_1 = 1;
+		public const int RARITY_LEVEL_2 = 2;
+		public const int RARITY_LEVEL_3 = 3;
+		public const int RARITY_LEVEL_4 = 4;
+		public const int RARITY_LEVEL_5 = 5;
+		public const int RARITY_LEVEL_6 = 6;
+		public const int RARITY_LEVEL_7 = 7;
+
 		public byte Style; //OPTIONS 
 		public byte BaseOptions;
 		public byte Option; //option that modulemanager sets

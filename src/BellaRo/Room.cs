@@ -7,6 +7,31 @@ namespace BellaRo
 
 	public class Room
 	{
+		// Room type codes (Settings.ROOM_*) under the names the callers use.
+		public const byte TYPE_NONE = Settings.ROOM_NONE;
+		public const byte TYPE_BRIDGE = Settings.ROOM_BRIDGE;
+		public const byte TYPE_ENERGY_CANON = Settings.ROOM_WEAPON;
+		public const byte TYPE_ENGINE = Settings.ROOM_ENGINE;
+		public const byte TYPE_INFIRMARY = Settings.ROOM_INFIRMARY;
+		public const byte TYPE_EMPTY_SPACE = Settings.ROOM_EMPTY;
+		public const byte ROOMTYPE_BARRACK = Settings.ROOM_BARRACK;
+		public const byte ROOMTYPE_WEAPON = Settings.ROOM_WEAPON;
+		public const byte ROOMTYPE_ENGINE = Settings.ROOM_ENGINE;
+		public const byte ROOMTYPE_CARGO = Settings.ROOM_CARGO;
+		public const byte ROOMTYPE_EMPTY = Settings.ROOM_EMPTY;
+		public const byte Barrack = Settings.ROOM_BARRACK;
+		public const byte Bridge = Settings.ROOM_BRIDGE;
+		public const byte Turret = Settings.ROOM_WEAPON;
+		public const byte Engine = Settings.ROOM_ENGINE;
+		public const byte Engineering = Settings.ROOM_ENGINEERING;
+		public const byte Cargo = Settings.ROOM_CARGO;
+		public const byte Shield = Settings.ROOM_SHIELD;
+		public const byte Radar = Settings.ROOM_RADAR;
+		public const byte Cloak = Settings.ROOM_CLOAK;
+		public const byte Prison = Settings.ROOM_PRISON;
+		public const byte VIP = Settings.ROOM_VIP;
+		public const byte EmptySpace = Settings.ROOM_EMPTY;
+
 		public Module			Module;
 		public List<Block>		Blocks;
 		public byte				RoomType;

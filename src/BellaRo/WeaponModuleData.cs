@@ -10,6 +10,21 @@ namespace BellaRo
 	/// </summary>
 	public class WeaponModuleData : ModuleData
 	{
+		public const byte BULLET_TYPE_GUN = Settings.BULLET_TYPE_GUN;
+		public const byte BULLET_TYPE_MISSILE = Settings.BULLET_TYPE_MISSILE;
+		public const byte BULLET_TYPE_BEAM = Settings.BULLET_TYPE_BEAM;
+		public const byte BULLET_TYPE_BOMB = Settings.BULLET_TYPE_BOMB;
+		public const byte BULLET_TYPE_CLUSTER_MISSILE = Settings.BULLET_TYPE_CLUSTER_MISSILE;
+		public const byte ELEMENT_NONE = Settings.WEAPON_ELEMENT_TYPE_NONE;
+		public const byte ELEMENT_ELECTRIC = Settings.WEAPON_ELEMENT_TYPE_ELECTRIC;
+		public const byte ELEMENT_FIRE = Settings.WEAPON_ELEMENT_TYPE_FIRE;
+		public const byte ELEMENT_GAS = Settings.WEAPON_ELEMENT_TYPE_GAS;
+		public const byte ELEMENT_ICE = Settings.WEAPON_ELEMENT_TYPE_ICE;
+		/// <summary>
+		/// No weapon has it yet; the first free element code (Settings: new elements take 5 or higher).
+		/// </summary>
+		public const byte ELEMENT_TYPE_HEAL = 5;
+
 		//Weapon options
 		public byte ElementType;
 		public byte BulletType;

@@ -10,6 +10,20 @@ namespace BellaRo
     /// </summary>
     public class ModuleItem : Item
     {
+        // Module types of the "any_module" mission reward (Settings.ROOM_*). No room is a utility or an
+        // oxygen room, so those two are no type, which gives the gold fallback.
+        public const byte WEAPON = Settings.ROOM_WEAPON;
+        public const byte SHIELD = Settings.ROOM_SHIELD;
+        public const byte CLOAK = Settings.ROOM_CLOAK;
+        public const byte INFIRMARY = Settings.ROOM_INFIRMARY;
+        public const byte CANTEEN = Settings.ROOM_CANTEEN;
+        public const byte PRISON = Settings.ROOM_PRISON;
+        public const byte VIP = Settings.ROOM_VIP;
+        public const byte BLOODHOUND = Settings.ROOM_RADAR;
+        public const byte ENGINEERING_BAY = Settings.ROOM_ENGINEERING;
+        public const byte UTILITY = Settings.ROOM_NONE;
+        public const byte OXYGEN = Settings.ROOM_NONE;
+
         public int RequiredBeaconShopUnlockKey;
 
         private ModuleItem(byte moduleType, int price)
