@@ -677,7 +677,7 @@ public class Battle : MonoBehaviour
                 GalaxyController.Current.Galaxy.AddBeaconBookmark(
                 Game.Current.CurrentPlayerProfile.CurrentBeacon,
                 "__FirstQuest__",
-                BeaconBookmark.TYPE_MISSION_AVAILABLE,
+                Settings.BOOKMARK_TYPE_MISSION,
                 true);
             bookmark.QuestGuid = mainStoryQuest.ReferenceGuid;
             bookmark.MissionName = mainStoryQuest.GetBootStrapMission().Name;
@@ -2092,7 +2092,7 @@ public class Battle : MonoBehaviour
                 InputWrapper.SetDisable(InputWrapper.INPUT_LAYER_ARENA);
                 InputWrapper.SetEnableOnly(savedInputMask);
 
-                if (result == ArenaDialogUI.AreanaDialogUIResult.OK)
+                if (result == ArenaDialogUI.AreanaDialogUIResult.BeginBattle)
                 {
                     AdventureBookManager.Instance.DailyTask_ReportPlayerVisitArena();
 
@@ -2460,7 +2460,7 @@ public class Battle : MonoBehaviour
             InputWrapper.SetEnableOnly(InputWrapper.INPUT_LAYER_MENU);
             GameResourceUIWidget.Instance.Show(true);
 
-            if (mBeginUIPage == UIPage.MenuPageType.None)
+            if (mBeginUIPage == UIPage.MenuPageType.MainMenu)
             {
                 // The menu opens with only settings and exit during battle, threats or missions,
                 // and also when coming from dialog or the star map.
@@ -2631,7 +2631,7 @@ public class Battle : MonoBehaviour
                 InputWrapper.SetEnableOnly(InputWrapper.INPUT_LAYER_MENU);
                 GameResourceUIWidget.Instance.Show(true);
 
-                if (mBeginUIPage == UIPage.MenuPageType.None)
+                if (mBeginUIPage == UIPage.MenuPageType.MainMenu)
                 {
                     if (mPreviousMode == SceneMode.Dialog || mPreviousMode == SceneMode.StarMap
                         || mIsInBattle || Team.Ship.IsShipEncounterThreat())
@@ -3206,7 +3206,7 @@ public class Battle : MonoBehaviour
         #endregion
 
         Captain captain = null;
-        captain = Captain.CreateCaptain(Captain.SKILL_ID_USE_ALL_KIND_SKILLS_EQUALLY_AND_RAMDOMLY);
+        captain = Captain.CreateCaptain(Settings.CAPTAIN_TYPE_TRAINING_CAPTAIN);
         captain.OnDidEscape += EnemyShipCaptain_OnDidEscape;
         captain.OnWillEscape += EnemyShipCaptain_OnWillEscape;
         captain.OnSurrender += EnemyShipCaptain_OnSurrender;

@@ -5,6 +5,11 @@ using UnityEngine;
 /// and tweens cameras, masks and viewport rects between layouts.
 /// </summary>
 public class CameraSplit : MonoBehaviour {
+  /// <summary>
+  /// GetSideFromMousePosition gives -1 left of the split, 1 right of it and 0 while panning.
+  /// </summary>
+  public const int LEFT_CAMERA = -1;
+
   #region unity property
   public Transform LeftParent;
   public Transform RightParent;

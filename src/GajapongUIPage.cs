@@ -276,7 +276,7 @@ public class GajapongUIPage : UIPage
     {
         if (this.mGajapongDataCrew == null)
         {
-            this.mGajapongDataCrew = BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.LoadFromResouresFolder(BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.Type.Crew);
+            this.mGajapongDataCrew = BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.LoadFromResouresFolder(BellaRo.Settings.GAJAPONG_TYPE_CREW);
         }
 
         BellaRo.CrewData result = null;
@@ -317,7 +317,7 @@ public class GajapongUIPage : UIPage
         if (this.mGajapongDataModule == null)
         {
             this.mGajapongDataModule = BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.LoadFromResouresFolder(
-                BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.Type.Module);
+                BellaRo.Settings.GAJAPONG_TYPE_MODULE);
         }
 
         BellaRo.ModuleItem result = null;
@@ -345,7 +345,7 @@ public class GajapongUIPage : UIPage
         if (this.mGajapongDataWeapon == null)
         {
             this.mGajapongDataWeapon = BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.LoadFromResouresFolder(
-                BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.Type.Weapon);
+                BellaRo.Settings.GAJAPONG_TYPE_WEAPON);
         }
 
         BellaRo.ModuleItem result = null;

@@ -144,7 +144,7 @@ public class GalaxyCellController : MonoBehaviour, ResourcePoolElement
 
         switch (controller.BeaconType)
         {
-            case Beacon.BeaconTypeLevel01:
+            case Settings.BEACON_NEBULA:
             {
                 go.SetActive (true); //This line require parent's awake
                 go.name = string.Format ("Nebula {0}-{1}", beacon.x, beacon.y);
@@ -157,7 +157,7 @@ public class GalaxyCellController : MonoBehaviour, ResourcePoolElement
                 go.transform.localPosition = point;
                 break;
             }
-            case Beacon.BeaconTypeLevel02:
+            case Settings.BEACON_STARS:
             {
                 go.SetActive (true);
                 go.name = string.Format ("Stars {0}-{1}", beacon.x, beacon.y);

@@ -300,7 +300,7 @@ public class GameResourceUIWidget : MonoBehaviour
 			GachaponDetailUI.Instance.Hide();
 		}
 		SystemAudio.Instance.UIOk();
-		if (Battle.Current.Mode == Battle.SceneMode.Normal && Game.Current.CurrentPlayerProfile.IsUnlockBankMenu)
+		if (Battle.Current.Mode == Battle.SceneMode.Battle && Game.Current.CurrentPlayerProfile.IsUnlockBankMenu)
 		{
 			Battle.Current.SetBeginUIPage(UIPage.MenuPageType.Bank, null);
 			Battle.Current.ChangeSceneMode(Battle.SceneMode.Menu);
@@ -319,7 +319,7 @@ public class GameResourceUIWidget : MonoBehaviour
 			GachaponDetailUI.Instance.Hide();
 		}
 		SystemAudio.Instance.UIOk();
-		if (Battle.Current.Mode == Battle.SceneMode.Normal && Game.Current.CurrentPlayerProfile.IsUnlockBankMenu)
+		if (Battle.Current.Mode == Battle.SceneMode.Battle && Game.Current.CurrentPlayerProfile.IsUnlockBankMenu)
 		{
 			CashStoreUIPage.CashStoreUIPageArgument cashStoreUIPageArgument = new CashStoreUIPage.CashStoreUIPageArgument()
 			{

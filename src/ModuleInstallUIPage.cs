@@ -1609,7 +1609,7 @@ public class ModuleInstallUIPage : UIPage
         for (int i = 0; i < mShip.Cargo.GetNumberOfTotalItems(); i++)
         {
             BellaRo.Item item = mShip.Cargo.GetItemAt(i);
-            if (item.GetItemFamily() == BellaRo.Item.Module)
+            if (item.GetItemFamily() == BellaRo.Settings.ITEM_FAMILY_MODULE)
             {
                 BellaRo.ModuleItem moduleItem = (item as BellaRo.ModuleItem);
                 if (moduleItem.GetModuleType() == roomType)
@@ -1641,7 +1641,7 @@ public class ModuleInstallUIPage : UIPage
         {
             BellaRo.ModuleData data = BellaRo.ModuleData.CreateModuleData(module.RoomType);
             module.UpdateToModuleData(data);
-            mSelectedModuleItem = BellaRo.ModuleItem.CreateFromModuleData(module.RoomType, data, BellaRo.Item.NOT_ASSIGNED);
+            mSelectedModuleItem = BellaRo.ModuleItem.CreateFromModuleData(module.RoomType, data, 0);
             mSelectedModuleItem.RedemptionPrice = module.RedemptionPrice;
         }
         else

@@ -135,7 +135,7 @@ public class ShopUIPage : UIPage
 		if (!actionClicked)
 		{
 			itemDetailUIPageArg.Item = selectedItem;
-			itemDetailUIPageArg.OpeningPurpose = currentTab == 0 ? ItemDetailUIPage.Purpose.BuyItem : ItemDetailUIPage.Purpose.SellItem;
+			itemDetailUIPageArg.OpeningPurpose = currentTab == 0 ? ItemDetailUIPage.Purpose.Buy : ItemDetailUIPage.Purpose.Sell;
 			itemDetailUIPageArg.ShipBuyer = ship;
 			itemDetailUIPageArg.ShopSeller = shop;
 			

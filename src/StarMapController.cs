@@ -410,27 +410,27 @@ public class StarMapController : MonoBehaviour
                 BellaRo.BeaconBookmark bookmark = null;
                 if (GalaxyController.Current.Galaxy.TryGetBookmark(beacon, out bookmark) && bookmark.IsAnyTypeOfBookmarkMission() && !bookmark.IsRemoveSelfWhenMissionEndOrPlayerLeaveBeacon)
                 {
-                    if (bookmark.MarkerType == (int)BellaRo.BeaconBookmark.MiniMapMarkerType.EnemyMainQuest)
+                    if (bookmark.MarkerType == BellaRo.Settings.BEACON_MARKER_NORMAL)
                     {
                         // Main quest
                         beaconBalloonQueue = mMainQuestBeaconBalloonsQueue;
                     }
-                    else if (bookmark.MarkerType == (int)BellaRo.BeaconBookmark.MiniMapMarkerType.EnemyMainQuestElite)
+                    else if (bookmark.MarkerType == BellaRo.Settings.BEACON_MARKER_ELITE)
                     {
                         // Main Quest Elite
                         beaconBalloonQueue = mMainQuestEliteBeaconBalloonsQueue;
                     }
-                    else if (bookmark.MarkerType == (int)BellaRo.BeaconBookmark.MiniMapMarkerType.EnemyMainQuestBoss)
+                    else if (bookmark.MarkerType == BellaRo.Settings.BEACON_MARKER_BOSS)
                     {
                         // Main Quest BOSS
                         beaconBalloonQueue = mMainQuestBossBeaconBalloonsQueue;
                     }
-                    else if (bookmark.MarkerType == (int)BellaRo.BeaconBookmark.MiniMapMarkerType.EnemyBounty)
+                    else if (bookmark.MarkerType == BellaRo.Settings.BEACON_MARKER_BOUNTY)
                     {
                         // Bounty
                         beaconBalloonQueue = mBountyBeaconBallonsQueue;
                     }
-                    else if (bookmark.MarkerType == (int)BellaRo.BeaconBookmark.MiniMapMarkerType.EnemySideQuest)
+                    else if (bookmark.MarkerType == BellaRo.Settings.BEACON_MARKER_SIDEQUEST)
                     {
                         // side quest
                         beaconBalloonQueue = mSideQuestBeaconBalloonsQueue;

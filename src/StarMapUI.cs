@@ -871,16 +871,16 @@ public class StarMapUI : BellaRoBaseMonoBehavior
 					yPosition -= 60;
 				
 				uiLabel.transform.localPosition = new Vector3(xPosition, yPosition, 0);
-				if(navigatorController.GetMarkerType() == NavigatorController.MARKER_TYPE.TOUGH) {
+				if(navigatorController.GetMarkerType() == Settings.BEACON_MARKER_ELITE) {
 					uiLabel.text = navigatorController.info + " [[ea80ff]Tough[-]]";
 				}
-				else if(navigatorController.GetMarkerType() == NavigatorController.MARKER_TYPE.BOSS) {
+				else if(navigatorController.GetMarkerType() == Settings.BEACON_MARKER_BOSS) {
 					uiLabel.text = navigatorController.info + " [[ff0000]Boss[-]]";
 				}
-				else if(navigatorController.GetMarkerType() == NavigatorController.MARKER_TYPE.BOUNTY) {
+				else if(navigatorController.GetMarkerType() == Settings.BEACON_MARKER_BOUNTY) {
 					uiLabel.text = navigatorController.info + " [[ff3333]Bounty[-]]";
 				}
-				else if(navigatorController.GetMarkerType() == NavigatorController.MARKER_TYPE.SIDE_STORY) {
+				else if(navigatorController.GetMarkerType() == Settings.BEACON_MARKER_SIDEQUEST) {
 					uiLabel.text = navigatorController.info + " [[00ffff]Side Story[-]]";
 				}
 				else {

@@ -9,6 +9,7 @@ public class TutorialUI : BellaRoBaseMonoBehavior {
     private const int STATE_OPENING_MESSAGE_TAB = 1;
     private const int STATE_SHOWING_MESSAGE_TAB = 2;
     private const int STATE_CLOSING_MESSAGE_TAB = 3;
+    public const float NORMAL_MESSAGE_SIZE = 0.1875f;
 
     public static TutorialUI Current;
     public GameObject MessageTab;
@@ -136,7 +137,7 @@ public class TutorialUI : BellaRoBaseMonoBehavior {
         UpdateDebug();
     }
 
-    public void ShowMessage(string message, float timeout, bool showBilnkingDot, float yOffsetRatio = 0.1875f) {
+    public void ShowMessage(string message, float timeout, bool showBilnkingDot, float yOffsetRatio = NORMAL_MESSAGE_SIZE) {
         mMessageTimeoutCountdown = timeout;
         LabelMessage.text = message;
 

@@ -20,6 +20,16 @@ namespace BellaRo
         public const byte SPECIAL_BEACON_INDEX_PLANET_STARGATE = 253;
         public const byte SPECIAL_BEACON_INDEX_PLANET_ARENA = 254;
 
+        /// <summary>
+        /// Planet types as GetPlanetType returns them (Settings.PLANET_*). Every ordinary beacon is a
+        /// blank planet, where quests, tokens and bookmarks play.
+        /// </summary>
+        public const int TYPE_ANCIENT = Settings.PLANET_BLANK;
+        public const int TYPE_SHOP = Settings.PLANET_SHOP;
+        public const int TYPE_HANGAR = Settings.PLANET_HANGAR;
+        public const int TYPE_STARGATE = Settings.PLANET_STARGATE;
+        public const int TYPE_ARENA = Settings.PLANET_ARENA;
+
         public static readonly Beacon Empty = new Beacon(0, 0, 0, 0, 0);
 
         public int x;

@@ -9,6 +9,9 @@ namespace BellaRo
 	/// </summary>
 	public class Block
 	{
+		public const float WIDTH = Settings.BLOCK_WIDTH;
+		public const float HEIGHT = Settings.BLOCK_HEIGHT;
+
 		public int Row;
 		public int Column;
 		public int Index;

@@ -18,6 +18,22 @@ namespace BellaRo
     {
         #region Command Code
 
+        /// <summary>
+        /// Story commands of the QuestGeneratorTest prototype. No script uses them and Update has no
+        /// case for them, so each logs and ends; the codes sit above every script command.
+        /// </summary>
+        public static class MissionCommand
+        {
+            public const int JumpToSpecificLocation = 9001;
+            public const int AskToFollowMission = 9002;
+            public const int EnterHistoryRoom = 9003;
+            public const int RecievedMessageComingFromTheGovernment = 9004;
+            public const int HasReachedLocationAndStopScene = 9005;
+            public const int AskToReturnToGovermentShip = 9006;
+            public const int EvilRebelCapturedAndBringTheKingWithThem = 9007;
+            public const int FaceTo = 9008;
+        }
+
         [Obsolete] public const int COMMAND_PAN_TO_PLAYER_SHIP = -1;
         [Obsolete] public const int COMMAND_COMMIT_REWARD = -2;
         [Obsolete] public const int COMMAND_REVIVE_CREW = -3;
@@ -606,40 +622,40 @@ namespace BellaRo
                     mTimer += deltaTime;
                     if (mState == 0)
                     {
-                        byte f = DialogUI.PICTURE_PILOT;
+                        byte f = DialogUI.PICTURE_ID_PILOT;
                         // Text must not be null here. Unknown names keep the pilot picture that
                         // was set as the default.
                         string text = Text.Trim();
                         UnityEngine.Debug.Log(String.Format("Show Dialog picture: {0}", text));
-                        if (text == "pilot") f = DialogUI.PICTURE_PILOT;
-                        else if (text == "government") f = DialogUI.PICTURE_GOVERNMENT;
-                        else if (text == "kidnapper") f = DialogUI.PICTURE_KIDNAPPER;
-                        else if (text == "federal") f = DialogUI.PICTURE_FEDERATION;
-                        else if (text == "federation") f = DialogUI.PICTURE_FEDERATION;
-                        else if (text == "tigris") f = DialogUI.PICTURE_FEDERATION;
-                        else if (text == "operator") f = DialogUI.PICTURE_OPERATION;
-                        else if (text == "operation") f = DialogUI.PICTURE_OPERATION;
-                        else if (text == "rebel") f = DialogUI.PICTURE_REBEL;
-                        else if (text == "wolf") f = DialogUI.PICTURE_WOLF;
-                        else if (text == "pirate") f = DialogUI.PICTURE_PIRATE;
-                        else if (text == "civilian") f = DialogUI.PICTURE_CIVILIAN;
-                        else if (text == "malecat") f = DialogUI.PICTURE_MALECAT;
-                        else if (text == "femalecat") f = DialogUI.PICTURE_FEMALECAT;
-                        else if (text == "leo") f = DialogUI.PICTURE_LEO;
-                        else if (text == "lynx") f = DialogUI.PICTURE_LYNX;
-                        else if (text == "panther") f = DialogUI.PICTURE_PANTHER;
-                        else if (text == "siamese") f = DialogUI.PICTURE_SIAMESE;
-                        else if (text == "wolfcrew") f = DialogUI.PICTURE_WOLFCREW;
-                        else if (text == "catherine") f = DialogUI.PICTURE_CATHERINE;
-                        else if (text == "tigerhood") f = DialogUI.PICTURE_TIGERHOOD;
-                        else if (text == "cheetahbonny") f = DialogUI.PICTURE_CHEETAHBONNY;
-                        else if (text == "blackwhisker") f = DialogUI.PICTURE_BLACKWHISKER;
-                        else if (text == "wolfmidboss") f = DialogUI.PICTURE_WOLFMIDBOSS;
-                        else if (text == "generalnoxx") f = DialogUI.PICTURE_GENERALNOXX;
-                        else if (text == "foxynurse") f = DialogUI.PICTURE_FOXYNURSE;
-                        else if (text == "wolflady") f = DialogUI.PICTURE_WOLFLADY;
-                        else if (text == "vip") f = DialogUI.PICTURE_VIP;
-                        else if (text == "bunny") f = DialogUI.PICTURE_BUNNY;
+                        if (text == "pilot") f = DialogUI.PICTURE_ID_PILOT;
+                        else if (text == "government") f = DialogUI.PICTURE_ID_GOVERNMENT;
+                        else if (text == "kidnapper") f = DialogUI.PICTURE_ID_KIDNAPPER;
+                        else if (text == "federal") f = DialogUI.PICTURE_ID_FEDERAL;
+                        else if (text == "federation") f = DialogUI.PICTURE_ID_FEDERAL;
+                        else if (text == "tigris") f = DialogUI.PICTURE_ID_FEDERAL;
+                        else if (text == "operator") f = DialogUI.PICTURE_ID_OPERATOR;
+                        else if (text == "operation") f = DialogUI.PICTURE_ID_OPERATOR;
+                        else if (text == "rebel") f = DialogUI.PICTURE_ID_REBEL;
+                        else if (text == "wolf") f = DialogUI.PICTURE_ID_WOLF;
+                        else if (text == "pirate") f = DialogUI.PICTURE_ID_PIRATE;
+                        else if (text == "civilian") f = DialogUI.PICTURE_ID_CIVILIAN;
+                        else if (text == "malecat") f = DialogUI.PICTURE_ID_MALECAT;
+                        else if (text == "femalecat") f = DialogUI.PICTURE_ID_FEMALECAT;
+                        else if (text == "leo") f = DialogUI.PICTURE_ID_LEO;
+                        else if (text == "lynx") f = DialogUI.PICTURE_ID_LYNX;
+                        else if (text == "panther") f = DialogUI.PICTURE_ID_PANTHER;
+                        else if (text == "siamese") f = DialogUI.PICTURE_ID_SIAMESE;
+                        else if (text == "wolfcrew") f = DialogUI.PICTURE_ID_WOLFCREW;
+                        else if (text == "catherine") f = DialogUI.PICTURE_ID_CATHERINE;
+                        else if (text == "tigerhood") f = DialogUI.PICTURE_ID_TIGERHOOD;
+                        else if (text == "cheetahbonny") f = DialogUI.PICTURE_ID_CHEETAHBONNY;
+                        else if (text == "blackwhisker") f = DialogUI.PICTURE_ID_BLACKWHISKER;
+                        else if (text == "wolfmidboss") f = DialogUI.PICTURE_ID_WOLFMIDBOSS;
+                        else if (text == "generalnoxx") f = DialogUI.PICTURE_ID_GENERALNOXX;
+                        else if (text == "foxynurse") f = DialogUI.PICTURE_ID_FOXYNURSE;
+                        else if (text == "wolflady") f = DialogUI.PICTURE_ID_WOLFLADY;
+                        else if (text == "vip") f = DialogUI.PICTURE_ID_VIP;
+                        else if (text == "bunny") f = DialogUI.PICTURE_ID_BUNNY;
 
                         // The picture is set before the mode change, so the portrait is in place
                         // when the dialog appears.
@@ -861,7 +877,7 @@ namespace BellaRo
 
                             if (b != null && b.HasValue)
                             {
-                                Galaxy.AddGalaxyBookmark(GalaxyController.Current.Galaxy, b.Value, BeaconBookmark.TYPE_MISSION, Mission, title, sideQuestValue);
+                                Galaxy.AddGalaxyBookmark(GalaxyController.Current.Galaxy, b.Value, Settings.BOOKMARK_TYPE_MISSION, Mission, title, sideQuestValue);
                             }
                             else
                             {
@@ -919,7 +935,7 @@ namespace BellaRo
                                     b = targetBeacon;
                                     if (b != null && b.HasValue)
                                     {
-                                        Galaxy.AddGalaxyBookmark(targetGalaxy, b.Value, BeaconBookmark.TYPE_MISSION, Mission, title, sideQuestValue);
+                                        Galaxy.AddGalaxyBookmark(targetGalaxy, b.Value, Settings.BOOKMARK_TYPE_MISSION, Mission, title, sideQuestValue);
                                         // Both sets of data are saved even for the loaded galaxy,
                                         // so the new bookmark persists.
                                         targetGalaxy.SaveBookmarks();
@@ -989,9 +1005,9 @@ namespace BellaRo
                                 // is attached to the bookmark.
                                 Quest bootStrapQuest = Quest.CreateFromDatabase(title);
                                 bootStrapQuest.ExpiredTime = DateTime.MaxValue;
-                                MissionManager.Current.AddQuest(bootStrapQuest);
+                                MissionManager.Current.__add_quest__(bootStrapQuest);
 
-                                BeaconBookmark b = Galaxy.AddGalaxyBookmark(targetGalaxy, targetBeacon, BeaconBookmark.TYPE_MISSION, bootStrapQuest.GetBootStrapMission(), title, 0);
+                                BeaconBookmark b = Galaxy.AddGalaxyBookmark(targetGalaxy, targetBeacon, Settings.BOOKMARK_TYPE_MISSION, bootStrapQuest.GetBootStrapMission(), title, 0);
                                 // The bookmark is renamed to the bootstrap mission name and then
                                 // notified, so listeners see the final values.
                                 b.MissionName = Settings.BOOTSTRAP_MISSION_NAME;
@@ -1074,9 +1090,9 @@ namespace BellaRo
 
                                 Quest bootStrapQuest = Quest.CreateFromDatabase(title);
                                 bootStrapQuest.ExpiredTime = DateTime.MaxValue;
-                                MissionManager.Current.AddQuest(bootStrapQuest);
+                                MissionManager.Current.__add_quest__(bootStrapQuest);
 
-                                BeaconBookmark b = Galaxy.AddGalaxyBookmark(targetGalaxy, targetBeacon, BeaconBookmark.TYPE_MISSION, bootStrapQuest.GetBootStrapMission(), title, targetSideQuestValue);
+                                BeaconBookmark b = Galaxy.AddGalaxyBookmark(targetGalaxy, targetBeacon, Settings.BOOKMARK_TYPE_MISSION, bootStrapQuest.GetBootStrapMission(), title, targetSideQuestValue);
                                 b.MissionName = Settings.BOOTSTRAP_MISSION_NAME;
                                 b.Title = titleNickName;
                                 b.NotifyUpdate();
@@ -1156,7 +1172,7 @@ namespace BellaRo
                             // Uses the first remote-user token found on the player's current
                             // beacon.
                             if (token.Beacon == Game.Current.CurrentPlayerProfile.CurrentBeacon &&
-                               token.TokenType == GalaxyToken.TYPE_REMOTE_USER)
+                               token.TokenType == Settings.TOKEN_TYPE_REMOTE_USER)
                             {
                                 RemoteTeam remoteTeam = (token as GalaxyRemoteUserToken).RemoteTeam;
                                 // Save to temp...

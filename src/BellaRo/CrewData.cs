@@ -17,6 +17,10 @@ public class CrewData
     /// and assigned on load for versions before 44.
     /// </summary>
     public const string EMPTY_DATABASE_KEY = "-";
+    /// <summary>
+    /// Style of crew data made up for an unknown crew name: type 0, palette 0.
+    /// </summary>
+    public const byte STYLE_CRAP = 0;
     #endregion
     #region Inspector Variables
     

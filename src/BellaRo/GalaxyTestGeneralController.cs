@@ -44,7 +44,7 @@ namespace BellaRo {
 			firstBookmarks[i].BookmarkType = UnityEngine.Random.Range(1, 10);
 			firstBookmarks[i].Title = string.Format("Title_{0}", UnityEngine.Random.Range(0, 3000));
 			firstBookmarks[i].Beacon = beacons[i];
-			firstBookmarks[i].MarkerType = (int)BeaconBookmark.BeaconMarkerType.Start;
+			firstBookmarks[i].MarkerType = Settings.BEACON_MARKER_NORMAL;
 		}
 
 		// Write it into the file...

@@ -349,6 +349,12 @@ namespace BellaRo
     }
     public class GameResourceItem : Item
     {
+        // Resource types (Settings.GAME_RESOURCE_TYPE_*).
+        public const byte TYPE_MAIN_GOLD = Settings.GAME_RESOURCE_TYPE_GOLD;
+        public const byte TYPE_MAIN_GEM = Settings.GAME_RESOURCE_TYPE_GEMS;
+        public const byte TYPE_MAIN_FUEL = Settings.GAME_RESOURCE_TYPE_FUEL;
+        public const byte TYPE_MAIN_MISSILE = Settings.GAME_RESOURCE_TYPE_MISSILE;
+
         /// <summary>
         /// Starts at int.MinValue so the constructor's first set differs and the name is built even
         /// for an amount of 0.

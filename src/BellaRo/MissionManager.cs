@@ -1329,7 +1329,7 @@ namespace BellaRo {
 
             // create new bookmark
             BeaconBookmark bookmark = GalaxyController.Current.Galaxy.AddBeaconBookmark(beacon, questName, BeaconBookmarkType.DISTRESS, false);
-            bookmark.MarkerType = BeaconBookmark.Marker.DISTRESS;
+            bookmark.MarkerType = Settings.BEACON_MARKER_DISTRESS;
             bookmark.QuestGuid = dailyQuest.ReferenceGuid;
             bookmark.MissionName = Settings.BOOTSTRAP_MISSION_NAME;
             bookmark.NotifyUpdate();
@@ -1574,7 +1574,7 @@ namespace BellaRo {
 				UnityEngine.Debug.LogFormat("[MissionManager] Remove all bookmarks belong to MysteriousShip Quest... done");
 				for (int o = Game.Current.Tokens.Count - 1; o >= 0; --o) {
 					GalaxyToken token = Game.Current.Tokens[o];
-					if (token.TokenType == GalaxyToken.Type.RemotePlayer) {
+					if (token.TokenType == Settings.TOKEN_TYPE_REMOTE_USER) {
 						GalaxyRemoteUserToken t = token as GalaxyRemoteUserToken;
 						if (t.QuestGuid == mMysteriouShipQuests[i].ReferenceGuid) {
 							Game.Current.RemoveRemotePlayerToken(t);

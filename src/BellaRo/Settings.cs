@@ -820,6 +820,7 @@ namespace BellaRo
 		public const int		BEACON_MARKER_BOSS			= 2;
 		public const int		BEACON_MARKER_BOUNTY		= 3;
 		public const int		BEACON_MARKER_SIDEQUEST		= 4;
+		public const int		BEACON_MARKER_DISTRESS		= 5;
 		
 		public const string		TERMS_OF_SERVICE_URL = @"http://weltedor.example/terms.html";
 		/// <summary>

@@ -128,7 +128,7 @@ namespace BellaRo
                 int item_type = reader.ReadInt32();
                 int item_family = Item.ExtractItemFamilyFromItemType(item_type);
 
-                if (item_family == (int)Item.Family.ModuleItem)
+                if (item_family == Settings.ITEM_FAMILY_MODULE)
                 {
                     byte module_type = ModuleItem.ExtractModuleTypeFromItemType(item_type);
                     ModuleData module_data = ModuleData.CreateModuleData(module_type);

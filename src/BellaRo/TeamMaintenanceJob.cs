@@ -15,6 +15,9 @@ namespace BellaRo
         public const byte OPTION_HULL = 1;
         public const byte OPTION_MISSILE = 2;
         public const byte OPTION_FUEL = 4; 
+        public const byte OPTION_MASK_IS_MAINTENANCE_HULL = OPTION_HULL;
+        public const byte OPTION_MASK_IS_MAINTENANCE_MISSILE = OPTION_MISSILE;
+        public const byte OPTION_MASK_IS_MAINTENANCE_FUEL = OPTION_FUEL;
 
         public DateTime AppointmentDate;
         public byte Options;

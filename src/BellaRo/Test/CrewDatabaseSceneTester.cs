@@ -185,7 +185,7 @@ namespace BellaRo.Test {
       sb.AppendLine(CrewPropertyText("BaseExtinguishRate", crew.BaseExtinguishRate));
       sb.AppendLine(CrewPropertyText("FireResistant", crew.FireResistance));
       sb.AppendLine(CrewPropertyText("GasResistant", crew.GasResistance));
-      sb.AppendLine(CrewPropertyText("BonusHealRate", crew.BonusHealingRate));
+      sb.AppendLine(CrewPropertyText("BonusHealRate", crew.Data.BonusHealRate));
       sb.AppendLine(CrewPropertyText("ExtraWeaponSkillBonus", crew.ExtraWeaponSkillBonus));
       sb.AppendLine(CrewPropertyText("ExtraScienceSkillBonus", crew.ExtraScienceSkillBonus));
       sb.AppendLine(CrewPropertyText("SurviveRate", crew.SurviveRate));

@@ -533,7 +533,7 @@ namespace BellaRo.Entity.AdventureBook {
 				_treasure.ResetClaim();
 				_treasure.SetCollectedPeicesToMax ();
 			}
-			else if (missionProgress == AdventureBookBackupManager.MissionProgress.None) {
+			else if (missionProgress == AdventureBookBackupManager.MissionProgress.Not_finish) {
 				Debug.Log ("Treasure " + key + " " + _treasure.Name + " set to not finish");
 
 				_treasure.ResetClaim ();
@@ -666,7 +666,7 @@ namespace BellaRo.Entity.AdventureBook {
 				_ancientLocation.ResetClaim();
 				_ancientLocation.SetDiscoveredPlanetsToMax ();
 			}
-			else if (missionProgress == AdventureBookBackupManager.MissionProgress.None) {
+			else if (missionProgress == AdventureBookBackupManager.MissionProgress.Not_finish) {
 				Debug.Log ("Ancient " + key + " " + _ancientLocation.Name + " set to not finish");
 
 				_ancientLocation.ResetClaim ();
@@ -776,7 +776,7 @@ namespace BellaRo.Entity.AdventureBook {
 				_bounty.ResetClaim();
 				_bounty.SetNumberOfCapturesToMax ();
 			}
-			else if (missionProgress == AdventureBookBackupManager.MissionProgress.None) {
+			else if (missionProgress == AdventureBookBackupManager.MissionProgress.Not_finish) {
 				Debug.Log ("Bounty " + key + " "  + _bounty.Name + " set to not finish");
 				_bounty.ResetClaim ();
 				_bounty.SetNumberOfCaptures(missionRequire);

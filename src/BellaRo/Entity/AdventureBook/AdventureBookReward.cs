@@ -20,6 +20,16 @@ namespace BellaRo.Entity.AdventureBook
     [Serializable]
     public class AdventureBookReward
     {
+        // Reward types (Settings.ADVENTUREBOOK_REWARD_TYPE_*). MODULE_2 is shown as a module and
+        // nothing gives it, so it is the module type too.
+        public const int REWARD_TYPE_NOTHING = Settings.ADVENTUREBOOK_REWARD_TYPE_NONE;
+        public const int REWARD_TYPE_GOLD = Settings.ADVENTUREBOOK_REWARD_TYPE_GOLD;
+        public const int REWARD_TYPE_GEM = Settings.ADVENTUREBOOK_REWARD_TYPE_GEM;
+        public const int REWARD_TYPE_MODULE = Settings.ADVENTUREBOOK_REWARD_TYPE_MODULE;
+        public const int REWARD_TYPE_BLUEPRINT = Settings.ADVENTUREBOOK_REWARD_TYPE_BLUEPRINT;
+        public const int REWARD_TYPE_SHIP = Settings.ADVENTUREBOOK_REWARD_TYPE_SHIP;
+        public const int REWARD_TYPE_MODULE_2 = Settings.ADVENTUREBOOK_REWARD_TYPE_MODULE;
+
         /// <summary>
         /// The type of the reward. If this reward is just only Gold, Cash or Experience this value must be cast to <see cref="AdventureBookRewardTypeEnum"/>.
         /// 
