@@ -67,7 +67,7 @@ namespace UnityEngine
 			AppDomain.CurrentDomain.ProcessExit += delegate { Disconnect(); };
 			TcpListener listener = sListener;
 			new Thread(() => Accept(listener)) { IsBackground = true }.Start();
-			Later.Post(() => Engine.Broadcast("OnServerInitialized", null, false));
+			Later.Post(() => Engine.Broadcast("OnServerInitialized"));
 			return NetworkConnectionError.NoError;
 		}
 
@@ -108,14 +108,14 @@ namespace UnityEngine
 			}
 			catch (SocketException)
 			{
-				Later.Post(() => Engine.Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed, true));
+				Later.Post(() => Engine.Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed));
 				return NetworkConnectionError.NoError;
 			}
 			lock (sPeers)
 				sPeers.Add(client);
 			isClient = true;
 			new Thread(() => Read(client)) { IsBackground = true }.Start();
-			Later.Post(() => Engine.Broadcast("OnConnectedToServer", null, false));
+			Later.Post(() => Engine.Broadcast("OnConnectedToServer"));
 			return NetworkConnectionError.NoError;
 		}
 
@@ -193,7 +193,7 @@ namespace UnityEngine
 			{
 				lock (sPeers)
 					sPeers.Remove(peer);
-				Later.PostFromThread(() => Engine.Broadcast(isServer ? "OnPlayerDisconnected" : "OnDisconnectedFromServer", null, false));
+				Later.PostFromThread(() => Engine.Broadcast(isServer ? "OnPlayerDisconnected" : "OnDisconnectedFromServer"));
 			}
 		}
 
@@ -229,12 +229,12 @@ namespace UnityEngine
 		{
 			if (!Network.isServer)
 			{
-				Later.Post(() => Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.RegistrationFailedNoServer, true));
+				Later.Post(() => Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.RegistrationFailedNoServer));
 				return;
 			}
 			Network.sRegisteredFile = Path.Combine(Folder(gameTypeName), ((IPEndPoint)Network.sListener.LocalEndpoint).Port.ToString());
 			File.WriteAllText(Network.sRegisteredFile, gameName);
-			Later.Post(() => Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.RegistrationSucceeded, true));
+			Later.Post(() => Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.RegistrationSucceeded));
 		}
 
 		public static void RequestHostList(string gameTypeName)
@@ -248,7 +248,7 @@ namespace UnityEngine
 				hosts.Add(new HostData { gameType = gameTypeName, gameName = File.ReadAllText(file), ip = new[] { "127.0.0.1" }, port = port, playerLimit = 2 });
 			}
 			sHosts = hosts.ToArray();
-			Later.Post(() => Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.HostListReceived, true));
+			Later.Post(() => Engine.Broadcast("OnMasterServerEvent", MasterServerEvent.HostListReceived));
 		}
 
 		public static HostData[] PollHostList() { return sHosts; }
