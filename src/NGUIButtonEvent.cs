@@ -146,7 +146,7 @@ public class NGUIButtonEvent : MonoBehaviour
     /// Simulate click event by call OnClicked event/callback
     /// </summary>
     /// <param name="ignoreInputLayer">true is will simulate even this button is not enable (eg. InputLayer is disable).</param>
-    public void SimulateClickEvent(bool ignoreInputLayer)
+    public void SimulateClickEvent(bool ignoreInputLayer = false)
     {
         // With the bypass set, only the OnClicked event runs: the SendMessage handler and the 0.3
         // s throttle are both skipped.

@@ -33,16 +33,16 @@ public class UpdatePatchInfoDialog : BellaRoBaseMonoBehavior
         base.FrameUpdate(deltaTime);
 
         // back button
-        if ( BellaRo.InputWrapper.IsWP8BackButtonPress((int)BellaRo.eInputMaskBit.MODAL_GUI) )
+        if ( InputWrapper.IsWP8BackButtonPress((int)BellaRo.eInputMaskBit.MODAL_GUI) )
         {
             Close();
         }
         // any respond if touch outside box dialog
-        else if ( BellaRo.InputWrapper.GetMouseButtonDown(0, ( int )BellaRo.eInputMaskBit.MODAL_GUI) )
+        else if ( InputWrapper.GetMouseButtonDown(0, ( int )BellaRo.eInputMaskBit.MODAL_GUI) )
         {
             // A tap counts as inside only if some hit along the ray has a collider tagged
             // "DialogCollider".
-            Vector3 ScreenPoint = BellaRo.InputWrapper.MousePosition;
+            Vector3 ScreenPoint = InputWrapper.MousePosition;
             Ray RayCastFromCamera = DialogUICamera.ScreenPointToRay(ScreenPoint);
     
             // Ray length is 1000 units; colliders farther away are not detected.
