@@ -873,11 +873,7 @@ public class Battle : MonoBehaviour
     {
         string shipDataDir = FileManager.GetGameDataShipDataFolder();
         string fileName = System.IO.Path.Combine(shipDataDir, string.Format("{0}.team", teamName));
-        using (System.IO.BinaryWriter writer = new System.IO.BinaryWriter(System.IO.File.Open(fileName, System.IO.FileMode.Create)))
-        {
-            writer.Write(74);
-            Team.WriteData(writer);
-        }
+        Utility.SaveTeam(Team, fileName);
 
         mTerminal.WriteLine(string.Format("Saved to {0}", fileName), mTerminal.InfoColor);
     }
@@ -916,13 +912,7 @@ public class Battle : MonoBehaviour
         // Old team data is cleared before restoring, so nothing from the previous ship carries
         // over.
         Team.ResetData();
-        using (System.IO.BinaryReader reader = new System.IO.BinaryReader(System.IO.File.Open(fileName, System.IO.FileMode.Open)))
-        {
-            // The leading int is the data version written by SaveTeam. RestoreData uses it to read
-            // older layouts.
-            int teamDataVersion = reader.ReadInt32();
-            Team.RestoreData(reader, teamDataVersion);
-        }
+        Utility.LoadTeam(Team, fileName);
 
         #region synchronize modules attributes with ModuleItemDB
         // Saved stats are overwritten from the current databases, so balance changes apply to

@@ -445,24 +445,6 @@ public class TestGameCenter_iOS : MonoBehaviour {
 
     string ExtractMessageFromException(System.AggregateException exception)
     {
-        string message = string.Empty;
-        for(int i = 0; i < exception.InnerExceptions.Count; i++)
-        {
-            System.Exception ex = exception.InnerExceptions[i];
-            if(ex is ParseException)
-            {
-                ParseException parseException = ex as ParseException;
-                message += string.Format("- [{0}]:\t{1}", parseException.Code, parseException.Message);
-                if(i > 0 && i < exception.InnerExceptions.Count)
-                {
-                    message += "\n";
-                }
-            }
-            else
-            {
-                message += string.Format("{0}", ex.Message);
-            }
-        }
-        return message;
+        return BellaRo.Utilities.Utility.ExtractParseExceptionMessage(exception);
     }
 }

@@ -947,29 +947,7 @@ public class TestParseIOS : MonoBehaviour
     /// </summary>
     private string ExtractMessageFromException(System.AggregateException exception)
     {
-		string message = string.Empty;
-		for ( int i = 0; i < exception.InnerExceptions.Count; i++ )
-		{
-			System.Exception innerException = exception.InnerExceptions[i];			
-			if ( innerException is Parse.ParseException )
-			{
-				ParseException parseException = innerException as ParseException;
-				if ( parseException != null )
-				{
-					message += string.Format( "- [{0}]:\t{1}", parseException.Code, parseException.Message );
-					if ( i > 0 && i < exception.InnerExceptions.Count )
-					{
-						message += "\n";
-					}
-				}
-			}
-			else
-			{
-				message += string.Format( "{0}", innerException.Message );
-			}
-		}
-
-		return message;
+        return exception.ExtractParseExceptionMessage();
     }
 
     /// <summary>
