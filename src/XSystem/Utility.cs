@@ -115,4 +115,24 @@ namespace XSystem {
             throw new NotImplementedException();
         }
     }
+
+    public static class Utility {
+        /// <summary>
+        /// A failed result for a request that did not get through. The HTTP status is the number
+        /// that the error text starts with ("404 Not Found"), or 0 when there is none.
+        /// </summary>
+        public static IWSResult SimpleWWWError(WWW www) {
+            int httpStatus;
+            int.TryParse(www.error.Split(' ')[0], out httpStatus);
+            return new BaseWSResult {
+                success = false,
+                error = new WSAPIError {
+                    httpStatus = httpStatus,
+                    message = www.error,
+                    internalErrorMessage = www.text
+                },
+                rawResult = www.text
+            };
+        }
+    }
 }
