@@ -118,12 +118,15 @@ namespace XSystem {
 
     public static class Utility {
         /// <summary>
-        /// A failed result for a request that did not get through. The HTTP status is the number
-        /// that the error text starts with ("404 Not Found"), or 0 when there is none.
+        /// A failed result for a request that did not get through. The HTTP status comes from the
+        /// response's status line ("HTTP/1.1 404 Not Found"), or is 0 when there was no response.
         /// </summary>
         public static IWSResult SimpleWWWError(WWW www) {
-            int httpStatus;
-            int.TryParse(www.error.Split(' ')[0], out httpStatus);
+            int httpStatus = 0;
+            string statusLine;
+            if (www.responseHeaders.TryGetValue("STATUS", out statusLine) && statusLine.Split(' ').Length > 1) {
+                int.TryParse(statusLine.Split(' ')[1], out httpStatus);
+            }
             return new BaseWSResult {
                 success = false,
                 error = new WSAPIError {
