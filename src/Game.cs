@@ -426,6 +426,8 @@ public class Game : MonoBehaviour
 		byte characterType = (byte)(data.Style % Enum.GetNames(typeof(CharacterType)).Length);
 		Crew crew = CreateCrew(characterType, Vector3.zero, Quaternion.identity);
 		crew.Data.CopyFrom(data);
+		// Set again through the crew, which gives its sprite the style's palette.
+		crew.Style = data.Style;
 		return crew;
 	}
 
