@@ -32,8 +32,14 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		internal static bool sQuitPending;
 
-		/// <summary>The build's scene list, in build order: each scene's name and the root scripts it creates.</summary>
-		public static void RegisterScenes(IList<KeyValuePair<string, Type[]>> scenes) { SceneManagement.SceneManager.sScenes = new List<KeyValuePair<string, Type[]>>(scenes); }
+		/// <summary>Adds the next scene of the build's list (index 0 first): each root is a Type (a GameObject with that script)
+		/// or a Type[] (one GameObject with those scripts, named after the first).</summary>
+		public static void RegisterScene(string name, params object[] roots)
+		{
+			List<Type[]> objects = new List<Type[]>();
+			foreach (object root in roots) objects.Add(root as Type[] ?? new[] { (Type)root });
+			SceneManagement.SceneManager.sScenes.Add(new KeyValuePair<string, Type[][]>(name, objects.ToArray()));
+		}
 
 		/// <summary>Loads scene 0 at once.</summary>
 		public static void LoadFirstScene() { SceneManagement.SceneManager.Load(0); }
@@ -57,6 +63,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
+			SceneManagement.SceneManager.Reset();
 			Time.sTime = Time.sUnscaledTime = Time.sDeltaTime = Time.sUnscaledDeltaTime = Time.sLevelLoadTime = 0;
 			Time.sFrameCount = 0;
 			Time.timeScale = 1f;

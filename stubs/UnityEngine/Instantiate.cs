@@ -100,7 +100,7 @@ namespace UnityEngine
 				foreach (DictionaryEntry e in (IDictionary)value) dictionary[e.Key] = Copy(e.Value, map, engine, depth + 1);
 				return dictionary;
 			}
-			if (value is Delegate) return engine ? value : null;
+			if (value is Delegate || engine && type.Assembly != typeof(Object).Assembly) return engine ? value : null;
 			if (!engine && !type.IsDefined(typeof(SerializableAttribute), false)) return null;
 			object copy = sMemberwiseClone.Invoke(value, null);
 			foreach (FieldInfo f in Placeholders.SerializedFields(type, engine))

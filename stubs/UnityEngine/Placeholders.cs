@@ -86,6 +86,14 @@ namespace UnityEngine
 						if (type.IsInstanceOfType(shared) && shared) return shared;
 				Type concrete = Concrete(type);
 				if (concrete == null) return null;
+				// A type met again up the placeholder chain is that same component, which ends self-referring chains.
+				int level = 0;
+				for (Transform t = owner.transform; t != null; t = t.mParent, level++)
+				{
+					Component up = concrete != typeof(Transform) ? t.gameObject.Has(concrete) : null;
+					if (up != null) return up;
+				}
+				if (level > 12) return null;
 				Component c = Child(owner, name).GetComponent(concrete);
 				Share(c);
 				return c;

@@ -16,7 +16,7 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		internal static List<KeyValuePair<string, Type[]>> sScenes = new List<KeyValuePair<string, Type[]>>();
+		internal static List<KeyValuePair<string, Type[][]>> sScenes = new List<KeyValuePair<string, Type[][]>>();
 		static int sActive = -1, sPending = -1;
 
 		public static int sceneCountInBuildSettings { get { return sScenes.Count; } }
@@ -50,6 +50,8 @@ namespace UnityEngine.SceneManagement
 			sPending = index;
 		}
 
+		internal static void Reset() { sScenes.Clear(); sActive = sPending = -1; }
+
 		internal static void LoadPending()
 		{
 			if (sPending < 0) return;
@@ -67,11 +69,11 @@ namespace UnityEngine.SceneManagement
 			Time.sLevelLoadTime = Time.sTime;
 			List<GameObject> roots = new List<GameObject>();
 			Placeholders.BeginContext();
-			foreach (Type type in sScenes[index].Value)
+			foreach (Type[] types in sScenes[index].Value)
 			{
-				GameObject go = new GameObject(type.Name);
+				GameObject go = new GameObject(types[0].Name);
 				go.mActiveSelf = false;
-				Placeholders.Share(go.AddComponent(type));
+				foreach (Type type in types) Placeholders.Share(go.AddComponent(type));
 				roots.Add(go);
 			}
 			foreach (GameObject go in roots)
