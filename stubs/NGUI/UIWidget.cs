@@ -55,7 +55,8 @@ public abstract class UIRect : MonoBehaviour
 		if (leftAnchor.target == null && rightAnchor.target == null && bottomAnchor.target == null && topAnchor.target == null) return;
 		Transform parent = cachedTransform.parent;
 		Vector3[] own = worldCorners;
-		float[] sides = { Local(parent, own[0]).x, Local(parent, own[0]).y, Local(parent, own[2]).x, Local(parent, own[2]).y };
+		Vector3 bottomLeft = Local(parent, own[0]), topRight = Local(parent, own[2]);
+		float[] sides = { bottomLeft.x, bottomLeft.y, topRight.x, topRight.y };
 		Anchor(leftAnchor, parent, sides, 0, true);
 		Anchor(bottomAnchor, parent, sides, 1, false);
 		Anchor(rightAnchor, parent, sides, 2, true);
