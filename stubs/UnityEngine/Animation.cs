@@ -17,8 +17,6 @@ namespace UnityEngine
 		List<KeyValuePair<string, AnimationCurve>> mCurves = new List<KeyValuePair<string, AnimationCurve>>();
 
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
-		public float frameRate { get; set; } = 60f;
 
 		// The time of the last key of its curves (0 for a clip without curves).
 		public float length
@@ -40,7 +38,6 @@ namespace UnityEngine
 			if (curve != null)
 				mCurves.Add(new KeyValuePair<string, AnimationCurve>(key, curve));
 		}
-		public void ClearCurves() { mCurves.Clear(); }
 	}
 
 	// A clip's playback: its time runs on game time at its speed from the moment it plays.
@@ -139,9 +136,7 @@ namespace UnityEngine
 			if (this.clip == null)
 				this.clip = clip;
 		}
-		public void RemoveClip(string clipName) { mStates.RemoveAll(s => s.name == clipName); }
 		public AnimationClip GetClip(string name) { AnimationState state = this[name]; return state != null ? state.clip : null; }
-		public int GetClipCount() { return mStates.Count; }
 
 		public bool isPlaying { get { return mStates.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState state = mStates.Find(s => s.name == name); return state != null && state.enabled; }
@@ -191,8 +186,6 @@ namespace UnityEngine
 			}
 		}
 		public void Rewind() { foreach (AnimationState state in mStates) state.time = 0f; }
-		public void Rewind(string name) { AnimationState state = mStates.Find(s => s.name == name); if (state != null) state.time = 0f; }
-		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return mStates.ToArray().GetEnumerator(); }
 	}
@@ -212,7 +205,6 @@ namespace UnityEngine
 		Dictionary<string, object> mParameters = new Dictionary<string, object>();
 
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
 
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime = 0f)
@@ -231,12 +223,8 @@ namespace UnityEngine
 		}
 
 		public void SetTrigger(string name) { mParameters[name] = true; }
-		public void ResetTrigger(string name) { mParameters.Remove(name); }
 		public void SetBool(string name, bool value) { mParameters[name] = value; }
-		public bool GetBool(string name) { object v; return mParameters.TryGetValue(name, out v) && v is bool && (bool)v; }
 		public void SetFloat(string name, float value) { mParameters[name] = value; }
-		public float GetFloat(string name) { object v; return mParameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
 		public void SetInteger(string name, int value) { mParameters[name] = value; }
-		public int GetInteger(string name) { object v; return mParameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
 	}
 }

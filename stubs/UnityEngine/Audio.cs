@@ -42,9 +42,6 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public int priority { get; set; } = 128;
 		public float spatialBlend { get; set; }
-		public float panStereo { get; set; }
-		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
 		public AudioRolloffMode rolloffMode { get; set; }
 
 		float Elapsed { get { return ((mPaused ? mPausedAt : Time.unscaledTime) - mStartTime) * Math.Abs(pitch); } }
@@ -68,7 +65,6 @@ namespace UnityEngine
 		}
 
 		public void Play() { PlayDelayed(0f); }
-		public void Play(ulong delay) { PlayDelayed(delay / 44100f); }
 		public void PlayDelayed(float delay)
 		{
 			mPlaying = true;
@@ -92,8 +88,5 @@ namespace UnityEngine
 			mStartTime += Time.unscaledTime - mPausedAt;
 			mPaused = false;
 		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 }

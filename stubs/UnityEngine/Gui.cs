@@ -17,11 +17,8 @@ namespace UnityEngine
 		static string sNextName, sFocused;
 
 		public static Color color { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
 		public static GUISkin skin { get; set; }
 		public static bool enabled { get; set; } = true;
-		public static int depth { get; set; }
 
 		// GUI coordinates run from the top left of the screen.
 		static bool MouseIn(Rect position)
@@ -31,8 +28,6 @@ namespace UnityEngine
 		}
 
 		public static void Label(Rect position, string text) { sNextName = null; }
-		public static void Box(Rect position, string text) { sNextName = null; }
-		public static void DrawTexture(Rect position, Texture image) { }
 
 		// True once, in the frame's repaint, when mouse button 0 was released over the button.
 		public static bool Button(Rect position, string text)
@@ -65,7 +60,6 @@ namespace UnityEngine
 		}
 
 		public static void SetNextControlName(string name) { sNextName = name; }
-		public static string GetNameOfFocusedControl() { return sFocused ?? ""; }
 		public static void FocusControl(string name) { sFocused = name; }
 	}
 
@@ -74,10 +68,8 @@ namespace UnityEngine
 		public static Color color { get; set; } = Color.white;
 
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 

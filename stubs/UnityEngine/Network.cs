@@ -19,10 +19,7 @@ namespace UnityEngine
 		public string gameName { get; set; }
 		public string[] ip { get; set; }
 		public int port { get; set; }
-		public int connectedPlayers { get; set; }
 		public int playerLimit { get; set; }
-		public bool useNat { get; set; }
-		public string comment { get; set; } = "";
 	}
 
 	public class NetworkView : Behaviour
@@ -203,8 +200,11 @@ namespace UnityEngine
 			foreach (NetworkView view in (NetworkView[])Object.FindObjectsOfType(typeof(NetworkView)))
 				foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>())
 				{
-					MethodInfo method = Engine.FindMethod(b.GetType(), name);
-					if (method == null || !method.IsDefined(typeof(RPC), false))
+					MethodInfo method = null;
+					for (Type t = b.GetType(); t != null && method == null; t = t.BaseType)
+						method = Array.Find(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly),
+							m => m.Name == name && m.GetParameters().Length == args.Length && m.IsDefined(typeof(RPC), false));
+					if (method == null)
 						continue;
 					try { method.Invoke(b, args); }
 					catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
@@ -224,8 +224,7 @@ namespace UnityEngine
 			return folder;
 		}
 
-		public static void RegisterHost(string gameTypeName, string gameName) { RegisterHost(gameTypeName, gameName, ""); }
-		public static void RegisterHost(string gameTypeName, string gameName, string comment)
+		public static void RegisterHost(string gameTypeName, string gameName)
 		{
 			if (!Network.isServer)
 			{
@@ -252,6 +251,5 @@ namespace UnityEngine
 		}
 
 		public static HostData[] PollHostList() { return sHosts; }
-		public static void ClearHostList() { sHosts = new HostData[0]; }
 	}
 }

@@ -108,9 +108,7 @@ namespace UnityEngine.Purchasing
 		internal ProductCollection(Product[] products) { mProducts = products; }
 
 		public Product[] all { get { return mProducts; } }
-		public HashSet<Product> set { get { return new HashSet<Product>(mProducts); } }
 		public Product WithID(string id) { return Array.Find(mProducts, p => p.definition.id == id); }
-		public Product WithStoreSpecificID(string id) { return Array.Find(mProducts, p => p.definition.storeSpecificId == id); }
 	}
 
 	public class PurchaseEventArgs

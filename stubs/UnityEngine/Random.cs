@@ -35,14 +35,5 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				Vector3 p;
-				do p = insideUnitSphere; while (p.sqrMagnitude < 1E-06f);
-				return p.normalized;
-			}
-		}
 	}
 }

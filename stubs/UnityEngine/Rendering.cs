@@ -33,24 +33,12 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { mProperties[name] = value; }
 		public Texture GetTexture(string name) { object v; return mProperties.TryGetValue(name, out v) ? (Texture)v : null; }
 		public void SetTexture(string name, Texture value) { mProperties[name] = value; }
-		public bool HasProperty(string name) { return mProperties.ContainsKey(name); }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset
-		{
-			get { object v; return mProperties.TryGetValue("_MainTex_ST_Offset", out v) ? (Vector2)v : Vector2.zero; }
-			set { mProperties["_MainTex_ST_Offset"] = value; }
-		}
-		public Vector2 mainTextureScale
-		{
-			get { object v; return mProperties.TryGetValue("_MainTex_ST_Scale", out v) ? (Vector2)v : Vector2.one; }
-			set { mProperties["_MainTex_ST_Scale"] = value; }
-		}
 	}
 
 	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
@@ -58,7 +46,6 @@ namespace UnityEngine
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -90,12 +77,6 @@ namespace UnityEngine
 				for (int x = 0; x < (int)source.width; x++)
 					SetPixel(destX + x, destY + y, Color.clear);
 		}
-		public void Resize(int width, int height)
-		{
-			this.width = width;
-			this.height = height;
-			mPixels = new Color[width * height];
-		}
 	}
 
 	public class Sprite : Object
@@ -122,8 +103,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public int[] triangles { get; set; } = new int[0];
-		public Color[] colors { get; set; } = new Color[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public int vertexCount { get { return vertices.Length; } }
 
 		public Bounds bounds
@@ -139,8 +118,6 @@ namespace UnityEngine
 			}
 		}
 		public void RecalculateBounds() { }
-		public void RecalculateNormals() { }
-		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; normals = new Vector3[0]; }
 	}
 
 	public class MeshFilter : Component
@@ -213,8 +190,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
 		public override Bounds bounds { get { return sprite != null ? WorldBounds(sprite.bounds) : WorldBounds(new Bounds()); } }
 	}
@@ -233,17 +208,12 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public float duration { get { return 5f; } }
 		public bool isPlaying { get { return mPlaying && gameObject.activeInHierarchy; } }
-		public bool isStopped { get { return !isPlaying; } }
-		public int particleCount { get { return 0; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { ForEach(withChildren, p => p.mPlaying = true); }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { ForEach(withChildren, p => p.mPlaying = false); }
-		public void Pause() { Stop(true); }
 		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public void Emit(int count) { }
 
 		void ForEach(bool withChildren, Action<ParticleSystem> action)
 		{

@@ -4,23 +4,16 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
-
 	public interface IUserProfile
 	{
 		string userName { get; }
 		string id { get; }
-		bool isFriend { get; }
-		UserState state { get; }
 	}
 
 	public interface ILocalUser : IUserProfile
 	{
 		void Authenticate(Action<bool> callback);
-		void Authenticate(Action<bool, string> callback);
 		bool authenticated { get; }
-		bool underage { get; }
-		IUserProfile[] friends { get; }
 	}
 
 	public interface IAchievement
@@ -29,8 +22,6 @@ namespace UnityEngine.SocialPlatforms
 		string id { get; set; }
 		double percentCompleted { get; set; }
 		bool completed { get; }
-		bool hidden { get; }
-		DateTime lastReportedDate { get; }
 	}
 
 	public interface IAchievementDescription
@@ -39,7 +30,6 @@ namespace UnityEngine.SocialPlatforms
 		string title { get; }
 		string achievedDescription { get; }
 		string unachievedDescription { get; }
-		bool hidden { get; }
 		int points { get; }
 	}
 
@@ -47,14 +37,9 @@ namespace UnityEngine.SocialPlatforms
 	class LocalUser : ILocalUser
 	{
 		public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
-		public void Authenticate(Action<bool, string> callback) { if (callback != null) callback(false, "No game service on this platform"); }
 		public bool authenticated { get { return false; } }
-		public bool underage { get { return false; } }
-		public IUserProfile[] friends { get { return new IUserProfile[0]; } }
 		public string userName { get { return "Lerpz"; } }
 		public string id { get { return "0"; } }
-		public bool isFriend { get { return false; } }
-		public UserState state { get { return UserState.Offline; } }
 	}
 
 	class Achievement : IAchievement
@@ -63,8 +48,6 @@ namespace UnityEngine.SocialPlatforms
 		public string id { get; set; } = "";
 		public double percentCompleted { get; set; }
 		public bool completed { get { return percentCompleted >= 100.0; } }
-		public bool hidden { get { return false; } }
-		public DateTime lastReportedDate { get { return DateTime.MinValue; } }
 	}
 }
 
@@ -78,10 +61,8 @@ namespace UnityEngine
 
 		public static IAchievement CreateAchievement() { return new Achievement(); }
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { if (callback != null) callback(false); }
-		public static void ReportScore(long score, string board, Action<bool> callback) { if (callback != null) callback(false); }
 		public static void LoadAchievements(Action<IAchievement[]> callback) { if (callback != null) callback(new IAchievement[0]); }
 		public static void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback) { if (callback != null) callback(new IAchievementDescription[0]); }
 		public static void ShowAchievementsUI() { }
-		public static void ShowLeaderboardUI() { }
 	}
 }

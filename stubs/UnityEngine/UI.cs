@@ -10,7 +10,6 @@ namespace UnityEngine
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 	}
 }
 
@@ -30,7 +29,7 @@ namespace UnityEngine.EventSystems
 		{
 			get
 			{
-				if (sCurrent == null)
+				if (sCurrent == null || !Engine.sBehaviours.Contains(sCurrent))
 					sCurrent = new GameObject("EventSystem").AddComponent<EventSystem>();
 				return sCurrent;
 			}
@@ -40,7 +39,6 @@ namespace UnityEngine.EventSystems
 		public GameObject currentSelectedGameObject { get; private set; }
 		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 		public bool IsPointerOverGameObject() { return false; }
-		public bool IsPointerOverGameObject(int pointerId) { return false; }
 
 		void OnEnable() { if (sCurrent == null) sCurrent = this; }
 		void OnDisable() { if (sCurrent == this) sCurrent = null; }
@@ -52,7 +50,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public bool raycastTarget { get; set; } = true;
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -60,13 +57,11 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite { get; set; }
-		public float fillAmount { get; set; } = 1f;
 	}
 
 	public class Text : MaskableGraphic
 	{
 		public string text { get; set; } = "";
-		public int fontSize { get; set; } = 14;
 	}
 
 	public class Selectable : UIBehaviour
