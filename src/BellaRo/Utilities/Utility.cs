@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -322,6 +323,35 @@ namespace BellaRo.Utilities
 			}
 			removed = cleaned.Length != text.Length;
 			return cleaned.ToString();
+		}
+
+		/// <summary>
+		/// Reports whether the internet is reachable, once the reachability verifier knows. A verifier
+		/// that last found no connection checks again first.
+		/// </summary>
+		public static void CheckInternetReachAbility(Action<InternetReachabilityVerifier.Status> callback)
+		{
+			InternetReachabilityVerifier verifier = InternetReachabilityVerifier.Instance;
+			if (verifier == null)
+			{
+				GameObject verifierObject = new GameObject("InternetReachabilityVerifier");
+				UnityEngine.Object.DontDestroyOnLoad(verifierObject);
+				verifier = verifierObject.AddComponent<InternetReachabilityVerifier>();
+			}
+			else if (verifier.status != InternetReachabilityVerifier.Status.NetVerified && verifier.status != InternetReachabilityVerifier.Status.PendingVerification)
+			{
+				verifier.forceReverification();
+			}
+			verifier.StartCoroutine(WaitForReachability(verifier, callback));
+		}
+
+		private static IEnumerator WaitForReachability(InternetReachabilityVerifier verifier, Action<InternetReachabilityVerifier.Status> callback)
+		{
+			while (verifier.status == InternetReachabilityVerifier.Status.PendingVerification)
+			{
+				yield return null;
+			}
+			callback(verifier.status);
 		}
 
 		/// <summary>
