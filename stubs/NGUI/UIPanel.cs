@@ -5,8 +5,8 @@ public class UIPanel : UIRect
 {
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth = 0;
-	[SerializeField] Vector4 mClipRange = Vector4.zero;
-	[SerializeField] Vector2 mClipOffset = Vector2.zero;
+	[SerializeField] Vector4 mClipRange;
+	[SerializeField] Vector2 mClipOffset;
 
 	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
@@ -107,7 +107,7 @@ public class UIRoot : MonoBehaviour
 // Holds its object at a side of the screen; the game slides docks by tweening relativeOffset.
 public class UIAnchor : MonoBehaviour
 {
-	public Vector2 relativeOffset = Vector2.zero;
+	public Vector2 relativeOffset;
 }
 
 public class UIAtlas : MonoBehaviour
