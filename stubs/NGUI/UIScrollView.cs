@@ -65,6 +65,7 @@ public class UIScrollView : MonoBehaviour
 		if (!gameObject.activeInHierarchy || panel == null) return;
 		mCalculatedBounds = false;
 		Bounds b = bounds;
+		if (b.min.x == b.max.x || b.min.y == b.max.y) return;
 		Vector4 clip = panel.finalClipRegion;
 		float x = canMoveHorizontally ? clip.x - (b.min.x + clip.z * 0.5f) : 0f;
 		float y = canMoveVertically ? clip.y - (b.max.y - clip.w * 0.5f) : 0f;
@@ -114,6 +115,7 @@ public class UIScrollView : MonoBehaviour
 	{
 		if (panel == null || !panel.clipped) return;
 		Bounds b = bounds;
+		if (b.min.x == b.max.x || b.min.y == b.max.y) return;
 		Vector4 cr = panel.finalClipRegion;
 		float x = canMoveHorizontally ? Constrain(b.min.x, b.max.x, cr.x - cr.z * 0.5f, cr.x + cr.z * 0.5f) : 0f;
 		float y = canMoveVertically ? Constrain(b.min.y, b.max.y, cr.y - cr.w * 0.5f, cr.y + cr.w * 0.5f) : 0f;
