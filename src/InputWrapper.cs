@@ -6,7 +6,7 @@ using BellaRo;
 /// Input gated by layers. InputMask holds one bit per enabled layer (Settings.INPUT_LAYER_*), and
 /// a control on a layer takes input only while one of its bits is set, so layer 0 never does. The
 /// mouse reads also pass the main-input gate and, while one is set, the limited clickable area.
-/// Touches are read from the mouse: button 0 held is one touch.
+/// Touches come from the touch screen, or else from the mouse: button 0 held is one touch.
 /// </summary>
 public static class InputWrapper
 {
@@ -34,11 +34,14 @@ public static class InputWrapper
 	private static Vector2 mAreaMin;
 	private static Vector2 mAreaMax;
 
+	private static Sampler mSampler;
 	private static int mSampledFrame = -1;
 	private static int mTouchCount;
 	private static int mLastTouchCount;
 	private static Vector2 mTouchA;
 	private static Vector2 mLastTouchA;
+	private static Vector2 mTouchB;
+	private static Vector2 mLastTouchB;
 	private static float mPressTime;
 
 	public static bool IsVibrateEnabled { get; set; }
@@ -124,9 +127,12 @@ public static class InputWrapper
 		return IsEnable(layer) && Input.GetKeyDown(KeyCode.Escape);
 	}
 
+	/// <summary>
+	/// The first touch's position, or the mouse's when nothing touches the screen.
+	/// </summary>
 	public static Vector3 MousePosition
 	{
-		get { return Input.mousePosition; }
+		get { return Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition; }
 	}
 
 	public static bool IsMouse0Holding()
@@ -168,20 +174,19 @@ public static class InputWrapper
 		get { Sample(); return mLastTouchCount > 0 ? mTouchA - mLastTouchA : Vector2.zero; }
 	}
 
-	// The mouse gives a single touch, so the second one is never down.
 	public static Vector2 TouchB
 	{
-		get { return Vector2.zero; }
+		get { Sample(); return mTouchB; }
 	}
 
 	public static Vector2 LastTouchB
 	{
-		get { return Vector2.zero; }
+		get { Sample(); return mLastTouchB; }
 	}
 
 	public static Vector2 TouchBDelta
 	{
-		get { return Vector2.zero; }
+		get { Sample(); return mLastTouchCount > 1 && mTouchCount > 1 ? mTouchB - mLastTouchB : Vector2.zero; }
 	}
 
 	public static void WP8PhoneVibrate(float seconds)
@@ -215,10 +220,18 @@ public static class InputWrapper
 	}
 
 	/// <summary>
-	/// Reads the touch once per frame, keeping the previous frame's values as the last ones.
+	/// Reads the touch once per frame, keeping the previous frame's values as the last ones. The
+	/// first read makes a hidden object that samples every frame from then on, so no press or
+	/// release is missed in frames where nothing reads.
 	/// </summary>
 	private static void Sample()
 	{
+		if (mSampler == null)
+		{
+			GameObject samplerObject = new GameObject("InputWrapperSampler");
+			Object.DontDestroyOnLoad(samplerObject);
+			mSampler = samplerObject.AddComponent<Sampler>();
+		}
 		if (mSampledFrame == Time.frameCount)
 		{
 			return;
@@ -226,11 +239,30 @@ public static class InputWrapper
 		mSampledFrame = Time.frameCount;
 		mLastTouchCount = mTouchCount;
 		mLastTouchA = mTouchA;
-		mTouchCount = Input.GetMouseButton(0) ? 1 : 0;
-		mTouchA = Input.mousePosition;
+		mLastTouchB = mTouchB;
+		if (Input.touchCount > 0)
+		{
+			mTouchCount = Input.touchCount;
+			mTouchA = Input.GetTouch(0).position;
+			mTouchB = mTouchCount > 1 ? Input.GetTouch(1).position : Vector2.zero;
+		}
+		else
+		{
+			mTouchCount = Input.GetMouseButton(0) ? 1 : 0;
+			mTouchA = Input.mousePosition;
+			mTouchB = Vector2.zero;
+		}
 		if (mTouchCount > 0 && mLastTouchCount == 0)
 		{
 			mPressTime = Time.time;
+		}
+	}
+
+	private class Sampler : MonoBehaviour
+	{
+		private void Update()
+		{
+			Sample();
 		}
 	}
 }
