@@ -251,7 +251,7 @@ public class CameraSplit : MonoBehaviour {
   /// <summary>
   /// Pans so the left camera fills the whole screen; the enemy argument is unused.
   /// </summary>
-  public void FullLeft(BellaRo.Ship player, BellaRo.Ship enemy) {
+  public void FullLeft(BellaRo.Ship player, BellaRo.Ship enemy = null) {
     SetStartVariables();
     SetEndVariables(0, 1,
         player.Center + new Vector3(0, CAMEARA_Y_SHIP_OFFSET, -15),

@@ -327,7 +327,7 @@ public class InGameMenuController : BellaRoBaseMonoBehavior
 	}
 
 
-    public Coroutine Back(object argument)
+    public Coroutine Back(object argument = null)
     {
         // An override takes over Back entirely: the stored argument, input lock and stack pop are
         // all skipped, and the handler gets the current page's IsAllowBack.

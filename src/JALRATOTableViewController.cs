@@ -634,7 +634,7 @@ public abstract class JALRATOTableViewController : MonoBehaviour
 	/// Looks cells up by logical coordinates, unlike GetDisplayCellControllerAt. The search is
 	/// linear over the pool.
 	/// </summary>
-	public JALRATOTableViewCellController GetCellControllerBy(int cellRow, int cellColumn)
+	public JALRATOTableViewCellController GetCellControllerBy(int cellRow, int cellColumn = 0)
 	{
 		for (int i = 0; i < mCachedTableViewCellControllers.Count; ++i)
 		{

@@ -1641,7 +1641,7 @@ public class ModuleInstallUIPage : UIPage
         {
             BellaRo.ModuleData data = BellaRo.ModuleData.CreateModuleData(module.RoomType);
             module.UpdateToModuleData(data);
-            mSelectedModuleItem = BellaRo.ModuleItem.CreateFromModuleData(module.RoomType, data, 0);
+            mSelectedModuleItem = BellaRo.ModuleItem.CreateFromModuleData(module.RoomType, data, BellaRo.Item.NOT_ASSIGNED);
             mSelectedModuleItem.RedemptionPrice = module.RedemptionPrice;
         }
         else

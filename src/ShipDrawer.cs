@@ -129,7 +129,7 @@ public class ShipDrawer : MonoBehaviour
 		mShip.ReloadModules();
 	}
 
-	public void SetInteriorVisible(bool isVisible, bool force)
+	public void SetInteriorVisible(bool isVisible, bool force = false)
 	{
 		if (!force && IsInteriorVisible == isVisible)
 		{

@@ -139,7 +139,7 @@ public class SystemAudio : MonoBehaviour
         Sfx.Play(UiBattleStart, 0.25f);
     }
 
-    public void UIEquipped(float delayTime)
+    public void UIEquipped(float delayTime = 0f)
     {
         Sfx.Play(UiEquipped, delayTime);
     }

@@ -10,6 +10,11 @@ namespace BellaRo
     /// </summary>
     public class Item : IComparable
     {
+        /// <summary>
+        /// Price of an item rebuilt from an installed module, which has no price of its own.
+        /// </summary>
+        public const int NOT_ASSIGNED = 0;
+
         public int Price;
         public int RedemptionPrice;
         public byte Currency;

@@ -57,7 +57,7 @@ namespace BellaRo
             return item;
         }
 
-        public static ModuleItem CreateFromModuleData(byte moduleType, ModuleData data, int price)
+        public static ModuleItem CreateFromModuleData(byte moduleType, ModuleData data, int price = NOT_ASSIGNED)
         {
             // Price is assigned again in the initializer. RedemptionPrice comes from the data.
             return new ModuleItem(moduleType, price) { Data = data, Price = price, RedemptionPrice = data.RedemptionPrice };
