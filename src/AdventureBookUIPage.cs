@@ -301,44 +301,44 @@ public class AdventureBookUIPage : UIPage
 		if(notfNumber > 0)
 		{
 			this.BadgeDailyMission.SetBadgeNumber(notfNumber);
-			this.BadgeDailyMission.Show(show:true);
+			this.BadgeDailyMission.Show(animated:true);
 		}
 		else
 		{
-			this.BadgeDailyMission.Hide(animate: false);
+			this.BadgeDailyMission.Hide(animated: false);
 		}
 		
 		notfNumber = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.GetNotificationNumberByKey("notf_location_new_claim");
 		if(notfNumber > 0)
 		{
 			this.BadgeLocation.SetBadgeNumber(notfNumber);
-			this.BadgeLocation.Show(show:true);
+			this.BadgeLocation.Show(animated:true);
 		}
 		else
 		{
-			this.BadgeLocation.Hide(animate: false);
+			this.BadgeLocation.Hide(animated: false);
 		}
 		
 		notfNumber = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.GetNotificationNumberByKey("notf_treasure_new_claim");
 		if(notfNumber > 0)
 		{
 			this.BadgeTreasure.SetBadgeNumber(notfNumber);
-			this.BadgeTreasure.Show(show:true);
+			this.BadgeTreasure.Show(animated:true);
 		}
 		else
 		{
-			this.BadgeTreasure.Hide(animate: false);
+			this.BadgeTreasure.Hide(animated: false);
 		}
 		
 		notfNumber = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.GetNotificationNumberByKey("notf_bounty_new_claim");
 		if(notfNumber > 0)
 		{
 			this.BadgeBountyHunter.SetBadgeNumber(notfNumber);
-			this.BadgeBountyHunter.Show(show:true);
+			this.BadgeBountyHunter.Show(animated:true);
 		}
 		else
 		{
-			this.BadgeBountyHunter.Hide(animate: false);
+			this.BadgeBountyHunter.Hide(animated: false);
 		}
 	}
 	

@@ -664,7 +664,7 @@ public class Battle : MonoBehaviour
             // The cast to byte assumes module health fits in 0–255.
             module.HealthDamages = (byte)Mathf.CeilToInt(module.Health - 2);
             module.OnShipUpdate(0f);
-            module.Drawer.ChangeToDamaged(isLightOnly: true);
+            module.Drawer.ChangeToDamaged(forceUpdateVisual: true);
             // The hull starts at half health. Example: with 30 health, the damage is ceil(15) =
             // 15.
             Team.Ship.HealthDamages = (byte)Mathf.CeilToInt(0.5f * Team.Ship.Health);
@@ -1015,7 +1015,7 @@ public class Battle : MonoBehaviour
                     else
                     {
                         Debug.Log("Interrupt current mission");
-                        MissionManager.Current.InteruptedWithMission(module.Mission, module.Mission.GuestLostScene, skipTrailTime: true);
+                        MissionManager.Current.InteruptedWithMission(module.Mission, module.Mission.GuestLostScene, hangOnCurrentMission: true);
                     }
                 }
             }
@@ -1065,7 +1065,7 @@ public class Battle : MonoBehaviour
                     else
                     {
                         Debug.Log("Player: Interrupt current mission with GuestLost event");
-                        MissionManager.Current.InteruptedWithMission(module.Mission, module.Mission.GuestLostScene, skipTrailTime: true);
+                        MissionManager.Current.InteruptedWithMission(module.Mission, module.Mission.GuestLostScene, hangOnCurrentMission: true);
                     }
                 }
             }

@@ -150,7 +150,7 @@ public class MaintenanceUIPage : UIPage {
 
 			// The job is removed here. Without this, OnOpen would find it again and reopen the
 			// page in progress mode.
-			MaintenanceManager.Current.FinishAndDequeueJob(job, finishedByGem: true);
+			MaintenanceManager.Current.FinishAndDequeueJob(job, isNormalJob: true);
 
 			Game.Current.SaveData();
 
@@ -178,7 +178,7 @@ public class MaintenanceUIPage : UIPage {
 			JALRATOAdjustHelper.TRACK_EVENT_MAINTENANCE_HULL_WITH_AD_VIEW();
 		}
 
-		MaintenanceManager.Current.FinishAndDequeueJob(job, finishedByGem: true);
+		MaintenanceManager.Current.FinishAndDequeueJob(job, isNormalJob: true);
 		Game.Current.SaveData();
 
 		this.ChangeMode(Mode.Ordering);
@@ -269,7 +269,7 @@ public class MaintenanceUIPage : UIPage {
 					Game.Current.CurrentPlayerProfile.PayGold(600);
 					// The job is finished right after it is enqueued, so ordering mode stays
 					// active and the team ends with no queued job.
-					MaintenanceManager.Current.FinishAndDequeueJob(job, finishedByGem: true);
+					MaintenanceManager.Current.FinishAndDequeueJob(job, isNormalJob: true);
 					MaintenanceManager.Current.Save();
 
 					SystemAudio.Instance.RepairNow();
@@ -387,7 +387,7 @@ public class MaintenanceUIPage : UIPage {
 				this.mTeam.CrewsOnBoard[i].gameObject.SetActive(false);
 			}
 
-			this.mShip.Drawer.SetInteriorVisible(false, reset: true);
+			this.mShip.Drawer.SetInteriorVisible(false, force: true);
 
 			if (this.mTeam.Ship.HealthDamages > 0
 				&& Game.Current.CurrentPlayerProfile.Gold >= 600) {
@@ -439,7 +439,7 @@ public class MaintenanceUIPage : UIPage {
 		this.mShip.transform.localPosition = this.mSavedShipLocalPosition;
 		this.mShip.transform.localScale = this.mSavedShipLocalScale;
 		this.mShip.gameObject.SetActive(this.mSavedShipIsActive);
-		this.mShip.Drawer.SetInteriorVisible(this.mSavedShipIsInteriorVisible, reset: true);
+		this.mShip.Drawer.SetInteriorVisible(this.mSavedShipIsInteriorVisible, force: true);
 
 		for (int i = 0; i < this.mShip.Modules.Count; i++) {
 			Module module = this.mShip.Modules[i];
