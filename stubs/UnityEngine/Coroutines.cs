@@ -87,11 +87,11 @@ namespace UnityEngine
 		// Runs the routine to its next yield and records what it waits for.
 		static void Step(Coroutine c)
 		{
-			bool more;
-			try { more = c.mRoutine.MoveNext(); }
+			bool more = c.mOwner != null;
+			try { more = more && c.mRoutine.MoveNext(); }
 			catch (Exception e) { Debug.LogException(e); more = false; }
 			if (c.mDone) return;
-			if (!more || c.mOwner == null) { Finish(c); return; }
+			if (!more) { Finish(c); return; }
 			object wait = c.mRoutine.Current;
 			if (wait is IEnumerator && !(wait is CustomYieldInstruction))
 				wait = Start(c.mOwner, (IEnumerator)wait, null);

@@ -27,6 +27,10 @@ namespace UnityEngine
 			root.mActiveSelf = false;
 			foreach (KeyValuePair<object, object> p in map)
 				if (p.Key is Component && !(p.Key is Transform)) CopyFields(p.Key, p.Value, map);
+			Placeholders.BeginContext();
+			foreach (object copy in map.Values)
+				if (copy is Component && ((Component)copy).gameObject.mPlaceholder) Placeholders.Fill((Component)copy);
+			Placeholders.EndContext();
 			if (position.HasValue) root.transform.position = position.Value;
 			if (rotation.HasValue) root.transform.rotation = rotation.Value;
 			if (go.mActiveSelf) root.SetActive(true);

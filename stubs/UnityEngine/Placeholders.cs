@@ -81,9 +81,15 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				if (owner == null) return null;
-				if (IsGameScript(type) && sShared != null)
-					foreach (Component shared in sShared.Values)
-						if (type.IsInstanceOfType(shared) && shared) return shared;
+				if (IsGameScript(type))
+				{
+					if (sShared != null)
+						foreach (Component shared in sShared.Values)
+							if (type.IsInstanceOfType(shared) && shared) return shared;
+					// A live object of that type (a persistent singleton, say) is the one already made.
+					Object live = Object.FindObjectOfType(type);
+					if (live != null) return live;
+				}
 				Type concrete = Concrete(type);
 				if (concrete == null) return null;
 				// A type met again up the placeholder chain is that same component, which ends self-referring chains.
