@@ -8,8 +8,18 @@ namespace UnityEngine
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
 	public static class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		internal static void Notify(string text, LogType type)
+		{
+			LogCallback callback = logMessageReceived;
+			if (callback != null) callback(text, type == LogType.Log ? "" : Environment.StackTrace, type);
+		}
+
 		/// <summary>Root of the save files: the UNITY_PERSISTENT_DATA_PATH environment variable, by default ~/.spaceship-crew.</summary>
 		public static string persistentDataPath
 		{
