@@ -98,19 +98,13 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			foreach (GameObject go in Engine.sGameObjects.ToArray())
+			foreach (GameObject go in Engine.sGameObjects)
 			{
-				if (!go.activeInHierarchy || go.mTransform.mParent != null) continue;
-				if (go.name == name) return go;
-				int slash = name.IndexOf('/');
-				if (slash > 0 && go.name == name.Substring(0, slash))
-				{
-					Transform t = go.mTransform.Find(name.Substring(slash + 1));
-					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-				}
+				if (!go.activeInHierarchy) continue;
+				if (name.IndexOf('/') < 0) { if (go.name == name) return go; continue; }
+				Transform t = go.mTransform.mParent == null && name.StartsWith(go.name + "/") ? go.mTransform.Find(name.Substring(go.name.Length + 1)) : null;
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
-			foreach (GameObject go in Engine.sGameObjects.ToArray())
-				if (go.activeInHierarchy && go.name == name) return go;
 			return null;
 		}
 		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }

@@ -66,10 +66,20 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
+				if (value is IEnumerable && !(value is string) && depth < 7)
+					foreach (object item in (IEnumerable)value) FillNested(item, owner, depth);
+				else FillNested(value, owner, depth);
 				if (value != null && !(value is Object && !(Object)value)) continue;
 				value = Make(f.FieldType, f.Name, owner, depth);
 				if (value != null) f.SetValue(target, value);
 			}
+		}
+
+		// What Unity deserializes inside a [Serializable] class that data already holds is filled too.
+		static void FillNested(object value, GameObject owner, int depth)
+		{
+			if (value != null && !(value is Object) && depth < 7 && value.GetType().IsClass && value.GetType().IsDefined(typeof(SerializableAttribute), false))
+				Fill(value, owner, depth + 1);
 		}
 
 		static object Make(Type type, string name, GameObject owner, int depth)
