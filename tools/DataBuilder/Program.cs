@@ -61,7 +61,7 @@ T Nothing but quiet space here.
 = PirateAttack
 C 8 |pirate
 T Hand over your cargo!
-C 12 x=1 y=3 |pirate
+C 12 |pirate
 C 4
 R 14 15 13
  C 23 |gold low
@@ -69,7 +69,7 @@ R 14 15 13
 = DistressSignal
 C 8 |civilian
 T Mayday! Pirates are boarding us!
-C 12 x=1 y=3 |pirate
+C 13 x=1 y=1 |pirate
 C 4
 R 14 15 13
  C 23 |gold med
