@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 
-public static class Program
+public static partial class Program
 {
 	// Mission script version: 8 and up carry each answer's conditions.
 	const int MISSION_VERSION = 8;
@@ -99,7 +99,11 @@ C 901
 	{
 		string resources = Path.GetFullPath(args.Length > 0 ? args[0] : "src/Resources");
 		WriteScripts(Path.Combine(resources, "Mission"));
+		WriteInitialData(resources);
 	}
+
+	// In GameData.cs, which joins the build once the game's classes compile (DataBuilder.csproj).
+	static partial void WriteInitialData(string resources);
 
 	class Line { public int Depth; public char Kind; public string Rest; public List<Line> Children = new List<Line>(); }
 
