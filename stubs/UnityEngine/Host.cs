@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 		internal static float sTime, sUnscaledTime, sDeltaTime, sUnscaledDeltaTime, sLevelLoadTime;
 		internal static int sFrameCount;
-		public const float FrameLength = 1f / 30f;
+		internal const float FrameLength = 1f / 30f;
 
 		public static float deltaTime { get { return sDeltaTime; } }
 		public static float unscaledDeltaTime { get { return sUnscaledDeltaTime; } }

@@ -38,7 +38,11 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
-			if (go != null) go.transform.root.gameObject.mDontDestroyOnLoad = true;
+			if (go == null) return;
+			// A placeholder stands for a root object of the real scene, so it becomes one.
+			if (go.transform.parent != null && go.mPlaceholder) go.transform.SetParent(null);
+			if (go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+			else go.mDontDestroyOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
