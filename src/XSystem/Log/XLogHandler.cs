@@ -21,8 +21,8 @@ namespace XSystem.Log
 
 		private void HandleLog(string condition, string stackTrace, LogType type)
 		{
-			// The first two frames are this handler and the engine's log dispatch.
-			StackFrame[] frames = new StackTrace(2, true).GetFrames();
+			// This handler's own frame is left out.
+			StackFrame[] frames = new StackTrace(1, true).GetFrames();
 			LogStackFrame[] logFrames = new LogStackFrame[frames.Length];
 			for (int i = 0; i < frames.Length; i++)
 			{
