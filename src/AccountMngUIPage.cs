@@ -255,7 +255,7 @@ public class AccountMngUIPage : UIPage
 	void RefreshPlayerStat()
 	{
 		string textPlayTime = string.Empty;
-		float totalPlayTime = UserStatRecorder.Instance.GetPlayTime();
+		double totalPlayTime = UserStatRecorder.Instance.GetPlayTime();
 		TimeSpan timeSpan = TimeSpan.FromSeconds(totalPlayTime);
 		if(timeSpan.Days > 0)
 		{

@@ -528,7 +528,7 @@ public class CashStoreUIPage : UIPage, IStoreListener {
 		yield return ConfirmDialogUI.Instance.ShowConfirmPayment("PURCHASE?", 
 		                                                         string.Format("{0} Hangar Cargo slot{1}", item.Amount, (item.Amount > 1 ? "s" : string.Empty)), 
 		                                                         item.GetPriceInGemUnit(),
-		                                                         ConfirmDialogUI.ButtonOptions.YesNo);
+		                                                         Settings.PRICE_UNIT_GEM, null);
 		if(ConfirmDialogUI.Instance.Result.Answer) {
 			SystemAudio.Instance.RepairNow();
 			var currentSize = Hangar.Current.Cargo.GetSize();
@@ -568,7 +568,7 @@ public class CashStoreUIPage : UIPage, IStoreListener {
 		yield return ConfirmDialogUI.Instance.ShowConfirmPayment("PURCHASE?", 
 		                                                         string.Format("{0} Crew slot{1}", item.Amount, (item.Amount > 1 ? "s" : string.Empty)), 
 		                                                         item.GetPriceInGemUnit(),
-		                                                         ConfirmDialogUI.ButtonOptions.YesNo);
+		                                                         Settings.PRICE_UNIT_GEM, null);
 		if(ConfirmDialogUI.Instance.Result.Answer) {
 			SystemAudio.Instance.RepairNow();
 			BellaRo.Hangar.Current.IncreaseCrewSlot(item.Amount);
@@ -607,7 +607,7 @@ public class CashStoreUIPage : UIPage, IStoreListener {
 		yield return ConfirmDialogUI.Instance.ShowConfirmPayment("PURCHASE?", 
 		                                                         string.Format("{0} Ship slot{1}", item.Amount, (item.Amount > 1 ? "s" : string.Empty)), 
 		                                                         item.GetPriceInGemUnit(),
-		                                                         ConfirmDialogUI.ButtonOptions.YesNo);
+		                                                         Settings.PRICE_UNIT_GEM, null);
 		if(ConfirmDialogUI.Instance.Result.Answer) {
 			SystemAudio.Instance.RepairNow();			
 		

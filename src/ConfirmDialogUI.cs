@@ -170,7 +170,7 @@ public class ConfirmDialogUI : BellaRoBaseMonoBehavior
 	/// Custom template falls through with an empty title here; use the overload taking a custom
 	/// header for that.
 	/// </summary>
-	public Coroutine Show(string message, ConfirmDialogUI.ConfirmTemplate template, Action<ConfirmDialogUI.ConfirmDialogResult> callback, ConfirmDialogUI.ButtonOptions buttonOption = ConfirmDialogUI.ButtonOptions.YesNo)
+	public Coroutine Show(string message, ConfirmDialogUI.ConfirmTemplate template, Action<ConfirmDialogUI.ConfirmDialogResult> callback = null, ConfirmDialogUI.ButtonOptions buttonOption = ConfirmDialogUI.ButtonOptions.YesNo)
 	{
 		base.gameObject.SetActive(true);
 		string title = string.Empty;
@@ -221,7 +221,7 @@ public class ConfirmDialogUI : BellaRoBaseMonoBehavior
 		return StartCoroutine(StepWaitAndShowCustom(title, message, false, 0, string.Empty, buttonOption, callback));
 	}
 
-	public Coroutine Show(string message, string button01Text, bool bttn01NegSprite, string button02Text, bool bttn02NegSprite, ConfirmDialogUI.ConfirmTemplate template, string customHeader, Action<ConfirmDialogUI.ConfirmDialogResult> callback)
+	public Coroutine Show(string message, string button01Text, bool bttn01NegSprite, string button02Text, bool bttn02NegSprite, ConfirmDialogUI.ConfirmTemplate template, string customHeader, Action<ConfirmDialogUI.ConfirmDialogResult> callback = null)
 	{
 		base.gameObject.SetActive(true);
 		string title = string.Empty;

@@ -541,7 +541,7 @@ public abstract class JALRATOTableViewController : MonoBehaviour
 		int row = cellController.Row;
 		int col = cellController.Col;
 		// Generate cell
-		JALRATOTableViewCell addedCell = null, tempCell = null;
+		JALRATOTableViewCell addedCell = default, tempCell = default;
 		tempCell = new JALRATOTableViewCell() {
 			Row = row,
 			Column = col

@@ -137,7 +137,7 @@ public class TutorialUI : BellaRoBaseMonoBehavior {
         UpdateDebug();
     }
 
-    public void ShowMessage(string message, float timeout, bool showBilnkingDot, float yOffsetRatio = NORMAL_MESSAGE_SIZE) {
+    public void ShowMessage(string message, float timeout, bool showBilnkingDot = false, float yOffsetRatio = NORMAL_MESSAGE_SIZE) {
         mMessageTimeoutCountdown = timeout;
         LabelMessage.text = message;
 
