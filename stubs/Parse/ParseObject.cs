@@ -37,15 +37,9 @@ namespace Parse
 		/// <summary>
 		/// For subclasses: the class name comes from their [ParseClassName].
 		/// </summary>
-		protected ParseObject()
-		{
-			ClassName = ClassNameOf(GetType());
-		}
+		protected ParseObject() { ClassName = ClassNameOf(GetType()); }
 
-		public ParseObject(string className)
-		{
-			ClassName = className;
-		}
+		public ParseObject(string className) { ClassName = className; }
 
 		public string ClassName { get; private set; }
 
@@ -56,44 +50,23 @@ namespace Parse
 		/// </summary>
 		public virtual object this[string key]
 		{
-			get
-			{
-				lock (mData)
-				{
-					return mData[key];
-				}
-			}
-			set
-			{
-				lock (mData)
-				{
-					mData[key] = value;
-				}
-			}
+			get { lock (mData) return mData[key]; }
+			set { lock (mData) mData[key] = value; }
 		}
 
 		public static void RegisterSubclass<T>() where T : ParseObject, new()
 		{
-			lock (sSubclasses)
-			{
-				sSubclasses[ClassNameOf(typeof(T))] = typeof(T);
-			}
+			lock (sSubclasses) sSubclasses[ClassNameOf(typeof(T))] = typeof(T);
 			ParseUser.ForgetCurrentUser();
 		}
 
-		public static ParseQuery<ParseObject> GetQuery(string className)
-		{
-			return new ParseQuery<ParseObject>(className);
-		}
+		public static ParseQuery<ParseObject> GetQuery(string className) { return new ParseQuery<ParseObject>(className); }
 
 		public Task SaveAsync()
 		{
 			try
 			{
-				lock (mData)
-				{
-					ObjectId = ParseStore.Save(ClassName, ObjectId, mData);
-				}
+				lock (mData) ObjectId = ParseStore.Save(ClassName, ObjectId, mData);
 				return Task.CompletedTask;
 			}
 			catch (Exception e)
@@ -109,26 +82,14 @@ namespace Parse
 		protected T GetProperty<T>([CallerMemberName] string propertyName = null)
 		{
 			object value;
-			lock (mData)
-			{
-				mData.TryGetValue(FieldNameOf(propertyName), out value);
-			}
-			if (value == null)
-			{
-				return default(T);
-			}
-			if (value is T)
-			{
-				return (T)value;
-			}
+			lock (mData) mData.TryGetValue(FieldNameOf(propertyName), out value);
+			if (value == null) return default(T);
+			if (value is T) return (T)value;
 			Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
 			return value is IConvertible && typeof(IConvertible).IsAssignableFrom(type) ? (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture) : default(T);
 		}
 
-		protected void SetProperty<T>(T value, [CallerMemberName] string propertyName = null)
-		{
-			this[FieldNameOf(propertyName)] = value;
-		}
+		protected void SetProperty<T>(T value, [CallerMemberName] string propertyName = null) { this[FieldNameOf(propertyName)] = value; }
 
 		private string FieldNameOf(string propertyName)
 		{
@@ -136,10 +97,7 @@ namespace Parse
 			{
 				PropertyInfo property = type.GetProperty(propertyName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 				ParseFieldNameAttribute attribute = property == null ? null : property.GetCustomAttribute<ParseFieldNameAttribute>();
-				if (attribute != null)
-				{
-					return attribute.FieldName;
-				}
+				if (attribute != null) return attribute.FieldName;
 			}
 			return propertyName;
 		}
@@ -157,14 +115,8 @@ namespace Parse
 		internal static T Create<T>(string className, string objectId, Dictionary<string, object> data) where T : ParseObject
 		{
 			Type type;
-			lock (sSubclasses)
-			{
-				sSubclasses.TryGetValue(className, out type);
-			}
-			if (type == null || !typeof(T).IsAssignableFrom(type))
-			{
-				type = typeof(T) == typeof(ParseObject) ? null : typeof(T);
-			}
+			lock (sSubclasses) sSubclasses.TryGetValue(className, out type);
+			if (type == null || !typeof(T).IsAssignableFrom(type)) type = typeof(T) == typeof(ParseObject) ? null : typeof(T);
 			T obj = type == null ? (T)new ParseObject(className) : (T)Activator.CreateInstance(type, true);
 			obj.ClassName = className;
 			obj.ObjectId = objectId;
@@ -182,14 +134,9 @@ namespace Parse
 		private readonly string mClassName;
 		private readonly List<KeyValuePair<string, object>> mConditions = new List<KeyValuePair<string, object>>();
 
-		public ParseQuery() : this(ParseObject.ClassNameOf(typeof(T)))
-		{
-		}
+		public ParseQuery() : this(ParseObject.ClassNameOf(typeof(T))) { }
 
-		public ParseQuery(string className)
-		{
-			mClassName = className;
-		}
+		public ParseQuery(string className) { mClassName = className; }
 
 		public ParseQuery<T> WhereEqualTo(string key, object value)
 		{
@@ -205,15 +152,9 @@ namespace Parse
 			return first != null ? Task.FromResult(first) : Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "No results matched the query."));
 		}
 
-		public Task<T> FirstOrDefaultAsync()
-		{
-			return Task.FromResult(First());
-		}
+		public Task<T> FirstOrDefaultAsync() { return Task.FromResult(First()); }
 
-		public Task<int> CountAsync()
-		{
-			return Task.FromResult(ParseStore.Find(mClassName, mConditions).Count);
-		}
+		public Task<int> CountAsync() { return Task.FromResult(ParseStore.Find(mClassName, mConditions).Count); }
 
 		private T First()
 		{

@@ -22,10 +22,7 @@ namespace Parse
 			UsernameTaken = 202
 		}
 
-		public ParseException(ErrorCode code, string message, Exception cause = null) : base(message, cause)
-		{
-			Code = code;
-		}
+		public ParseException(ErrorCode code, string message, Exception cause = null) : base(message, cause) { Code = code; }
 
 		public ErrorCode Code { get; private set; }
 	}
@@ -49,11 +46,7 @@ namespace Parse
 			mData = data;
 		}
 
-		internal ParseFile(string name, Uri url)
-		{
-			Name = name;
-			Url = url;
-		}
+		internal ParseFile(string name, Uri url) : this(name, (byte[])null) { Url = url; }
 
 		public string Name { get; private set; }
 
@@ -61,17 +54,11 @@ namespace Parse
 
 		public Uri Url { get; private set; }
 
-		public Task SaveAsync()
-		{
-			return SaveAsync(null);
-		}
+		public Task SaveAsync() { return SaveAsync(null); }
 
 		public Task SaveAsync(IProgress<ParseUploadProgressEventArgs> progress, CancellationToken cancellationToken = default(CancellationToken))
 		{
-			if (Url != null)
-			{
-				return Task.CompletedTask;
-			}
+			if (Url != null) return Task.CompletedTask;
 			try
 			{
 				string folder = Path.Combine(ParseStore.Folder, "files");
@@ -86,10 +73,7 @@ namespace Parse
 			{
 				return Task.FromException(new ParseException(ParseException.ErrorCode.InvalidFileName, e.Message, e));
 			}
-			if (progress != null)
-			{
-				progress.Report(new ParseUploadProgressEventArgs { Progress = 1.0 });
-			}
+			if (progress != null) progress.Report(new ParseUploadProgressEventArgs { Progress = 1.0 });
 			return Task.CompletedTask;
 		}
 	}
@@ -144,10 +128,7 @@ namespace Parse
 
 	public class ParsePushNotificationEventArgs : EventArgs
 	{
-		public ParsePushNotificationEventArgs(string stringPayload)
-		{
-			StringPayload = stringPayload;
-		}
+		public ParsePushNotificationEventArgs(string stringPayload) { StringPayload = stringPayload; }
 
 		public string StringPayload { get; private set; }
 	}

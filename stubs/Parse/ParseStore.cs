@@ -44,10 +44,7 @@ namespace Parse
 		{
 			string unused = Folder;
 			object table;
-			if (!sRoot.TryGetValue(name, out table))
-			{
-				sRoot[name] = table = new Dictionary<string, object>();
-			}
+			if (!sRoot.TryGetValue(name, out table)) sRoot[name] = table = new Dictionary<string, object>();
 			return (Dictionary<string, object>)table;
 		}
 
@@ -68,14 +65,9 @@ namespace Parse
 				Dictionary<string, object> table = Table(className);
 				objectId = objectId ?? NewId();
 				object record;
-				if (!table.TryGetValue(objectId, out record))
-				{
-					table[objectId] = record = new Dictionary<string, object>();
-				}
+				if (!table.TryGetValue(objectId, out record)) table[objectId] = record = new Dictionary<string, object>();
 				foreach (KeyValuePair<string, object> field in fields)
-				{
 					((Dictionary<string, object>)record)[field.Key] = field.Key == "password" ? Hash((string)field.Value) : Encode(field.Value);
-				}
 				Flush();
 				return objectId;
 			}
@@ -94,9 +86,7 @@ namespace Parse
 				{
 					Dictionary<string, object> record = (Dictionary<string, object>)entry.Value;
 					if (conditions.All(c => c.Key == "objectId" ? entry.Key == c.Value as string : Matches(record, c.Key, c.Value)))
-					{
 						found.Add(new KeyValuePair<string, Dictionary<string, object>>(entry.Key, record.Where(f => f.Key != "password").ToDictionary(f => f.Key, f => Decode(f.Value))));
-					}
 				}
 				return found;
 			}
@@ -136,10 +126,7 @@ namespace Parse
 		{
 			const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
 			char[] id = new char[10];
-			for (int i = 0; i < id.Length; i++)
-			{
-				id[i] = chars[RandomNumberGenerator.GetInt32(chars.Length)];
-			}
+			for (int i = 0; i < id.Length; i++) id[i] = chars[RandomNumberGenerator.GetInt32(chars.Length)];
 			return new string(id);
 		}
 
@@ -153,43 +140,26 @@ namespace Parse
 			object stored;
 			record.TryGetValue(key, out stored);
 			object wanted = Encode(value);
-			if (stored == null || wanted == null)
-			{
-				return stored == null && wanted == null;
-			}
+			if (stored == null || wanted == null) return stored == null && wanted == null;
 			if (stored is IConvertible && wanted is IConvertible && !(stored is string) && !(wanted is string))
-			{
 				return Convert.ToDouble(stored, CultureInfo.InvariantCulture) == Convert.ToDouble(wanted, CultureInfo.InvariantCulture);
-			}
 			return MiniJSON.Json.Serialize(stored) == MiniJSON.Json.Serialize(wanted);
 		}
 
 		private static object Encode(object value)
 		{
-			if (value is DateTime)
-			{
-				return new Dictionary<string, object> { { "__type", "Date" }, { "iso", ((DateTime)value).ToString("o", CultureInfo.InvariantCulture) } };
-			}
+			if (value is DateTime) return new Dictionary<string, object> { { "__type", "Date" }, { "iso", ((DateTime)value).ToString("o", CultureInfo.InvariantCulture) } };
 			ParseFile file = value as ParseFile;
-			if (file != null)
-			{
-				return new Dictionary<string, object> { { "__type", "File" }, { "name", file.Name }, { "url", file.Url == null ? null : file.Url.AbsoluteUri } };
-			}
-			return value;
+			if (file == null) return value;
+			return new Dictionary<string, object> { { "__type", "File" }, { "name", file.Name }, { "url", file.Url == null ? null : file.Url.AbsoluteUri } };
 		}
 
 		private static object Decode(object value)
 		{
 			Dictionary<string, object> typed = value as Dictionary<string, object>;
 			object type = null;
-			if (typed == null || !typed.TryGetValue("__type", out type))
-			{
-				return value;
-			}
-			if ((string)type == "Date")
-			{
-				return DateTime.Parse((string)typed["iso"], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-			}
+			if (typed == null || !typed.TryGetValue("__type", out type)) return value;
+			if ((string)type == "Date") return DateTime.Parse((string)typed["iso"], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 			return new ParseFile((string)typed["name"], typed["url"] == null ? null : new Uri((string)typed["url"]));
 		}
 	}

@@ -27,11 +27,7 @@ namespace Parse
 
 		public bool IsAuthenticated
 		{
-			get
-			{
-				ParseUser current = CurrentUser;
-				return ObjectId != null && current != null && current.ObjectId == ObjectId;
-			}
+			get { return ObjectId != null && CurrentUser != null && CurrentUser.ObjectId == ObjectId; }
 		}
 
 		/// <summary>
@@ -55,15 +51,9 @@ namespace Parse
 			}
 		}
 
-		public static ParseQuery<ParseUser> Query
-		{
-			get { return new ParseQuery<ParseUser>(); }
-		}
+		public static ParseQuery<ParseUser> Query { get { return new ParseQuery<ParseUser>(); } }
 
-		public Task SignUpAsync()
-		{
-			return SignUpAsync(CancellationToken.None);
-		}
+		public Task SignUpAsync() { return SignUpAsync(CancellationToken.None); }
 
 		public Task SignUpAsync(CancellationToken cancellationToken)
 		{
@@ -85,19 +75,10 @@ namespace Parse
 			{
 				error = new ParseException(ParseException.ErrorCode.UsernameTaken, "Account already exists for this username.");
 			}
-			if (error != null)
-			{
-				return Task.FromException(error);
-			}
-			if (cancellationToken.IsCancellationRequested)
-			{
-				return Task.FromCanceled(cancellationToken);
-			}
+			if (error != null) return Task.FromException(error);
+			if (cancellationToken.IsCancellationRequested) return Task.FromCanceled(cancellationToken);
 			Task save = SaveAsync();
-			lock (mData)
-			{
-				mData.Remove("password");
-			}
+			lock (mData) mData.Remove("password");
 			SetCurrentUser(this);
 			return save;
 		}
@@ -113,10 +94,7 @@ namespace Parse
 			return Task.FromResult(user);
 		}
 
-		public static void LogOut()
-		{
-			SetCurrentUser(null);
-		}
+		public static void LogOut() { SetCurrentUser(null); }
 
 		private static void SetCurrentUser(ParseUser user)
 		{
@@ -133,10 +111,7 @@ namespace Parse
 		/// </summary>
 		internal static void ForgetCurrentUser()
 		{
-			lock (sLock)
-			{
-				sCurrentUserGeneration = -1;
-			}
+			lock (sLock) sCurrentUserGeneration = -1;
 		}
 	}
 }

@@ -17,56 +17,37 @@ namespace XSystem.SimpleJSON
 			int index = 0;
 			JSONNode node = ParseValue(aJSON, ref index);
 			SkipWhite(aJSON, ref index);
-			if (index < aJSON.Length)
-			{
-				throw new FormatException("JSON Parse: unexpected text at " + index);
-			}
+			if (index < aJSON.Length) throw new FormatException("JSON Parse: unexpected text at " + index);
 			return node;
 		}
 
 		private static void SkipWhite(string s, ref int i)
 		{
-			while (i < s.Length && char.IsWhiteSpace(s[i]))
-			{
-				i++;
-			}
+			while (i < s.Length && char.IsWhiteSpace(s[i])) i++;
+		}
+
+		/// <summary>
+		/// Skips white space and then c when it comes next.
+		/// </summary>
+		private static bool Next(string s, ref int i, char c)
+		{
+			SkipWhite(s, ref i);
+			if (i >= s.Length || s[i] != c) return false;
+			i++;
+			return true;
 		}
 
 		private static void Expect(string s, ref int i, char c)
 		{
-			SkipWhite(s, ref i);
-			if (i >= s.Length || s[i] != c)
-			{
-				throw new FormatException("JSON Parse: expected '" + c + "' at " + i);
-			}
-			i++;
-		}
-
-		private static bool Next(string s, ref int i, char c)
-		{
-			SkipWhite(s, ref i);
-			if (i < s.Length && s[i] == c)
-			{
-				i++;
-				return true;
-			}
-			return false;
+			if (!Next(s, ref i, c)) throw new FormatException("JSON Parse: expected '" + c + "' at " + i);
 		}
 
 		private static JSONNode ParseValue(string s, ref int i)
 		{
-			SkipWhite(s, ref i);
-			if (i >= s.Length)
-			{
-				throw new FormatException("JSON Parse: unexpected end");
-			}
 			if (Next(s, ref i, '{'))
 			{
 				JSONObject obj = new JSONObject();
-				if (Next(s, ref i, '}'))
-				{
-					return obj;
-				}
+				if (Next(s, ref i, '}')) return obj;
 				do
 				{
 					SkipWhite(s, ref i);
@@ -81,48 +62,26 @@ namespace XSystem.SimpleJSON
 			if (Next(s, ref i, '['))
 			{
 				JSONArray array = new JSONArray();
-				if (Next(s, ref i, ']'))
-				{
-					return array;
-				}
-				do
-				{
-					array.Add(ParseValue(s, ref i));
-				}
+				if (Next(s, ref i, ']')) return array;
+				do array.Add(ParseValue(s, ref i));
 				while (Next(s, ref i, ','));
 				Expect(s, ref i, ']');
 				return array;
 			}
-			if (s[i] == '"')
-			{
-				return new JSONString(ParseString(s, ref i));
-			}
+			if (i < s.Length && s[i] == '"') return new JSONString(ParseString(s, ref i));
 			int start = i;
-			while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '-' || s[i] == '+' || s[i] == '.'))
-			{
-				i++;
-			}
+			while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '-' || s[i] == '+' || s[i] == '.')) i++;
 			string token = s.Substring(start, i - start);
 			double number;
-			switch (token)
-			{
-				case "true": return new JSONBool(true);
-				case "false": return new JSONBool(false);
-				case "null": return new JSONNull();
-			}
-			if (token.Length > 0 && double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-			{
-				return new JSONNumber(number);
-			}
+			if (token == "true" || token == "false") return new JSONBool(token == "true");
+			if (token == "null") return new JSONNull();
+			if (token.Length > 0 && double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) return new JSONNumber(number);
 			throw new FormatException("JSON Parse: unexpected token '" + token + "' at " + start);
 		}
 
 		private static string ParseString(string s, ref int i)
 		{
-			if (i >= s.Length || s[i] != '"')
-			{
-				throw new FormatException("JSON Parse: expected a string at " + i);
-			}
+			if (i >= s.Length || s[i] != '"') throw new FormatException("JSON Parse: expected a string at " + i);
 			StringBuilder sb = new StringBuilder();
 			for (i++; i < s.Length; i++)
 			{
@@ -137,8 +96,7 @@ namespace XSystem.SimpleJSON
 					sb.Append(c);
 					continue;
 				}
-				c = s[i];
-				switch (c)
+				switch (s[i])
 				{
 					case 'b': sb.Append('\b'); break;
 					case 'f': sb.Append('\f'); break;
@@ -149,7 +107,7 @@ namespace XSystem.SimpleJSON
 						sb.Append((char)int.Parse(s.Substring(i + 1, 4), NumberStyles.HexNumber));
 						i += 4;
 						break;
-					default: sb.Append(c); break;
+					default: sb.Append(s[i]); break;
 				}
 			}
 			throw new FormatException("JSON Parse: unterminated string");
@@ -229,14 +187,8 @@ namespace XSystem.SimpleJSON
 					case '\b': sb.Append("\\b"); break;
 					case '\f': sb.Append("\\f"); break;
 					default:
-						if (c < ' ')
-						{
-							sb.Append("\\u").Append(((int)c).ToString("X4"));
-						}
-						else
-						{
-							sb.Append(c);
-						}
+						if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("X4"));
+						else sb.Append(c);
 						break;
 				}
 			}
@@ -253,16 +205,8 @@ namespace XSystem.SimpleJSON
 
 		public static bool operator ==(JSONNode a, object b)
 		{
-			if (ReferenceEquals(a, b))
-			{
-				return true;
-			}
-			bool aIsNull = IsNull(a);
-			bool bIsNull = IsNull(b);
-			if (aIsNull || bIsNull)
-			{
-				return aIsNull && bIsNull;
-			}
+			if (ReferenceEquals(a, b)) return true;
+			if (IsNull(a) || IsNull(b)) return IsNull(a) && IsNull(b);
 			return a.Equals(b);
 		}
 
@@ -289,10 +233,7 @@ namespace XSystem.SimpleJSON
 			}
 			set
 			{
-				if (!mDict.ContainsKey(aKey))
-				{
-					mKeys.Add(aKey);
-				}
+				if (!mDict.ContainsKey(aKey)) mKeys.Add(aKey);
 				mDict[aKey] = ReferenceEquals(value, null) ? new JSONNull() : value;
 			}
 		}
@@ -306,10 +247,7 @@ namespace XSystem.SimpleJSON
 			sb.Append('{');
 			for (int i = 0; i < mKeys.Count; i++)
 			{
-				if (i > 0)
-				{
-					sb.Append(',');
-				}
+				if (i > 0) sb.Append(',');
 				WriteString(sb, mKeys[i]);
 				sb.Append(':');
 				mDict[mKeys[i]].Write(sb);
@@ -324,27 +262,18 @@ namespace XSystem.SimpleJSON
 
 		public override JSONNodeType Tag { get { return JSONNodeType.Array; } }
 
-		public JSONNode this[int aIndex]
-		{
-			get { return aIndex >= 0 && aIndex < mList.Count ? mList[aIndex] : new JSONLazyCreator(); }
-		}
+		public JSONNode this[int aIndex] { get { return aIndex >= 0 && aIndex < mList.Count ? mList[aIndex] : new JSONLazyCreator(); } }
 
 		public int Count { get { return mList.Count; } }
 
-		public void Add(JSONNode aItem)
-		{
-			mList.Add(ReferenceEquals(aItem, null) ? new JSONNull() : aItem);
-		}
+		public void Add(JSONNode aItem) { mList.Add(ReferenceEquals(aItem, null) ? new JSONNull() : aItem); }
 
 		internal override void Write(StringBuilder sb)
 		{
 			sb.Append('[');
 			for (int i = 0; i < mList.Count; i++)
 			{
-				if (i > 0)
-				{
-					sb.Append(',');
-				}
+				if (i > 0) sb.Append(',');
 				mList[i].Write(sb);
 			}
 			sb.Append(']');
@@ -359,11 +288,7 @@ namespace XSystem.SimpleJSON
 
 		public override JSONNodeType Tag { get { return JSONNodeType.String; } }
 
-		public override string Value
-		{
-			get { return mData; }
-			set { mData = value; }
-		}
+		public override string Value { get { return mData; } set { mData = value; } }
 
 		internal override void Write(StringBuilder sb) { WriteString(sb, mData); }
 
@@ -402,11 +327,7 @@ namespace XSystem.SimpleJSON
 
 		public override JSONNodeType Tag { get { return JSONNodeType.Boolean; } }
 
-		public override string Value
-		{
-			get { return mData ? "true" : "false"; }
-			set { bool.TryParse(value, out mData); }
-		}
+		public override string Value { get { return mData ? "true" : "false"; } set { bool.TryParse(value, out mData); } }
 
 		public override bool AsBool { get { return mData; } }
 
