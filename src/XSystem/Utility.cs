@@ -115,4 +115,27 @@ namespace XSystem {
             throw new NotImplementedException();
         }
     }
+
+    public static class Utility {
+        /// <summary>
+        /// A failed result for a request that did not get through. The HTTP status comes from the
+        /// response's status line ("HTTP/1.1 404 Not Found"), or is 0 when there was no response.
+        /// </summary>
+        public static IWSResult SimpleWWWError(WWW www) {
+            int httpStatus = 0;
+            string statusLine;
+            if (www.responseHeaders.TryGetValue("STATUS", out statusLine) && statusLine.Split(' ').Length > 1) {
+                int.TryParse(statusLine.Split(' ')[1], out httpStatus);
+            }
+            return new BaseWSResult {
+                success = false,
+                error = new WSAPIError {
+                    httpStatus = httpStatus,
+                    message = www.error,
+                    internalErrorMessage = www.text
+                },
+                rawResult = www.text
+            };
+        }
+    }
 }
