@@ -46,6 +46,11 @@ namespace UnityEngine
 		public static void Quit() { Host.sQuitPending = true; }
 	}
 
+	public static class ScreenCapture
+	{
+		public static void CaptureScreenshot(string filename) { Debug.Log("ScreenCapture.CaptureScreenshot: " + filename + " (nothing is drawn)"); }
+	}
+
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
