@@ -40,7 +40,7 @@ namespace UnityEngine
 		internal string mMethodName;
 		internal bool mDone;
 		internal object mWait;
-		internal float mWakeTime;
+		internal double mWakeTime;
 		internal List<Coroutine> mWaiters = new List<Coroutine>();
 	}
 
@@ -96,7 +96,7 @@ namespace UnityEngine
 			if (wait is IEnumerator && !(wait is CustomYieldInstruction))
 				wait = Start(c.mOwner, (IEnumerator)wait, null);
 			c.mWait = wait;
-			if (wait is WaitForSeconds) c.mWakeTime = Time.time + ((WaitForSeconds)wait).mSeconds;
+			if (wait is WaitForSeconds) c.mWakeTime = Time.sTime + ((WaitForSeconds)wait).mSeconds - 1e-6;
 			Coroutine inner = wait as Coroutine;
 			if (inner != null)
 			{
@@ -112,7 +112,7 @@ namespace UnityEngine
 			if (wait is WaitForFixedUpdate) return phase == Phase.Fixed;
 			if (phase != Phase.Update) return false;
 			if (wait is Coroutine) return false;
-			if (wait is WaitForSeconds) return Time.time >= c.mWakeTime;
+			if (wait is WaitForSeconds) return Time.sTime >= c.mWakeTime;
 			if (wait is WWW) return ((WWW)wait).isDone;
 			if (wait is AsyncOperation) return ((AsyncOperation)wait).isDone;
 			if (wait is CustomYieldInstruction) return !((CustomYieldInstruction)wait).keepWaiting;

@@ -7,7 +7,8 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float sTime, sUnscaledTime, sDeltaTime, sUnscaledDeltaTime, sLevelLoadTime;
+		internal static double sTime, sUnscaledTime, sLevelLoadTime;
+		internal static float sDeltaTime, sUnscaledDeltaTime;
 		internal static int sFrameCount;
 		internal const float FrameLength = 1f / 30f;
 
@@ -15,10 +16,10 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return sUnscaledDeltaTime; } }
 		public static float smoothDeltaTime { get { return sDeltaTime; } }
 		public static float fixedDeltaTime { get { return FrameLength; } set { } }
-		public static float time { get { return sTime; } }
-		public static float unscaledTime { get { return sUnscaledTime; } }
-		public static float realtimeSinceStartup { get { return sUnscaledTime; } }
-		public static float timeSinceLevelLoad { get { return sTime - sLevelLoadTime; } }
+		public static float time { get { return (float)sTime; } }
+		public static float unscaledTime { get { return (float)sUnscaledTime; } }
+		public static float realtimeSinceStartup { get { return (float)sUnscaledTime; } }
+		public static float timeSinceLevelLoad { get { return (float)(sTime - sLevelLoadTime); } }
 		public static int frameCount { get { return sFrameCount; } }
 		public static float timeScale { get; set; } = 1f;
 	}
@@ -64,7 +65,8 @@ namespace UnityEngine
 		{
 			Engine.Reset();
 			SceneManagement.SceneManager.Reset();
-			Time.sTime = Time.sUnscaledTime = Time.sDeltaTime = Time.sUnscaledDeltaTime = Time.sLevelLoadTime = 0;
+			Time.sTime = Time.sUnscaledTime = Time.sLevelLoadTime = 0;
+			Time.sDeltaTime = Time.sUnscaledDeltaTime = 0;
 			Time.sFrameCount = 0;
 			Time.timeScale = 1f;
 			QuitRequested = sQuitPending = false;
@@ -80,8 +82,8 @@ namespace UnityEngine
 			Time.sFrameCount++;
 			Time.sUnscaledDeltaTime = Time.FrameLength;
 			Time.sDeltaTime = Time.FrameLength * Time.timeScale;
-			Time.sUnscaledTime += Time.sUnscaledDeltaTime;
-			Time.sTime += Time.sDeltaTime;
+			Time.sUnscaledTime += 1.0 / 30;
+			Time.sTime += Time.timeScale / 30.0;
 			Input.BeginFrame();
 			Engine.RunStarts();
 			Engine.Broadcast("FixedUpdate");
