@@ -42,15 +42,12 @@ namespace Parse
 		public ParseFile(string name, byte[] data, string mimeType = null)
 		{
 			Name = name;
-			MimeType = mimeType;
 			mData = data;
 		}
 
 		internal ParseFile(string name, Uri url) : this(name, (byte[])null) { Url = url; }
 
 		public string Name { get; private set; }
-
-		public string MimeType { get; private set; }
 
 		public Uri Url { get; private set; }
 

@@ -145,8 +145,6 @@ namespace XSystem.SimpleJSON
 
 		public virtual int AsInt { get { return (int)AsDouble; } }
 
-		public virtual float AsFloat { get { return (float)AsDouble; } }
-
 		public virtual bool AsBool
 		{
 			get
@@ -157,8 +155,6 @@ namespace XSystem.SimpleJSON
 		}
 
 		public virtual JSONObject AsObject { get { return this as JSONObject; } }
-
-		public virtual JSONArray AsArray { get { return this as JSONArray; } }
 
 		/// <summary>
 		/// Compact JSON text.
@@ -197,9 +193,6 @@ namespace XSystem.SimpleJSON
 
 		public static implicit operator JSONNode(string s) { return s == null ? (JSONNode)new JSONNull() : new JSONString(s); }
 		public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }
-		public static implicit operator JSONNode(double n) { return new JSONNumber(n); }
-		public static implicit operator JSONNode(int n) { return new JSONNumber(n); }
-		public static implicit operator JSONNode(bool b) { return new JSONBool(b); }
 
 		private static bool IsNull(object o) { return ReferenceEquals(o, null) || o is JSONNull || o is JSONLazyCreator; }
 
@@ -238,10 +231,6 @@ namespace XSystem.SimpleJSON
 			}
 		}
 
-		public int Count { get { return mKeys.Count; } }
-
-		public IEnumerable<string> Keys { get { return mKeys; } }
-
 		internal override void Write(StringBuilder sb)
 		{
 			sb.Append('{');
@@ -261,10 +250,6 @@ namespace XSystem.SimpleJSON
 		private readonly List<JSONNode> mList = new List<JSONNode>();
 
 		public override JSONNodeType Tag { get { return JSONNodeType.Array; } }
-
-		public JSONNode this[int aIndex] { get { return aIndex >= 0 && aIndex < mList.Count ? mList[aIndex] : new JSONLazyCreator(); } }
-
-		public int Count { get { return mList.Count; } }
 
 		public void Add(JSONNode aItem) { mList.Add(ReferenceEquals(aItem, null) ? new JSONNull() : aItem); }
 
@@ -346,7 +331,7 @@ namespace XSystem.SimpleJSON
 	}
 
 	/// <summary>
-	/// What a missing key or index reads as: equal to null, with empty Value.
+	/// What a missing key reads as: equal to null, with empty Value.
 	/// </summary>
 	internal class JSONLazyCreator : JSONNode
 	{
