@@ -1,0 +1,142 @@
+// The start: holds the build's scene list, loads scene 0 and runs frames, with the player's
+// commands read from standard input (see README.md).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static class Program
+{
+	// The persistent singletons (DontDestroyOnLoad) come with the title scene, the first that needs them.
+	static readonly string[] Persistent = { "SceneManager", "AuthenticationManager", "ConfirmDialogUI", "ProgressDialogUI",
+		"BellaRoMusicPlayer", "SystemAudio", "CommonAudio", "AudioController", "BgmPlayer", "Game", "GemBackupManager",
+		"AdventureBookBackupManager", "ParseEntityInitializer", "ParsePushNotificationSetup", "XSystemInitializer",
+		"XLogProcessor", "SpecialOfferAdsUI", "GachaponDetailUI" };
+
+	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject.
+	public static readonly string[][] Scenes =
+	{
+		new[] { "SplashScreen", "SplashScreenScene" },
+		new[] { "TitleScene", "TitleScene", "TitleSceneSettingsDialog", "TechnicalInfoDialog", "UpdatePatchInfoDialog" }.Concat(Persistent).ToArray(),
+		new[] { "Preparation", "PreparationScene", "PreparationUI", "FirstTimeAskDisplayNameDialog" },
+		new[] { "IntroScene", "IntroCutsceneController", "SceneTransitionManager", "CameraShake" },
+		new[] { "Battle", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
+			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
+			"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" },
+		new[] { "GameOver", "GameOverUIPage", "InGameMenuController" },
+		new[] { "QuestDebuggerMainScene", "QuestDebugger" },
+		new[] { "QuestDebuggerPlayScene", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
+			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
+			"RewardPanelUI", "ActivityIndicatorUI", "BackgroundController", "HintPointerController" },
+	};
+
+	/// <summary>
+	/// Registers the scene list with the engine; scripts not in the build are left out with a warning.
+	/// </summary>
+	public static void RegisterScenes()
+	{
+		Type[] types = typeof(BellaRo.Settings).Assembly.GetTypes();
+		foreach (string[] scene in Scenes)
+		{
+			var roots = new List<object>();
+			foreach (string root in scene.Skip(1))
+			{
+				Type[] group = root.Split('+').Select(name => types.FirstOrDefault(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t))).ToArray();
+				if (group.Contains(null)) Console.Error.WriteLine("Scene " + scene[0] + ": " + root + " is not in the build");
+				group = group.Where(t => t != null).ToArray();
+				if (group.Length > 0) roots.Add(group);
+			}
+			Host.RegisterScene(scene[0], roots.ToArray());
+		}
+	}
+
+	public static int Main()
+	{
+		RegisterScenes();
+		Host.LoadFirstScene();
+		Host.Step();
+		string line;
+		while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) continue;
+			try
+			{
+				Run(words);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("Command failed: " + e.Message);
+			}
+		}
+		return 0;
+	}
+
+	static void Run(string[] words)
+	{
+		switch (words[0])
+		{
+		case "click":
+			GameObject target = Find(string.Join(" ", words.Skip(1)));
+			if (target == null) { Console.WriteLine("No active object " + words[1]); return; }
+			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Host.Step();
+			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Host.Step();
+			break;
+		case "tap":
+			Host.SetMousePosition(float.Parse(words[1]), float.Parse(words[2]));
+			Host.SetMouseButton(0, true);
+			Host.Step();
+			Host.SetMouseButton(0, false);
+			Host.Step();
+			break;
+		case "key":
+			Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+			Host.Step();
+			break;
+		case "type":
+			GameObject field = Find(words[1]);
+			UIInput input = field == null ? null : field.GetComponent<UIInput>();
+			if (input == null) { Console.WriteLine("No active input " + words[1]); return; }
+			input.value = words.Length > 2 ? words[2] : "";
+			input.Submit();
+			Host.Step();
+			break;
+		case "wait":
+			Host.Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+			break;
+		case "screen":
+			Console.WriteLine("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			{
+				if (label.gameObject.activeInHierarchy) Console.WriteLine(PathOf(label.transform) + ": " + label.text);
+			}
+			break;
+		case "quit":
+			Application.Quit();
+			break;
+		default:
+			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE, type NAME TEXT, wait SECONDS, screen, quit");
+			break;
+		}
+	}
+
+	static string PathOf(Transform transform)
+	{
+		return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
+	}
+
+	/// <summary>
+	/// The active object of that name, or whose path ends with the given a/b/c path.
+	/// </summary>
+	public static GameObject Find(string path)
+	{
+		foreach (Transform transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			if (transform.gameObject.activeInHierarchy && ("/" + PathOf(transform)).EndsWith("/" + path)) return transform.gameObject;
+		}
+		return null;
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test runs on a fresh engine with the player's scene list and its own save folder.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+	protected readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "crew-tests", Guid.NewGuid().ToString("N"));
+
+	protected EngineTest()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
+		Host.Reset();
+		Program.RegisterScenes();
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
+	}
+}
