@@ -121,6 +121,8 @@ public static partial class Program
 	{
 		Team team = new Team();
 		Ship ship = Game.Current.CreateShip(Vector3.zero, Quaternion.identity);
+		// Wired as in the ship prefab, which the engine stand-in's placeholder does not do yet.
+		ship.Drawer = ship.GetComponent<ShipDrawer>();
 		team.Ship = ship;
 		ship.Team = team;
 		ship.ShipName = name;
