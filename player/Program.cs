@@ -22,7 +22,7 @@ public static class Program
 		new[] { "IntroScene", "IntroCutsceneController", "SceneTransitionManager", "CameraShake" },
 		new[] { "Battle", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
 			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-			"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" },
+			"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController", "SystemAudio", "BellaRoMusicPlayer" },
 		new[] { "GameOver", "GameOverUIPage", "InGameMenuController" },
 		new[] { "QuestDebuggerMainScene", "QuestDebugger" },
 		new[] { "QuestDebuggerPlayScene", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",

@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using BellaRo;
+using UnityEngine;
+using Scenes = UnityEngine.SceneManagement.SceneManager;
+using Xunit;
+
+/// <summary>
+/// The in-game menu pages, opened in the battle scene as the player opens them and worked by their own buttons.
+/// </summary>
+public class MenuTests : EngineTest
+{
+	// The new game's battle scene: the title brings the persistent objects, the save is loaded as the preparation scene does.
+	public MenuTests()
+	{
+		Scenes.LoadScene("TitleScene");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+		Scenes.LoadScene("Battle");
+		Host.Wait(3);
+		// The menus the story unlocks (script commands 511-516).
+		Profile.IsUnlockBankMenu = Profile.IsUnlockCargoMenu = Profile.IsUnlockCrewManagementMenu = true;
+		Profile.IsUnlockMaintenanceMenu = Profile.IsUnlockModuleInstallMenu = Profile.IsUnlockCashStoreMenu = true;
+	}
+
+	static PlayerProfile Profile { get { return Game.Current.CurrentPlayerProfile; } }
+
+	static T Open<T>(UIPage.MenuPageType type, UIPageArgument arg) where T : UIPage
+	{
+		InGameMenuController.Current.Open(type, arg);
+		Host.Wait(1);
+		return (T)InGameMenuController.Current.CurrentPage;
+	}
+
+	// The main menu as the HUD menu button opens it outside battle.
+	static MainMenuUIPage OpenMainMenu()
+	{
+		return Open<MainMenuUIPage>(UIPage.MenuPageType.MainMenu, new MainMenuUIPage.MainMenuUIPageArgument { OpeningPurpose = MainMenuUIPage.Purpose.ShowAllOptions });
+	}
+
+	// What the player's click does: press, release, click on the button's object, a frame each.
+	static void Click(Component button)
+	{
+		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Host.Wait(1);
+	}
+
+	[Fact]
+	public void BankExchangesGoldForGems()
+	{
+		Profile.EarnGold(1000 - Profile.Gold);
+		int gems = Profile.Gem;
+		MainMenuUIPage menu = OpenMainMenu();
+		Click(menu.BttnBank);
+		BankUIPage bank = Assert.IsType<BankUIPage>(InGameMenuController.Current.CurrentPage);
+		Click(bank.BttnIncreaseGem);
+		Click(bank.BttnExchange);
+		Assert.Equal(gems + 2, Profile.Gem);
+		Assert.Equal(600, Profile.Gold);
+	}
+}
