@@ -9,25 +9,29 @@ public static class Program
 {
 	// The persistent singletons (DontDestroyOnLoad) come with the title scene, the first that needs them.
 	static readonly string[] Persistent = { "SceneManager", "AuthenticationManager", "ConfirmDialogUI", "ProgressDialogUI",
-		"BellaRoMusicPlayer", "SystemAudio", "CommonAudio", "AudioController", "BgmPlayer", "Game", "GemBackupManager",
+		"AudioController", "BgmPlayer", "Game", "GemBackupManager",
 		"AdventureBookBackupManager", "ParseEntityInitializer", "ParsePushNotificationSetup", "XSystemInitializer",
 		"XLogProcessor", "SpecialOfferAdsUI", "GachaponDetailUI" };
 
-	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject.
+	// The sound players that the game finds with FindObjectOfType: every scene holds its own.
+	static readonly string[] Audio = { "SystemAudio", "BellaRoMusicPlayer", "CommonAudio" };
+
+	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject, "-A" starts hidden.
+	// The title's dialogs are the objects its inspector links give (TitleScene.SettingsDialog, ...).
 	public static readonly string[][] Scenes =
 	{
 		new[] { "SplashScreen", "SplashScreenScene" },
-		new[] { "TitleScene", "TitleScene", "TitleSceneSettingsDialog", "TechnicalInfoDialog", "UpdatePatchInfoDialog" }.Concat(Persistent).ToArray(),
-		new[] { "Preparation", "PreparationScene", "PreparationUI", "FirstTimeAskDisplayNameDialog" },
-		new[] { "IntroScene", "IntroCutsceneController", "SceneTransitionManager", "CameraShake" },
+		new[] { "TitleScene", "TitleScene" }.Concat(Persistent).Concat(Audio).ToArray(),
+		new[] { "Preparation", "PreparationScene", "PreparationUI", "-FirstTimeAskDisplayNameDialog" }.Concat(Audio).ToArray(),
+		new[] { "IntroScene", "IntroCutsceneController", "SceneTransitionManager", "CameraShake" }.Concat(Audio).ToArray(),
 		new[] { "Battle", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
 			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-			"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" },
-		new[] { "GameOver", "GameOverUIPage", "InGameMenuController" },
+			"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" }.Concat(Audio).ToArray(),
+		new[] { "GameOver", "GameOverUIPage", "InGameMenuController" }.Concat(Audio).ToArray(),
 		new[] { "QuestDebuggerMainScene", "QuestDebugger" },
 		new[] { "QuestDebuggerPlayScene", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
 			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-			"RewardPanelUI", "ActivityIndicatorUI", "BackgroundController", "HintPointerController" },
+			"RewardPanelUI", "ActivityIndicatorUI", "BackgroundController", "HintPointerController" }.Concat(Audio).ToArray(),
 	};
 
 	/// <summary>
@@ -41,10 +45,11 @@ public static class Program
 			var roots = new List<object>();
 			foreach (string root in scene.Skip(1))
 			{
-				Type[] group = root.Split('+').Select(name => types.FirstOrDefault(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t))).ToArray();
+				Type[] group = root.TrimStart('-').Split('+').Select(name => types.FirstOrDefault(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t))).ToArray();
 				if (group.Contains(null)) Console.Error.WriteLine("Scene " + scene[0] + ": " + root + " is not in the build");
 				group = group.Where(t => t != null).ToArray();
 				if (group.Length > 0) roots.Add(group);
+				if (group.Length > 0 && root.StartsWith("-")) Host.StartInactive(group[0]);
 			}
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}

@@ -42,6 +42,9 @@ namespace UnityEngine
 			SceneManagement.SceneManager.sScenes.Add(new KeyValuePair<string, Type[][]>(name, objects.ToArray()));
 		}
 
+		/// <summary>The root objects of these scripts start inactive, as a scene's hidden dialogs do, until the game shows them.</summary>
+		public static void StartInactive(params Type[] scripts) { SceneManagement.SceneManager.sInactive.UnionWith(scripts); }
+
 		/// <summary>Loads scene 0 at once.</summary>
 		public static void LoadFirstScene() { SceneManagement.SceneManager.Load(0); }
 

@@ -17,6 +17,7 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		internal static List<KeyValuePair<string, Type[][]>> sScenes = new List<KeyValuePair<string, Type[][]>>();
+		internal static HashSet<Type> sInactive = new HashSet<Type>();
 		static int sActive = -1, sPending = -1;
 
 		public static int sceneCountInBuildSettings { get { return sScenes.Count; } }
@@ -50,7 +51,7 @@ namespace UnityEngine.SceneManagement
 			sPending = index;
 		}
 
-		internal static void Reset() { sScenes.Clear(); sActive = sPending = -1; }
+		internal static void Reset() { sScenes.Clear(); sInactive.Clear(); sActive = sPending = -1; }
 
 		internal static void LoadPending()
 		{
@@ -82,7 +83,7 @@ namespace UnityEngine.SceneManagement
 				foreach (Component c in go.mComponents.ToArray()) Placeholders.Fill(c);
 			}
 			Placeholders.EndContext();
-			foreach (GameObject go in roots) go.SetActive(true);
+			for (int i = 0; i < roots.Count; i++) if (!sInactive.Contains(sScenes[index].Value[i][0])) roots[i].SetActive(true);
 		}
 	}
 }
