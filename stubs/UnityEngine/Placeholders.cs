@@ -39,7 +39,8 @@ namespace UnityEngine
 		static bool IsGameScript(Type t)
 		{
 			if (t.Assembly == typeof(Object).Assembly) return false;
-			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring"));
+			// NGUI's widgets and the game's own NGUI buttons and effects are many to a scene: one each.
+			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI"));
 		}
 
 		// The type itself when it can be made, else the first concrete subclass in its assembly, else null.
