@@ -16,6 +16,8 @@ public abstract class EngineTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
 		Host.Reset();
 		Program.RegisterScenes();
+		// The game unpacks its initial data once a process; each test is a fresh launch with its own save folder.
+		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	public void Dispose()

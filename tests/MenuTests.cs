@@ -13,6 +13,7 @@ public class MenuTests : EngineTest
 	// The new game's battle scene: the title brings the persistent objects, the save is loaded as the preparation scene does.
 	public MenuTests()
 	{
+		InputWrapper.SetEnable(InputWrapper.INPUT_LAYER_ALL);
 		Scenes.LoadScene("TitleScene");
 		Host.Step();
 		Game.Current.LoadLastPlayedRemoteUser();
@@ -33,7 +34,7 @@ public class MenuTests : EngineTest
 		return (T)InGameMenuController.Current.CurrentPage;
 	}
 
-	// The main menu as the HUD menu button opens it outside battle.
+	// The main menu as the battle scene opens it outside battle.
 	static MainMenuUIPage OpenMainMenu()
 	{
 		return Open<MainMenuUIPage>(UIPage.MenuPageType.MainMenu, new MainMenuUIPage.MainMenuUIPageArgument { OpeningPurpose = MainMenuUIPage.Purpose.ShowAllOptions });
