@@ -3,12 +3,20 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using BellaRo;
 using UnityEngine;
 using Xunit;
 
 public class StoreTests : EngineTest
 {
+	public StoreTests()
+	{
+		// The game unpacks its initial data, and XConfiguration keeps its first host, once a process: each test is a fresh launch.
+		typeof(FileManager).GetField("mHasInitialAllData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		typeof(XSystem.XConfiguration).GetField("mWasInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+	}
+
 	// The title scene brings the persistent singletons; the save is loaded as Preparation does.
 	void LoadGame()
 	{
@@ -49,8 +57,6 @@ public class StoreTests : EngineTest
 		try
 		{
 			Environment.SetEnvironmentVariable("XAPP_SERVER_HOST", $"http://127.0.0.1:{port}/api/v1");
-			// XConfiguration keeps the first host of the process; each test is a fresh launch.
-			typeof(XSystem.XConfiguration).GetField("mWasInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 			LoadGame();
 			int gems = Game.Current.CurrentPlayerProfile.Gem;
 			RedeemDialog dialog = RedeemDialog.CreateNew();
