@@ -51,19 +51,35 @@ namespace UnityEngine
 		}
 		internal static void Call(object target, string name) { Invoke(target, name, null); }
 
+		// The component and the ones it requires are all added before any is filled (in one placeholder context) or woken.
 		internal static Component AddComponent(GameObject go, Type type, bool fill)
 		{
 			if (type == typeof(Transform)) return go.transform;
+			List<Component> added = new List<Component>();
+			Component c = Add(go, type, added);
+			if (fill)
+			{
+				Placeholders.BeginContext();
+				foreach (Component a in added) Placeholders.Share(a);
+				foreach (Component a in added) Placeholders.Fill(a);
+				Placeholders.EndContext();
+			}
+			foreach (Component a in added)
+				if (a is MonoBehaviour && go.activeInHierarchy) Activate((MonoBehaviour)a);
+			return c;
+		}
+
+		static Component Add(GameObject go, Type type, List<Component> added)
+		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (required != null && go.Has(required) == null) AddComponent(go, required, fill);
+					if (required != null && required != typeof(Transform) && go.Has(required) == null) Add(go, required, added);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.mGameObject = go;
 			go.mComponents.Add(c);
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null) sBehaviours.Add(b);
-			if (fill) Placeholders.Fill(c);
-			if (b != null && go.activeInHierarchy) Activate(b);
+			added.Add(c);
 			return c;
 		}
 

@@ -138,7 +138,10 @@ namespace UnityEngine
 				if (items != null) foreach (object item in items) list.Add(Convert(item, type.GetGenericArguments()[0], null));
 				return list;
 			}
-			object obj = existing ?? (type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true));
+			// Like Unity's deserializer, a class with no parameterless constructor is made without one.
+			object obj = existing ?? (type.IsValueType ? Activator.CreateInstance(type)
+				: type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
 			return Assign(obj, node as Dictionary<string, object>);
 		}
 
