@@ -20,6 +20,8 @@ public class MenuTests : EngineTest
 		Game.Current.LoadData();
 		Scenes.LoadScene("Battle");
 		Host.Wait(3);
+		// The confirmation dialog's buttons are on the dialog layer in its prefab, the one layer Show leaves on.
+		ConfirmDialogUI.GetConfirmButton().InputLayer = ConfirmDialogUI.GetCancelButton().InputLayer = Settings.INPUT_LAYER_DIALOG;
 		// The menus the story unlocks (script commands 511-516).
 		Profile.IsUnlockBankMenu = Profile.IsUnlockCargoMenu = Profile.IsUnlockCrewManagementMenu = true;
 		Profile.IsUnlockMaintenanceMenu = Profile.IsUnlockModuleInstallMenu = Profile.IsUnlockCashStoreMenu = true;
@@ -47,7 +49,27 @@ public class MenuTests : EngineTest
 		Host.Step();
 		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Host.Wait(1);
+		Host.Wait(0.6f);
+	}
+
+	[Fact]
+	public void ShopBuysIntoTheCargoAndSellsFromIt()
+	{
+		Profile.EarnGold(5000 - Profile.Gold);
+		Ship ship = Game.Current.Team.Ship;
+		int cargo = ship.Cargo.GetNumberOfTotalItems();
+		ShopUIPage shop = Open<ShopUIPage>(UIPage.MenuPageType.Shop, new ShopUIPage.ShopUIPageArgument { Beacon = Game.Current.PlayerToken.Beacon, Ship = ship });
+		Click(shop.GetItemCellAt(0, 0).button);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(cargo + 1, ship.Cargo.GetNumberOfTotalItems());
+		Item item = ship.Cargo.GetItemAt(cargo);
+		Assert.Equal(5000 - item.Price, Profile.Gold);
+
+		Click(shop.cargoButton);
+		Click(shop.GetItemCellAt(0, cargo).button);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(cargo, ship.Cargo.GetNumberOfTotalItems());
+		Assert.Equal(5000 - item.Price + item.RedemptionPrice, Profile.Gold);
 	}
 
 	[Fact]

@@ -79,11 +79,17 @@ namespace UnityEngine
 			go.mPlaceholder = true;
 			IEnumerable<string> names = file != null ? File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")) : new[] { name };
 			Placeholders.BeginContext();
-			foreach (string typeName in names)
+			foreach (string line in names)
 			{
-				Type type = TypeByName(typeName);
-				if (type != null && typeof(Component).IsAssignableFrom(type)) go.AddComponent(type);
-				else if (file != null) Debug.LogError("Resources.Load: no component type " + typeName + " for " + file);
+				// "field/field: Type Type" puts components on the placeholder child that the root's fields made.
+				string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				Transform child = words[0].EndsWith(":") ? go.transform.Find(words[0].TrimEnd(':')) : go.transform;
+				foreach (string typeName in words.Skip(child != go.transform ? 1 : 0))
+				{
+					Type type = TypeByName(typeName);
+					if (child != null && type != null && typeof(Component).IsAssignableFrom(type)) child.gameObject.AddComponent(type);
+					else if (file != null) Debug.LogError("Resources.Load: no component type " + typeName + " or child " + words[0] + " for " + file);
+				}
 			}
 			Placeholders.EndContext();
 			return go;
