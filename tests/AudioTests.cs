@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Reflection;
+using BellaRo;
+using UnityEngine;
+using Xunit;
+
+public class AudioTests : EngineTest
+{
+	// A looping engine hum, as a ship plays it.
+	readonly SFX mHum = new SFX { Clip = AudioClip.Create("Hum", 44100, 1, 44100, false), Loop = true };
+
+	AudioSource PlayHum()
+	{
+		SFXPlayer player = SFXPlayer.AddSFXPlayerToGameObject(new GameObject("Ship"), AudioPriority.High, AudioCurve.Linear, false);
+		player.Play(mHum);
+		return player.GetComponent<AudioSource>();
+	}
+
+	// The title's settings dialog as its prefab holds it: a button, sprite or object of its own for each field.
+	static TitleSceneSettingsDialog OpenSettings()
+	{
+		GameObject go = new GameObject("SettingsDialog");
+		go.SetActive(false);
+		TitleSceneSettingsDialog dialog = go.AddComponent<TitleSceneSettingsDialog>();
+		foreach (FieldInfo field in typeof(TitleSceneSettingsDialog).GetFields())
+		{
+			GameObject part = new GameObject(field.Name);
+			if (field.FieldType == typeof(GameObject)) field.SetValue(dialog, part);
+			else if (typeof(Component).IsAssignableFrom(field.FieldType)) field.SetValue(dialog, part.AddComponent(field.FieldType));
+		}
+		go.SetActive(true);
+		return dialog;
+	}
+
+	[Fact]
+	public void MutingSoundEffectsStopsThemAndLastsAcrossRestart()
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Step(2);
+		AudioSource hum = PlayHum();
+		Host.Step();
+		Assert.True(hum.isPlaying);
+
+		// The player's click on the dialog's "off" button.
+		OpenSettings().BttnSoundEffectOptionOff.SendMessage("OnClick");
+		Assert.False(hum.isPlaying);
+
+		// After a restart the setting still holds: playing takes no source at all.
+		Host.Reset();
+		Assert.Null(PlayHum());
+	}
+
+	static List<string> RecordAchievementReports()
+	{
+		var reports = new List<string>();
+		Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("AchievementManager - report")) reports.Add(message); };
+		UserStatRecorder.Instance.OnlyUnityEditor__ClearAll();
+		return reports;
+	}
+
+	[Fact]
+	public void WinPassingThresholdReportsItsAchievementOnce()
+	{
+		List<string> reports = RecordAchievementReports();
+		for (int i = 0; i < 6; i++) UserStatRecorder.Instance.ReportPlayerWinTheBattle();
+		Assert.Equal(new[] { "AchievementManager - report " + GPGSIds.achievement_beginners_luck + ": 100%" }, reports);
+	}
+
+	// Each of the recorder's fifteen keys must reach a platform id of its own.
+	[Fact]
+	public void EveryThresholdReportsItsOwnPlatformAchievement()
+	{
+		List<string> reports = RecordAchievementReports();
+		UserStatRecorder stats = UserStatRecorder.Instance;
+		for (int i = 0; i < 5000; i++) stats.ReportPlanetIsExplored(Settings.PLANET_SHOP, true);
+		for (int i = 0; i < 500; i++) stats.ReportPlayerWinTheBattle();
+		foreach (int gold in new[] { 1000, 99000, 900000 }) stats.ReportPlayerGainGold(gold);
+		foreach (int gold in new[] { 1000, 9000, 90000 }) stats.ReportPlayerSpendGold(gold);
+		stats.StartRecordPlayTime();
+		foreach (float seconds in new[] { 3600f, 32400f, 324000f }) stats.Update(seconds);
+		Assert.Equal(15, new HashSet<string>(reports).Count);
+		Assert.All(reports, r => Assert.EndsWith("_ID: 100%", r));
+	}
+}
