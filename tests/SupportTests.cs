@@ -1,23 +1,35 @@
+using System;
 using BellaRo;
 using BellaRo.Utilities;
 using UnityEngine;
 using Xunit;
 
-public class SupportTests : EngineTest
+public class SupportTests : EngineTest, IDisposable
 {
 	readonly Camera mCamera;
 
-	// Input layers are static, as in the game: each test starts with all of them open.
 	public SupportTests()
 	{
-		InputWrapper.SetEnableOnly(Settings.INPUT_LAYER_ALL);
-		InputWrapper.UnsetLimitedClickableArea();
-		InputWrapper.EnableMainInputWarpper();
+		OpenAllInput();
 		// An orthographic UI camera at the origin: 72 pixels a unit, the screen centre (640, 360) on (0, 0).
 		mCamera = new GameObject("UICamera").AddComponent<Camera>();
 		mCamera.orthographic = true;
 		mCamera.transform.position = new Vector3(0f, 0f, -10f);
 		mCamera.gameObject.AddComponent<UICamera>();
+	}
+
+	// Input layers are static, as in the game: each test starts and ends with all of them open.
+	static void OpenAllInput()
+	{
+		InputWrapper.SetEnableOnly(Settings.INPUT_LAYER_ALL);
+		InputWrapper.UnsetLimitedClickableArea();
+		InputWrapper.EnableMainInputWarpper();
+	}
+
+	void IDisposable.Dispose()
+	{
+		OpenAllInput();
+		Dispose();
 	}
 
 	static NGUIButtonEvent MakeButton(float x, byte layer)
