@@ -16,13 +16,19 @@ public abstract class EngineTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
 		Host.Reset();
 		Program.RegisterScenes();
-		// The game unpacks its initial data once a process; each test is a fresh launch with its own save folder.
+		ForgetInitialData();
+	}
+
+	// The game unpacks its initial data once a process; each test is a fresh launch with its own save folder.
+	static void ForgetInitialData()
+	{
 		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	public void Dispose()
 	{
 		Host.Reset();
+		ForgetInitialData();
 		if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
 	}
 }
