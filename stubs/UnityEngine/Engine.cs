@@ -14,6 +14,15 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			// Forgotten scene objects read as destroyed, so singletons kept in statics start over too;
+			// loaded assets (prefabs) live on, as in Unity.
+			foreach (GameObject go in sGameObjects)
+			{
+				Transform root = go.transform;
+				while (root.mParent != null) root = root.mParent;
+				if (!root.gameObject.mAsset)
+					foreach (Component c in go.mComponents) go.mDestroyed = c.mDestroyed = true;
+			}
 			sGameObjects.Clear();
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();
