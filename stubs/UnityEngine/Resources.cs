@@ -76,6 +76,7 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(name);
 			go.mAsset = true;
+			go.mPlaceholder = true;
 			IEnumerable<string> names = file != null ? File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")) : new[] { name };
 			Placeholders.BeginContext();
 			foreach (string typeName in names)
@@ -84,9 +85,6 @@ namespace UnityEngine
 				if (type != null && typeof(Component).IsAssignableFrom(type)) go.AddComponent(type);
 				else if (file != null) Debug.LogError("Resources.Load: no component type " + typeName + " for " + file);
 			}
-			// Filled once all are on, so a field finds a component of its own object as the prefab's data gives it.
-			go.mPlaceholder = true;
-			foreach (Component c in go.mComponents.ToArray()) if (!(c is Transform)) Placeholders.Fill(c);
 			Placeholders.EndContext();
 			return go;
 		}
