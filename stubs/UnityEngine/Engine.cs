@@ -14,6 +14,13 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			// The forgotten scene objects count as destroyed, so the game's singletons that hold them are made anew; assets stay.
+			foreach (GameObject go in sGameObjects)
+			{
+				if (go.transform.root.gameObject.mAsset) continue;
+				go.mDestroyed = true;
+				foreach (Component c in go.mComponents) c.mDestroyed = true;
+			}
 			sGameObjects.Clear();
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();
@@ -54,17 +61,30 @@ namespace UnityEngine
 		internal static Component AddComponent(GameObject go, Type type, bool fill)
 		{
 			if (type == typeof(Transform)) return go.transform;
+			// The components it requires come first, but all are there before any is filled, as a prefab's are.
+			List<Component> added = new List<Component>();
+			Add(go, type, added);
+			if (fill)
+			{
+				Placeholders.BeginContext();
+				foreach (Component a in added) Placeholders.Fill(a);
+				Placeholders.EndContext();
+			}
+			foreach (Component a in added) if (a is MonoBehaviour && go.activeInHierarchy) Activate((MonoBehaviour)a);
+			return added[added.Count - 1];
+		}
+
+		static void Add(GameObject go, Type type, List<Component> added)
+		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (required != null && go.Has(required) == null) AddComponent(go, required, fill);
+					if (required != null && required != typeof(Transform) && go.Has(required) == null) Add(go, required, added);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.mGameObject = go;
 			go.mComponents.Add(c);
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null) sBehaviours.Add(b);
-			if (fill) Placeholders.Fill(c);
-			if (b != null && go.activeInHierarchy) Activate(b);
-			return c;
+			added.Add(c);
 		}
 
 		static void Activate(MonoBehaviour b)
