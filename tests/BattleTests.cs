@@ -8,7 +8,6 @@ public class BattleTests : EngineTest
 {
 	static void EnterBattle()
 	{
-		typeof(FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
 		Host.Step();
 		Game.Current.LoadLastPlayedRemoteUser();

@@ -14,13 +14,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			// The forgotten scene objects count as destroyed, so the game's singletons that hold them are made anew; assets stay.
-			foreach (GameObject go in sGameObjects)
-			{
-				if (go.transform.root.gameObject.mAsset) continue;
-				go.mDestroyed = true;
-				foreach (Component c in go.mComponents) c.mDestroyed = true;
-			}
+			// The objects of the run before are gone, as in a new process: references kept in statics compare equal to null; assets stay.
+			foreach (GameObject go in sGameObjects) { if (go.transform.root.gameObject.mAsset) continue; go.mDestroyed = true; foreach (Component c in go.mComponents) c.mDestroyed = true; }
 			sGameObjects.Clear();
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();
@@ -58,23 +53,25 @@ namespace UnityEngine
 		}
 		internal static void Call(object target, string name) { Invoke(target, name, null); }
 
+		// The component and the ones it requires are all added before any is filled (in one placeholder context) or woken.
 		internal static Component AddComponent(GameObject go, Type type, bool fill)
 		{
 			if (type == typeof(Transform)) return go.transform;
-			// The components it requires come first, but all are there before any is filled, as a prefab's are.
 			List<Component> added = new List<Component>();
-			Add(go, type, added);
+			Component c = Add(go, type, added);
 			if (fill)
 			{
 				Placeholders.BeginContext();
+				foreach (Component a in added) Placeholders.Share(a);
 				foreach (Component a in added) Placeholders.Fill(a);
 				Placeholders.EndContext();
 			}
-			foreach (Component a in added) if (a is MonoBehaviour && go.activeInHierarchy) Activate((MonoBehaviour)a);
-			return added[added.Count - 1];
+			foreach (Component a in added)
+				if (a is MonoBehaviour && go.activeInHierarchy) Activate((MonoBehaviour)a);
+			return c;
 		}
 
-		static void Add(GameObject go, Type type, List<Component> added)
+		static Component Add(GameObject go, Type type, List<Component> added)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
@@ -85,6 +82,7 @@ namespace UnityEngine
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null) sBehaviours.Add(b);
 			added.Add(c);
+			return c;
 		}
 
 		static void Activate(MonoBehaviour b)

@@ -45,6 +45,9 @@ namespace UnityEngine
 		/// <summary>The array field ("DialogUI.Choices": the class's name, a dot, the field's) holds that many placeholders, as the scene held that many items.</summary>
 		public static void SetArrayLength(string field, int length) { Placeholders.sArrayLengths[field] = length; }
 
+		/// <summary>The root objects of these scripts start inactive, as a scene's hidden dialogs do, until the game shows them.</summary>
+		public static void StartInactive(params Type[] scripts) { SceneManagement.SceneManager.sInactive.UnionWith(scripts); }
+
 		/// <summary>Loads scene 0 at once.</summary>
 		public static void LoadFirstScene() { SceneManagement.SceneManager.Load(0); }
 
