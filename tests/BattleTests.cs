@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using BellaRo;
 using UnityEngine;
 using Xunit;
@@ -36,22 +35,22 @@ public class BattleTests : EngineTest
 		Host.Step();
 	}
 
+	// A new game starts the main story at the start beacon: its text, its question, then the enemy and the battle.
 	[Fact]
-	public void Explore()
+	public void FirstMainStoryMissionPlaysToItsBattle()
 	{
-		var log = new StreamWriter("/tmp/battle-log.txt") { AutoFlush = true };
-		Console.SetOut(log);
 		EnterBattle();
-		for (int i = 0; i < 14; i++)
-		{
-			Host.Wait(1);
-			if (i == 2 || i == 6) Tap(640, 360);
-			if (i == 4) Click("Choices0");
-			var m = MissionManager.Current;
-			Console.WriteLine("=== t" + i + " state " + m.State + " scene " + (m.Scene == null ? "null" : m.Scene.GetType().Name + (m.Scene is CommandScene ? " " + ((CommandScene)m.Scene).Command : "")) + " mode " + Battle.Current.Mode + " inbattle " + Battle.Current.IsInBattle() + " enemy " + (Game.Current.EnemyTeam.Ship != null));
-			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-				if (label.gameObject.activeInHierarchy && label.text != "") Console.WriteLine("LABEL " + label.name + ": " + label.text);
-		}
-		log.Flush();
+		Host.Wait(2);
+		Assert.Equal(Battle.SceneMode.Dialog, Battle.Current.Mode);
+		Assert.NotEqual("", DialogUI.Current.LblText.text);
+		Assert.Equal(2600, Game.Current.CurrentPlayerProfile.Gold);
+		Tap(640, 360);
+		Host.Wait(1);
+		Assert.IsType<QuestionScene>(MissionManager.Current.Scene);
+		Click("Choices0");
+		Host.Wait(2);
+		Assert.True(Battle.Current.IsInBattle());
+		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
+		Assert.NotNull(Game.Current.EnemyTeam.Ship);
 	}
 }

@@ -58,8 +58,9 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			T[] all = GetComponentsInChildren<T>(includeInactive);
-			// A placeholder lacks the content, so it gets the component as GetComponent gives it.
-			return all.Length > 0 ? all[0] : mPlaceholder && !mDestroyed ? (T)(object)Placeholders.AddMissing(this, typeof(T)) : default(T);
+			// A placeholder lacks the content's widgets (engine and NGUI components), so it gets one as GetComponent gives it;
+			// the game's own scripts in children are often added by code later.
+			return all.Length > 0 ? all[0] : mPlaceholder && !mDestroyed && !Placeholders.IsGameScript(typeof(T)) ? (T)(object)Placeholders.AddMissing(this, typeof(T)) : default(T);
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> list = new List<T>(); Collect(this, list, true, includeInactive); return list.ToArray(); }

@@ -38,7 +38,7 @@ namespace UnityEngine
 		internal static void EndContext() { if (--sContextDepth == 0) sShared = null; }
 		internal static void Share(Component c) { if (sShared != null && IsGameScript(c.GetType()) && !sShared.ContainsKey(c.GetType())) sShared[c.GetType()] = c; }
 
-		static bool IsGameScript(Type t)
+		internal static bool IsGameScript(Type t)
 		{
 			if (t.Assembly == typeof(Object).Assembly) return false;
 			// NGUI's widgets and the game's own NGUI buttons and effects are many to a scene: one each.
