@@ -19,9 +19,10 @@ public abstract class EngineTest : IDisposable
 		ForgetInitialData();
 	}
 
-	// The game unpacks its initial data once a process; each test is a fresh launch with its own save folder.
+	// The game unpacks its initial data once a process, and starts with all input on; each test is a fresh launch with its own save folder.
 	static void ForgetInitialData()
 	{
+		InputWrapper.SetEnable(InputWrapper.INPUT_LAYER_ALL);
 		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 

@@ -13,7 +13,6 @@ public class MenuTests : EngineTest
 	// The new game's battle scene: the title brings the persistent objects, the save is loaded as the preparation scene does.
 	public MenuTests()
 	{
-		InputWrapper.SetEnable(InputWrapper.INPUT_LAYER_ALL);
 		Scenes.LoadScene("TitleScene");
 		Host.Step();
 		Game.Current.LoadLastPlayedRemoteUser();
