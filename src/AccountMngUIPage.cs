@@ -44,6 +44,7 @@ public class AccountMngUIPage : UIPage
 		// set.
 		mSupportCharacters = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789.-_[]{}()<>#$%&*".ToCharArray();
 		mPageType = UIPage.MenuPageType.AccountMng;
+		EventDelegate.Add(InputDisplayName.onSubmit, OnInputDisplayNameSubmit);
 		BttnBackup.GetNGUIButtonEvent().OnClicked += BttnBackup_OnClicked;
 		BttnRestore.GetNGUIButtonEvent().OnClicked += BttnRestore_OnClicked;
 		BttnTerms.GetNGUIButtonEvent().OnClicked += BttnTerms_OnClicked;

@@ -21,6 +21,7 @@ public class FirstTimeAskDisplayNameDialog : BellaRoBaseMonoBehavior
 		mSupportCharacters = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789.-_[]{}()<>#$%&*".ToCharArray();
         mDisplayName = Game.Current.CurrentRemoteUser.DisplayName;
         BttnOk.OnClicked += BttnOk_OnClicked;
+        EventDelegate.Add(InputDisplayName.onSubmit, OnInputDisplayNameSubmitChanged);
 		mLastInputDisplayNameIsSelected = false;
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using BellaRo;
 using BellaRo.Utilities;
 using UnityEngine;
@@ -96,5 +97,57 @@ public class SupportTests : EngineTest, IDisposable
 		Host.SetMouseButton(0, false);
 		Host.Step();
 		return down;
+	}
+
+	// A launch as far as the player's save: the title brings the persistent objects, then the user and the save are loaded.
+	static void LoadSave()
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+	}
+
+	static string Describe(Team team)
+	{
+		return team.Ship.ShipName + " fuel " + team.Fuel
+			+ string.Concat(team.Ship.GetComponentsInChildren<Module>().Select(m => ", " + m.ItemName + " damaged " + m.HealthDamages))
+			+ string.Concat(team.CrewsOnBoard.Select(c => ", " + c.CrewName + " at " + c.transform.localPosition + " level " + c.PilotSkillLevel));
+	}
+
+	// The hangar keeps each ship in a team file written by Utility.SaveTeam; the module catalogue is applied on load.
+	[Fact]
+	public void SavedTeamLoadsBackSameShipAndCrew()
+	{
+		LoadSave();
+		Guid guid = Hangar.Current.GetTeamGuids(0);
+		Team team = new Team();
+		Hangar.Current.LoadTeam(team, guid);
+		team.Fuel = 3;
+		team.Ship.GetComponentsInChildren<ShieldModule>()[0].HealthDamages = 1;
+		team.CrewsOnBoard[1].CrewName = "Ada";
+		team.CrewsOnBoard[1].PilotSkillLevel = 2;
+		Hangar.Current.SaveTeam(team, guid);
+
+		Team loaded = new Team();
+		Hangar.Current.LoadTeam(loaded, guid);
+		Assert.Equal(Describe(team), Describe(loaded));
+	}
+
+	// The player's "type" and "click" commands on the name dialog of a new game's preparation scene.
+	[Fact]
+	public void DisplayNameDialogDropsCharactersItDoesNotAllow()
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Preparation");
+		Host.Wait(1);
+		FirstTimeAskDisplayNameDialog dialog = UnityEngine.Object.FindObjectOfType<FirstTimeAskDisplayNameDialog>();
+		dialog.InputDisplayName.value = "Cap'n Jack #1!";
+		dialog.InputDisplayName.Submit();
+		Host.Step();
+		dialog.BttnOk.SendMessage("OnClick");
+		Assert.Equal("CapnJack#1", Game.Current.CurrentRemoteUser.DisplayName);
 	}
 }
