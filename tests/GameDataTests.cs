@@ -7,7 +7,7 @@ using Xunit;
 
 public class GameDataTests
 {
-	[Fact(Skip = "Engine stand-in: a component added through RequireComponent is filled before the component that requires it, so the ship prefab's Ship.Drawer becomes a placeholder child (issue 11 report)")]
+	[Fact]
 	public void NewGameLoadsTheStarterTeamFromTheInitialData()
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-data-test-" + Guid.NewGuid().ToString("N")));

@@ -51,19 +51,28 @@ namespace UnityEngine
 		}
 		internal static void Call(object target, string name) { Invoke(target, name, null); }
 
+		// The required components come first; all are on the object before any is filled or woken, as in a prefab.
 		internal static Component AddComponent(GameObject go, Type type, bool fill)
 		{
 			if (type == typeof(Transform)) return go.transform;
+			List<Component> made = new List<Component>();
+			Component c = Add(go, type, made);
+			foreach (Component m in made) if (fill) Placeholders.Fill(m);
+			foreach (Component m in made) if (m is MonoBehaviour && go.activeInHierarchy) Activate((MonoBehaviour)m);
+			return c;
+		}
+
+		static Component Add(GameObject go, Type type, List<Component> made)
+		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (required != null && go.Has(required) == null) AddComponent(go, required, fill);
+					if (required != null && go.Has(required) == null) Add(go, required, made);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.mGameObject = go;
 			go.mComponents.Add(c);
+			made.Add(c);
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null) sBehaviours.Add(b);
-			if (fill) Placeholders.Fill(c);
-			if (b != null && go.activeInHierarchy) Activate(b);
 			return c;
 		}
 
