@@ -24,7 +24,7 @@ public static class Program
 		new[] { "TitleScene", "TitleScene" }.Concat(Persistent).Concat(Audio).ToArray(),
 		new[] { "Preparation", "PreparationScene", "PreparationUI", "-FirstTimeAskDisplayNameDialog" }.Concat(Audio).ToArray(),
 		new[] { "IntroScene", "IntroCutsceneController", "SceneTransitionManager", "CameraShake" }.Concat(Audio).ToArray(),
-		new[] { "Battle", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
+		new[] { "Battle", "StarMapController", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapUI", "DialogUI",
 			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
 			"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" }.Concat(Audio).ToArray(),
 		new[] { "GameOver", "GameOverUIPage", "InGameMenuController" }.Concat(Audio).ToArray(),
@@ -53,6 +53,12 @@ public static class Program
 			}
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
+		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props.
+		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
+			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
+			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
+			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3" };
+		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 	}
 
 	public static int Main()

@@ -14,8 +14,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			// The objects of the run before are gone, as in a new process: references kept in statics compare equal to null.
-			foreach (GameObject go in sGameObjects) { go.mDestroyed = true; foreach (Component c in go.mComponents) c.mDestroyed = true; }
+			// The objects of the run before are gone, as in a new process: references kept in statics compare equal to null; assets stay.
+			foreach (GameObject go in sGameObjects) { if (go.transform.root.gameObject.mAsset) continue; go.mDestroyed = true; foreach (Component c in go.mComponents) c.mDestroyed = true; }
 			sGameObjects.Clear();
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();

@@ -55,7 +55,12 @@ namespace UnityEngine
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T[] GetComponents<T>() { List<T> list = new List<T>(); Collect(this, list, false, true); return list.ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { T[] all = GetComponentsInChildren<T>(includeInactive); return all.Length > 0 ? all[0] : default(T); }
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			T[] all = GetComponentsInChildren<T>(includeInactive);
+			// A placeholder lacks the content, so it gets the component as GetComponent gives it.
+			return all.Length > 0 ? all[0] : mPlaceholder && !mDestroyed ? (T)(object)Placeholders.AddMissing(this, typeof(T)) : default(T);
+		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> list = new List<T>(); Collect(this, list, true, includeInactive); return list.ToArray(); }
 		public T GetComponentInParent<T>()

@@ -42,6 +42,9 @@ namespace UnityEngine
 			SceneManagement.SceneManager.sScenes.Add(new KeyValuePair<string, Type[][]>(name, objects.ToArray()));
 		}
 
+		/// <summary>The array field ("DialogUI.Choices": the class's name, a dot, the field's) holds that many placeholders, as the scene held that many items.</summary>
+		public static void SetArrayLength(string field, int length) { Placeholders.sArrayLengths[field] = length; }
+
 		/// <summary>The root objects of these scripts start inactive, as a scene's hidden dialogs do, until the game shows them.</summary>
 		public static void StartInactive(params Type[] scripts) { SceneManagement.SceneManager.sInactive.UnionWith(scripts); }
 
@@ -67,6 +70,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
+			Placeholders.sArrayLengths.Clear();
 			SceneManagement.SceneManager.Reset();
 			Time.sTime = Time.sUnscaledTime = Time.sLevelLoadTime = 0;
 			Time.sDeltaTime = Time.sUnscaledDeltaTime = 0;

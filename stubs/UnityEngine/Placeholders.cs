@@ -12,6 +12,8 @@ namespace UnityEngine
 		static Dictionary<Type, Component> sShared;
 		static int sContextDepth;
 		static Dictionary<Type, Type> sConcrete = new Dictionary<Type, Type>();
+		// Lengths of array fields that hold scene content ("DialogUI.Choices"), given by the host; other arrays are empty.
+		internal static Dictionary<string, int> sArrayLengths = new Dictionary<string, int>();
 
 		// The serialized fields of a type as Unity sees them: public or [SerializeField], not static, const, readonly or [NonSerialized].
 		internal static IEnumerable<FieldInfo> SerializedFields(Type type, bool all = false)
@@ -71,7 +73,14 @@ namespace UnityEngine
 					foreach (object item in (IEnumerable)value) FillNested(item, owner, depth);
 				else FillNested(value, owner, depth);
 				if (value != null && !(value is Object && !(Object)value)) continue;
-				value = Make(f.FieldType, f.Name, owner, depth);
+				int length;
+				if (f.FieldType.IsArray && sArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out length))
+				{
+					Array array = Array.CreateInstance(f.FieldType.GetElementType(), length);
+					for (int i = 0; i < length; i++) array.SetValue(Make(f.FieldType.GetElementType(), f.Name + i, owner, depth), i);
+					value = array;
+				}
+				else value = Make(f.FieldType, f.Name, owner, depth);
 				if (value != null) f.SetValue(target, value);
 			}
 		}
@@ -88,7 +97,13 @@ namespace UnityEngine
 			if (type == typeof(string)) return "";
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-			if (type == typeof(GameObject)) return owner != null ? Child(owner, name) : null;
+			if (type == typeof(GameObject))
+			{
+				// A prefab field named after a game script (GalaxyControllerPrefab) holds a prefab carrying that script.
+				Type script = name.EndsWith("Prefab") ? Resources.TypeByName(name.Substring(0, name.Length - 6)) : null;
+				if (script != null && typeof(MonoBehaviour).IsAssignableFrom(script) && IsGameScript(script)) return Resources.Prefab(script.Name, null);
+				return owner != null ? Child(owner, name) : null;
+			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				if (owner == null) return null;
@@ -142,6 +157,14 @@ namespace UnityEngine
 			Object asset = typeof(ScriptableObject).IsAssignableFrom(concrete) ? ScriptableObject.CreateInstance(concrete) : (Object)Activator.CreateInstance(concrete, true);
 			asset.name = name;
 			if (asset is ScriptableObject) Fill(asset, null, 0);
+			// A mesh of the art stands as a unit quad, as the game's sprites and planets are.
+			Mesh mesh = asset as Mesh;
+			if (mesh != null)
+			{
+				mesh.vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0) };
+				mesh.uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
+				mesh.triangles = new[] { 0, 2, 1, 2, 3, 1 };
+			}
 			return asset;
 		}
 
@@ -150,7 +173,12 @@ namespace UnityEngine
 		{
 			if (!typeof(Component).IsAssignableFrom(type)) return null;
 			Type concrete = Concrete(type);
-			return concrete == null ? null : Engine.AddComponent(go, concrete, true);
+			if (concrete == null) return null;
+			Component c = Engine.AddComponent(go, concrete, true);
+			// The content was there when the placeholder was made, active, so it woke then, as a prefab's scripts do on Instantiate.
+			MonoBehaviour b = c as MonoBehaviour;
+			if (b != null && !b.mAwoken && !go.mAsset) { b.mAwoken = true; Engine.Call(b, "Awake"); }
+			return c;
 		}
 	}
 }

@@ -72,7 +72,7 @@ namespace UnityEngine
 		}
 
 		// A prefab: the component types listed in its .prefab file, or else the game script named as the prefab.
-		static GameObject Prefab(string name, string file)
+		internal static GameObject Prefab(string name, string file)
 		{
 			GameObject go = new GameObject(name);
 			go.mAsset = true;

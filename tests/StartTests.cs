@@ -1,0 +1,61 @@
+using BellaRo;
+using UnityEngine;
+using Xunit;
+using Scenes = UnityEngine.SceneManagement.SceneManager;
+
+/// <summary>
+/// The start as a new player goes through it, from scene 0 of the player's scene list.
+/// </summary>
+public class StartTests : EngineTest
+{
+	static void Click(string name)
+	{
+		GameObject target = Program.Find(name);
+		Assert.NotNull(target);
+		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+	}
+
+	// Splash and title (its opening animation), then touch to start.
+	static void Launch()
+	{
+		Host.LoadFirstScene();
+		Host.Wait(12);
+		Assert.Equal("TitleScene", Scenes.GetActiveScene().name);
+		Click("BttnTouchToStart");
+	}
+
+	[Fact]
+	public void NewGameReachesTheFirstMissionAndTheNextStartResumesTheSave()
+	{
+		Launch();
+		Host.Wait(5);
+		UIInput input = Program.Find("InputDisplayName").GetComponent<UIInput>();
+		input.value = "Captain";
+		input.Submit();
+		Click("BttnOk");
+		Host.Wait(5);
+		Assert.Equal("IntroScene", Scenes.GetActiveScene().name);
+		Click("bttnScreenInteruptButton");
+		Host.Wait(0.5f);
+		Click("bttnSkipIntro");
+		Host.Wait(10);
+
+		Assert.Equal("Battle", Scenes.GetActiveScene().name);
+		Assert.Equal("Starcat", Game.Current.Team.Ship.ShipName);
+		Assert.Equal(2, Game.Current.Team.CrewsOnBoard.Count);
+		Assert.Equal(Settings.BOOTSTRAP_MISSION_NAME, MissionManager.Current.Mission.Name);
+		Assert.Equal("Captain, an unknown ship is closing in on us. It does not answer our calls.", Program.Find("DialogUI/LblText").GetComponent<UILabel>().text);
+
+		// A second start: no name asked, no intro, the same user.
+		Host.Reset();
+		Program.RegisterScenes();
+		Launch();
+		Host.Wait(8);
+		Assert.Equal("Battle", Scenes.GetActiveScene().name);
+		Assert.Equal("Captain", Game.Current.CurrentRemoteUser.DisplayName);
+	}
+}
