@@ -14,8 +14,15 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			// The objects of the run before are gone, as in a new process: references kept in statics compare equal to null; assets stay.
-			foreach (GameObject go in sGameObjects) { if (go.transform.root.gameObject.mAsset) continue; go.mDestroyed = true; foreach (Component c in go.mComponents) c.mDestroyed = true; }
+			// The objects of the run before are gone, as in a new process: references kept in statics compare equal to
+			// null. Loaded assets (prefabs) that game statics cache live on, as Unity's assets outlive scenes.
+			foreach (GameObject go in sGameObjects)
+			{
+				Transform root = go.transform;
+				while (root.mParent != null) root = root.mParent;
+				if (!root.gameObject.mAsset)
+					foreach (Component c in go.mComponents) go.mDestroyed = c.mDestroyed = true;
+			}
 			sGameObjects.Clear();
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();
