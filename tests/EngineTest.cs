@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BellaRo;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -16,6 +17,11 @@ public abstract class EngineTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
 		Host.Reset();
 		Program.RegisterScenes();
+		// The game unpacks its initial data once per process; each test has a new save folder.
+		InputWrapper.SetEnableOnly(Settings.INPUT_LAYER_ALL);
+		InputWrapper.EnableMainInputWarpper();
+		InputWrapper.UnsetLimitedClickableArea();
+		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	public void Dispose()

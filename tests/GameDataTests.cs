@@ -5,12 +5,11 @@ using BellaRo;
 using UnityEngine;
 using Xunit;
 
-public class GameDataTests
+public class GameDataTests : EngineTest
 {
 	[Fact]
 	public void NewGameLoadsTheStarterTeamFromTheInitialData()
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-data-test-" + Guid.NewGuid().ToString("N")));
 		if (Game.Current == null) new GameObject("Game").AddComponent<Game>();
 		Game.Current.LoadLastPlayedRemoteUser();
 		Game.Current.LoadData();
