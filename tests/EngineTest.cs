@@ -17,10 +17,10 @@ public abstract class EngineTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
 		Host.Reset();
 		Program.RegisterScenes();
-		// The game unpacks its initial data once per process; each test has a new save folder.
 		InputWrapper.SetEnableOnly(Settings.INPUT_LAYER_ALL);
 		InputWrapper.EnableMainInputWarpper();
 		InputWrapper.UnsetLimitedClickableArea();
+		// The game unpacks its initial data once a process; each test is a fresh launch with its own save folder.
 		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
