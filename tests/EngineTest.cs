@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BellaRo;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -19,10 +20,12 @@ public abstract class EngineTest : IDisposable
 		ForgetInitialData();
 	}
 
-	// The game unpacks its initial data once a process, and starts with all input on; each test is a fresh launch with its own save folder.
+	// A launch starts with all input on and unpacks the initial data once a process; each test is a fresh launch with its own save folder.
 	static void ForgetInitialData()
 	{
-		InputWrapper.SetEnable(InputWrapper.INPUT_LAYER_ALL);
+		InputWrapper.SetEnableOnly(Settings.INPUT_LAYER_ALL);
+		InputWrapper.EnableMainInputWarpper();
+		InputWrapper.UnsetLimitedClickableArea();
 		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
