@@ -7,7 +7,8 @@ using UnityEngine;
 
 public static class Program
 {
-	// The persistent singletons (DontDestroyOnLoad) come with the title scene, the first that needs them.
+	// The persistent singletons (DontDestroyOnLoad) come with the title scene, the first that needs them, and with the
+	// quest debugger's main scene, where a debug run starts and starts over.
 	static readonly string[] Persistent = { "SceneManager", "AuthenticationManager", "ConfirmDialogUI", "ProgressDialogUI",
 		"AudioController", "BgmPlayer", "Game", "GemBackupManager",
 		"AdventureBookBackupManager", "ParseEntityInitializer", "ParsePushNotificationSetup", "XSystemInitializer",
@@ -28,7 +29,7 @@ public static class Program
 			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
 			"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" }.Concat(Audio).ToArray(),
 		new[] { "GameOver", "GameOverUIPage", "InGameMenuController" }.Concat(Audio).ToArray(),
-		new[] { "QuestDebuggerMainScene", "QuestDebugger" },
+		new[] { "QuestDebuggerMainScene", "QuestDebugger" }.Concat(Persistent).Concat(Audio).ToArray(),
 		new[] { "QuestDebuggerPlayScene", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
 			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
 			"RewardPanelUI", "ActivityIndicatorUI", "BackgroundController", "HintPointerController" }.Concat(Audio).ToArray(),

@@ -16,11 +16,23 @@ public abstract class EngineTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
 		Host.Reset();
 		Program.RegisterScenes();
+		FreshLaunch();
+	}
+
+	// The game unpacks its initial data, caches its room prefabs and keeps the input layers once a process;
+	// each test (and the next test class) is a fresh launch.
+	static void FreshLaunch()
+	{
+		const System.Reflection.BindingFlags Static = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", Static).SetValue(null, false);
+		typeof(ShipDrawer).GetField("mRoomPrefabs", Static).SetValue(null, null);
+		InputWrapper.SetEnable(BellaRo.Settings.INPUT_LAYER_ALL);
 	}
 
 	public void Dispose()
 	{
 		Host.Reset();
+		FreshLaunch();
 		if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
 	}
 }

@@ -111,7 +111,7 @@ namespace UnityEngine
 					if (up != null) return up;
 				}
 				if (level > 12) return null;
-				Component c = Child(owner, name).GetComponent(concrete);
+				Component c = Engine.AddComponent(Child(owner, name), concrete, true);
 				Share(c);
 				return c;
 			}
@@ -145,11 +145,15 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// GetComponent on a placeholder that lacks the component: the content is not there, so it is added.
+		// GetComponent on a placeholder that lacks the component: the content is not there, so it is added,
+		// unless the placeholder lacks a component that this one requires (a ship's drawer is not on its body).
 		internal static Component AddMissing(GameObject go, Type type)
 		{
 			if (!typeof(Component).IsAssignableFrom(type)) return null;
 			Type concrete = Concrete(type);
+			foreach (RequireComponent r in (concrete ?? type).GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (required != null && required != typeof(Transform) && go.Has(required) == null) return null;
 			return concrete == null ? null : Engine.AddComponent(go, concrete, true);
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in of the game's web server (XAppServer, GarreVik.XAppServer.RedeemAPI): answers POST {host}/redeem with gems for codes from its data file, each once.
+// Stand-in of the game's web server (XAppServer, GarreVik.XAppServer.RedeemAPI, XAdmin): answers POST {host}/redeem with gems for codes from its data file, each once; POST {host}/admin/purgedb forgets the used codes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,7 +29,13 @@ static class Program
 			HttpListenerContext context = listener.GetContext();
 			HttpListenerRequest request = context.Request;
 			string reply;
-			if (request.HttpMethod != "POST" || !request.Url.AbsolutePath.EndsWith("/redeem"))
+			if (request.HttpMethod == "POST" && request.Url.AbsolutePath.EndsWith("/admin/purgedb"))
+			{
+				used.Clear();
+				File.Delete(usedFile);
+				reply = "{\"success\":true,\"data\":{}}";
+			}
+			else if (request.HttpMethod != "POST" || !request.Url.AbsolutePath.EndsWith("/redeem"))
 				reply = Error(404, 404, "Not found", request.HttpMethod + " " + request.Url.AbsolutePath);
 			else
 			{

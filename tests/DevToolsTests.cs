@@ -1,0 +1,119 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using BellaRo;
+using BellaRo.Utilities;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The developer tools: the quest debugger, the in-game terminal, the ship builder helper, the server purge.
+/// </summary>
+public class DevToolsTests : EngineTest
+{
+	// The debugger's main scene, then a debug run of the quest on the starter team.
+	static QuestDebugger BeginDebug(string quest)
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("QuestDebuggerMainScene");
+		Host.Step();
+		QuestDebugger.Instance.BeginDebug(quest, "Default");
+		Host.Wait(6);
+		return QuestDebugger.Instance;
+	}
+
+	[Fact]
+	public void QuestDebuggerBeginsAQuestInThePlaySceneWithSavingOffAndStartsOver()
+	{
+		QuestDebugger debugger = BeginDebug("peaceful");
+		Assert.Equal("QuestDebuggerPlayScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.True(debugger.HasBeenStarted);
+		Assert.False(Game.Current.IsAllowSaveData);
+		Assert.Equal(Settings.BOOTSTRAP_MISSION_NAME, debugger.CurrentMissionName);
+		Assert.NotEmpty(debugger.CachedCurrentMissionScenesAsArray);
+
+		debugger.StartOver();
+		Host.Step(2);
+		Assert.Equal("QuestDebuggerMainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Same(debugger, QuestDebugger.Instance);
+		Assert.False(debugger.HasBeenStarted);
+		Assert.True(Game.Current.IsAllowSaveData);
+	}
+
+	[Fact]
+	public void TerminalSaveshipCommandWritesThePlayerTeamFile()
+	{
+		BeginDebug("peaceful");
+		Host.PressKey(KeyCode.Slash, '/');
+		Host.Step();
+		foreach (char c in "saveship mine")
+		{
+			Host.PressKey(KeyCode.None, c);
+			Host.Step();
+		}
+		Host.PressKey(KeyCode.Return, '\n');
+		Host.Step();
+
+		Team saved = new Team();
+		Utility.LoadTeam(saved, Path.Combine(FileManager.GetGameDataShipDataFolder(), "mine.team"));
+		Assert.Equal("Starcat", saved.Ship.ShipName);
+		Assert.Equal(2, saved.CrewsOnBoard.Count);
+	}
+
+	[Fact]
+	public void ShipBuilderHelperSavesEachShipOfTheSceneAsATeamFileThatLoadsBack()
+	{
+		new GameObject("Game").AddComponent<Game>();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+		Team built = new Team();
+		Hangar.Current.LoadTeam(built, Hangar.Current.GetTeamGuids(0));
+		built.Ship.GetComponent<ShipDrawer>().FileName = "Built";
+		ShipBuilderHelper helper = new GameObject("ShipBuilderHelper").AddComponent<ShipBuilderHelper>();
+		Host.Step();
+		helper.SaveAllShipsInScene = true;
+		Host.Wait(1);
+
+		Team back = new Team();
+		Utility.LoadTeam(back, Path.Combine(FileManager.GetGameDataShipDataFolder(), "Built.team"));
+		Assert.Equal("Starcat", back.Ship.ShipName);
+		Assert.Equal(5, back.Ship.GetComponentsInChildren<BellaRo.Module>().Length);
+		Assert.Equal(2, back.CrewsOnBoard.Count);
+	}
+
+	[Fact]
+	public void PurgeDatabaseMakesTheServerForgetTheRedeemedCodes()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		string codes = Path.Combine(SaveFolder, "codes.txt");
+		Directory.CreateDirectory(SaveFolder);
+		File.WriteAllText(codes, "GIFT30 30\n");
+		File.WriteAllText(codes + ".used", "GIFT30\n");
+		using Process server = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "XAppServer.dll")} {port} {codes}") { RedirectStandardOutput = true });
+		server.StandardOutput.ReadLine();
+		try
+		{
+			Environment.SetEnvironmentVariable("XAPP_SERVER_HOST", $"http://127.0.0.1:{port}/api/v1");
+			typeof(XSystem.XConfiguration).GetField("mWasInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			new GameObject("XSystemInitializer").AddComponent<XSystem.XSystemInitializer>();
+			XSystem.IWSResult purged = null, redeemed = null;
+			XSystem.XCore.S(XAdmin.PurgeDatabase(r => purged = r));
+			for (int i = 0; i < 300 && purged == null; i++) Host.Step();
+			XSystem.XCore.S(GarreVik.XAppServer.RedeemAPI.RedeemGem("GIFT30", r => redeemed = r));
+			for (int i = 0; i < 300 && redeemed == null; i++) Host.Step();
+
+			Assert.True(purged.Success());
+			Assert.True(redeemed.Success());
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("XAPP_SERVER_HOST", null);
+			server.Kill();
+		}
+	}
+}
