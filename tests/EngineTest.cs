@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BellaRo;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -19,14 +20,16 @@ public abstract class EngineTest : IDisposable
 		FreshLaunch();
 	}
 
-	// The game unpacks its initial data, caches its room prefabs and keeps the input layers once a process;
+	// The game unpacks its initial data, caches its room prefabs and keeps its input state once a process;
 	// each test (and the next test class) is a fresh launch.
 	static void FreshLaunch()
 	{
 		const System.Reflection.BindingFlags Static = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
-		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", Static).SetValue(null, false);
+		InputWrapper.SetEnableOnly(Settings.INPUT_LAYER_ALL);
+		InputWrapper.EnableMainInputWarpper();
+		InputWrapper.UnsetLimitedClickableArea();
+		typeof(FileManager).GetField("mHasInitialAllData", Static).SetValue(null, false);
 		typeof(ShipDrawer).GetField("mRoomPrefabs", Static).SetValue(null, null);
-		InputWrapper.SetEnable(BellaRo.Settings.INPUT_LAYER_ALL);
 	}
 
 	public void Dispose()
