@@ -57,7 +57,7 @@ public static class Program
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
-			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3" };
+			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 	}
 
