@@ -25,6 +25,23 @@ public class GameTests : EngineTest
 		return Game.Current;
 	}
 
+	// A shop as the shop page opens it, with its item of the day.
+	static Item ItemOfTheDay(out BeaconShop shop)
+	{
+		shop = BeaconShop.GetOrCreateShop(1, 1, new Beacon(3, 4, 1, 0, 0));
+		shop.CheckRestockingItemOfTheDay();
+		return shop.Items[0];
+	}
+
+	// The star map's first galaxy, as StarMapController.ReloadGalaxy loads it; a beacon near its entry.
+	static Beacon LoadGalaxy()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("GalaxyController"));
+		GalaxyController.Current.SetGalaxy(Galaxy.CreateGalaxy(1, 1));
+		StaticBeaconManager.Current.LoadCurrentGalaxyStaticBeacons(1, 1);
+		return GalaxyController.Current.Galaxy.FindNearestBeacon(GalaxyController.Current.Galaxy.Grids[0].GetCellBeacon(0, 10), 100f).Value;
+	}
+
 	[Fact]
 	public void NewGameProfileIsLoadedFromTheInitialDataAndSavedBack()
 	{
@@ -34,6 +51,7 @@ public class GameTests : EngineTest
 
 		game.CurrentPlayerProfile.Gold = 2600;
 		game.CurrentPlayerProfile.OverallProgress = 1;
+		Hangar.Current.Cargo.AddItem(ItemOfTheDay(out _));
 		game.SaveData();
 		game.Initialize();
 		Assert.Equal(0, game.CurrentPlayerProfile.Gold);
@@ -41,6 +59,20 @@ public class GameTests : EngineTest
 		Assert.Equal(2600, game.CurrentPlayerProfile.Gold);
 		Assert.Equal(1f, game.CurrentPlayerProfile.OverallProgress);
 		Assert.Equal(1, Hangar.Current.NumberOfTotalTeams);
+		Assert.Equal(1, Hangar.Current.Cargo.GetNumberOfTotalItems());
+	}
+
+	[Fact]
+	public void SavingIsSkippedWhenNotAllowedAndABrokenSaveFailsToLoad()
+	{
+		Game game = StartGame();
+		string profile = Path.Combine(FileManager.GetUserDataFolder(game.CurrentRemoteUser), Game.PLAYER_PREFS_NAME);
+		game.IsAllowSaveData = false;
+		game.SaveData();
+		Assert.False(File.Exists(profile));
+
+		File.WriteAllBytes(profile, new byte[] { 74, 0 });
+		Assert.ThrowsAny<System.Exception>(() => game.LoadData());
 	}
 
 	[Fact]
@@ -48,9 +80,7 @@ public class GameTests : EngineTest
 	{
 		Game game = StartGame();
 		Ship ship = game.CreateShip(Vector3.zero, Quaternion.identity);
-		BeaconShop shop = BeaconShop.GetOrCreateShop(1, 1, new Beacon(3, 4, 1, 0, 0));
-		shop.CheckRestockingItemOfTheDay();
-		Item item = shop.Items[0];
+		Item item = ItemOfTheDay(out BeaconShop shop);
 		game.CurrentPlayerProfile.Gold = 5000;
 
 		game.BuyItemFromBeaconShop(ship, shop, item);
@@ -65,9 +95,7 @@ public class GameTests : EngineTest
 	{
 		Game game = StartGame();
 		Ship ship = game.CreateShip(Vector3.zero, Quaternion.identity);
-		BeaconShop shop = BeaconShop.GetOrCreateShop(1, 1, new Beacon(3, 4, 1, 0, 0));
-		shop.CheckRestockingItemOfTheDay();
-		Item item = shop.Items[0];
+		Item item = ItemOfTheDay(out _);
 		ship.Cargo.AddItem(item);
 
 		game.SellItem(ship, item);
@@ -77,22 +105,73 @@ public class GameTests : EngineTest
 	}
 
 	[Fact]
+	public void TradesPayInTheItemsCurrencyAndOnlyForItemsOnOffer()
+	{
+		Game game = StartGame();
+		Ship ship = game.CreateShip(Vector3.zero, Quaternion.identity);
+		Item item = ItemOfTheDay(out BeaconShop shop);
+		item.Currency = Settings.PRICE_UNIT_GEM;
+		game.CurrentPlayerProfile.Gem = 100;
+		game.BuyItemFromBeaconShop(ship, shop, item);
+		Assert.Equal(100 - item.Price, game.CurrentPlayerProfile.Gem);
+		Assert.Equal(0, game.CurrentPlayerProfile.Gold);
+
+		game.BuyItemFromBeaconShop(ship, shop, item);
+		game.SellItem(ship, new Item());
+		Assert.Equal(100 - item.Price, game.CurrentPlayerProfile.Gem);
+		Assert.Equal(0, game.CurrentPlayerProfile.Gold);
+		Assert.Equal(1, ship.Cargo.GetNumberOfTotalItems());
+	}
+
+	[Fact]
 	public void EnemyTokenIsAddedOnABeaconAndSetsOutWhenThePlayerArrives()
 	{
 		Game game = StartGame();
-		Object.Instantiate(Resources.Load<GameObject>("GalaxyController"));
-		GalaxyController.Current.SetGalaxy(Galaxy.CreateGalaxy(1, 1));
-		StaticBeaconManager.Current.LoadCurrentGalaxyStaticBeacons(1, 1);
-		Galaxy galaxy = GalaxyController.Current.Galaxy;
-		Beacon beacon = galaxy.FindNearestBeacon(galaxy.Grids[0].GetCellBeacon(0, 10), 100f).Value;
+		Beacon beacon = LoadGalaxy();
 
-		GalaxyEnemyTokenController controller = game.AddEnemyToken("PirateAttack", 1, 1, beacon);
+		game.AddEnemyToken("PirateAttack", 1, 1, beacon);
 		Assert.True(game.IsEnemyTokenStayOnBeacon(beacon));
 		game.PlayerToken.MoveTo(beacon);
 		game.SetOutAllEnemyTokens();
 
 		Assert.False(game.IsEnemyTokenStayOnBeacon(beacon));
 		Assert.Single(game.Tokens);
-		Assert.NotEqual(beacon, game.Tokens[0].Beacon);
+		Assert.True(game.Tokens[0].Beacon != beacon);
+	}
+
+	[Fact]
+	public void OnlyMovableEnemyTokensOnThePlayersBeaconSetOut()
+	{
+		Game game = StartGame();
+		Beacon first = LoadGalaxy();
+		game.AddEnemyToken("PirateAttack", 1, 1, first);
+		Beacon second = GalaxyController.Current.Galaxy.FindNearestFreeBeacon(first, 100f).Value;
+		game.AddEnemyToken("PirateAttack", 1, 1, second);
+		game.PlayerToken.MoveTo(first);
+		((GalaxyEnemyToken)game.Tokens[0]).IsAllowToMove = false;
+
+		game.SetOutAllEnemyTokens();
+
+		Assert.True(game.Tokens[0].Beacon == first && game.Tokens[1].Beacon == second);
+	}
+
+	[Fact]
+	public void EnemyTokensAreKeptPerGalaxyAndSavedWithTheGame()
+	{
+		Game game = StartGame();
+		Beacon beacon = LoadGalaxy();
+		game.AddEnemyToken("PirateAttack", 1, 1, beacon);
+
+		game.LoadGalaxyEnemyTokens(1, 2);
+		Assert.Empty(game.Tokens);
+		game.LoadGalaxyEnemyTokens(1, 1);
+		Assert.True(game.IsEnemyTokenStayOnBeacon(beacon));
+
+		game.SaveData();
+		game.Initialize();
+		game.LoadData();
+		GalaxyEnemyToken token = (GalaxyEnemyToken)Assert.Single(game.Tokens);
+		Assert.Equal("PirateAttack", token.QuestName);
+		Assert.True(token.Beacon == beacon);
 	}
 }
