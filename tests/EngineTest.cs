@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -15,12 +16,22 @@ public abstract class EngineTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
 		Host.Reset();
+		FreshLaunch();
 		Program.RegisterScenes();
+	}
+
+	// The game unpacks its initial data once a process and keeps its input mask in a static: each test (and the next,
+	// whatever its class) is a fresh launch.
+	static void FreshLaunch()
+	{
+		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		InputWrapper.SetEnableOnly(BellaRo.Settings.INPUT_LAYER_ALL);
 	}
 
 	public void Dispose()
 	{
 		Host.Reset();
+		FreshLaunch();
 		if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
 	}
 }

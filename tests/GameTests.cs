@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using BellaRo;
 using UnityEngine;
 using Xunit;
@@ -10,12 +9,6 @@ using Xunit;
 /// </summary>
 public class GameTests : EngineTest
 {
-	public GameTests()
-	{
-		// The game unpacks its initial data once a process; each test has its own save folder.
-		typeof(FileManager).GetField("mHasInitialAllData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-	}
-
 	// The Game object of the title scene, then the preparation scene, which loads the last user's save.
 	static Game StartGame()
 	{

@@ -14,8 +14,10 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			// The objects of the run before are gone, as in a new process: references kept in statics compare equal to null.
-			foreach (GameObject go in sGameObjects) { go.mDestroyed = true; foreach (Component c in go.mComponents) c.mDestroyed = true; }
+			// The scene objects of the run before are gone, as in a new process: references kept in statics compare equal to null.
+			// Loaded assets (prefabs) stay usable, as the same assets would load again.
+			foreach (GameObject go in sGameObjects)
+				if (!go.transform.root.gameObject.mAsset) { go.mDestroyed = true; foreach (Component c in go.mComponents) c.mDestroyed = true; }
 			sGameObjects.Clear();
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();
