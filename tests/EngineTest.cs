@@ -18,6 +18,8 @@ public abstract class EngineTest : IDisposable
 		Host.Reset();
 		FreshLaunch();
 		Program.RegisterScenes();
+		// The game unpacks its initial data once a process; each test is a fresh launch with its own save folder.
+		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	// The game unpacks its initial data once a process and keeps its input mask in a static: each test (and the next,

@@ -1,0 +1,56 @@
+using System;
+using BellaRo;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests : EngineTest
+{
+	static void EnterBattle()
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
+		Host.Step();
+	}
+
+	static void Tap(float x, float y)
+	{
+		Host.SetMousePosition(x, y);
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Step();
+	}
+
+	static void Click(string name)
+	{
+		GameObject target = Program.Find(name);
+		Assert.NotNull(target);
+		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+	}
+
+	// A new game starts the main story at the start beacon: its text, its question, then the enemy and the battle.
+	[Fact]
+	public void FirstMainStoryMissionPlaysToItsBattle()
+	{
+		EnterBattle();
+		Host.Wait(2);
+		Assert.Equal(Battle.SceneMode.Dialog, Battle.Current.Mode);
+		Assert.NotEqual("", DialogUI.Current.LblText.text);
+		Assert.Equal(2600, Game.Current.CurrentPlayerProfile.Gold);
+		Tap(640, 360);
+		Host.Wait(1);
+		Assert.IsType<QuestionScene>(MissionManager.Current.Scene);
+		Click("Choices0");
+		Host.Wait(2);
+		Assert.True(Battle.Current.IsInBattle());
+		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
+		Assert.NotNull(Game.Current.EnemyTeam.Ship);
+	}
+}
