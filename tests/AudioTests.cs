@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using BellaRo;
 using UnityEngine;
 using Xunit;
@@ -16,37 +15,46 @@ public class AudioTests : EngineTest
 		return player.GetComponent<AudioSource>();
 	}
 
-	// The title's settings dialog as its prefab holds it: a button, sprite or object of its own for each field.
-	static TitleSceneSettingsDialog OpenSettings()
+	// The title scene once its opening animation has run and its buttons are set up.
+	static void StartTitle()
 	{
-		GameObject go = new GameObject("SettingsDialog");
-		go.SetActive(false);
-		TitleSceneSettingsDialog dialog = go.AddComponent<TitleSceneSettingsDialog>();
-		foreach (FieldInfo field in typeof(TitleSceneSettingsDialog).GetFields())
-		{
-			GameObject part = new GameObject(field.Name);
-			if (field.FieldType == typeof(GameObject)) field.SetValue(dialog, part);
-			else if (typeof(Component).IsAssignableFrom(field.FieldType)) field.SetValue(dialog, part.AddComponent(field.FieldType));
-		}
-		go.SetActive(true);
-		return dialog;
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Wait(6);
+	}
+
+	// The player's "click" command.
+	static void Click(string name)
+	{
+		GameObject target = Program.Find(name);
+		target.SendMessage("OnPress", true);
+		Host.Step();
+		target.SendMessage("OnPress", false);
+		target.SendMessage("OnClick");
+		Host.Step();
 	}
 
 	[Fact]
 	public void MutingSoundEffectsStopsThemAndLastsAcrossRestart()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
-		Host.Step(2);
+		StartTitle();
 		AudioSource hum = PlayHum();
 		Host.Step();
 		Assert.True(hum.isPlaying);
 
-		// The player's click on the dialog's "off" button.
-		OpenSettings().BttnSoundEffectOptionOff.SendMessage("OnClick");
+		// The player closes the opening dialogs with the back key, then opens the settings and turns sound effects off.
+		for (int i = 0; i < 2; i++)
+		{
+			Host.PressKey(KeyCode.Escape);
+			Host.Wait(1);
+		}
+		Click("BttnSettings");
+		Click("BttnSoundEffectOptionOff");
 		Assert.False(hum.isPlaying);
 
 		// After a restart the setting still holds: playing takes no source at all.
 		Host.Reset();
+		Program.RegisterScenes();
+		StartTitle();
 		Assert.Null(PlayHum());
 	}
 
