@@ -167,4 +167,61 @@ public class GameTests : EngineTest
 		Assert.Equal("PirateAttack", token.QuestName);
 		Assert.True(token.Beacon == beacon);
 	}
+
+	// The hangar's first team becomes the flown one, as the battle scene starts.
+	static Team FlyStarterTeam(Game game)
+	{
+		Hangar.Current.LoadTeam(game.Team, Hangar.Current.GetTeamGuids(0));
+		return game.Team;
+	}
+
+	[Fact]
+	public void RecruitedCrewBoardsTheShipOnAFreeBlock()
+	{
+		Game game = StartGame();
+		Team team = FlyStarterTeam(game);
+		int crews = team.CrewsOnBoard.Count;
+
+		Crew crew = game.CreateAndAddCrewFromCrewData(CrewDataDB.CachedCrewDataDB.QueryByDatabaseKey("Lynx01"), team);
+
+		Assert.Equal(crews + 1, team.CrewsOnBoard.Count);
+		Assert.True(game.Crews.ContainsValue(crew) && game.Agents.ContainsValue(crew));
+		Assert.NotNull(crew.Block);
+		Assert.DoesNotContain(team.CrewsOnBoard, other => other != crew && other.Block == crew.Block);
+	}
+
+	[Fact]
+	public void HangarVisitRepairsTheHullAndRefillsMissilesOfTheFlownShip()
+	{
+		Game game = StartGame();
+		Team team = FlyStarterTeam(game);
+		team.Ship.HealthDamages = 5;
+		team.Missiles = 0;
+
+		game.RepairCurrentShip(true, true);
+
+		Assert.Equal(0, team.Ship.HealthDamages);
+		Assert.Equal(team.Ship.MagazineSize, team.Missiles);
+		Team saved = new Team();
+		Hangar.Current.LoadTeam(saved, team.ReferenceGuid);
+		Assert.Equal(team.Ship.MagazineSize, saved.Missiles);
+	}
+
+	[Fact]
+	public void BuyingAShipFromTheStorePaysItsPriceAndKeepsItInTheHangar()
+	{
+		Game game = StartGame();
+		ShipStore.Current.Load();
+		Team team = new Team();
+		ShipStore.Current.LoadTeam(team, ShipStore.Current.GetTeamGuidAt(0));
+		game.CurrentPlayerProfile.Gold = game.CurrentPlayerProfile.Gem = 100000;
+		bool inGems = team.Ship.PriceUnit == Settings.PRICE_UNIT_GEM;
+
+		game.BuyNewTeam(team);
+
+		Assert.Equal(100000 - team.Ship.Price, inGems ? game.CurrentPlayerProfile.Gem : game.CurrentPlayerProfile.Gold);
+		Assert.Equal(100000, inGems ? game.CurrentPlayerProfile.Gold : game.CurrentPlayerProfile.Gem);
+		Hangar.Current.Load();
+		Assert.Equal(2, Hangar.Current.NumberOfTotalTeams);
+	}
 }
