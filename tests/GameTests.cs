@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The jobs of Game a player reaches: a new game's profile from the initial data, saved back; buying
-/// from a beacon shop and selling; enemy tokens on the star map.
+/// from a beacon shop and selling; enemy tokens on the star map; crew recruiting, the hangar's repair
+/// and the ship store.
 /// </summary>
 public class GameTests : EngineTest
 {
