@@ -14,6 +14,7 @@ public class CrewTests : EngineTest
 {
 	private readonly Game mGame;
 	private readonly Ship mShip;
+	private readonly Team mTeam = new Team();
 
 	public CrewTests()
 	{
@@ -26,8 +27,8 @@ public class CrewTests : EngineTest
 		Place(new GameObject("Ladder").AddComponent<LadderController>(), 0, 0);
 		mShip.ReloadModules();
 		mShip.ReloadCachedModules();
-		mGame.Team.Ship = mShip;
-		mShip.Team = mGame.Team;
+		mTeam.Ship = mShip;
+		mShip.Team = mTeam;
 		mGame.AddAgent(mShip);
 	}
 
@@ -53,7 +54,7 @@ public class CrewTests : EngineTest
 	{
 		var data = new CrewData();
 		data.CrewName = name;
-		return mGame.CreateAndAddCrewFromCrewData(data, mGame.Team);
+		return mGame.CreateAndAddCrewFromCrewData(data, mTeam);
 	}
 
 	private void Hit(Block block, byte element, byte crewDamage, byte gasDuration)
@@ -94,8 +95,8 @@ public class CrewTests : EngineTest
 		Hit(crew.Block, 0, 60, 0);
 		Assert.Equal(1, deaths);
 		Assert.True(crew.IsUnconcious());
-		Assert.Empty(mGame.Team.CrewsOnBoard);
-		Assert.Equal(1, mGame.Team.GetNumberOfUnConciousCrews());
+		Assert.Empty(mTeam.CrewsOnBoard);
+		Assert.Equal(1, mTeam.GetNumberOfUnConciousCrews());
 	}
 
 	[Fact]
@@ -109,7 +110,7 @@ public class CrewTests : EngineTest
 		Host.Wait(5f);
 		string path = Path.Combine(SaveFolder, "team");
 		Directory.CreateDirectory(SaveFolder);
-		Utility.SaveTeam(mGame.Team, path);
+		Utility.SaveTeam(mTeam, path);
 
 		var team = new Team();
 		Utility.LoadTeam(team, path);
@@ -170,15 +171,40 @@ public class CrewTests : EngineTest
 	{
 		Crew crew = AddCrew("Felix");
 		crew.PilotSkillExperience = 400;
-		mGame.Team.OnBattleStart();
+		mTeam.OnBattleStart();
 		Host.Wait(5f);
 		Assert.Equal(550, crew.PilotSkillExperience);
 		Assert.Equal(1, crew.PilotSkillLevel);
 		Assert.False(crew.IsGainingExpForSkill(CrewSkillType.Piloting));
-		mGame.Team.OnBattleEnd();
-		mGame.Team.OnBattleStart();
+		mTeam.OnBattleEnd();
+		mTeam.OnBattleStart();
 		Host.Wait(1f);
 		Assert.Equal(600, crew.PilotSkillExperience);
 		Assert.True(crew.IsGainingExpForSkill(CrewSkillType.Piloting));
+	}
+
+	[Fact]
+	public void CrewPutsOutTheFireOnItsBlock()
+	{
+		Crew crew = AddCrew("Felix");
+		mShip.AddFireDamage(crew.Block, 1);
+		Host.Wait(5f);
+		Assert.False(crew.Block.IsOnFire);
+	}
+
+	[Fact]
+	public void MarkedPositionsAreWalkedBackTo()
+	{
+		AddCrew("Felix");
+		Crew crew = AddCrew("Luna");
+		Block marked = crew.Block;
+		mTeam.MarkAllCrewPositions();
+		Assert.True(mTeam.ResetCrewPositionsAt(0));
+		crew.MoveTo(mShip.BlockAt(0, 2));
+		Host.Wait(4f);
+		Assert.True(mTeam.ResetCrewPositionsAt(1));
+		Host.Wait(4f);
+		Assert.Same(marked, crew.Block);
+		Assert.True(mTeam.ResetCrewPositionsAt(1));
 	}
 }

@@ -315,7 +315,8 @@ namespace BellaRo
 		}
 
 		/// <summary>
-		/// Walks back to the block saved by SaveCurrentPositionToBlockMarker.
+		/// Walks back to the block saved by SaveCurrentPositionToBlockMarker; true once on the way
+		/// there or already there, false while it cannot go yet.
 		/// </summary>
 		public bool MoveToBlockMarker()
 		{
@@ -326,7 +327,11 @@ namespace BellaRo
 			Ship ship = mBlock.Ship;
 			Vector3 local = ship.transform.position + new Vector3(mData.MarkPosX, mData.MarkPosY + 0.29f, 0f);
 			Block marker = ship.FindBlock(ship.WorldToShipPosition(local) - new Vector3(0.5f, 0f, 0f));
-			if (marker == null || marker == GoalBlock || !CanMoveTo(marker))
+			if (marker == GoalBlock)
+			{
+				return true;
+			}
+			if (marker == null || !CanMoveTo(marker))
 			{
 				return false;
 			}
@@ -633,6 +638,7 @@ namespace BellaRo
 			if (mBlock.IsOnFire && mBlock.FireDamage != null)
 			{
 				mBlock.FireDamage.OnExtinguish(deltaTime * BaseExtinguishRate);
+				mBlock.FireDamage.IsBeingExtinguished = true;
 				isRepairing = true;
 			}
 			if (module != null)
