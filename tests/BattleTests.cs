@@ -53,4 +53,26 @@ public class BattleTests : EngineTest
 		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
 		Assert.NotNull(Game.Current.EnemyTeam.Ship);
 	}
+
+	// In the first battle, the player taps a crew member, then the weapon room: the crew walks there and mans it.
+	[Fact]
+	public void CrewSentToTheWeaponRoomMansIt()
+	{
+		EnterBattle();
+		Host.Wait(2);
+		Tap(640, 360);
+		Host.Wait(1);
+		Click("Choices0");
+		Host.Wait(6);
+		Camera camera = CameraSplit.Current.LeftCamera;
+		Crew crew = Game.Current.Team.CrewsOnBoard[0];
+		WeaponModule weapon = Game.Current.Team.Ship.GetComponentsInChildren<WeaponModule>()[0];
+		Assert.False(weapon.IsManned);
+		Vector3 point = camera.WorldToScreenPoint(crew.Block.Position + new Vector3(0.5f, 0.3f, 0));
+		Tap(point.x, point.y);
+		point = camera.WorldToScreenPoint(weapon.transform.position + new Vector3(0.5f, 0.3f, 0));
+		Tap(point.x, point.y);
+		Host.Wait(5);
+		Assert.True(weapon.IsManned);
+	}
 }

@@ -58,6 +58,8 @@ namespace UnityEngine
 
 		internal static void Fill(Component c)
 		{
+			// The scenes' cameras are orthographic: the game sets only their orthographicSize.
+			if (c is Camera) ((Camera)c).orthographic = true;
 			BeginContext();
 			Share(c);
 			Fill(c, c.gameObject, 0);
@@ -179,8 +181,6 @@ namespace UnityEngine
 					if (required != null && required != typeof(Transform) && go.Has(required) == null) return null;
 			if (concrete == null) return null;
 			Component c = Engine.AddComponent(go, concrete, true);
-			// The scenes' cameras are orthographic: the game sets only their orthographicSize.
-			if (c is Camera) ((Camera)c).orthographic = true;
 			// The content was there when the placeholder was made, active, so it woke then, as a prefab's scripts do on Instantiate.
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null && !b.mAwoken && !go.mAsset) { b.mAwoken = true; Engine.Call(b, "Awake"); }

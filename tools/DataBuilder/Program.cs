@@ -208,6 +208,8 @@ C 901
 		data.Health = 4;
 		data.RedemptionPrice = price / 5;
 		if (data is EngineModuleData) ((EngineModuleData)data).ChargingRate = 1;
+		// A laser is a gun of its tier's level: one shot a charge, aimed at 80 %.
+		if (data is WeaponModuleData) { ((WeaponModuleData)data).BulletType = Settings.BULLET_TYPE_GUN; ((WeaponModuleData)data).WeaponLevel = (byte)rarity; ((WeaponModuleData)data).BaseAccuracy = 80; }
 		return ModuleItem.CreateFromModuleData(type, data, price);
 	}
 
