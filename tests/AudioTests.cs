@@ -41,12 +41,7 @@ public class AudioTests : EngineTest
 		Host.Step();
 		Assert.True(hum.isPlaying);
 
-		// The player closes the opening dialogs with the back key, then opens the settings and turns sound effects off.
-		for (int i = 0; i < 2; i++)
-		{
-			Host.PressKey(KeyCode.Escape);
-			Host.Wait(1);
-		}
+		// The player opens the title's settings and turns sound effects off.
 		Click("BttnSettings");
 		Click("BttnSoundEffectOptionOff");
 		Assert.False(hum.isPlaying);
