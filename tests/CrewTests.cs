@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>
 /// Crew on a ship built as the game builds one: modules and a ladder under the ship, ReloadModules,
 /// crew placed by Game.CreateAndAddCrewFromCrewData, hit by Ship.OnBulletHit and run by Game's frame
-/// loop. Row 0: bridge (columns 0-1, a ladder up from column 0) and engine (2); row 1: shield (0-1)
+/// loop. The team is one of its own, not the player's, whose fires only the battle scene's UI shows. Row 0: bridge (columns 0-1, a ladder up from column 0) and engine (2); row 1: shield (0-1)
 /// and, cut off from the rest, a second engine (5).
 /// </summary>
 public class CrewTests : EngineTest
