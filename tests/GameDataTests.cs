@@ -11,6 +11,7 @@ public class GameDataTests
 	public void NewGameLoadsTheStarterTeamFromTheInitialData()
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-data-test-" + Guid.NewGuid().ToString("N")));
+		typeof(FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		if (Game.Current == null) new GameObject("Game").AddComponent<Game>();
 		Game.Current.LoadLastPlayedRemoteUser();
 		Game.Current.LoadData();

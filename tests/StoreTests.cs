@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using BellaRo;
+using BellaRo.Entity;
 using UnityEngine;
 using Xunit;
 
@@ -12,8 +13,7 @@ public class StoreTests : EngineTest
 {
 	public StoreTests()
 	{
-		// The game unpacks its initial data, and XConfiguration keeps its first host, once a process: each test is a fresh launch.
-		typeof(FileManager).GetField("mHasInitialAllData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		// XConfiguration keeps the first host of a process: each test is a fresh launch.
 		typeof(XSystem.XConfiguration).GetField("mWasInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 
@@ -89,5 +89,45 @@ public class StoreTests : EngineTest
 			Environment.SetEnvironmentVariable("XAPP_SERVER_HOST", null);
 			server.Kill();
 		}
+	}
+
+	[Fact]
+	public void ArenaRoundPaysPerStageAndALossClosesItUntilTheReset()
+	{
+		LoadGame();
+		ArenaManager arena = ArenaManager.Instance;
+		var rewards = new System.Collections.Generic.List<string>();
+		for (int stage = 1; stage <= 3; stage++)
+		{
+			// What Battle.ShowArenaDialog does before it offers the round.
+			arena.EvaluateSelf();
+			Assert.True(arena.IsArenaRoundAvailableNow());
+			ArenaManager.ArenaRound round = arena.GetCurrentRound();
+			Assert.StartsWith(round.RemoteTeamUsername.StartsWith("botteam:") ? "botteam:" : "enemyteam:RD-", round.RemoteTeamUsername);
+			rewards.Add(round.RewardGoldAmount + "/" + round.RewardGemAmount);
+			arena.ReportCurrentStageWin();
+		}
+		Assert.Equal(new[] { "300/1", "400/1", "500/1" }, rewards);
+		arena.ReportCurrentStageLose();
+		arena.EvaluateSelf();
+		Assert.False(arena.IsArenaRoundAvailableNow());
+		// "Watch ad" opens the next round at once, from stage 1.
+		arena.MakeAvailableNow();
+		arena.EvaluateSelf();
+		Assert.True(arena.IsArenaRoundAvailableNow());
+		Assert.Equal(1, arena.GetArenaBattleStage());
+		Assert.Equal(300, arena.GetCurrentRound().RewardGoldAmount);
+		Assert.Equal(DateTime.Today.AddDays(1), arena.GetNextRoundAvailableTime());
+	}
+
+	[Fact]
+	public void GachaDrawsFollowTheTierWeights()
+	{
+		var crew = BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.LoadFromResouresFolder(Settings.GAJAPONG_TYPE_CREW);
+		UnityEngine.Random.InitState(7);
+		int epic = 0;
+		string tier;
+		for (int i = 0; i < 1000; i++) if (crew.RandomItemKey(out tier) == "Leo01") epic++;
+		Assert.InRange(epic, 160, 240);
 	}
 }

@@ -15,7 +15,8 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			// The objects of the run before are gone, as in a new process: references kept in statics compare equal to null.
-			foreach (GameObject go in sGameObjects) { go.mDestroyed = true; foreach (Component c in go.mComponents) c.mDestroyed = true; }
+			// Loaded prefab assets stay usable, as assets do for the whole process (the game caches them in statics).
+			foreach (GameObject go in sGameObjects) if (!go.transform.root.gameObject.mAsset) { go.mDestroyed = true; foreach (Component c in go.mComponents) c.mDestroyed = true; }
 			sGameObjects.Clear();
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();
