@@ -7,7 +7,8 @@ using UnityEngine;
 
 public static class Program
 {
-	// The persistent singletons (DontDestroyOnLoad) come with the title scene, the first that needs them.
+	// The persistent singletons (DontDestroyOnLoad) come with the title scene, the first that needs them, and with the
+	// quest debugger's main scene, where a debug run starts and starts over.
 	static readonly string[] Persistent = { "SceneManager", "AuthenticationManager", "ConfirmDialogUI", "ProgressDialogUI",
 		"AudioController", "BgmPlayer", "Game", "GemBackupManager",
 		"AdventureBookBackupManager", "ParseEntityInitializer", "ParsePushNotificationSetup", "XSystemInitializer",
@@ -15,6 +16,11 @@ public static class Program
 
 	// The sound players that the game finds with FindObjectOfType: every scene holds its own.
 	static readonly string[] Audio = { "SystemAudio", "BellaRoMusicPlayer", "CommonAudio" };
+
+	// The battle scene's root scripts; the quest debugger's play scene is a copy of it.
+	static readonly string[] BattleScene = { "StarMapController", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapUI", "DialogUI",
+		"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
+		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" };
 
 	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject, "-A" starts hidden.
 	// The title's dialogs are the objects its inspector links give (TitleScene.SettingsDialog, ...).
@@ -24,14 +30,10 @@ public static class Program
 		new[] { "TitleScene", "TitleScene" }.Concat(Persistent).Concat(Audio).ToArray(),
 		new[] { "Preparation", "PreparationScene", "PreparationUI", "-FirstTimeAskDisplayNameDialog" }.Concat(Audio).ToArray(),
 		new[] { "IntroScene", "IntroCutsceneController", "SceneTransitionManager", "CameraShake" }.Concat(Audio).ToArray(),
-		new[] { "Battle", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
-			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-			"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" }.Concat(Audio).ToArray(),
+		new[] { "Battle" }.Concat(BattleScene).Concat(Audio).ToArray(),
 		new[] { "GameOver", "GameOverUIPage", "InGameMenuController" }.Concat(Audio).ToArray(),
-		new[] { "QuestDebuggerMainScene", "QuestDebugger" },
-		new[] { "QuestDebuggerPlayScene", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapController", "StarMapUI", "DialogUI",
-			"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-			"RewardPanelUI", "ActivityIndicatorUI", "BackgroundController", "HintPointerController" }.Concat(Audio).ToArray(),
+		new[] { "QuestDebuggerMainScene", "QuestDebugger" }.Concat(Persistent).Concat(Audio).ToArray(),
+		new[] { "QuestDebuggerPlayScene" }.Concat(BattleScene).Concat(Audio).ToArray(),
 	};
 
 	/// <summary>
@@ -53,6 +55,12 @@ public static class Program
 			}
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
+		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props.
+		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
+			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
+			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
+			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3" };
+		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 	}
 
 	public static int Main()

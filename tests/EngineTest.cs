@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BellaRo;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -16,13 +17,25 @@ public abstract class EngineTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
 		Host.Reset();
 		Program.RegisterScenes();
-		// The game unpacks its initial data once a process; each test is a fresh launch with its own save folder.
-		typeof(BellaRo.FileManager).GetField("mHasInitialAllData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		FreshLaunch();
+	}
+
+	// The game unpacks its initial data, caches its room prefabs and keeps its input state once a process;
+	// each test (and the next test class) is a fresh launch.
+	static void FreshLaunch()
+	{
+		const System.Reflection.BindingFlags Static = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+		InputWrapper.SetEnableOnly(Settings.INPUT_LAYER_ALL);
+		InputWrapper.EnableMainInputWarpper();
+		InputWrapper.UnsetLimitedClickableArea();
+		typeof(FileManager).GetField("mHasInitialAllData", Static).SetValue(null, false);
+		typeof(ShipDrawer).GetField("mRoomPrefabs", Static).SetValue(null, null);
 	}
 
 	public void Dispose()
 	{
 		Host.Reset();
+		FreshLaunch();
 		if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
 	}
 }
