@@ -10,7 +10,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The developer tools: the quest debugger, the in-game terminal, the ship builder helper, the server purge.
+/// The developer tools: the quest debugger, the in-game terminal, the ship builder helper, the server purge,
+/// the galaxy creator and the nearest-beacon tester.
 /// </summary>
 public class DevToolsTests : EngineTest
 {
@@ -115,5 +116,42 @@ public class DevToolsTests : EngineTest
 			Environment.SetEnvironmentVariable("XAPP_SERVER_HOST", null);
 			server.Kill();
 		}
+	}
+
+	// A developer's star-map scene: the game, the star map (which loads the current galaxy) and the tool.
+	static T LoadGalaxyScene<T>() where T : MonoBehaviour
+	{
+		Host.RegisterScene("GalaxyTools", typeof(Game), typeof(StarMapController), typeof(T));
+		UnityEngine.SceneManagement.SceneManager.LoadScene("GalaxyTools");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	[Fact]
+	public void GalaxyCreatorPutsThePlayerTokenOnTheStoryStartBeacon()
+	{
+		LoadGalaxyScene<GalaxyCreatorBootStrap>();
+		Host.Wait(2);
+		Beacon start;
+		Assert.True(StaticBeaconManager.Current.TryGetStaticBeacon("Quest1-1", out start));
+		Assert.Equal(start, Game.Current.PlayerToken.Beacon);
+	}
+
+	[Fact]
+	public void NearestBeaconTesterFindsABeaconBeyondTheMinimumRange()
+	{
+		GalaxyTestFindNearestBeaconController tester = LoadGalaxyScene<GalaxyTestFindNearestBeaconController>();
+		Host.Step(2);
+		tester.currentGalaxyController = GalaxyController.Current;
+		tester.currentBeaconController.Beacon = new Beacon(700, 700, 500, 250, 15);
+		tester.findingNearestBeaconMinimumRange = 100;
+		tester.iSshowNearestBeacon = true;
+		Host.Wait(2.1f);
+
+		Beacon? nearest = (Beacon?)typeof(GalaxyTestFindNearestBeaconController).GetField("mNearestBeacon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tester);
+		Assert.True(nearest.HasValue);
+		Assert.InRange(Vector2.Distance(new Vector2(700, 700), new Vector2(nearest.Value.x, nearest.Value.y)), 100f, 400f);
 	}
 }
