@@ -99,13 +99,12 @@ public class SupportTests : EngineTest, IDisposable
 		return down;
 	}
 
-	// A launch as far as the player's save: the title brings the persistent objects, then the user and the save are loaded.
-	static void LoadSave()
+	// A launch as far as the player: the title brings the persistent objects, then the last user is loaded.
+	static void StartTitleWithUser()
 	{
 		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
 		Host.Step();
 		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
 	}
 
 	static string Describe(Team team)
@@ -119,7 +118,8 @@ public class SupportTests : EngineTest, IDisposable
 	[Fact]
 	public void SavedTeamLoadsBackSameShipAndCrew()
 	{
-		LoadSave();
+		StartTitleWithUser();
+		Game.Current.LoadData();
 		Guid guid = Hangar.Current.GetTeamGuids(0);
 		Team team = new Team();
 		Hangar.Current.LoadTeam(team, guid);
@@ -138,9 +138,7 @@ public class SupportTests : EngineTest, IDisposable
 	[Fact]
 	public void DisplayNameDialogDropsCharactersItDoesNotAllow()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
+		StartTitleWithUser();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Preparation");
 		Host.Wait(1);
 		FirstTimeAskDisplayNameDialog dialog = UnityEngine.Object.FindObjectOfType<FirstTimeAskDisplayNameDialog>();
