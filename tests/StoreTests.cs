@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -129,5 +130,45 @@ public class StoreTests : EngineTest
 		string tier;
 		for (int i = 0; i < 1000; i++) if (crew.RandomItemKey(out tier) == "Leo01") epic++;
 		Assert.InRange(epic, 160, 240);
+	}
+
+	[Fact]
+	public void GachaDrawWithTooFewGemsIsRefused()
+	{
+		LoadGame();
+		Assert.True(Hangar.Current.LoadTeam(Game.Current.Team, Hangar.Current.GetTeamGuids(0)));
+		Game.Current.CurrentPlayerProfile.EarnGem(249 - Game.Current.CurrentPlayerProfile.Gem);
+		GajapongUIPage page = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/InGameMenu/GajapongUIPage")).GetComponent<GajapongUIPage>();
+		Click(page.BttnCallOnce.gameObject);
+		Host.Step();
+		Assert.Equal("You have not enough catmium!", ConfirmDialogUI.Instance.regularMessage.text);
+		Assert.Equal(249, Game.Current.CurrentPlayerProfile.Gem);
+	}
+
+	[Fact]
+	public void DailyTaskIsCountedAndClaimedForItsReward()
+	{
+		LoadGame();
+		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_ENEMY_1_3_WAS_DEFEATED;
+		// Saved as the story has by then (the book's folders come with the first save).
+		Game.Current.SaveData();
+		var book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
+		// The battle scene's star map; with it there, the book's daily update starts the day's tasks.
+		new GameObject("Galaxy").AddComponent<GalaxyController>();
+		book.Update(0);
+		// The first day's starter tasks: those of the tier matrix among traveler, destroy ships, missiles and attacks.
+		Assert.Equal(2, book.GetNumberOfTotalDailyTasks());
+		Assert.InRange((DateTime.Today.AddDays(1) - DateTime.Now - book.DailyTask_GetCommonTimeLeft()).TotalSeconds, -5, 5);
+		var task = Enumerable.Range(0, 2).Select(book.GetDailyTaskAtIndex).First(t => t is BellaRo.Entity.AdventureBook.DailyTasks.DestroyShipsDailyTask);
+		int reports = 0;
+		for (; !task.IsCompleted() && reports < 10; reports++) book.DailyTask_ReportShipWasDestroyed(Settings.SHIP_FACTION_PIRATE, "RD-PS-103");
+		Assert.Equal(3, reports);
+		Assert.True(task.IsCompleted());
+		int gold = Game.Current.CurrentPlayerProfile.Gold;
+		// What the task's cell does on "claim".
+		task.Claim();
+		book.DailyTask_DidClaimReward(ok => book.GiveReward(task.Reward, (given, message) => { }));
+		Assert.Equal(gold + task.Reward.Amount, Game.Current.CurrentPlayerProfile.Gold);
+		Assert.True(task.WasClaimed());
 	}
 }
