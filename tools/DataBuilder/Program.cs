@@ -109,7 +109,8 @@ C 901
 	static readonly (string Name, byte Type, int Rarity, int Price)[][] TIERS =
 	{
 		new[] { ("Bridge Mk1", Settings.ROOM_BRIDGE, 1, 100), ("Engine Mk1", Settings.ROOM_ENGINE, 1, 100), ("Laser Mk1", Settings.ROOM_WEAPON, 1, 150), ("Shield Mk1", Settings.ROOM_SHIELD, 1, 150) },
-		new[] { ("Laser Mk2", Settings.ROOM_WEAPON, 2, 300), ("Infirmary Mk1", Settings.ROOM_INFIRMARY, 2, 300) },
+		// The shop restocks four different items from tier 1 when tier 2 runs out, so tier 1 holds four.
+		new[] { ("Laser Mk2", Settings.ROOM_WEAPON, 2, 300), ("Infirmary Mk1", Settings.ROOM_INFIRMARY, 2, 300), ("Engine Mk1 Plus", Settings.ROOM_ENGINE, 2, 300), ("Shield Mk1 Plus", Settings.ROOM_SHIELD, 2, 300) },
 		new[] { ("Laser Mk3", Settings.ROOM_WEAPON, 3, 600), ("Cloak Mk1", Settings.ROOM_CLOAK, 3, 600) },
 		new[] { ("Laser Mk4", Settings.ROOM_WEAPON, 4, 1000), ("Shield Mk2", Settings.ROOM_SHIELD, 4, 1000) },
 		new[] { ("Engine Mk2", Settings.ROOM_ENGINE, 5, 1500) },
