@@ -72,6 +72,20 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void MaintenanceRepairsTheHullForItsPrice()
+	{
+		Profile.EarnGold(1000 - Profile.Gold);
+		Ship ship = Game.Current.Team.Ship;
+		ship.HealthDamages = 5;
+		Click(OpenMainMenu().BttnMaintenance);
+		MaintenanceUIPage maintenance = Assert.IsType<MaintenanceUIPage>(InGameMenuController.Current.CurrentPage);
+		Click(maintenance.BttnMaintenanceHull);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(0, ship.HealthDamages);
+		Assert.Equal(400, Profile.Gold);
+	}
+
+	[Fact]
 	public void BankExchangesGoldForGems()
 	{
 		Profile.EarnGold(1000 - Profile.Gold);
