@@ -19,19 +19,21 @@ public class StartTests : EngineTest
 		Host.Step();
 	}
 
-	// Splash and title (its opening animation), then touch to start.
+	// Splash and title, to the end of its opening animation.
 	static void Launch()
 	{
 		Host.LoadFirstScene();
 		Host.Wait(12);
 		Assert.Equal("TitleScene", Scenes.GetActiveScene().name);
-		Click("BttnTouchToStart");
 	}
 
 	[Fact]
 	public void NewGameReachesTheFirstMissionAndTheNextStartResumesTheSave()
 	{
 		Launch();
+		Click("BttnClose");
+		Host.Wait(1);
+		Click("BttnTouchToStart");
 		Host.Wait(5);
 		UIInput input = Program.Find("InputDisplayName").GetComponent<UIInput>();
 		input.value = "Captain";
@@ -50,10 +52,12 @@ public class StartTests : EngineTest
 		Assert.Equal(Settings.BOOTSTRAP_MISSION_NAME, MissionManager.Current.Mission.Name);
 		Assert.Equal("Captain, an unknown ship is closing in on us. It does not answer our calls.", Program.Find("DialogUI/LblText").GetComponent<UILabel>().text);
 
-		// A second start: no name asked, no intro, the same user.
+		// A second start: the patch notes, the name and the intro were once only; the same user.
 		Host.Reset();
 		Program.RegisterScenes();
 		Launch();
+		Assert.Null(Program.Find("BttnClose"));
+		Click("BttnTouchToStart");
 		Host.Wait(8);
 		Assert.Equal("Battle", Scenes.GetActiveScene().name);
 		Assert.Equal("Captain", Game.Current.CurrentRemoteUser.DisplayName);

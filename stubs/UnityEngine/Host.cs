@@ -45,6 +45,9 @@ namespace UnityEngine
 		/// <summary>The array field ("DialogUI.Choices": the class's name, a dot, the field's) holds that many placeholders, as the scene held that many items.</summary>
 		public static void SetArrayLength(string field, int length) { Placeholders.sArrayLengths[field] = length; }
 
+		/// <summary>A value the scenes hold: a field ("Class.field") or a member of what it holds ("Class.field.member", "….activeSelf").</summary>
+		public static void SetSceneValue(string path, object value) { Placeholders.sValues[path] = value; }
+
 		/// <summary>The root objects of these scripts start inactive, as a scene's hidden dialogs do, until the game shows them.</summary>
 		public static void StartInactive(params Type[] scripts) { SceneManagement.SceneManager.sInactive.UnionWith(scripts); }
 
@@ -71,6 +74,7 @@ namespace UnityEngine
 		{
 			Engine.Reset();
 			Placeholders.sArrayLengths.Clear();
+			Placeholders.sValues.Clear();
 			SceneManagement.SceneManager.Reset();
 			Time.sTime = Time.sUnscaledTime = Time.sLevelLoadTime = 0;
 			Time.sDeltaTime = Time.sUnscaledDeltaTime = 0;

@@ -14,6 +14,9 @@ namespace UnityEngine
 		static Dictionary<Type, Type> sConcrete = new Dictionary<Type, Type>();
 		// Lengths of array fields that hold scene content ("DialogUI.Choices"), given by the host; other arrays are empty.
 		internal static Dictionary<string, int> sArrayLengths = new Dictionary<string, int>();
+		// Values the scenes hold ("UpdatePatchInfoDialog.AndroidBUildVersionName", or a member of what a field holds:
+		// "TitleScene.SettingsDialog.activeSelf"), given by the host.
+		internal static Dictionary<string, object> sValues = new Dictionary<string, object>();
 
 		// The serialized fields of a type as Unity sees them: public or [SerializeField], not static, const, readonly or [NonSerialized].
 		internal static IEnumerable<FieldInfo> SerializedFields(Type type, bool all = false)
@@ -68,13 +71,16 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
-				object value = f.GetValue(target);
+				string key = f.DeclaringType.Name + "." + f.Name;
+				object value;
+				if (sValues.TryGetValue(key, out value)) { f.SetValue(target, Convert.ChangeType(value, f.FieldType)); continue; }
+				value = f.GetValue(target);
 				if (value is IEnumerable && !(value is string) && depth < 7)
 					foreach (object item in (IEnumerable)value) FillNested(item, owner, depth);
 				else FillNested(value, owner, depth);
 				if (value != null && !(value is Object && !(Object)value)) continue;
 				int length;
-				if (f.FieldType.IsArray && sArrayLengths.TryGetValue(f.DeclaringType.Name + "." + f.Name, out length))
+				if (f.FieldType.IsArray && sArrayLengths.TryGetValue(key, out length))
 				{
 					Array array = Array.CreateInstance(f.FieldType.GetElementType(), length);
 					for (int i = 0; i < length; i++) array.SetValue(Make(f.FieldType.GetElementType(), f.Name + i, owner, depth), i);
@@ -82,6 +88,13 @@ namespace UnityEngine
 				}
 				else value = Make(f.FieldType, f.Name, owner, depth);
 				if (value != null) f.SetValue(target, value);
+				foreach (KeyValuePair<string, object> v in sValues)
+				{
+					if (value == null || !v.Key.StartsWith(key + ".")) continue;
+					string member = v.Key.Substring(key.Length + 1);
+					if (value is GameObject && member == "activeSelf") ((GameObject)value).mActiveSelf = (bool)v.Value;
+					else if (value.GetType().GetField(member) != null) value.GetType().GetField(member).SetValue(value, Convert.ChangeType(v.Value, value.GetType().GetField(member).FieldType));
+				}
 			}
 		}
 
