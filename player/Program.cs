@@ -61,13 +61,12 @@ public static class Program
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
-		// The title's dialogs start hidden; dialog buttons take input on the dialog layer; the patch notes are for this build.
+		// The title's dialogs start hidden; dialog buttons take input on the dialog layer.
 		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);
 		foreach (string button in new[] { "TitleSceneSettingsDialog.BttnResetProgress", "TechnicalInfoDialog.BttnJoinBetaGroup", "TechnicalInfoDialog.BttnContactSupport", "UpdatePatchInfoDialog.BttnClose",
 			"ConfirmDialogUI.confirmButton", "ConfirmDialogUI.cancelButton" })
 			Host.SetSceneValue(button + ".InputLayer", BellaRo.Settings.INPUT_LAYER_DIALOG);
-		Host.SetSceneValue("UpdatePatchInfoDialog.AndroidBUildVersionName", "1.6.0");
 	}
 
 	public static int Main()

@@ -31,8 +31,6 @@ public class StartTests : EngineTest
 	public void NewGameReachesTheFirstMissionAndTheNextStartResumesTheSave()
 	{
 		Launch();
-		Click("BttnClose");
-		Host.Wait(1);
 		Click("BttnTouchToStart");
 		Host.Wait(5);
 		UIInput input = Program.Find("InputDisplayName").GetComponent<UIInput>();
@@ -52,11 +50,10 @@ public class StartTests : EngineTest
 		Assert.Equal(Settings.BOOTSTRAP_MISSION_NAME, MissionManager.Current.Mission.Name);
 		Assert.Equal("Captain, an unknown ship is closing in on us. It does not answer our calls.", Program.Find("DialogUI/LblText").GetComponent<UILabel>().text);
 
-		// A second start: the patch notes, the name and the intro were once only; the same user.
+		// A second start: the name and the intro were once only; the same user.
 		Host.Reset();
 		Program.RegisterScenes();
 		Launch();
-		Assert.Null(Program.Find("BttnClose"));
 		Click("BttnTouchToStart");
 		Host.Wait(8);
 		Assert.Equal("Battle", Scenes.GetActiveScene().name);
