@@ -86,6 +86,18 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void CrewManagementDismissesTheSelectedCrew()
+	{
+		Team team = Game.Current.Team;
+		int crews = team.CrewsOnBoard.Count;
+		Click(OpenMainMenu().BttnCrew);
+		CrewManagementUIPage page = Assert.IsType<CrewManagementUIPage>(InGameMenuController.Current.CurrentPage);
+		Click(page.BttnDismiss);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(crews - 1, team.CrewsOnBoard.Count);
+	}
+
+	[Fact]
 	public void BankExchangesGoldForGems()
 	{
 		Profile.EarnGold(1000 - Profile.Gold);
