@@ -72,6 +72,28 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void ShopRefusesAnItemThePlayerCannotPay()
+	{
+		Profile.PayGold(Profile.Gold);
+		Ship ship = Game.Current.Team.Ship;
+		int cargo = ship.Cargo.GetNumberOfTotalItems();
+		ShopUIPage shop = Open<ShopUIPage>(UIPage.MenuPageType.Shop, new ShopUIPage.ShopUIPageArgument { Beacon = Game.Current.PlayerToken.Beacon, Ship = ship });
+		Click(shop.GetItemCellAt(0, 0).button);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(cargo, ship.Cargo.GetNumberOfTotalItems());
+		Assert.Equal(0, Profile.Gold);
+	}
+
+	[Fact]
+	public void MainMenuKeepsALockedMenuShut()
+	{
+		Profile.IsUnlockBankMenu = false;
+		MainMenuUIPage menu = OpenMainMenu();
+		Click(menu.BttnBank);
+		Assert.Same(menu, InGameMenuController.Current.CurrentPage);
+	}
+
+	[Fact]
 	public void MaintenanceRepairsTheHullForItsPrice()
 	{
 		Profile.EarnGold(1000 - Profile.Gold);
