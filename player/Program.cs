@@ -61,6 +61,8 @@ public static class Program
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
+		// The patch notes are for the build named in the dialog, set in the scene.
+		Host.SetSceneValue("UpdatePatchInfoDialog.AndroidBUildVersionName", "1.6.0");
 		// The title's dialogs start hidden; dialog buttons take input on the dialog layer.
 		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);

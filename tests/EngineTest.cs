@@ -18,6 +18,8 @@ public abstract class EngineTest : IDisposable
 		Host.Reset();
 		Program.RegisterScenes();
 		FreshLaunch();
+		// A player who has closed this build's patch notes (StartTests shows them).
+		PlayerPrefsWrapper.HasShownPatchUpdateInfoDialog = true;
 	}
 
 	// The game unpacks its initial data, caches its room prefabs and keeps its input state once a process;

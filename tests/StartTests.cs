@@ -30,7 +30,11 @@ public class StartTests : EngineTest
 	[Fact]
 	public void NewGameReachesTheFirstMissionAndTheNextStartResumesTheSave()
 	{
+		PlayerPrefsWrapper.HasShownPatchUpdateInfoDialog = false;
 		Launch();
+		// The first start shows this build's patch notes.
+		Click("BttnClose");
+		Host.Wait(1);
 		Click("BttnTouchToStart");
 		Host.Wait(5);
 		UIInput input = Program.Find("InputDisplayName").GetComponent<UIInput>();
