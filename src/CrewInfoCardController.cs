@@ -89,54 +89,7 @@ public class CrewInfoCardController : BellaRoBaseMonoBehavior
         CrewName.text = Crew.Data.CrewName;
 
         // Update thumbnail image
-        switch (Crew.characterType)
-        {
-            case CharacterType.CommonM:
-                Thumbnail.spriteName = "common_m_" + Crew.colorPalette;
-                break;
-            case CharacterType.CommonF:
-                Thumbnail.spriteName = "common_f_" + Crew.colorPalette;
-                break;
-            case CharacterType.Leo:
-                Thumbnail.spriteName = "leo_" + Crew.colorPalette;
-                break;
-            case CharacterType.Lynx:
-                Thumbnail.spriteName = "lynx_" + Crew.colorPalette;
-                break;
-            case CharacterType.Siamese:
-                Thumbnail.spriteName = "siamese_" + Crew.colorPalette;
-                break;
-            case CharacterType.Panther:
-                Thumbnail.spriteName = "panther_" + Crew.colorPalette;
-                break;
-            case CharacterType.CommonFCyborg:
-                Thumbnail.spriteName = "common_f_c";
-                break;
-            case CharacterType.CommonMCyborg:
-                Thumbnail.spriteName = "common_m_c";
-                break;
-            case CharacterType.LeoCyborg:
-                Thumbnail.spriteName = "leo_c";
-                break;
-            case CharacterType.LynxCyborg:
-                Thumbnail.spriteName = "lynx_c";
-                break;
-            case CharacterType.PantherCyborg:
-                Thumbnail.spriteName = "panther_c";
-                break;
-            case CharacterType.SiameseCyborg:
-                Thumbnail.spriteName = "siamese_c";
-                break;
-            case CharacterType.Foxy:
-                Thumbnail.spriteName = "foxy";
-                break;
-            case CharacterType.WolfLady:
-                Thumbnail.spriteName = "wolflady";
-                break;
-            default:
-                Thumbnail.spriteName = "empty";
-                break;
-        }
+        Thumbnail.spriteName = Crew.GetCrewPortraitSpriteName(Crew.characterType, Crew.colorPalette.ToString());
 
         UpdateCard();
         
