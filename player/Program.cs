@@ -100,11 +100,7 @@ public static class Program
 		case "click":
 			GameObject target = Find(string.Join(" ", words.Skip(1)));
 			if (target == null) { Console.WriteLine("No active object " + words[1]); return; }
-			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			Host.Step();
-			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			Host.Step();
+			Click(target);
 			break;
 		case "tap":
 			Host.SetMousePosition(float.Parse(words[1]), float.Parse(words[2]));
@@ -142,6 +138,18 @@ public static class Program
 			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE, type NAME TEXT, wait SECONDS, screen, quit");
 			break;
 		}
+	}
+
+	/// <summary>
+	/// What a player's click does to an object: press, release and click, a frame each.
+	/// </summary>
+	public static void Click(GameObject target)
+	{
+		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Host.Step();
 	}
 
 	static string PathOf(Transform transform)

@@ -25,12 +25,7 @@ public class AudioTests : EngineTest
 	// The player's "click" command.
 	static void Click(string name)
 	{
-		GameObject target = Program.Find(name);
-		target.SendMessage("OnPress", true);
-		Host.Step();
-		target.SendMessage("OnPress", false);
-		target.SendMessage("OnClick");
-		Host.Step();
+		Program.Click(Program.Find(name));
 	}
 
 	[Fact]

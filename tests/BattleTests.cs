@@ -28,11 +28,7 @@ public class BattleTests : EngineTest
 	{
 		GameObject target = Program.Find(name);
 		Assert.NotNull(target);
-		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		Host.Step();
-		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Host.Step();
+		Program.Click(target);
 	}
 
 	// A new game starts the main story at the start beacon: its text, its question, then the enemy and the battle.

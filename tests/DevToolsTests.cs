@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using BellaRo;
 using BellaRo.Utilities;
@@ -87,19 +85,9 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void PurgeDatabaseMakesTheServerForgetTheRedeemedCodes()
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		string codes = Path.Combine(SaveFolder, "codes.txt");
-		Directory.CreateDirectory(SaveFolder);
-		File.WriteAllText(codes, "GIFT30 30\n");
-		File.WriteAllText(codes + ".used", "GIFT30\n");
-		using Process server = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "XAppServer.dll")} {port} {codes}") { RedirectStandardOutput = true });
-		server.StandardOutput.ReadLine();
+		using Process server = StartServer("GIFT30 30\n", "GIFT30\n");
 		try
 		{
-			Environment.SetEnvironmentVariable("XAPP_SERVER_HOST", $"http://127.0.0.1:{port}/api/v1");
 			typeof(XSystem.XConfiguration).GetField("mWasInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			new GameObject("XSystemInitializer").AddComponent<XSystem.XSystemInitializer>();
 			XSystem.IWSResult purged = null, redeemed = null;

@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using BellaRo;
 using UnityEngine;
 
@@ -32,6 +35,26 @@ public abstract class EngineTest : IDisposable
 		InputWrapper.UnsetLimitedClickableArea();
 		typeof(FileManager).GetField("mHasInitialAllData", Static).SetValue(null, false);
 		typeof(ShipDrawer).GetField("mRoomPrefabs", Static).SetValue(null, null);
+	}
+
+	/// <summary>
+	/// The game's web server stand-in on a free port with the given redeem codes ("CODE GEMS" lines) and used codes;
+	/// the game's server host setting points at it.
+	/// </summary>
+	protected Process StartServer(string codes, string usedCodes = null)
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		string file = Path.Combine(SaveFolder, "codes.txt");
+		Directory.CreateDirectory(SaveFolder);
+		File.WriteAllText(file, codes);
+		if (usedCodes != null) File.WriteAllText(file + ".used", usedCodes);
+		Process server = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "XAppServer.dll")} {port} {file}") { RedirectStandardOutput = true });
+		server.StandardOutput.ReadLine();
+		Environment.SetEnvironmentVariable("XAPP_SERVER_HOST", $"http://127.0.0.1:{port}/api/v1");
+		return server;
 	}
 
 	public void Dispose()

@@ -44,10 +44,7 @@ public class MenuTests : EngineTest
 	// What the player's click does: press, release, click on the button's object, a frame each.
 	static void Click(Component button)
 	{
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		Host.Step();
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Program.Click(button.gameObject);
 		Host.Wait(0.6f);
 	}
 

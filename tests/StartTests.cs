@@ -12,11 +12,7 @@ public class StartTests : EngineTest
 	{
 		GameObject target = Program.Find(name);
 		Assert.NotNull(target);
-		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		Host.Step();
-		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Host.Step();
+		Program.Click(target);
 	}
 
 	// Splash and title, to the end of its opening animation.

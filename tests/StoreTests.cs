@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using BellaRo;
 using BellaRo.Entity;
@@ -30,11 +28,7 @@ public class StoreTests : EngineTest
 	static void Click(GameObject button)
 	{
 		Host.Wait(0.4f);
-		button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		Host.Step();
-		button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Host.Step();
+		Program.Click(button);
 	}
 
 	// Runs frames until the condition holds (a request to a server takes real time).
@@ -46,18 +40,9 @@ public class StoreTests : EngineTest
 	[Fact]
 	public void RedeemCodeAddsGemsOnceFromTheServer()
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		string codes = Path.Combine(SaveFolder, "codes.txt");
-		Directory.CreateDirectory(SaveFolder);
-		File.WriteAllText(codes, "GIFT30 30\n");
-		using Process server = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(AppContext.BaseDirectory, "XAppServer.dll")} {port} {codes}") { RedirectStandardOutput = true });
-		server.StandardOutput.ReadLine();
+		using Process server = StartServer("GIFT30 30\n");
 		try
 		{
-			Environment.SetEnvironmentVariable("XAPP_SERVER_HOST", $"http://127.0.0.1:{port}/api/v1");
 			LoadGame();
 			int gems = Game.Current.CurrentPlayerProfile.Gem;
 			RedeemDialog dialog = RedeemDialog.CreateNew();
