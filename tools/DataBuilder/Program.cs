@@ -193,8 +193,15 @@ C 901
 		Utility.SaveTeam(BuildTeam("Drifter", items), Path.Combine(data, "CachedBotTeams", "Drifter.team"));
 
 		string storeTeam = Path.Combine(FileManager.GetGameTempFolder(true), "store.team");
-		Utility.SaveTeam(BuildTeam("Swift", items), storeTeam);
-		ShipStore.Current.AddNewTeamFromFile(storeTeam, "Swift", "Swift");
+		// The store's ships, one priced in gold and one in gems.
+		foreach ((string name, int price, byte unit) in new[] { ("Swift", 3000, Settings.PRICE_UNIT_GOLD), ("Comet", 100, Settings.PRICE_UNIT_GEM) })
+		{
+			Team team = BuildTeam(name, items);
+			team.Ship.Price = price;
+			team.Ship.PriceUnit = unit;
+			Utility.SaveTeam(team, storeTeam);
+			ShipStore.Current.AddNewTeamFromFile(storeTeam, name, name);
+		}
 		ShipStore.Current.Save();
 
 		Hangar.CurrentAsGameData.AddNewTeam(BuildTeam("Starcat", items));
