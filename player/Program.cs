@@ -20,7 +20,7 @@ public static class Program
 	// The battle scene's root scripts; the quest debugger's play scene is a copy of it.
 	static readonly string[] BattleScene = { "StarMapController", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapUI", "DialogUI",
 		"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" };
+		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController", "BattleNet" };
 
 	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject, "-A" starts hidden.
 	// The title's dialogs are the objects its inspector links give (TitleScene.SettingsDialog, ...).
@@ -93,7 +93,7 @@ public static class Program
 		return 0;
 	}
 
-	static void Run(string[] words)
+	public static void Run(string[] words)
 	{
 		switch (words[0])
 		{
@@ -110,8 +110,13 @@ public static class Program
 			Host.Step();
 			break;
 		case "key":
-			Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
-			Host.Step();
+			foreach (string name in words.Skip(1).SelectMany(keys => keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+			{
+				// A key a frame; a printable key types its character (its code is that character), Return a new line.
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+				Host.PressKey(key, key == KeyCode.Return ? '\n' : key >= KeyCode.Space && key < KeyCode.Delete ? (char)key : '\0');
+				Host.Step();
+			}
 			break;
 		case "type":
 			GameObject field = Find(words[1]);
@@ -135,7 +140,7 @@ public static class Program
 			Application.Quit();
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE, type NAME TEXT, wait SECONDS, screen, quit");
+			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
 			break;
 		}
 	}

@@ -1444,6 +1444,7 @@ public class Battle : MonoBehaviour
                                     if (canMove)
                                     {
                                         mSelectedCrew.MoveTo(b);
+                                        if (OnPlayerDidMoveCrew != null) OnPlayerDidMoveCrew(mSelectedCrew, b);
                                         HighlightBlock(b, true, 1);
                                         SystemAudio.Instance.UIOk();
                                     }
@@ -1580,6 +1581,7 @@ public class Battle : MonoBehaviour
                                     if (canMove)
                                     {
                                         mSelectedCrew.MoveTo(b);
+                                        if (OnPlayerDidMoveCrew != null) OnPlayerDidMoveCrew(mSelectedCrew, b);
                                         HighlightBlock(b, true, 1);
                                         SystemAudio.Instance.UIOk();
                                     }
@@ -1814,6 +1816,7 @@ public class Battle : MonoBehaviour
         }
 
         module.ExecuteTask();
+        if (module is CloakModule && OnPlayerDidCloak != null) OnPlayerDidCloak();
     }
 
     /// <summary>

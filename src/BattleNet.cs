@@ -237,6 +237,7 @@ public class BattleNet : MonoBehaviour
 
         Battle.Current.StartCoroutine(Battle.Current.StartBattle());
         InputWrapper.SetEnableOnly(1);
+        ConnectWithBattle(Battle.Current);
         
         ServerSide_TellClientToLoadServerTeam();
     }
@@ -269,6 +270,7 @@ public class BattleNet : MonoBehaviour
 		
 		Battle.Current.StartCoroutine(Battle.Current.StartBattle());
         InputWrapper.SetEnableOnly(1);
+        ConnectWithBattle(Battle.Current);
     }
 
     [RPC]

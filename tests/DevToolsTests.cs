@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The developer tools: the quest debugger, the in-game terminal, the ship builder helper, the server purge,
+/// The developer tools: the quest debugger, the ship builder helper, the server purge,
 /// the galaxy creator and the nearest-beacon tester.
 /// </summary>
 public class DevToolsTests : EngineTest
@@ -39,26 +39,6 @@ public class DevToolsTests : EngineTest
 		Assert.Same(debugger, QuestDebugger.Instance);
 		Assert.False(debugger.HasBeenStarted);
 		Assert.True(Game.Current.IsAllowSaveData);
-	}
-
-	[Fact]
-	public void TerminalSaveshipCommandWritesThePlayerTeamFile()
-	{
-		BeginDebug("peaceful");
-		Host.PressKey(KeyCode.Slash, '/');
-		Host.Step();
-		foreach (char c in "saveship mine")
-		{
-			Host.PressKey(KeyCode.None, c);
-			Host.Step();
-		}
-		Host.PressKey(KeyCode.Return, '\n');
-		Host.Step();
-
-		Team saved = new Team();
-		Utility.LoadTeam(saved, Path.Combine(FileManager.GetGameDataShipDataFolder(), "mine.team"));
-		Assert.Equal("Starcat", saved.Ship.ShipName);
-		Assert.Equal(2, saved.CrewsOnBoard.Count);
 	}
 
 	[Fact]

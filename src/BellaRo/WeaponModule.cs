@@ -687,6 +687,8 @@ namespace BellaRo
 
 			if (Battle.Current.Team.Ship == this.Ship)
 				AdventureBookManager.Instance.DailyTask_ReportAttackEnemy();
+			if (Battle.Current.Team.Ship == this.Ship && Battle.Current.OnPlayerDidFireWeapon != null)
+				Battle.Current.OnPlayerDidFireWeapon(this, targetBlock);
 
 			this.mTargetBlock = targetBlock;
 			this.mPreviousTargetBlock = this.mTargetBlock;

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using BellaRo;
+using BellaRo.AI;
+using BellaRo.Utilities;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The legacy LAN battle over loopback, with the player program as the guest, and the in-game terminal typed with the player's keys.
+/// </summary>
+public class NetworkTests : EngineTest
+{
+	static void EnterBattle()
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
+		Host.Wait(2);
+	}
+
+	static void Tap(float x, float y)
+	{
+		Host.SetMousePosition(x, y);
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Step();
+	}
+
+	static void Run(string command) { Program.Run(command.Split(' ')); }
+
+	// In battle, the player types each command into the terminal: the ship saved, loaded as the enemy, another ship loaded as the player's, the lines cleared.
+	[Fact]
+	public void TerminalCommandsSaveAndLoadShipsAndClear()
+	{
+		EnterBattle();
+		Run("key Slash S A V E S H I P Space M I N E Return");
+		Team saved = new Team();
+		Utility.LoadTeam(saved, Path.Combine(FileManager.GetGameDataShipDataFolder(), "mine.team"));
+		Assert.Equal("Starcat", saved.Ship.ShipName);
+		Assert.Equal(2, saved.CrewsOnBoard.Count);
+
+		Run("key Slash L O A D E N E M Y S H I P Space M I N E Return");
+		Assert.Equal("Starcat", Battle.Current.EnemyTeam.Ship.ShipName);
+
+		Team contest = new Team();
+		Utility.LoadTeam(contest, Path.Combine(FileManager.GetGameDataShipDataFolder(), "playercontest06.team"));
+		Run("key Slash L O A D S H I P Space P L A Y E R C O N T E S T Alpha0 Alpha6 Return");
+		Assert.Equal(contest.Ship.ShipName, Battle.Current.Team.Ship.ShipName);
+
+		var lines = (System.Collections.IList)typeof(Terminal).GetField("mMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<Terminal>());
+		Assert.NotEmpty(lines);
+		Run("key Slash C L E A R Return");
+		Assert.Empty(lines);
+	}
+
+	// This game hosts from the battle scene's LAN buttons; the player program joins as the guest. The guest's ship becomes the host's
+	// enemy under a remote captain, and the guest player's crew order moves that enemy's crew.
+	[Fact]
+	public void LanBattleLoadsTheGuestShipAsTheEnemyAndTakesItsCaptainOrders()
+	{
+		EnterBattle();
+		Tap(640, 360);
+		Host.Wait(1);
+		Program.Click(Program.Find("Choices0"));
+		Host.Wait(6);
+		Tap(150, 595);
+		Assert.True(Network.isServer);
+		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true };
+		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(SaveFolder, "guest");
+		using Process guest = Process.Start(info);
+		var output = new BlockingCollection<string>();
+		guest.OutputDataReceived += (sender, e) => { if (e.Data != null) output.Add(e.Data); };
+		guest.BeginOutputReadLine();
+		try
+		{
+			// A new game to the first mission's question, the LAN buttons (refresh, then the host), then the mission's battle.
+			guest.StandardInput.Write("wait 12\nclick BttnClose\nwait 2\nclick BttnTouchToStart\nwait 5\ntype InputDisplayName Captain\nclick BttnOk\nwait 5\n"
+				+ "click bttnScreenInteruptButton\nwait 0.5\nclick bttnSkipIntro\nwait 10\ntap 150 545\nwait 0.5\ntap 450 595\nwait 1\nclick Choices0\nwait 6\nscreen\n");
+			guest.StandardInput.Flush();
+			WaitForLine(output, "Scene: Battle");
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!(Battle.Current.EnemyTeam.Captain is RemoteCaptain) && clock.Elapsed.TotalSeconds < 60) Host.Step();
+			Assert.Equal("Guest", Battle.Current.EnemyTeam.Ship.ShipName);
+			Assert.Equal(2, Battle.Current.EnemyTeam.CrewsOnBoard.Count);
+			Host.Wait(5);
+
+			// The guest taps where this game shows its own first crew member, then its weapon room: a crew order.
+			Camera camera = CameraSplit.Current.LeftCamera;
+			Vector3 crew = camera.WorldToScreenPoint(Battle.Current.Team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0));
+			Vector3 weapon = camera.WorldToScreenPoint(Battle.Current.Team.Ship.GetComponentsInChildren<WeaponModule>(true)[0].transform.position + new Vector3(0.5f, 0.3f, 0));
+			Crew enemyCrew = Battle.Current.EnemyTeam.CrewsOnBoard[0];
+			Block before = enemyCrew.Block;
+			guest.StandardInput.Write($"wait 5\ntap {crew.x} {crew.y}\ntap {weapon.x} {weapon.y}\nwait 1\n");
+			guest.StandardInput.Flush();
+			WaitForLine(output, "Send message:");
+			clock.Restart();
+			while (enemyCrew.Block == before && clock.Elapsed.TotalSeconds < 30) Host.Step();
+			Assert.NotEqual(before, enemyCrew.Block);
+		}
+		finally
+		{
+			guest.StandardInput.WriteLine("quit");
+			guest.WaitForExit(10000);
+			Network.Disconnect();
+		}
+	}
+
+	static void WaitForLine(BlockingCollection<string> output, string start)
+	{
+		string line;
+		while (output.TryTake(out line, TimeSpan.FromSeconds(60)))
+			if (line.StartsWith(start)) return;
+		Assert.Fail("The guest never printed " + start);
+	}
+}
