@@ -61,10 +61,12 @@ public static class Program
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
+		// The player token's jump radius, the one the code measures with when there is no star map.
+		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
 		// The patch notes are for the build named in the dialog, set in the scene.
 		Host.SetSceneValue("UpdatePatchInfoDialog.AndroidBUildVersionName", "1.6.0");
-		// The title's dialogs start hidden; dialog buttons take input on the dialog layer.
-		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog" })
+		// The title's dialogs and the star map's travel dialog start hidden; dialog buttons take input on the dialog layer.
+		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog", "StarMapUI.TravelDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);
 		foreach (string button in new[] { "TitleSceneSettingsDialog.BttnResetProgress", "TechnicalInfoDialog.BttnJoinBetaGroup", "TechnicalInfoDialog.BttnContactSupport", "UpdatePatchInfoDialog.BttnClose",
 			"ConfirmDialogUI.confirmButton", "ConfirmDialogUI.cancelButton" })

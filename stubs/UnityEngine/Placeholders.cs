@@ -155,7 +155,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static GameObject Child(GameObject owner, string name)
+		internal static GameObject Child(GameObject owner, string name)
 		{
 			GameObject child = new GameObject(name);
 			child.mPlaceholder = true;

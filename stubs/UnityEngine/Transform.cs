@@ -112,7 +112,8 @@ namespace UnityEngine
 			Transform t = this;
 			foreach (string part in name.Split('/'))
 			{
-				t = t.mChildren.Find(c => c.name == part);
+				// A placeholder lacks the content's children: it gets the one asked for, as GetComponent gives a component.
+				t = t.mChildren.Find(c => c.name == part) ?? (t.gameObject.mPlaceholder ? Placeholders.Child(t.gameObject, part).transform : null);
 				if (t == null) return null;
 			}
 			return t;

@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using BellaRo;
+using UnityEngine;
+using Scenes = UnityEngine.SceneManagement.SceneManager;
+using Xunit;
+
+/// <summary>
+/// The star map, travel and arrival, and the missions, dialogs and tutorials they start, from the battle scene of a new game.
+/// </summary>
+public class TravelTests : EngineTest
+{
+	// The new game's battle scene, its first mission's text showing: the title brings the persistent objects, the save is loaded as the preparation scene does.
+	public TravelTests()
+	{
+		Scenes.LoadScene("TitleScene");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+		Scenes.LoadScene("Battle");
+		Host.Wait(2);
+	}
+
+	static PlayerProfile Profile { get { return Game.Current.CurrentPlayerProfile; } }
+
+	static void Tap(Vector3 point)
+	{
+		Host.SetMousePosition(point.x, point.y);
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Step();
+	}
+
+	static void Click(string name)
+	{
+		GameObject target = Program.Find(name);
+		Assert.NotNull(target);
+		Program.Click(target);
+	}
+
+	// The first mission's orders given, its battle begins; a crew member sent to the bridge mans it, and the bridge's jump card opens the star map.
+	static void OpenStarMapFromTheFirstBattle()
+	{
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		Click("Choices0");
+		Host.Wait(6);
+		Camera camera = CameraSplit.Current.LeftCamera;
+		BridgeModule bridge = Game.Current.Team.Ship.GetComponentsInChildren<BridgeModule>()[0];
+		Tap(camera.WorldToScreenPoint(Game.Current.Team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0)));
+		Tap(camera.WorldToScreenPoint(bridge.transform.position + new Vector3(0.5f, 0.3f, 0)));
+		Host.Wait(5);
+		Program.Click(BattleUI.Current.GetBridgeTaskCard().TaskButton.gameObject);
+		Host.Wait(3);
+	}
+
+	// The player taps the named beacon on the star map.
+	static void TapBeacon(string name)
+	{
+		BeaconController beacon = GalaxyController.Current.BeaconControllersInCamera.First(controller => controller.Beacon.name == name);
+		Tap(StarMapController.Instance.ControlledCamera.WorldToScreenPoint(beacon.transform.position));
+		Host.Wait(1);
+	}
+
+	// Taps the beacon, confirms the travel dialog and waits out the warp.
+	static void TravelTo(string name)
+	{
+		TapBeacon(name);
+		Click("BttnTravelAccept");
+		Host.Wait(9);
+	}
+
+	[Fact]
+	public void StarMapTravelWarpsToABeaconInRange()
+	{
+		OpenStarMapFromTheFirstBattle();
+		Assert.Equal(Battle.SceneMode.StarMap, Battle.Current.Mode);
+		TravelTo("Quest1-2");
+		Assert.Equal("Quest1-2", Profile.CurrentBeacon.name);
+		Assert.False(Battle.Current.IsInBattle());
+		// The travel history is saved: the galaxy as the next start loads it has the beacon visited.
+		Galaxy saved = Galaxy.CreateGalaxy(1, 1);
+		saved.LoadTravelHistoryData();
+		Assert.True(saved.IsBeaconVisited(Profile.CurrentBeacon));
+	}
+
+	// Travel range: a beacon past the jump radius opens no travel dialog; one within it does.
+	[Fact]
+	public void OnlyABeaconInRangeOffersTravel()
+	{
+		OpenStarMapFromTheFirstBattle();
+		TapBeacon("Ruins");
+		Assert.False(StarMapUI.Current.IsShowTravelingDialog);
+		TapBeacon("Dock");
+		Assert.True(StarMapUI.Current.IsShowTravelingDialog);
+	}
+}
