@@ -20,7 +20,7 @@ public static class Program
 	// The battle scene's root scripts; the quest debugger's play scene is a copy of it.
 	static readonly string[] BattleScene = { "StarMapController", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapUI", "DialogUI",
 		"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" };
+		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController", "BattleNet" };
 
 	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject, "-A" starts hidden.
 	// The title's dialogs are the objects its inspector links give (TitleScene.SettingsDialog, ...).
@@ -62,10 +62,12 @@ public static class Program
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
 			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
+		// The player token's jump radius, the one the code measures with when there is no star map.
+		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
 		// The patch notes are for the build named in the dialog, set in the scene.
 		Host.SetSceneValue("UpdatePatchInfoDialog.AndroidBUildVersionName", "1.6.0");
-		// The title's dialogs start hidden; dialog buttons take input on the dialog layer.
-		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog" })
+		// The title's dialogs and the star map's travel dialog start hidden; dialog buttons take input on the dialog layer.
+		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog", "StarMapUI.TravelDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);
 		foreach (string button in new[] { "TitleSceneSettingsDialog.BttnResetProgress", "TechnicalInfoDialog.BttnJoinBetaGroup", "TechnicalInfoDialog.BttnContactSupport", "UpdatePatchInfoDialog.BttnClose",
 			"ConfirmDialogUI.confirmButton", "ConfirmDialogUI.cancelButton" })
@@ -94,7 +96,7 @@ public static class Program
 		return 0;
 	}
 
-	static void Run(string[] words)
+	public static void Run(string[] words)
 	{
 		switch (words[0])
 		{
@@ -111,8 +113,13 @@ public static class Program
 			Host.Step();
 			break;
 		case "key":
-			Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
-			Host.Step();
+			foreach (string name in words.Skip(1).SelectMany(keys => keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+			{
+				// A key a frame; a printable key types its character (its code is that character), Return a new line.
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+				Host.PressKey(key, key == KeyCode.Return ? '\n' : key >= KeyCode.Space && key < KeyCode.Delete ? (char)key : '\0');
+				Host.Step();
+			}
 			break;
 		case "type":
 			GameObject field = Find(words[1]);
@@ -136,7 +143,7 @@ public static class Program
 			Application.Quit();
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE, type NAME TEXT, wait SECONDS, screen, quit");
+			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
 			break;
 		}
 	}
