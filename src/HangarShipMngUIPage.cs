@@ -48,6 +48,8 @@ public class HangarShipMngUIPage : UIPage
 
     public NGUIButtonEvent BttnCustomizeShip;
 
+    public NGUIButtonEvent BttnMaintenance;
+
 
     private MaintenanceUIPage.MaintenanceUIPageArgument mMaintenanceUIPageArg;
 
@@ -114,6 +116,7 @@ public class HangarShipMngUIPage : UIPage
         BttnHangarCargo.OnClicked += BttnHangarCargo_OnClicked;
         BttnCrewTransfer.OnClicked += BttnCrewTransfer_OnClicked;
         BttnCustomizeShip.OnClicked += BttnCustomizeShip_OnClicked;
+        BttnMaintenance.OnClicked += BttnMaintenance_OnClicked;
         mMaintenanceUIPageArg = new MaintenanceUIPage.MaintenanceUIPageArgument();
         mShipStoreUIPageArg = new ShipStoreUIPage.ShipStoreUIPageArgument();
         mHangarCargoMngUIPageArgument = new HangarCargoMngUIPage.HangarCargoMngUIPageArgument();

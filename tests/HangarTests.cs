@@ -31,6 +31,25 @@ public class HangarTests : EngineTest
 		Host.Wait(0.6f);
 	}
 
+	// What the player's drag of an item onto a table does: press, drag start, the drag over the table, drag end and release.
+	static void Drag(Component item, Component table)
+	{
+		item.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+		item.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+		UICamera.hoveredObject = table.gameObject;
+		item.SendMessage("OnDrag", Vector2.one, SendMessageOptions.DontRequireReceiver);
+		item.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+		item.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		Host.Wait(1);
+	}
+
+	// The filled cells of a drag-and-drop table.
+	static DragDropItemController[] Cells(DragDropTableViewController table)
+	{
+		return UnityEngine.Object.FindObjectsOfType<DragDropItemController>().Where(cell => cell.table == table && cell.data != null && cell.gameObject.activeInHierarchy).ToArray();
+	}
+
 	// Travels to the galaxy's planet of that type and presses its button (HANGAR, STAR GATE).
 	static T ArriveAndOpen<T>(int planetType) where T : UIPage
 	{
@@ -42,12 +61,20 @@ public class HangarTests : EngineTest
 		return Assert.IsType<T>(InGameMenuController.Current.CurrentPage);
 	}
 
+	// The page that a button of the hangar's ship page opens, the flown ship shown.
+	static T OpenFromHangar<T>(Func<HangarShipMngUIPage, Component> button) where T : UIPage
+	{
+		Click(button(ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR)));
+		return Assert.IsType<T>(InGameMenuController.Current.CurrentPage);
+	}
+
 	// A second ship in the hangar, one of the store's.
-	static Team AddStoreShip(int index)
+	static Team AddStoreShip(int index, bool damaged = false)
 	{
 		ShipStore.Current.Load();
 		Team team = new Team();
 		ShipStore.Current.LoadTeam(team, ShipStore.Current.GetTeamGuidAt(index));
+		team.Ship.HealthDamages = (byte)(damaged ? 5 : 0);
 		Hangar.Current.IncreaseShipSlots(1);
 		Hangar.Current.AddNewTeam(team);
 		Hangar.Current.Save();
@@ -81,6 +108,23 @@ public class HangarTests : EngineTest
 	}
 
 	[Fact]
+	public void MaintenanceRepairsTheChosenShip()
+	{
+		Profile.EarnGold(1000 - Profile.Gold);
+		Team bought = AddStoreShip(0, damaged: true);
+		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
+		Click(page.BttnMoveRight);
+		Click(page.BttnMaintenance);
+		MaintenanceUIPage maintenance = Assert.IsType<MaintenanceUIPage>(InGameMenuController.Current.CurrentPage);
+		Click(maintenance.BttnMaintenanceHull);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(400, Profile.Gold);
+		Team saved = new Team();
+		Hangar.Current.LoadTeam(saved, bought.ReferenceGuid);
+		Assert.Equal(0, saved.Ship.HealthDamages);
+	}
+
+	[Fact]
 	public void ShipSlotIsBoughtForGems()
 	{
 		Profile.EarnGem(600 - Profile.Gem);
@@ -111,6 +155,67 @@ public class HangarTests : EngineTest
 	}
 
 	[Fact]
+	public void CrewTransferMovesCrewToTheHangar()
+	{
+		int crews = Game.Current.Team.CrewsOnBoard.Count;
+		CrewTransferUIPage page = OpenFromHangar<CrewTransferUIPage>(ship => ship.BttnCrewTransfer);
+		Drag(Cells(page.shipTable)[0], page.hangarTable);
+		Assert.Equal(1, Hangar.Current.NumberOfTotalCrews);
+		InGameMenuController.Current.Back(null);
+		Host.Wait(1);
+		Team saved = new Team();
+		Hangar.Current.LoadTeam(saved, Hangar.Current.GetTeamGuids(0));
+		Assert.Equal(crews - 1, saved.CrewsOnBoard.Count);
+	}
+
+	[Fact]
+	public void CrewTransferSellsTheSelectedCrew()
+	{
+		int crews = Game.Current.Team.CrewsOnBoard.Count, gold = Profile.Gold;
+		CrewTransferUIPage page = OpenFromHangar<CrewTransferUIPage>(ship => ship.BttnCrewTransfer);
+		DragDropItemController crew = Cells(page.shipTable)[0];
+		Click(crew);
+		Click(page.dismissButton);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(gold + ((CrewData)crew.data).RedemptionPrice, Profile.Gold);
+		InGameMenuController.Current.Back(null);
+		Host.Wait(1);
+		InGameMenuController.Current.Back(null);
+		Host.Wait(1);
+		Assert.Equal(crews - 1, Game.Current.Team.CrewsOnBoard.Count);
+	}
+
+	[Fact]
+	public void CrewTransferKeepsCrewWithinTheSlots()
+	{
+		Team team = Game.Current.Team;
+		CrewData lynx = CrewDataDB.CachedCrewDataDB.QueryByDatabaseKey("Lynx01");
+		while (team.CrewsOnBoard.Count < team.Ship.CrewSlot) Game.Current.CreateAndAddCrewFromCrewData(lynx, team);
+		Hangar.Current.AddCrewData(lynx);
+		Hangar.Current.CrewSlots = 1;
+		CrewTransferUIPage page = OpenFromHangar<CrewTransferUIPage>(ship => ship.BttnCrewTransfer);
+		Drag(Cells(page.hangarTable)[0], page.shipTable);
+		Drag(Cells(page.shipTable)[0], page.hangarTable);
+		Assert.Equal(1, Hangar.Current.NumberOfTotalCrews);
+		Assert.Equal(team.Ship.CrewSlot, Cells(page.shipTable).Length);
+	}
+
+	[Fact]
+	public void HangarCargoMovesAModuleToTheHangarAndSellsIt()
+	{
+		ModuleItem module = ModuleItemDB.CachedAllModuleItemsDB.GetModuleItemAtIndex(0);
+		Game.Current.Team.Ship.Cargo.AddItem(module);
+		int gold = Profile.Gold;
+		HangarCargoMngUIPage page = OpenFromHangar<HangarCargoMngUIPage>(ship => ship.BttnHangarCargo);
+		Drag(Cells(page.shipTable).Single(), page.hangarTable);
+		Assert.Equal(1, Hangar.Current.Cargo.GetNumberOfTotalItems());
+		Click(page.sellButton);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(0, Hangar.Current.Cargo.GetNumberOfTotalItems());
+		Assert.Equal(gold + module.RedemptionPrice, Profile.Gold);
+	}
+
+	[Fact]
 	public void StarGateJumpsToTheChosenSectorsStarGate()
 	{
 		StarGateUIPage page = ArriveAndOpen<StarGateUIPage>(Settings.PLANET_STARGATE);
@@ -120,5 +225,75 @@ public class HangarTests : EngineTest
 		Assert.Equal(2, Profile.Sector);
 		Assert.Equal(1, Profile.Galaxy);
 		Assert.Equal(Settings.PLANET_STARGATE, Profile.CurrentBeacon.GetPlanetType());
+	}
+
+	[Fact]
+	public void ShipSlotIsRefusedBelowItsPriceInGems()
+	{
+		Profile.PayGem(Profile.Gem);
+		Profile.EarnGem(499);
+		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
+		Click(page.BttnMoveRight);
+		Click(page.BttnBuySlot);
+		Assert.False(ConfirmDialogUI.Instance.gameObject.activeSelf);
+		Assert.Equal(1, Hangar.Current.ShipSlots);
+		Assert.Equal(499, Profile.Gem);
+	}
+
+	// The ship store's pages are the unlocked blueprints only; each ship is paid in its own currency, and refused short of it.
+	[Fact]
+	public void ShipStoreShowsUnlockedBlueprintsAndChargesEachInItsCurrency()
+	{
+		ShipStore.Current.UnLockStoreShipByName("Comet");
+		Hangar.Current.IncreaseShipSlots(1);
+		Profile.EarnGold(5000 - Profile.Gold);
+		Profile.PayGem(Profile.Gem);
+		Profile.EarnGem(99);
+		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
+		Click(page.BttnMoveRight);
+		Click(page.BttnBuyShip);
+		ShipStoreUIPage store = Assert.IsType<ShipStoreUIPage>(InGameMenuController.Current.CurrentPage);
+		Assert.Equal("Comet", store.LblShipName.text);
+		Assert.Equal("1/1", store.LblShipNumber.text);
+		Click(store.BttnBuyShip);
+		Assert.False(ConfirmDialogUI.Instance.gameObject.activeSelf);
+
+		InGameMenuController.Current.Back(null);
+		Host.Wait(1);
+		Profile.EarnGem(1);
+		Click(page.BttnBuyShip);
+		Click(store.BttnBuyShip);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Host.Wait(1);
+		Assert.Equal(2, Hangar.Current.NumberOfTotalTeams);
+		Assert.Equal(0, Profile.Gem);
+		Assert.Equal(5000, Profile.Gold);
+	}
+
+	[Fact]
+	public void SellingAShipIsRefusedWhenTheHangarCannotTakeItsCrew()
+	{
+		Team bought = AddStoreShip(0);
+		int gold = Profile.Gold;
+		Hangar.Current.CrewSlots = bought.CrewsOnBoard.Count - 1;
+		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
+		Click(page.BttnMoveRight);
+		Click(page.BttnSell);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Click(ConfirmDialogUI.GetCancelButton());
+		Assert.Equal(2, Hangar.Current.NumberOfTotalTeams);
+		Assert.Equal(0, Hangar.Current.NumberOfTotalCrews);
+		Assert.Equal(gold, Profile.Gold);
+	}
+
+	[Fact]
+	public void StarGateKeepsALockedSectorShut()
+	{
+		StarGateUIPage page = ArriveAndOpen<StarGateUIPage>(Settings.PLANET_STARGATE);
+		Click(page.BttnSectors[2]);
+		Click(page.BttnGo);
+		Host.Wait(10);
+		Assert.Equal(1, Profile.Sector);
 	}
 }

@@ -33,7 +33,7 @@ namespace UnityEngine
 			if (depth > 0 && (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))) return false;
 			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), 1);
 			if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0], 1);
-			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) || t.IsValueType && t.Namespace == "UnityEngine";
+			return t.IsDefined(typeof(SerializableAttribute), false) && t != typeof(object) && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) || t.IsValueType && t.Namespace == "UnityEngine";
 		}
 
 		// A scene load or an Instantiate: game scripts made for fields within it are shared by type.

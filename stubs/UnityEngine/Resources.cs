@@ -83,6 +83,7 @@ namespace UnityEngine
 			{
 				// "field/field: Type Type" puts components on the placeholder child that the root's fields made.
 				string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length == 3 && words[1] == "=") { Link(go, words[0], go.transform.Find(words[2])); continue; }
 				Transform child = words[0].EndsWith(":") ? go.transform.Find(words[0].TrimEnd(':')) : go.transform;
 				foreach (string typeName in words.Skip(child != go.transform ? 1 : 0))
 				{
@@ -93,6 +94,22 @@ namespace UnityEngine
 			}
 			Placeholders.EndContext();
 			return go;
+		}
+
+		// "field/field = field/field": the field (last name) of a component on the object the path before it names (the root
+		// when there is none) holds the other object, or its component of the field's type, as scene content refers across objects.
+		static void Link(GameObject root, string path, Transform target)
+		{
+			int slash = path.LastIndexOf('/');
+			Transform owner = slash < 0 ? root.transform : root.transform.Find(path.Substring(0, slash));
+			foreach (Component c in owner.gameObject.GetComponents<Component>())
+			{
+				System.Reflection.FieldInfo f = Placeholders.SerializedFields(c.GetType()).FirstOrDefault(field => field.Name == path.Substring(slash + 1));
+				if (f == null) continue;
+				f.SetValue(c, f.FieldType == typeof(GameObject) ? target.gameObject : f.FieldType == typeof(Transform) ? target : (object)target.gameObject.GetComponent(f.FieldType));
+				return;
+			}
+			Debug.LogError("Resources.Load: no field " + path + " in " + root.name);
 		}
 
 		static Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
