@@ -131,44 +131,41 @@ public class AdventureBookBackupManager : MonoBehaviour
     {
         List<object> items = (List<object>)Json.Deserialize(jsonString);
 
-        Dictionary<string, string> ancients = (Dictionary<string, string>)items[0];
-        Dictionary<string, string> treasures = (Dictionary<string, string>)items[1];
-        Dictionary<string, string> bounties = (Dictionary<string, string>)items[2];
+        Dictionary<string, object> ancients = (Dictionary<string, object>)items[0];
+        Dictionary<string, object> treasures = (Dictionary<string, object>)items[1];
+        Dictionary<string, object> bounties = (Dictionary<string, object>)items[2];
         Debug.Log("Restore ... " + ancients.Count + " ancients, " + 
             treasures.Count + " treasure, " + 
             bounties.Count + " bounty");
 
-        foreach (KeyValuePair<string, string> entry in ancients)
+        foreach (KeyValuePair<string, object> entry in ancients)
         {
             string key = entry.Key;
-            string value = entry.Value;
 
-            List<object> ancientData = (List<object>)Json.Deserialize(value);
-            MissionProgress status = (MissionProgress)ancientData[0];
+            List<object> ancientData = (List<object>)entry.Value;
+            MissionProgress status = (MissionProgress)Convert.ToInt32(ancientData[0]);
             int patchesOwn = Convert.ToInt32(ancientData[1]);
 
             AdventureBookManager.Instance.SetAncientLocationMission(entry.Key, status, patchesOwn);
         }
 
-        foreach (KeyValuePair<string, string> entry in treasures)
+        foreach (KeyValuePair<string, object> entry in treasures)
         {
             string key = entry.Key;
-            string value = entry.Value;
 
-            List<object> treasureData = (List<object>)Json.Deserialize(value);
-            MissionProgress status = (MissionProgress)treasureData[0];
+            List<object> treasureData = (List<object>)entry.Value;
+            MissionProgress status = (MissionProgress)Convert.ToInt32(treasureData[0]);
             int piecesOwn = Convert.ToInt32(treasureData[1]);
 
             AdventureBookManager.Instance.SetTreasureMission(entry.Key, status, piecesOwn);
         }
 
-        foreach (KeyValuePair<string, string> entry in bounties)
+        foreach (KeyValuePair<string, object> entry in bounties)
         {
             string key = entry.Key;
-            string value = entry.Value;
 
-            List<object> bountyData = (List<object>)Json.Deserialize(value);
-            MissionProgress status = (MissionProgress)bountyData[0];
+            List<object> bountyData = (List<object>)entry.Value;
+            MissionProgress status = (MissionProgress)Convert.ToInt32(bountyData[0]);
             int catchOwn = Convert.ToInt32(bountyData[1]);
 
             AdventureBookManager.Instance.SetBountyMission(entry.Key, status, catchOwn);

@@ -34,7 +34,7 @@ public class TestShipDrawer : MonoBehaviour {
         mTeam.ResetData();
 
         string rootFolder = FileManager.GetGameDataShipDataFolder();
-        string filePathName = Path.Combine(rootFolder, string.Format("{0}.ship", ShipName));
+        string filePathName = Path.Combine(rootFolder, string.Format("{0}.team", ShipName));
 
         // The file begins with an Int32 data version, which is passed on so RestoreData can read
         // that layout.

@@ -41,6 +41,34 @@ public class DevToolsTests : EngineTest
 		Assert.True(Game.Current.IsAllowSaveData);
 	}
 
+	// A breakpoint on the main story's question holds the mission there, the player's answer waiting, until the
+	// developer steps on; the debugger then steps scene by scene until set to play.
+	[Fact]
+	public void QuestDebuggerHoldsTheMissionAtABreakpointUntilStepped()
+	{
+		QuestDebugger debugger = BeginDebug("MainStory");
+		MissionScene question = Array.Find(debugger.CachedCurrentMissionScenesAsArray, scene => scene is QuestionScene);
+		Assert.True(debugger.SetBreakpointAt(question));
+		Host.SetMousePosition(640, 360);
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Wait(1);
+		Program.Click(Program.Find("Choices0"));
+		Host.Wait(1);
+		Assert.Same(question, MissionManager.Current.Scene);
+
+		debugger.TriggerNextStep();
+		Host.Wait(1);
+		Assert.IsType<CommandScene>(MissionManager.Current.Scene);
+		Assert.Equal(QuestDebugger.PlayingState.Step, debugger.CurrentPlayingState);
+		Assert.False(Battle.Current.IsInBattle());
+
+		debugger.SetPlayingState(QuestDebugger.PlayingState.Play);
+		Host.Wait(2);
+		Assert.True(Battle.Current.IsInBattle());
+	}
+
 	[Fact]
 	public void TerminalSaveshipCommandWritesThePlayerTeamFile()
 	{

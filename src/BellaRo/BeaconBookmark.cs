@@ -21,6 +21,7 @@ namespace BellaRo
 		public BeaconBookmark ()
 		{
 			IsRemoveSelfWhenMissionEndOrPlayerLeaveBeacon = false;
+			MissionName = string.Empty;
 		}
 
 		/// <summary>

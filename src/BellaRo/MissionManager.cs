@@ -912,7 +912,7 @@ namespace BellaRo {
 					this.Scene = this.Scene.Next;
 					this.Scene.Initial();
 					this.OnMissionSceneChanged(this.Scene);
-					mState = MissionManagerState.Play;
+					mState = mIsInDebugMode ? MissionManagerState.WaitForDebugStepAfterFetchNextQuest : MissionManagerState.Play;
 					break;
 				// Debug stepping: the state stays here while the debugger asks to hold on the
 				// current scene. Without a debugger it returns to Play at once.

@@ -25,9 +25,8 @@ namespace BellaRo {
 		}
 
     public static Mission GetQuestEscortTheKing_Begin() {
-      // Each builder starts from a resource loaded with an empty name and then fills in the scene
-      // graph.
-      Mission mission = Mission.CreateFromResource("");
+      // Each builder starts from an empty mission and then fills in the scene graph.
+      Mission mission = Mission.CreateEmptyMission();
       mission.Name = "Escort the King";
 
 			// The scenes are built back to front, because each Next has to point at an object that
@@ -61,7 +60,7 @@ namespace BellaRo {
 
 		public static Mission GetQuestEscortTheKing_ReachDestination()
 		{
-			Mission mission = Mission.CreateFromResource("");
+			Mission mission = Mission.CreateEmptyMission();
 			mission.Name = "Escort the King";
 
 			CommandScene askToStopShip = new CommandScene(CommandScene.MissionCommand.HasReachedLocationAndStopScene) { Next = null };
@@ -103,14 +102,14 @@ namespace BellaRo {
 
 		public static Mission GetBountyMission()
 		{
-			Mission mission = Mission.CreateFromResource("");
+			Mission mission = Mission.CreateEmptyMission();
 			mission.Name = "Bounty Mission";
 
 			TextScene nearbyGovermentMessage = new TextScene (){Text = "Commander, I have got the message from the nearby government."};
 			TextScene greetingFromGoverment = new TextScene (){Text = "Greeting commander. We are now in civil war.\r\nI got a report that there is a Rebel Ship hiding in nearby planet. \r\nCould you hunt this rebel for us?\r\nCapture them alive if you can. We rewards you handsomly."};
 			// The answers array is filled in by index below, so the order of the two answers is
 			// fixed: accept first, reject second.
-			QuestionScene question = new QuestionScene (){Answers = new MissionAnswer[2]};
+			QuestionScene question = new QuestionScene (){Question = string.Empty, Answers = new MissionAnswer[2]};
 
 			MissionAnswer accept = new MissionAnswer (){Answer = "Accept the mission"};
 			question.Answers [0] = accept;
@@ -127,6 +126,7 @@ namespace BellaRo {
 			// The links are set after all the objects are built, so the order of construction does
 			// not matter here.
 			mission.OpeningScene = commandSC;
+			question.Mission = mission;
 			nearbyGovermentMessage.Next = greetingFromGoverment;
 			greetingFromGoverment.Next = question;
 			accept.Scene = falseCMD;
@@ -138,7 +138,7 @@ namespace BellaRo {
 
 		public static Mission GetEscortMission()
 		{
-			Mission mission = Mission.CreateFromResource("");
+			Mission mission = Mission.CreateEmptyMission();
 			mission.Name = "EscortMission";	
 
 			// This mission turns the ship to face +x before jumping.

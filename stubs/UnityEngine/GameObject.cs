@@ -51,7 +51,8 @@ namespace UnityEngine
 				if (!c.mDestroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(Type type) { return Has(type) ?? (mPlaceholder && !mDestroyed ? Placeholders.AddMissing(this, type) : null); }
+		// An abstract game script (Module) names no one content script, so a placeholder adds none.
+		public Component GetComponent(Type type) { return Has(type) ?? (mPlaceholder && !mDestroyed && !(type.IsAbstract && Placeholders.IsGameScript(type)) ? Placeholders.AddMissing(this, type) : null); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T[] GetComponents<T>() { List<T> list = new List<T>(); Collect(this, list, false, true); return list.ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }

@@ -96,6 +96,17 @@ C 1053 |SideQuest1
 C 8 |pilot
 T These ruins are older than any chart of this sector.
 C 901
+= DesertedMilitaryBaseB
+C 8 |pilot
+T This military base is deserted. Nobody answers our calls.
+= BountyRebelShipA
+C 8 |government
+T A rebel ship with a bounty on its captain hides near this planet.
+C 13 x=1 y=1 |rebel
+C 4
+R 14 15 13
+ C 23 |gold med
+ C 22
 ";
 
 	public static void Main(string[] args)
