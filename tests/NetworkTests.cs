@@ -91,7 +91,7 @@ public class NetworkTests : EngineTest
 			Assert.Equal(2, Battle.Current.EnemyTeam.CrewsOnBoard.Count);
 			Host.Wait(5);
 
-			// The guest taps where this game shows its own first crew member, then its weapon room: a crew order.
+			// The guest taps where this game shows its own first crew member, then its weapon module: an order to move there.
 			Camera camera = CameraSplit.Current.LeftCamera;
 			Vector3 crew = camera.WorldToScreenPoint(Battle.Current.Team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0));
 			Vector3 weapon = camera.WorldToScreenPoint(Battle.Current.Team.Ship.GetComponentsInChildren<WeaponModule>(true)[0].transform.position + new Vector3(0.5f, 0.3f, 0));
