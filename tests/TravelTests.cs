@@ -46,6 +46,11 @@ public class TravelTests : EngineTest
 		Host.Wait(1);
 		Click("Choices0");
 		Host.Wait(6);
+		OpenStarMap();
+	}
+
+	static void OpenStarMap()
+	{
 		Camera camera = CameraSplit.Current.LeftCamera;
 		BridgeModule bridge = Game.Current.Team.Ship.GetComponentsInChildren<BridgeModule>()[0];
 		Tap(camera.WorldToScreenPoint(Game.Current.Team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0)));
@@ -94,5 +99,52 @@ public class TravelTests : EngineTest
 		Assert.False(StarMapUI.Current.IsShowTravelingDialog);
 		TapBeacon("Dock");
 		Assert.True(StarMapUI.Current.IsShowTravelingDialog);
+	}
+
+	// The main story played scene by scene: its first question's answer that only a captain with 3000 gold sees pays the pirates off,
+	// and the next mission, bookmarked on the station with a navigator arrow, plays there: its portrait, text, unlocks and tutorial.
+	[Fact]
+	public void MainStoryPlaysItsNextMissionAtTheBookmarkedBeacon()
+	{
+		Profile.EarnGold(5000 - Profile.Gold);
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		Assert.Equal(3, Assert.IsType<QuestionScene>(MissionManager.Current.Scene).Answers.Length);
+		Click("Choices2");
+		Host.Wait(2);
+		Tap(new Vector3(640, 360));
+		Host.Wait(2);
+		Assert.False(MissionManager.Current.IsPlaying);
+		Assert.Equal(2000, Profile.Gold);
+		Assert.Equal(1f, Profile.OverallProgress);
+		BeaconBookmark bookmark = GalaxyController.Current.Galaxy.Bookmarks.ElementAt(GalaxyController.Current.Galaxy.Bookmarks.Count - 1);
+		Assert.Equal("Quest1-2", bookmark.Beacon.name);
+		Assert.Equal(bookmark.Beacon, GalaxyController.Current.GetNavigatorControllerAtIndex(0).TargetBeacon);
+
+		OpenStarMap();
+		TravelTo("Quest1-2");
+		Assert.Equal("quest_bg_operator", DialogUI.Current.AvatarBackground.mainTexture.name);
+		Assert.Equal("Welcome to the station, captain. Our shop, hangar and star gate are open to you.", DialogUI.Current.LblText.text);
+		Tap(new Vector3(640, 360));
+		Host.Wait(7);
+		Assert.False(TutorialController.Current.IsTutorialFinish);
+		Assert.NotEqual("", TutorialUI.Current.LabelMessage.text);
+		Tap(new Vector3(640, 360));
+		Host.Wait(2);
+		Assert.True(TutorialController.Current.IsTutorialFinish);
+		Assert.False(MissionManager.Current.IsPlaying);
+		Assert.True(Profile.IsUnlockShop && Profile.IsUnlockHangar && Profile.IsUnlockStarGate);
+		Assert.Equal(2f, Profile.OverallProgress);
+		Assert.False(GalaxyController.Current.Galaxy.HasBookmarked(Profile.CurrentBeacon));
+	}
+
+	// Answer conditions: the answer whose branch asks for 3000 gold (command 651 min_gold) is left out for the new game's 2600.
+	[Fact]
+	public void AnAnswerWhoseConditionFailsIsLeftOut()
+	{
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		Assert.Equal(2, Assert.IsType<QuestionScene>(MissionManager.Current.Scene).Answers.Length);
+		Assert.Null(Program.Find("Choices2"));
 	}
 }

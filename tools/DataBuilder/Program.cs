@@ -31,6 +31,13 @@ Q What are your orders?
   C 1 |RD-RS-103
   C 9
   C 4
+ A Offer them 3000 gold to leave.
+  C 651 z=3000 |min_gold
+  C 172 x=-3000
+  T They take the gold and leave. There is a station at the edge of this galaxy, let us head there.
+  C 504 z=1
+  C 2 |Mission1-2@Quest1-2
+  C -1
 R 14 15 13
  C 8 |pilot
  T The pirates are done for. There is a station at the edge of this galaxy, let us head there.
@@ -45,6 +52,9 @@ C 501
 C 502
 C 505
 C 504 z=2
+C 16 |Mission1-2
+C 310 |StargateTutorial
+C -1
 = AllCrewDie
 C 8 |pilot
 T Our whole crew is down. The ship drifts away...
@@ -58,9 +68,11 @@ R 14 15 13
 = ArenaLoseCutscene
 C 8 |operator
 T You lost this round of the arena. Come back tomorrow.
+C -1
 = peaceful
 C 8 |pilot
 T Nothing but quiet space here.
+C -1
 = PirateAttack
 C 8 |pirate
 T Hand over your cargo!
@@ -96,6 +108,7 @@ C 1053 |SideQuest1
 C 8 |pilot
 T These ruins are older than any chart of this sector.
 C 901
+C -1
 ";
 
 	public static void Main(string[] args)
