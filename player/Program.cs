@@ -20,7 +20,7 @@ public static class Program
 	// The battle scene's root scripts; the quest debugger's play scene is a copy of it.
 	static readonly string[] BattleScene = { "StarMapController", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapUI", "DialogUI",
 		"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController" };
+		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController", "BattleNet" };
 
 	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject, "-A" starts hidden.
 	// The title's dialogs are the objects its inspector links give (TitleScene.SettingsDialog, ...).
@@ -55,11 +55,12 @@ public static class Program
 			}
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
-		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props.
+		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props, the star gate's sector buttons.
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
-			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4" };
+			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
+			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 		// The player token's jump radius, the one the code measures with when there is no star map.
 		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
@@ -95,7 +96,7 @@ public static class Program
 		return 0;
 	}
 
-	static void Run(string[] words)
+	public static void Run(string[] words)
 	{
 		switch (words[0])
 		{
@@ -112,8 +113,13 @@ public static class Program
 			Host.Step();
 			break;
 		case "key":
-			Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
-			Host.Step();
+			foreach (string name in words.Skip(1).SelectMany(keys => keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+			{
+				// A key a frame; a printable key types its character (its code is that character), Return a new line.
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+				Host.PressKey(key, key == KeyCode.Return ? '\n' : key >= KeyCode.Space && key < KeyCode.Delete ? (char)key : '\0');
+				Host.Step();
+			}
 			break;
 		case "type":
 			GameObject field = Find(words[1]);
@@ -137,7 +143,7 @@ public static class Program
 			Application.Quit();
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE, type NAME TEXT, wait SECONDS, screen, quit");
+			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
 			break;
 		}
 	}
