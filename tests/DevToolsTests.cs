@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The developer tools: the quest debugger, the ship builder helper, the server purge,
+/// The developer tools: the quest debugger, the captain debugger, the ship builder helper, the server purge,
 /// the galaxy creator and the nearest-beacon tester.
 /// </summary>
 public class DevToolsTests : EngineTest
@@ -41,6 +41,17 @@ public class DevToolsTests : EngineTest
 		Assert.True(Game.Current.IsAllowSaveData);
 	}
 
+	// The main story's text tapped away, then its first answer chosen.
+	static void AnswerTheFirstQuestion()
+	{
+		Host.SetMousePosition(640, 360);
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Wait(1);
+		Program.Click(Program.Find("Choices0"));
+	}
+
 	// A breakpoint on the main story's question holds the mission there, the player's answer waiting, until the
 	// developer steps on; the debugger then steps scene by scene until set to play.
 	[Fact]
@@ -49,12 +60,7 @@ public class DevToolsTests : EngineTest
 		QuestDebugger debugger = BeginDebug("MainStory");
 		MissionScene question = Array.Find(debugger.CachedCurrentMissionScenesAsArray, scene => scene is QuestionScene);
 		Assert.True(debugger.SetBreakpointAt(question));
-		Host.SetMousePosition(640, 360);
-		Host.SetMouseButton(0, true);
-		Host.Step();
-		Host.SetMouseButton(0, false);
-		Host.Wait(1);
-		Program.Click(Program.Find("Choices0"));
+		AnswerTheFirstQuestion();
 		Host.Wait(1);
 		Assert.Same(question, MissionManager.Current.Scene);
 
@@ -67,6 +73,19 @@ public class DevToolsTests : EngineTest
 		debugger.SetPlayingState(QuestDebugger.PlayingState.Play);
 		Host.Wait(2);
 		Assert.True(Battle.Current.IsInBattle());
+	}
+
+	// In a battle, the captain debugger lists what each of the hostile enemy captain's tasks is doing.
+	[Fact]
+	public void CaptainDebuggerListsTheEnemyCaptainsTasksInBattle()
+	{
+		BeginDebug("MainStory");
+		AnswerTheFirstQuestion();
+		Host.Wait(2);
+		Game.Current.EnemyTeam.Captain.MakeHostile();
+		Host.Step();
+
+		Assert.Contains(CaptainDebugger.Instance.Debugger.Lines, line => line.StartsWith("(Weapon)"));
 	}
 
 	[Fact]

@@ -326,6 +326,7 @@ namespace BellaRo {
             for (int i = 0; i < mTasks.Count; i++) {
                 Task task = mTasks[i];
                 task.Update(deltaTime);
+                GUIDebugTask(task, i);
             }
 
             // first, check if there is any crew who finish the task
