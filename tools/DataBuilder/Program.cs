@@ -153,7 +153,7 @@ R 14 15 13
 	{
 		"RD-RS-103", "Wolf01", "RD-PM-101", "RD-RL-103", "RD-PS-104", "RD-RS-102", "RD-WS-101", "RD-WS-104", "RD-PS-103", "RD-WS-105", "RD-PM-103", "RD-RM-102",
 		"RD-WM-105", "RD-PM-105", "RD-RS-105", "RD-WL-101", "RD-PL-102", "RD-RL-101", "RD-WL-105", "RD-PL-105", "RD-RL-104",
-		"playercontest06", "playercontest07", "playercontest08", "playercontest09", "playercontest10",
+		"playercontest06", "playercontest07", "playercontest08", "playercontest09", "playercontest10", "E-1-6", "E-1-7",
 	};
 
 	// The game writes its data folder under persistentDataPath; a fresh one is zipped whole.
