@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The developer tools: the quest debugger, the captain debugger, the ship builder helper, the server purge,
+/// The developer tools: the quest debugger, the captain debugger, the ship builder helper, the adventure-book backup tester, the server purge,
 /// the galaxy creator and the nearest-beacon tester.
 /// </summary>
 public class DevToolsTests : EngineTest
@@ -107,6 +107,27 @@ public class DevToolsTests : EngineTest
 		Assert.Equal("Starcat", back.Ship.ShipName);
 		Assert.Equal(5, back.Ship.GetComponentsInChildren<BellaRo.Module>().Length);
 		Assert.Equal(2, back.CrewsOnBoard.Count);
+	}
+
+	// The adventure-book tester's keys: B backs the book up on the server, R restores it over the local book.
+	[Fact]
+	public void AdventureBookBackupTesterRestoresTheBookItBackedUp()
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+		new GameObject("TestAdventureBookBackup").AddComponent<TestAdventureBookBackup>();
+		BellaRo.Entity.AdventureBook.AdventureBookManager book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
+		string bounty = book.GetBountyHunterList()[0].Key;
+		book.SetBountyMission(bounty, AdventureBookBackupManager.MissionProgress.Finished, 0);
+		Host.PressKey(KeyCode.B);
+		Host.Wait(2);
+		book.SetBountyMission(bounty, AdventureBookBackupManager.MissionProgress.Not_finish, 0);
+		Host.PressKey(KeyCode.R);
+		Host.Wait(2);
+
+		Assert.True(book.GetBountyHunterList()[0].IsCompleted());
 	}
 
 	[Fact]
