@@ -68,6 +68,26 @@ public class TravelTests : EngineTest
 		Host.Wait(1);
 	}
 
+	// The first question's answer for a captain with 3000 gold: the pirates leave and the story goes on without a battle.
+	static void PayThePiratesOff()
+	{
+		Profile.EarnGold(5000 - Profile.Gold);
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		Assert.Equal(3, Assert.IsType<QuestionScene>(MissionManager.Current.Scene).Answers.Length);
+		Click("Choices2");
+		Host.Wait(2);
+		Tap(new Vector3(640, 360));
+		Host.Wait(2);
+	}
+
+	// From the ship, with no mission playing: the jump card, then the travel.
+	static void TravelFromBattle(string name)
+	{
+		OpenStarMap();
+		TravelTo(name);
+	}
+
 	// Taps the beacon, confirms the travel dialog and waits out the warp.
 	static void TravelTo(string name)
 	{
@@ -106,14 +126,7 @@ public class TravelTests : EngineTest
 	[Fact]
 	public void MainStoryPlaysItsNextMissionAtTheBookmarkedBeacon()
 	{
-		Profile.EarnGold(5000 - Profile.Gold);
-		Tap(new Vector3(640, 360));
-		Host.Wait(1);
-		Assert.Equal(3, Assert.IsType<QuestionScene>(MissionManager.Current.Scene).Answers.Length);
-		Click("Choices2");
-		Host.Wait(2);
-		Tap(new Vector3(640, 360));
-		Host.Wait(2);
+		PayThePiratesOff();
 		Assert.False(MissionManager.Current.IsPlaying);
 		Assert.Equal(2000, Profile.Gold);
 		Assert.Equal(1f, Profile.OverallProgress);
@@ -146,5 +159,119 @@ public class TravelTests : EngineTest
 		Host.Wait(1);
 		Assert.Equal(2, Assert.IsType<QuestionScene>(MissionManager.Current.Scene).Answers.Length);
 		Assert.Null(Program.Find("Choices2"));
+	}
+
+	// A hangar visit repairs the hull and refills the missiles for free, becomes the last hangar and offers its button.
+	[Fact]
+	public void HangarArrivalRepairsAndRefillsForFree()
+	{
+		// What the story unlocks (script command 501).
+		Profile.IsUnlockHangar = true;
+		Team team = Game.Current.Team;
+		team.Missiles--;
+		Assert.True(team.Ship.HealthDamages > 0);
+		OpenStarMapFromTheFirstBattle();
+		TravelTo("Dock");
+		Assert.Equal(0, team.Ship.HealthDamages);
+		Assert.Equal(team.Ship.MagazineSize, team.Missiles);
+		Assert.Equal("Dock", Profile.LastHangarBeacon.name);
+		Assert.True(BattleUI.Current.BttnShopOrHangar.enabled);
+	}
+
+	// From a beacon away from the last hangar, the star map's "return to last hangar" button offers the travel back there.
+	[Fact]
+	public void ReturnToLastHangarTravelsBackThere()
+	{
+		Profile.IsUnlockHangar = true;
+		OpenStarMapFromTheFirstBattle();
+		TravelTo("Dock");
+		TravelFromBattle("Ruins");
+		Tap(new Vector3(640, 360));
+		Host.Wait(2);
+		OpenStarMap();
+		Click("BttnReturnToLastHangar");
+		Host.Wait(1);
+		Click("BttnTravelAccept");
+		Host.Wait(9);
+		Assert.Equal("Dock", Profile.CurrentBeacon.name);
+	}
+
+	// Shops and star gates: no mission plays, the planet's button is offered; a shop becomes the checkpoint, a star gate the last star gate.
+	[Fact]
+	public void ShopAndStarGateArrivalsOfferTheirButton()
+	{
+		// What the story unlocks (script commands 502, 505).
+		Profile.IsUnlockShop = Profile.IsUnlockStarGate = true;
+		OpenStarMapFromTheFirstBattle();
+		TravelTo("Market");
+		Assert.False(MissionManager.Current.IsPlaying);
+		Assert.True(BattleUI.Current.BttnShopOrHangar.enabled);
+		Assert.Equal("Market", Profile.CheckpointBeacon.name);
+		TravelFromBattle("Quest1-1");
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		TravelFromBattle("Gate");
+		Assert.False(MissionManager.Current.IsPlaying);
+		Assert.True(BattleUI.Current.BttnShopOrHangar.enabled);
+		Assert.Equal("Gate", Profile.LastStargateBeacon.name);
+	}
+
+	// An unvisited blank planet with no bookmark plays a random quest of the sector's table, bookmarked there, for 24 hours.
+	[Fact]
+	public void RandomQuestFromTheTablePlaysOnABlankPlanet()
+	{
+		OpenStarMapFromTheFirstBattle();
+		TravelTo("Quest1-2");
+		Assert.Equal("PirateAttack", MissionManager.Current.Mission.QuestName);
+		Assert.Equal("Hand over your cargo!", DialogUI.Current.LblText.text);
+		BeaconBookmark bookmark;
+		Assert.True(GalaxyController.Current.Galaxy.TryGetBookmark(Profile.CurrentBeacon, out bookmark));
+		Quest quest = MissionManager.Current.GetQuestFromGuid(bookmark.QuestGuid);
+		Assert.InRange(quest.ExpiredTime, DateTime.Now.AddHours(23), DateTime.Now.AddHours(24));
+	}
+
+	// Quest expiry: at the next start a random quest from before yesterday evening is purged with its bookmark; the main story never expires.
+	[Fact]
+	public void AnOldRandomQuestIsPurgedAtTheNextStart()
+	{
+		Guid mainStory = MissionManager.Current.Mission.QuestReferenceGuid;
+		OpenStarMapFromTheFirstBattle();
+		TravelTo("Quest1-2");
+		Guid random = MissionManager.Current.Mission.QuestReferenceGuid;
+		MissionManager.Current.GetQuestFromGuid(random).ForceChangeCreatedOn(DateTime.Now.AddDays(-2));
+		MissionManager.Current.GetQuestFromGuid(mainStory).ForceChangeCreatedOn(DateTime.Now.AddDays(-2));
+		Game.Current.SaveData();
+		Scenes.LoadScene("Battle");
+		Host.Wait(2);
+		Assert.Null(MissionManager.Current.GetQuestFromGuid(random));
+		Assert.NotNull(MissionManager.Current.GetQuestFromGuid(mainStory));
+		Assert.DoesNotContain(GalaxyController.Current.Galaxy.Bookmarks.GetValues(), b => b.QuestGuid == random);
+	}
+
+	// Once the story reaches a side quest's progress, the next blank planet plays it instead of a random quest, never to expire.
+	[Fact]
+	public void SideQuestPlaysOnceTheStoryAllowsIt()
+	{
+		PayThePiratesOff();
+		OpenStarMap();
+		TravelTo("Cratejebani");
+		Assert.Equal("SideQuest1", MissionManager.Current.Mission.QuestName);
+		Assert.Equal(BellaRo.Entity.SideQuest.SideQuestStatusEnum.Seen, BellaRo.Entity.SideQuest.SideQuestManager.GetSideQuestStatus("SideQuest1"));
+		Assert.Equal(DateTime.MaxValue, MissionManager.Current.GetQuestFromGuid(MissionManager.Current.Mission.QuestReferenceGuid).ExpiredTime);
+	}
+
+	// An undiscovered ancient location plays its quest, which marks it discovered in the adventure book.
+	[Fact]
+	public void AncientLocationIsDiscoveredByItsQuest()
+	{
+		Profile.IsUnlockHangar = true;
+		OpenStarMapFromTheFirstBattle();
+		TravelTo("Dock");
+		TravelFromBattle("Ruins");
+		Assert.Equal("AncientRuins1", MissionManager.Current.Mission.QuestName);
+		Tap(new Vector3(640, 360));
+		Host.Wait(2);
+		BellaRo.Entity.AdventureBook.AncientLocation location = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.AncientLocation_TryGetAncientLocationByBeacon(1, 1, Profile.CurrentBeacon);
+		Assert.True(location.HasAlreadyDiscovered(1, 1, Profile.CurrentBeacon));
 	}
 }
