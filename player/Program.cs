@@ -121,6 +121,11 @@ public static class Program
 				Host.Step();
 			}
 			break;
+		case "drag":
+			GameObject item = Find(words[1]), onto = words.Length > 2 ? Find(words[2]) : null;
+			if (item == null || onto == null) { Console.WriteLine("No active object " + (item == null ? words[1] : words.Length > 2 ? words[2] : "to drop on")); return; }
+			Drag(item, onto);
+			break;
 		case "type":
 			GameObject field = Find(words[1]);
 			UIInput input = field == null ? null : field.GetComponent<UIInput>();
@@ -143,7 +148,7 @@ public static class Program
 			Application.Quit();
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
+			Console.WriteLine("Commands: click NAME, drag NAME ONTO, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
 			break;
 		}
 	}
@@ -157,6 +162,23 @@ public static class Program
 		Host.Step();
 		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+	}
+
+	/// <summary>
+	/// What a player's drag of an object onto another does: press, drag start, the drag over the other object,
+	/// drag end and release there.
+	/// </summary>
+	public static void Drag(GameObject item, GameObject onto)
+	{
+		item.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+		item.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+		UICamera.hoveredObject = onto;
+		item.SendMessage("OnDrag", Vector2.one, SendMessageOptions.DontRequireReceiver);
+		item.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+		item.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		onto.SendMessage("OnDrop", item, SendMessageOptions.DontRequireReceiver);
 		Host.Step();
 	}
 

@@ -31,16 +31,10 @@ public class HangarTests : EngineTest
 		Host.Wait(0.6f);
 	}
 
-	// What the player's drag of an item onto a table does: press, drag start, the drag over the table, drag end and release.
+	// The player's drag of a cell onto a table.
 	static void Drag(Component item, Component table)
 	{
-		item.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		Host.Step();
-		item.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
-		UICamera.hoveredObject = table.gameObject;
-		item.SendMessage("OnDrag", Vector2.one, SendMessageOptions.DontRequireReceiver);
-		item.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
-		item.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		Program.Drag(item.gameObject, table.gameObject);
 		Host.Wait(1);
 	}
 
@@ -69,11 +63,11 @@ public class HangarTests : EngineTest
 	}
 
 	// A second ship in the hangar, one of the store's.
-	static Team AddStoreShip(int index, bool damaged = false)
+	static Team AddStoreShip(bool damaged = false)
 	{
 		ShipStore.Current.Load();
 		Team team = new Team();
-		ShipStore.Current.LoadTeam(team, ShipStore.Current.GetTeamGuidAt(index));
+		ShipStore.Current.LoadTeam(team, ShipStore.Current.GetTeamGuidAt(0));
 		team.Ship.HealthDamages = (byte)(damaged ? 5 : 0);
 		Hangar.Current.IncreaseShipSlots(1);
 		Hangar.Current.AddNewTeam(team);
@@ -84,7 +78,7 @@ public class HangarTests : EngineTest
 	[Fact]
 	public void UseThisShipFliesTheChosenShip()
 	{
-		Team bought = AddStoreShip(0);
+		Team bought = AddStoreShip();
 		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
 		Click(page.BttnMoveRight);
 		Click(page.BttnUseThisShip);
@@ -95,7 +89,7 @@ public class HangarTests : EngineTest
 	[Fact]
 	public void SellingAShipPaysForItAndMovesItsCrewToTheHangar()
 	{
-		Team bought = AddStoreShip(0);
+		Team bought = AddStoreShip();
 		int gold = Profile.Gold, crews = Hangar.Current.NumberOfTotalCrews;
 		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
 		Click(page.BttnMoveRight);
@@ -111,7 +105,7 @@ public class HangarTests : EngineTest
 	public void MaintenanceRepairsTheChosenShip()
 	{
 		Profile.EarnGold(1000 - Profile.Gold);
-		Team bought = AddStoreShip(0, damaged: true);
+		Team bought = AddStoreShip(damaged: true);
 		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
 		Click(page.BttnMoveRight);
 		Click(page.BttnMaintenance);
@@ -273,7 +267,7 @@ public class HangarTests : EngineTest
 	[Fact]
 	public void SellingAShipIsRefusedWhenTheHangarCannotTakeItsCrew()
 	{
-		Team bought = AddStoreShip(0);
+		Team bought = AddStoreShip();
 		int gold = Profile.Gold;
 		Hangar.Current.CrewSlots = bought.CrewsOnBoard.Count - 1;
 		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
