@@ -234,7 +234,7 @@ public class ShopUIPage : UIPage
 			// on close is triggered and the cargo count refreshed.
 			if (arg.Argument != null && ((bool)arg.Argument == true)) {
 				tradeOccur = true;
-				table.DeselectAll();
+				table.DeselectAll(false);
 				UpdateCargoSlotInfo();
 			}
 			table.ReloadAllCellControllers();
@@ -452,7 +452,7 @@ public class ShopUIPage : UIPage
 	
 	public void RefreshShopUI()
 	{
-		table.DeselectAll();
+		table.DeselectAll(false);
 		table.ReloadAllCellControllers();
 		UpdateCargoSlotInfo();
 		selectedItem = null;

@@ -48,6 +48,111 @@ public class MenuTests : EngineTest
 		Host.Wait(0.6f);
 	}
 
+	// The cargo page's item slots that hold an item.
+	static DragDropItemController[] CargoItems()
+	{
+		return UnityEngine.Object.FindObjectsOfType<DragDropItemController>().Where(item => item.data != null).ToArray();
+	}
+
+	static ModuleItem AnyModule()
+	{
+		return ModuleItemDB.CachedAllModuleItemsDB.QueryAllWeaponItems()[0];
+	}
+
+	// The HUD menu button in the first mission's battle: the main menu with settings and exit only, settings from its header.
+	[Fact]
+	public void HudMenuInTheFirstBattleOpensSettings()
+	{
+		Host.SetMousePosition(640, 360);
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Wait(1);
+		Click(Program.Find("Choices0").transform);
+		Host.Wait(6);
+		Click(BattleUI.Current.MenuSprite);
+		Host.Wait(1);
+		MainMenuUIPage menu = Assert.IsType<MainMenuUIPage>(InGameMenuController.Current.CurrentPage);
+		Assert.False(menu.BttnBank.enabled);
+		Click(InGameMenuController.Current.NavigationPanel.BttnSettings);
+		SettingsUIPage settings = Assert.IsType<SettingsUIPage>(InGameMenuController.Current.CurrentPage);
+		Click(settings.BttnBGMOptionOff);
+		Click(settings.BttnSoundEffectOptionOff);
+		Click(settings.BttnVibrationOptionOn);
+		Assert.True(AudioController.Instance.MuteBgm && AudioController.Instance.MuteSfx && InputWrapper.IsVibrateEnabled);
+		Click(settings.BttnAccount);
+		Assert.IsType<AccountMngUIPage>(InGameMenuController.Current.CurrentPage);
+	}
+
+	[Fact]
+	public void ShopRowOpensTheItemDetailThatBuysIt()
+	{
+		Profile.EarnGold(5000 - Profile.Gold);
+		Ship ship = Game.Current.Team.Ship;
+		ShopUIPage shop = Open<ShopUIPage>(UIPage.MenuPageType.Shop, new ShopUIPage.ShopUIPageArgument { Beacon = Game.Current.PlayerToken.Beacon, Ship = ship });
+		Click(shop.GetItemCellAt(0, 1));
+		ItemDetailUIPage detail = Assert.IsType<ItemDetailUIPage>(InGameMenuController.Current.CurrentPage);
+		Click(detail.BttnBuyItem);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Same(shop, InGameMenuController.Current.CurrentPage);
+		Assert.Equal(1, ship.Cargo.GetNumberOfTotalItems());
+		Assert.Equal(5000 - ship.Cargo.GetItemAt(0).Price, Profile.Gold);
+	}
+
+	[Fact]
+	public void CargoDiscardsTheTouchedItem()
+	{
+		Ship ship = Game.Current.Team.Ship;
+		ship.Cargo.AddItem(AnyModule());
+		Click(OpenMainMenu().BttnCargo);
+		CargoUIPage page = Assert.IsType<CargoUIPage>(InGameMenuController.Current.CurrentPage);
+		Click(CargoItems()[0]);
+		Click(page.discardButton);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.Equal(0, ship.Cargo.GetNumberOfTotalItems());
+	}
+
+	// A reward past the cargo's size, as Battle.CommitReward adds it: closing the reward panel opens the cargo page,
+	// which keeps the player until the cargo fits again.
+	[Fact]
+	public void RewardOverTheCargoForcesTheCargoPage()
+	{
+		Ship ship = Game.Current.Team.Ship;
+		Battle.Current.ChangeSceneMode(Battle.SceneMode.Battle);
+		Host.Wait(2);
+		ship.Cargo.IsAllowExceedItems = true;
+		for (int i = 0; i <= ship.Cargo.GetSize(); i++) ship.Cargo.AddItem(AnyModule());
+		ship.Cargo.IsAllowExceedItems = false;
+		Battle.Current.AddRewardAsModuleItem(AnyModule());
+		Battle.Current.FinishReward();
+		Host.Wait(3);
+		CargoUIPage page = Assert.IsType<CargoUIPage>(InGameMenuController.Current.CurrentPage);
+		Assert.False(page.IsAllowBack);
+		Click(CargoItems()[0]);
+		Click(page.discardButton);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.True(page.IsAllowBack);
+		Assert.Equal(ship.Cargo.GetSize(), ship.Cargo.GetNumberOfTotalItems());
+	}
+
+	// New crew past the ship's crew slots, as a mission adds them: the crew page opens to dismiss and keeps the player until they fit.
+	[Fact]
+	public void CrewOverTheSlotsForcesTheDismissPage()
+	{
+		Team team = Game.Current.Team;
+		Battle.Current.ChangeSceneMode(Battle.SceneMode.Battle);
+		Host.Wait(2);
+		for (int i = team.CrewsOnBoard.Count; i <= team.Ship.CrewSlot; i++) Battle.Current.AddNewCrewDataToBeAdded(CrewData.CreateRandomData());
+		Battle.Current.CommitAddingCrew();
+		Host.Wait(3);
+		CrewManagementUIPage page = Assert.IsType<CrewManagementUIPage>(InGameMenuController.Current.CurrentPage);
+		Assert.False(page.IsAllowBack);
+		Click(page.BttnDismiss);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.True(page.IsAllowBack);
+		Assert.Equal(team.Ship.CrewSlot, team.CrewsOnBoard.Count);
+	}
+
 	[Fact]
 	public void ShopBuysIntoTheCargoAndSellsFromIt()
 	{

@@ -37,6 +37,12 @@ R 14 15 13
  C 23 |gold low
  C 22
  C 504 z=1
+ C 511
+ C 512
+ C 513
+ C 514
+ C 515
+ C 516
  C 2 |Mission1-2@Quest1-2
 = MainStory/Mission1-2
 C 8 |operator
