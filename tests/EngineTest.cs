@@ -25,7 +25,7 @@ public abstract class EngineTest : IDisposable
 		PlayerPrefsWrapper.HasShownPatchUpdateInfoDialog = true;
 	}
 
-	// The game unpacks its initial data, caches its room prefabs and keeps its input state once a process;
+	// The game unpacks its initial data, caches its room prefabs and keeps its input state and mission manager once a process;
 	// each test (and the next test class) is a fresh launch.
 	static void FreshLaunch()
 	{
@@ -35,6 +35,7 @@ public abstract class EngineTest : IDisposable
 		InputWrapper.UnsetLimitedClickableArea();
 		typeof(FileManager).GetField("mHasInitialAllData", Static).SetValue(null, false);
 		typeof(ShipDrawer).GetField("mRoomPrefabs", Static).SetValue(null, null);
+		typeof(MissionManager).GetField("mInstance", Static).SetValue(null, null);
 	}
 
 	/// <summary>

@@ -133,6 +133,9 @@ public class MenuTests : EngineTest
 		Click(ConfirmDialogUI.GetConfirmButton());
 		Assert.True(page.IsAllowBack);
 		Assert.Equal(ship.Cargo.GetSize(), ship.Cargo.GetNumberOfTotalItems());
+		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
+		Host.Wait(2);
+		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
 	}
 
 	// New crew past the ship's crew slots, as a mission adds them: the crew page opens to dismiss and keeps the player until they fit.
@@ -142,7 +145,12 @@ public class MenuTests : EngineTest
 		Team team = Game.Current.Team;
 		Battle.Current.ChangeSceneMode(Battle.SceneMode.Battle);
 		Host.Wait(2);
-		for (int i = team.CrewsOnBoard.Count; i <= team.Ship.CrewSlot; i++) Battle.Current.AddNewCrewDataToBeAdded(CrewData.CreateRandomData());
+		for (int i = team.CrewsOnBoard.Count; i <= team.Ship.CrewSlot; i++)
+		{
+			CrewData data = new CrewData();
+			data.CopyFrom(team.CrewsOnBoard[0].Data);
+			Battle.Current.AddNewCrewDataToBeAdded(data);
+		}
 		Battle.Current.CommitAddingCrew();
 		Host.Wait(3);
 		CrewManagementUIPage page = Assert.IsType<CrewManagementUIPage>(InGameMenuController.Current.CurrentPage);
@@ -151,6 +159,9 @@ public class MenuTests : EngineTest
 		Click(ConfirmDialogUI.GetConfirmButton());
 		Assert.True(page.IsAllowBack);
 		Assert.Equal(team.Ship.CrewSlot, team.CrewsOnBoard.Count);
+		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
+		Host.Wait(2);
+		Assert.False(Battle.Current.IsAddingCrewInProgress);
 	}
 
 	[Fact]

@@ -45,7 +45,7 @@ namespace UnityEngine
 		{
 			if (t.Assembly == typeof(Object).Assembly) return false;
 			// NGUI's widgets and the game's own NGUI buttons and effects are many to a scene: one each.
-			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI"));
+			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI") || t.Name.Contains("UIButton"));
 		}
 
 		// The type itself when it can be made, else the first concrete subclass in its assembly, else null.
