@@ -102,6 +102,17 @@ C 1053 |SideQuest1
 C 8 |pilot
 T These ruins are older than any chart of this sector.
 C 901
+= DesertedMilitaryBaseB
+C 8 |pilot
+T This military base is deserted. Nobody answers our calls.
+= BountyRebelShipA
+C 8 |government
+T A rebel ship with a bounty on its captain hides near this planet.
+C 13 x=1 y=1 |rebel
+C 4
+R 14 15 13
+ C 23 |gold med
+ C 22
 ";
 
 	public static void Main(string[] args)
@@ -199,8 +210,15 @@ C 901
 		Utility.SaveTeam(BuildTeam("Drifter", items), Path.Combine(data, "CachedBotTeams", "Drifter.team"));
 
 		string storeTeam = Path.Combine(FileManager.GetGameTempFolder(true), "store.team");
-		Utility.SaveTeam(BuildTeam("Swift", items), storeTeam);
-		ShipStore.Current.AddNewTeamFromFile(storeTeam, "Swift", "Swift");
+		// The store's ships, one priced in gold and one in gems.
+		foreach ((string name, int price, byte unit) in new[] { ("Swift", 3000, Settings.PRICE_UNIT_GOLD), ("Comet", 100, Settings.PRICE_UNIT_GEM) })
+		{
+			Team team = BuildTeam(name, items);
+			team.Ship.Price = price;
+			team.Ship.PriceUnit = unit;
+			Utility.SaveTeam(team, storeTeam);
+			ShipStore.Current.AddNewTeamFromFile(storeTeam, name, name);
+		}
 		ShipStore.Current.Save();
 
 		Hangar.CurrentAsGameData.AddNewTeam(BuildTeam("Starcat", items));
