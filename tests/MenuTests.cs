@@ -59,15 +59,41 @@ public class MenuTests : EngineTest
 		return ModuleItemDB.CachedAllModuleItemsDB.QueryAllWeaponItems()[0];
 	}
 
-	// The HUD menu button in the first mission's battle: the main menu with settings and exit only, settings from its header.
-	[Fact]
-	public void HudMenuInTheFirstBattleOpensSettings()
+	// A tap on the screen, as to go on past a dialog's text.
+	static void TapScreen()
 	{
 		Host.SetMousePosition(640, 360);
 		Host.SetMouseButton(0, true);
 		Host.Step();
 		Host.SetMouseButton(0, false);
 		Host.Wait(1);
+	}
+
+	// A new game: the first mission (the captain pays the pirates off) unlocks the menus, and once it ends the HUD menu button opens them all.
+	[Fact]
+	public void FirstMissionUnlocksTheMenusThatTheHudMenuOpens()
+	{
+		Profile.IsUnlockBankMenu = Profile.IsUnlockCargoMenu = Profile.IsUnlockCrewManagementMenu = false;
+		Profile.IsUnlockMaintenanceMenu = Profile.IsUnlockModuleInstallMenu = Profile.IsUnlockCashStoreMenu = false;
+		Profile.EarnGold(5000 - Profile.Gold);
+		TapScreen();
+		Click(Program.Find("Choices2").transform);
+		Host.Wait(1);
+		TapScreen();
+		Host.Wait(1);
+		Click(BattleUI.Current.MenuSprite);
+		Host.Wait(1);
+		MainMenuUIPage menu = Assert.IsType<MainMenuUIPage>(InGameMenuController.Current.CurrentPage);
+		Assert.True(menu.BttnMaintenance.enabled && menu.BttnCargo.enabled && menu.BttnCrew.enabled && menu.BttnCustomiseModule.enabled && menu.BttnCashStore.enabled);
+		Click(menu.BttnBank);
+		Assert.IsType<BankUIPage>(InGameMenuController.Current.CurrentPage);
+	}
+
+	// The HUD menu button in the first mission's battle: the main menu with settings and exit only, settings from its header.
+	[Fact]
+	public void HudMenuInTheFirstBattleOpensSettings()
+	{
+		TapScreen();
 		Click(Program.Find("Choices0").transform);
 		Host.Wait(6);
 		Click(BattleUI.Current.MenuSprite);

@@ -20,12 +20,6 @@ public static class Program
 	// C code [x=int] [y=int] [z=float] [|Text[|Text2]] · R type [type...], its chain one level deeper.
 	const string SCRIPTS = @"
 = MainStory
-C 511
-C 512
-C 513
-C 514
-C 515
-C 516
 C 8 |pilot
 T Captain, an unknown ship is closing in on us. It does not answer our calls.
 Q What are your orders?
@@ -41,6 +35,12 @@ Q What are your orders?
   C 651 z=3000 |min_gold
   C 172 x=-3000
   T They take the gold and leave. There is a station at the edge of this galaxy, let us head there.
+  C 511
+  C 512
+  C 513
+  C 514
+  C 515
+  C 516
   C 504 z=1
   C 2 |Mission1-2@Quest1-2
   C -1
@@ -49,6 +49,12 @@ R 14 15 13
  T The pirates are done for. There is a station at the edge of this galaxy, let us head there.
  C 23 |gold low
  C 22
+ C 511
+ C 512
+ C 513
+ C 514
+ C 515
+ C 516
  C 504 z=1
  C 2 |Mission1-2@Quest1-2
 = MainStory/Mission1-2
