@@ -143,8 +143,9 @@ public class Game : MonoBehaviour
 			MaintenanceManager.Current.Update(deltaTime);
 			UserStatRecorder.Instance.Update(deltaTime);
 			AdventureBookManager.Instance.Update(deltaTime);
-			DistressMissionManager.Instance.Update(deltaTime);
+			// The mysterious ships' refresh reloads the galaxy from its saved bookmarks, so it runs before a distress signal adds one.
 			MysteriousQuestManager.Instance.Update(deltaTime);
+			DistressMissionManager.Instance.Update(deltaTime);
 		}
 	}
 

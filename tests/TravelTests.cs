@@ -81,6 +81,25 @@ public class TravelTests : EngineTest
 		Host.Wait(2);
 	}
 
+	// The first question answered with the gold, the jump to the station and its mission played to its end.
+	static void PlayTheStoryToTheStation()
+	{
+		PayThePiratesOff();
+		OpenStarMap();
+		TravelTo("Quest1-2");
+		Tap(new Vector3(640, 360));
+		Host.Wait(7);
+		Tap(new Vector3(640, 360));
+		Host.Wait(2);
+	}
+
+	// Warps to a beacon out of the jump radius as the travel dialog's confirmation does.
+	static void WarpTo(Beacon beacon)
+	{
+		Battle.Current.ChangeToBattleSceneAndDoWarpingPlayerShip(1, 1, beacon);
+		Host.Wait(9);
+	}
+
 	// From the ship, with no mission playing: the jump card, then the travel.
 	static void TravelFromBattle(string name)
 	{
@@ -149,6 +168,7 @@ public class TravelTests : EngineTest
 		Assert.True(Profile.IsUnlockShop && Profile.IsUnlockHangar && Profile.IsUnlockStarGate);
 		Assert.Equal(2f, Profile.OverallProgress);
 		Assert.False(GalaxyController.Current.Galaxy.HasBookmarked(Profile.CurrentBeacon));
+		Assert.IsType<GalaxyEnemyToken>(Assert.Single(Game.Current.Tokens));
 	}
 
 	// Answer conditions: the answer whose branch asks for 3000 gold (command 651 min_gold) is left out for the new game's 2600.
@@ -196,24 +216,35 @@ public class TravelTests : EngineTest
 		Assert.Equal("Dock", Profile.CurrentBeacon.name);
 	}
 
-	// Shops and star gates: no mission plays, the planet's button is offered; a shop becomes the checkpoint, a star gate the last star gate.
+	// A star gate: no mission plays, the planet's button is offered and it becomes the last star gate.
 	[Fact]
-	public void ShopAndStarGateArrivalsOfferTheirButton()
+	public void StarGateArrivalOffersItsButton()
 	{
-		// What the story unlocks (script commands 502, 505).
-		Profile.IsUnlockShop = Profile.IsUnlockStarGate = true;
+		// What the story unlocks (script command 505).
+		Profile.IsUnlockStarGate = true;
+		OpenStarMapFromTheFirstBattle();
+		TravelTo("Gate");
+		Assert.False(MissionManager.Current.IsPlaying);
+		Assert.True(BattleUI.Current.BttnShopOrHangar.enabled);
+		Assert.Equal("Gate", Profile.LastStargateBeacon.name);
+	}
+
+	// A shop, then an arena: no mission plays, the planet's button is offered; the shop becomes the checkpoint.
+	[Fact]
+	public void ShopAndArenaArrivalsOfferTheirButton()
+	{
+		// What the story unlocks (script command 502) and the progress that opens the arena.
+		Profile.IsUnlockShop = true;
+		Profile.SetOverallProgress(5f);
 		OpenStarMapFromTheFirstBattle();
 		TravelTo("Market");
 		Assert.False(MissionManager.Current.IsPlaying);
 		Assert.True(BattleUI.Current.BttnShopOrHangar.enabled);
 		Assert.Equal("Market", Profile.CheckpointBeacon.name);
-		TravelFromBattle("Quest1-1");
-		Tap(new Vector3(640, 360));
-		Host.Wait(1);
-		TravelFromBattle("Gate");
+		BattleUI.Current.BttnShopOrHangar.enabled = false;
+		TravelFromBattle("Colosseum");
 		Assert.False(MissionManager.Current.IsPlaying);
 		Assert.True(BattleUI.Current.BttnShopOrHangar.enabled);
-		Assert.Equal("Gate", Profile.LastStargateBeacon.name);
 	}
 
 	// An unvisited blank planet with no bookmark plays a random quest of the sector's table, bookmarked there, for 24 hours.
@@ -273,5 +304,46 @@ public class TravelTests : EngineTest
 		Host.Wait(2);
 		BellaRo.Entity.AdventureBook.AncientLocation location = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.AncientLocation_TryGetAncientLocationByBeacon(1, 1, Profile.CurrentBeacon);
 		Assert.True(location.HasAlreadyDiscovered(1, 1, Profile.CurrentBeacon));
+	}
+
+	// Past story progress 5.25 a distress signal is bookmarked on the map with a navigator arrow; there, its quest plays.
+	[Fact]
+	public void DistressSignalIsBookmarkedAndPlaysThere()
+	{
+		OpenStarMapFromTheFirstBattle();
+		Profile.SetOverallProgress(5.5f);
+		Host.Wait(1);
+		Assert.Equal(1, MissionManager.Current.GetTotalDistressActive());
+		BeaconBookmark distress = GalaxyController.Current.Galaxy.Bookmarks.GetValues().Single(b => b.BookmarkType == BeaconBookmarkType.DISTRESS);
+		Assert.Equal(distress.Beacon, GalaxyController.Current.GetNavigatorControllerAtIndex(0).TargetBeacon);
+		WarpTo(distress.Beacon);
+		Assert.Equal("DistressSignal", MissionManager.Current.Mission.QuestName);
+		Assert.Equal("Mayday! Pirates are boarding us!", DialogUI.Current.LblText.text);
+	}
+
+	// Past story progress 5.25 mysterious ships (bot crews here) appear as tokens on the map; meeting one plays its quest and the token leaves.
+	[Fact]
+	public void MysteriousShipTokenPlaysItsQuestWhereItStays()
+	{
+		OpenStarMapFromTheFirstBattle();
+		Profile.SetOverallProgress(5.5f);
+		Host.Wait(1);
+		Assert.Equal(3, Game.Current.Tokens.OfType<GalaxyRemoteUserToken>().Count());
+		GalaxyRemoteUserToken token = Game.Current.Tokens.OfType<GalaxyRemoteUserToken>().First();
+		WarpTo(token.Beacon);
+		Assert.Equal("MysteriousShip", MissionManager.Current.Mission.QuestName);
+		Assert.DoesNotContain(token, Game.Current.Tokens);
+	}
+
+	// The enemy ship the story sets out on the map (command 241) shows with a navigator arrow; meeting it plays its quest.
+	[Fact]
+	public void EnemyTokenPlaysItsQuestWhenMet()
+	{
+		PlayTheStoryToTheStation();
+		GalaxyEnemyToken token = Assert.IsType<GalaxyEnemyToken>(Assert.Single(Game.Current.Tokens));
+		OpenStarMap();
+		Assert.Equal(token, UnityEngine.Object.FindObjectOfType<GalaxyEnemyTokenController>().EnemyToken);
+		WarpTo(token.Beacon);
+		Assert.Equal("PirateAttack", MissionManager.Current.Mission.QuestName);
 	}
 }

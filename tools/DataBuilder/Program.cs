@@ -53,6 +53,7 @@ C 502
 C 505
 C 504 z=2
 C 16 |Mission1-2
+C 241 x=100 |PirateAttack
 C 310 |StargateTutorial
 C -1
 = AllCrewDie

@@ -38,6 +38,8 @@ namespace BellaRo.Entity.Online
 		{
 			mCachedTeamMetaDataDict = new Dictionary<string, CachedTeamMetaData>();
 			mBotTeamMetaDataDict = new Dictionary<string, CachedTeamMetaData>();
+			RebuildCachedMetaData();
+			RebuildBotMetaData();
 		}
 
 		public static CacheRemoteTeamStorage Instance {
