@@ -321,6 +321,20 @@ public class TravelTests : EngineTest
 		Assert.Equal("Mayday! Pirates are boarding us!", DialogUI.Current.LblText.text);
 	}
 
+	// Quest expiry: a distress signal past its time is dropped with its bookmark, and the next one is spawned.
+	[Fact]
+	public void AnExpiredDistressSignalIsDropped()
+	{
+		Profile.SetOverallProgress(5.5f);
+		Host.Wait(1);
+		Quest distress = MissionManager.Current.GetFirstDailyQuest();
+		distress.ExpiredTime = DateTime.Now.AddMinutes(-1);
+		Host.Wait(1);
+		Assert.Null(MissionManager.Current.GetQuestFromGuid(distress.ReferenceGuid));
+		Assert.DoesNotContain(GalaxyController.Current.Galaxy.Bookmarks.GetValues(), b => b.QuestGuid == distress.ReferenceGuid);
+		Assert.Equal(1, MissionManager.Current.GetTotalDistressActive());
+	}
+
 	// Past story progress 5.25 mysterious ships (bot crews here) appear as tokens on the map; meeting one plays its quest and the token leaves.
 	[Fact]
 	public void MysteriousShipTokenPlaysItsQuestWhereItStays()
