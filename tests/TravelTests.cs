@@ -127,6 +127,11 @@ public class TravelTests : EngineTest
 		Galaxy saved = Galaxy.CreateGalaxy(1, 1);
 		saved.LoadTravelHistoryData();
 		Assert.True(saved.IsBeaconVisited(Profile.CurrentBeacon));
+		// The star map opened again counts the beacon explored.
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		OpenStarMap();
+		Assert.NotEqual("Exploration  0.00%", StarMapUI.Current.ExploreLabel.text);
 	}
 
 	// Travel range: a beacon past the jump radius opens no travel dialog; one within it does.
@@ -152,6 +157,9 @@ public class TravelTests : EngineTest
 		BeaconBookmark bookmark = GalaxyController.Current.Galaxy.Bookmarks.ElementAt(GalaxyController.Current.Galaxy.Bookmarks.Count - 1);
 		Assert.Equal("Quest1-2", bookmark.Beacon.name);
 		Assert.Equal(bookmark.Beacon, GalaxyController.Current.GetNavigatorControllerAtIndex(0).TargetBeacon);
+		Galaxy saved = Galaxy.CreateGalaxy(1, 1);
+		saved.LoadBookMarks();
+		Assert.True(saved.HasBookmarked(bookmark.Beacon));
 
 		OpenStarMap();
 		TravelTo("Quest1-2");
