@@ -55,12 +55,14 @@ public static class Program
 			}
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
-		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props, the star gate's sector buttons.
+		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props, the star gate's sector buttons,
+		// a crew sprite's clips (BellaRo.AnimationType) and its one palette of blank frames.
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
-			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3" };
+			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3",
+			"FrameAnimator.animations 5", "FrameAnimator.sheets 1", "SpriteSheet.sprites 1" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 		// The player token's jump radius, the one the code measures with when there is no star map.
 		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);

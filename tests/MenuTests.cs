@@ -271,4 +271,17 @@ public class MenuTests : EngineTest
 		Assert.Equal(gems + 2, Profile.Gem);
 		Assert.Equal(600, Profile.Gold);
 	}
+
+	// The star map has a navigation panel of its own: the menu's back button over it closes the menu, not the star map.
+	[Fact]
+	public void MenuBackOverTheStarMapClosesOnlyTheMenu()
+	{
+		Battle.Current.OpenStarMap();
+		Host.Wait(2);
+		OpenMainMenu();
+		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
+		Host.Wait(2);
+		Assert.False(InGameMenuController.Current.NavigationPanel.gameObject.activeSelf);
+		Assert.Equal(Battle.SceneMode.StarMap, Battle.Current.Mode);
+	}
 }

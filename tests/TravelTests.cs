@@ -318,6 +318,8 @@ public class TravelTests : EngineTest
 	[Fact]
 	public void DistressSignalIsBookmarkedAndPlaysThere()
 	{
+		// The mysterious ships and the distress signal take random beacons: a fixed draw keeps them apart.
+		UnityEngine.Random.InitState(1);
 		OpenStarMapFromTheFirstBattle();
 		Profile.SetOverallProgress(5.5f);
 		Host.Wait(1);

@@ -44,8 +44,8 @@ namespace UnityEngine
 		internal static bool IsGameScript(Type t)
 		{
 			if (t.Assembly == typeof(Object).Assembly) return false;
-			// NGUI's widgets and the game's own NGUI buttons and effects are many to a scene: one each.
-			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI") || t.Name.Contains("UIButton"));
+			// NGUI's widgets, the game's own NGUI buttons and effects, and the navigation panels (the star map's and the menus') are many to a scene: one each.
+			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI") || t.Name.Contains("UIButton") || t.Name == "NavigationPanelUI");
 		}
 
 		// The type itself when it can be made, else the first concrete subclass in its assembly, else null.
