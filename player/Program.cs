@@ -55,14 +55,29 @@ public static class Program
 			}
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
-		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props.
+		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props,
+		// the battle's damage numbers.
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
-			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4" };
+			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
+			"BattleUI.DamageDisplayControllers 8" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 		// The patch notes are for the build named in the dialog, set in the scene.
 		Host.SetSceneValue("UpdatePatchInfoDialog.AndroidBUildVersionName", "1.6.0");
+		// The battle's split view: each camera hangs under the parent the split moves, a linear half-second pan to a 70/30 split.
+		Host.SetSceneValue("CameraSplit.LeftCamera.parent", "LeftParent");
+		Host.SetSceneValue("CameraSplit.RightCamera.parent", "RightParent");
+		Host.SetSceneValue("CameraSplit.PanDuration", 0.5f);
+		Host.SetSceneValue("CameraSplit.PanCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+		Host.SetSceneValue("CameraSplit.SwingXPercentage", 0.7f);
+		// A task card's highlight fades in once; each ship's cloak sprite fades in to cloak and out to uncloak.
+		Host.SetSceneValue("TaskCardController.HilightSprite.TweenAlpha", new[] { "style=Once" });
+		foreach (string cloak in new[] { "BattleUI.PlayerCloakSprite.TweenAlpha", "BattleUI.EnemyCloakSprite.TweenAlpha" })
+			Host.SetSceneValue(cloak, new[] { "from=0 to=1", "from=1 to=0" });
+		// The reward panel's cells are item cards.
+		foreach (string cell in new[] { "BoxCollider", "PTFItemTableViewCellController" })
+			Host.SetSceneValue("RewardTableViewController.CellControllerPrefab." + cell, new[] { "" });
 		// The title's dialogs start hidden; dialog buttons take input on the dialog layer.
 		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);
@@ -109,6 +124,19 @@ public static class Program
 			Host.SetMouseButton(0, false);
 			Host.Step();
 			break;
+		case "drag":
+			// A finger pressed on a HUD object, dragged to screen pixels X Y and lifted there. The HUD's layout is not
+			// in the scenes, so the touch is reported at X Y throughout.
+			GameObject held = Find(words[1]);
+			if (held == null || words.Length < 3) { Console.WriteLine("No active object " + words[1]); return; }
+			Host.SetMousePosition(float.Parse(words[2].Split(' ')[0]), float.Parse(words[2].Split(' ')[1]));
+			Host.SetMouseButton(0, true);
+			held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Host.Wait(0.6f);
+			Host.SetMouseButton(0, false);
+			held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			Host.Step();
+			break;
 		case "key":
 			Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 			Host.Step();
@@ -135,7 +163,7 @@ public static class Program
 			Application.Quit();
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, tap X Y, key KEYCODE, type NAME TEXT, wait SECONDS, screen, quit");
+			Console.WriteLine("Commands: click NAME, tap X Y, drag NAME X Y, key KEYCODE, type NAME TEXT, wait SECONDS, screen, quit");
 			break;
 		}
 	}

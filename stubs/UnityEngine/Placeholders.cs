@@ -15,7 +15,7 @@ namespace UnityEngine
 		// Lengths of array fields that hold scene content ("DialogUI.Choices"), given by the host; other arrays are empty.
 		internal static Dictionary<string, int> sArrayLengths = new Dictionary<string, int>();
 		// Values the scenes hold ("UpdatePatchInfoDialog.AndroidBUildVersionName", or a member of what a field holds:
-		// "TitleScene.SettingsDialog.activeSelf"), given by the host.
+		// "TitleScene.SettingsDialog.activeSelf", its parent or its components), given by the host.
 		internal static Dictionary<string, object> sValues = new Dictionary<string, object>();
 
 		// The serialized fields of a type as Unity sees them: public or [SerializeField], not static, const, readonly or [NonSerialized].
@@ -73,7 +73,8 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
-				string key = f.DeclaringType.Name + "." + f.Name;
+				// A value given for the script's own type ("RewardTableViewController.CellControllerPrefab") goes before one for the declaring type.
+				string key = sValues.Keys.Any(k => k.StartsWith(target.GetType().Name + "." + f.Name + ".")) ? target.GetType().Name + "." + f.Name : f.DeclaringType.Name + "." + f.Name;
 				object value;
 				if (sValues.TryGetValue(key, out value)) { f.SetValue(target, Convert.ChangeType(value, f.FieldType)); continue; }
 				value = f.GetValue(target);
@@ -94,7 +95,23 @@ namespace UnityEngine
 				{
 					if (value == null || !v.Key.StartsWith(key + ".")) continue;
 					string member = v.Key.Substring(key.Length + 1);
+					GameObject made = value as GameObject ?? (value as Component)?.gameObject;
 					if (value is GameObject && member == "activeSelf") ((GameObject)value).mActiveSelf = (bool)v.Value;
+					// "CameraSplit.LeftCamera.parent" = "LeftParent": the object hangs under what a field made before it holds.
+					else if (made != null && member == "parent") made.transform.SetParent(((Component)target.GetType().GetField((string)v.Value).GetValue(target)).transform, false);
+					// "BattleUI.PlayerCloakSprite.TweenAlpha" = { "to=1", "to=0" }: the object carries a component of the type for each
+					// item, with the item's fields set.
+					else if (made != null && v.Value is string[])
+						foreach (string item in (string[])v.Value)
+						{
+							Component added = Engine.AddComponent(made, Resources.TypeByName(member), true);
+							foreach (string setting in item.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+							{
+								FieldInfo field = added.GetType().GetField(setting.Split('=')[0]);
+								string text = setting.Split('=')[1];
+								field.SetValue(added, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, text) : Convert.ChangeType(text, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+							}
+						}
 					else if (value.GetType().GetField(member) != null) value.GetType().GetField(member).SetValue(value, Convert.ChangeType(v.Value, value.GetType().GetField(member).FieldType));
 				}
 			}
@@ -155,7 +172,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static GameObject Child(GameObject owner, string name)
+		internal static GameObject Child(GameObject owner, string name)
 		{
 			GameObject child = new GameObject(name);
 			child.mPlaceholder = true;

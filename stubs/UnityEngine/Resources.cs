@@ -83,7 +83,11 @@ namespace UnityEngine
 			{
 				// "field/field: Type Type" puts components on the placeholder child that the root's fields made.
 				string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-				Transform child = words[0].EndsWith(":") ? go.transform.Find(words[0].TrimEnd(':')) : go.transform;
+				string path = words[0].TrimEnd(':');
+				Transform child = words[0].EndsWith(":") ? go.transform.Find(path) : go.transform;
+				// A child that no field made ("Chassis/Body:") is the prefab's own content, made under its parent.
+				Transform parent = child == null && path.Contains('/') ? go.transform.Find(path.Substring(0, path.LastIndexOf('/'))) : null;
+				if (parent != null) child = Placeholders.Child(parent.gameObject, path.Substring(path.LastIndexOf('/') + 1)).transform;
 				foreach (string typeName in words.Skip(child != go.transform ? 1 : 0))
 				{
 					Type type = TypeByName(typeName);

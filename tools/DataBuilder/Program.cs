@@ -25,10 +25,12 @@ T Captain, an unknown ship is closing in on us. It does not answer our calls.
 Q What are your orders?
  A Battle stations!
   C 1 |RD-RS-103
+  C 251 |hostile
   C 9
   C 4
  A Raise the shields, then engage.
   C 1 |RD-RS-103
+  C 251 |hostile
   C 9
   C 4
 R 14 15 13
@@ -227,10 +229,12 @@ C 901
 		ship.ShipName = name;
 		ship.Faction = name.StartsWith("RD-P") ? "Pirate" : name.StartsWith("RD-R") ? "Rebel" : name.StartsWith("RD-W") || name.StartsWith("Wolf") ? "Wolf" : string.Empty;
 		ship.Style = 1;
-		ship.BaseHealth = ship.Health = 20;
+		// The first mission's ship is a light one: a thinner hull and no shield.
+		bool light = name == "RD-RS-103";
+		ship.BaseHealth = ship.Health = (byte)(light ? 4 : 20);
 		Vector3 offset = (Vector3)typeof(Ship).GetField("Offset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ship);
 		int column = 0;
-		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", "Shield Mk1", null })
+		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", light ? null : "Shield Mk1", null })
 		{
 			ModuleData data = item != null ? items.First(i => i.Name == item).Data : ModuleData.CreateModuleData(Settings.ROOM_EMPTY);
 			if (item == null) data.Style = Settings.ROOM_SHIELD;
