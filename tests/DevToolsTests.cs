@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The developer tools: the quest debugger, the in-game terminal, the ship builder helper, the server purge,
+/// The developer tools: the quest debugger, the ship builder helper, the server purge,
 /// the galaxy creator and the nearest-beacon tester.
 /// </summary>
 public class DevToolsTests : EngineTest
@@ -41,24 +41,32 @@ public class DevToolsTests : EngineTest
 		Assert.True(Game.Current.IsAllowSaveData);
 	}
 
+	// A breakpoint on the main story's question holds the mission there, the player's answer waiting, until the
+	// developer steps on; the debugger then steps scene by scene until set to play.
 	[Fact]
-	public void TerminalSaveshipCommandWritesThePlayerTeamFile()
+	public void QuestDebuggerHoldsTheMissionAtABreakpointUntilStepped()
 	{
-		BeginDebug("peaceful");
-		Host.PressKey(KeyCode.Slash, '/');
+		QuestDebugger debugger = BeginDebug("MainStory");
+		MissionScene question = Array.Find(debugger.CachedCurrentMissionScenesAsArray, scene => scene is QuestionScene);
+		Assert.True(debugger.SetBreakpointAt(question));
+		Host.SetMousePosition(640, 360);
+		Host.SetMouseButton(0, true);
 		Host.Step();
-		foreach (char c in "saveship mine")
-		{
-			Host.PressKey(KeyCode.None, c);
-			Host.Step();
-		}
-		Host.PressKey(KeyCode.Return, '\n');
-		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Wait(1);
+		Program.Click(Program.Find("Choices0"));
+		Host.Wait(1);
+		Assert.Same(question, MissionManager.Current.Scene);
 
-		Team saved = new Team();
-		Utility.LoadTeam(saved, Path.Combine(FileManager.GetGameDataShipDataFolder(), "mine.team"));
-		Assert.Equal("Starcat", saved.Ship.ShipName);
-		Assert.Equal(2, saved.CrewsOnBoard.Count);
+		debugger.TriggerNextStep();
+		Host.Wait(1);
+		Assert.IsType<CommandScene>(MissionManager.Current.Scene);
+		Assert.Equal(QuestDebugger.PlayingState.Step, debugger.CurrentPlayingState);
+		Assert.False(Battle.Current.IsInBattle());
+
+		debugger.SetPlayingState(QuestDebugger.PlayingState.Play);
+		Host.Wait(2);
+		Assert.True(Battle.Current.IsInBattle());
 	}
 
 	[Fact]

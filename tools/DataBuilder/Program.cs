@@ -33,13 +33,20 @@ Q What are your orders?
   C 251 |hostile
   C 9
   C 4
+ A Offer them 3000 gold to leave.
+  C 651 z=3000 |min_gold
+  C 172 x=-3000
+  T They take the gold and leave. There is a station at the edge of this galaxy, let us head there.
+  C 504 z=1
+  C 2 |Mission1-2@Quest1-2
+  C -1
 R 14 15 13
  C 8 |pilot
  T The pirates are done for. There is a station at the edge of this galaxy, let us head there.
  C 23 |gold low
- C 22
  C 504 z=1
  C 2 |Mission1-2@Quest1-2
+ C -2
 = MainStory/Mission1-2
 C 8 |operator
 T Welcome to the station, captain. Our shop, hangar and star gate are open to you.
@@ -47,6 +54,9 @@ C 501
 C 502
 C 505
 C 504 z=2
+C 16 |Mission1-2
+C 310 |StargateTutorial
+C -1
 = AllCrewDie
 C 8 |pilot
 T Our whole crew is down. The ship drifts away...
@@ -56,13 +66,15 @@ C 921
 C 4
 R 14 15 13
  C 31
- C 22
+ C -2
 = ArenaLoseCutscene
 C 8 |operator
 T You lost this round of the arena. Come back tomorrow.
+C -1
 = peaceful
 C 8 |pilot
 T Nothing but quiet space here.
+C -1
 = PirateAttack
 C 8 |pirate
 T Hand over your cargo!
@@ -70,7 +82,7 @@ C 12 |pirate
 C 4
 R 14 15 13
  C 23 |gold low
- C 22
+ C -2
 = DistressSignal
 C 8 |civilian
 T Mayday! Pirates are boarding us!
@@ -78,7 +90,7 @@ C 13 x=1 y=1 |pirate
 C 4
 R 14 15 13
  C 23 |gold med
- C 22
+ C -2
 = MysteriousShip
 C 8 |pilot
 T A ship without a flag hails us. Its captain wants a duel.
@@ -86,7 +98,7 @@ C 922
 C 4
 R 14 15 13
  C 23 |gold low
- C 22
+ C -2
 = SideQuest1
 C 1052 |SideQuest1
 C 8 |civilian
@@ -98,6 +110,18 @@ C 1053 |SideQuest1
 C 8 |pilot
 T These ruins are older than any chart of this sector.
 C 901
+C -1
+= DesertedMilitaryBaseB
+C 8 |pilot
+T This military base is deserted. Nobody answers our calls.
+= BountyRebelShipA
+C 8 |government
+T A rebel ship with a bounty on its captain hides near this planet.
+C 13 x=1 y=1 |rebel
+C 4
+R 14 15 13
+ C 23 |gold med
+ C -2
 ";
 
 	public static void Main(string[] args)
@@ -195,8 +219,15 @@ C 901
 		Utility.SaveTeam(BuildTeam("Drifter", items), Path.Combine(data, "CachedBotTeams", "Drifter.team"));
 
 		string storeTeam = Path.Combine(FileManager.GetGameTempFolder(true), "store.team");
-		Utility.SaveTeam(BuildTeam("Swift", items), storeTeam);
-		ShipStore.Current.AddNewTeamFromFile(storeTeam, "Swift", "Swift");
+		// The store's ships, one priced in gold and one in gems.
+		foreach ((string name, int price, byte unit) in new[] { ("Swift", 3000, Settings.PRICE_UNIT_GOLD), ("Comet", 100, Settings.PRICE_UNIT_GEM) })
+		{
+			Team team = BuildTeam(name, items);
+			team.Ship.Price = price;
+			team.Ship.PriceUnit = unit;
+			Utility.SaveTeam(team, storeTeam);
+			ShipStore.Current.AddNewTeamFromFile(storeTeam, name, name);
+		}
 		ShipStore.Current.Save();
 
 		Hangar.CurrentAsGameData.AddNewTeam(BuildTeam("Starcat", items));
