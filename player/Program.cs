@@ -128,17 +128,9 @@ public static class Program
 			Host.Step();
 			break;
 		case "drag":
-			// A finger pressed on a HUD object, dragged to screen pixels X Y and lifted there. The HUD's layout is not
-			// in the scenes, so the touch is reported at X Y throughout.
 			GameObject held = Find(words[1]);
 			if (held == null || words.Length < 3) { Console.WriteLine("No active object " + words[1]); return; }
-			Host.SetMousePosition(float.Parse(words[2].Split(' ')[0]), float.Parse(words[2].Split(' ')[1]));
-			Host.SetMouseButton(0, true);
-			held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			Host.Wait(0.6f);
-			Host.SetMouseButton(0, false);
-			held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			Host.Step();
+			Drag(held, float.Parse(words[2].Split(' ')[0]), float.Parse(words[2].Split(' ')[1]));
 			break;
 		case "key":
 			foreach (string name in words.Skip(1).SelectMany(keys => keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
@@ -185,6 +177,21 @@ public static class Program
 		Host.Step();
 		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+	}
+
+	/// <summary>
+	/// A finger pressed on a HUD object, dragged to screen pixels x y and lifted there. The HUD's layout is not in the
+	/// scenes, so the touch is reported at x y throughout.
+	/// </summary>
+	public static void Drag(GameObject held, float x, float y)
+	{
+		Host.SetMousePosition(x, y);
+		Host.SetMouseButton(0, true);
+		held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Wait(0.6f);
+		Host.SetMouseButton(0, false);
+		held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		Host.Step();
 	}
 

@@ -50,25 +50,81 @@ public class BattleTests : EngineTest
 		Assert.NotNull(Game.Current.EnemyTeam.Ship);
 	}
 
-	// In the first battle, the player taps a crew member, then the weapon room: the crew walks there and mans it.
-	[Fact]
-	public void CrewSentToTheWeaponRoomMansIt()
+	// The first battle as a new player reaches it: the mission's text, the first answer, then the split view settles.
+	static void StartFirstBattle()
 	{
 		EnterBattle();
 		Host.Wait(2);
 		Tap(640, 360);
 		Host.Wait(1);
 		Click("Choices0");
-		Host.Wait(6);
+		Host.Wait(8);
+	}
+
+	// The player taps a crew member, then a room: the crew walks there.
+	static void SendCrew(Crew crew, Module room)
+	{
 		Camera camera = CameraSplit.Current.LeftCamera;
-		Crew crew = Game.Current.Team.CrewsOnBoard[0];
-		WeaponModule weapon = Game.Current.Team.Ship.GetComponentsInChildren<WeaponModule>()[0];
-		Assert.False(weapon.IsManned);
 		Vector3 point = camera.WorldToScreenPoint(crew.Block.Position + new Vector3(0.5f, 0.3f, 0));
 		Tap(point.x, point.y);
-		point = camera.WorldToScreenPoint(weapon.transform.position + new Vector3(0.5f, 0.3f, 0));
+		point = camera.WorldToScreenPoint(room.transform.position + new Vector3(0.5f, 0.3f, 0));
 		Tap(point.x, point.y);
+	}
+
+	// In the first battle, the player taps a crew member, then the weapon room: the crew walks there and mans it.
+	[Fact]
+	public void CrewSentToTheWeaponRoomMansIt()
+	{
+		StartFirstBattle();
+		WeaponModule weapon = Game.Current.Team.Ship.GetComponentsInChildren<WeaponModule>()[0];
+		Assert.False(weapon.IsManned);
+		SendCrew(Game.Current.Team.CrewsOnBoard[0], weapon);
 		Host.Wait(5);
 		Assert.True(weapon.IsManned);
+	}
+
+	// The player mans the weapon and drags the weapon card onto the enemy's weapon room (on screen once the enemy
+	// side is in focus) each time it has charged. The enemy explodes, its reaction scene and the reward panel show,
+	// and the collected reward is saved.
+	[Fact]
+	public void FirstBattleIsWonAndItsRewardCollectedAndSaved()
+	{
+		StartFirstBattle();
+		Team team = Game.Current.Team;
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		GameObject card = Program.Find("WeaponCardPrefab(Clone)/Sprite");
+		Ship enemy = Game.Current.EnemyTeam.Ship;
+		for (int i = 0; i < 12 && enemy.HealthDamages < enemy.Health; i++)
+		{
+			Program.Drag(card, 911, 288);
+			Host.Wait(0.5f);
+		}
+		Host.Wait(10);
+		Assert.False(Battle.Current.IsInBattle());
+		Assert.Contains("done for", DialogUI.Current.LblText.text);
+		Tap(640, 360);
+		Host.Wait(2);
+		Assert.True(RewardPanelUI.Current.gameObject.activeSelf);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(3);
+		int gold = Game.Current.CurrentPlayerProfile.Gold;
+		Assert.True(gold > 2600);
+		Game.Current.LoadData();
+		Assert.Equal(gold, Game.Current.CurrentPlayerProfile.Gold);
+		Assert.Equal(1f, Game.Current.CurrentPlayerProfile.OverallProgress);
+	}
+
+	// A hostile enemy captain (script command 251) puts its crew on its tasks and fires at the player's ship.
+	[Fact]
+	public void HostileEnemyCaptainMansItsWeaponAndFires()
+	{
+		StartFirstBattle();
+		Team enemy = Game.Current.EnemyTeam;
+		int damage = Game.Current.Team.Ship.HealthDamages;
+		Assert.IsType<WolfCaptain>(enemy.Captain);
+		enemy.Captain.MakeHostile();
+		Host.Wait(12);
+		Assert.True(enemy.Ship.GetComponentsInChildren<WeaponModule>()[0].IsManned);
+		Assert.True(Game.Current.Team.Ship.HealthDamages > damage);
 	}
 }

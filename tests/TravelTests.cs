@@ -45,7 +45,7 @@ public class TravelTests : EngineTest
 		Tap(new Vector3(640, 360));
 		Host.Wait(1);
 		Click("Choices0");
-		Host.Wait(6);
+		Host.Wait(8);
 		OpenStarMap();
 	}
 

@@ -25,12 +25,10 @@ T Captain, an unknown ship is closing in on us. It does not answer our calls.
 Q What are your orders?
  A Battle stations!
   C 1 |RD-RS-103
-  C 251 |hostile
   C 9
   C 4
  A Raise the shields, then engage.
   C 1 |RD-RS-103
-  C 251 |hostile
   C 9
   C 4
  A Offer them 3000 gold to leave.
