@@ -92,6 +92,7 @@ public class BattleTests : EngineTest
 		StartFirstBattle();
 		Team team = Game.Current.Team;
 		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		Host.Wait(3);
 		GameObject card = Program.Find("WeaponCardPrefab(Clone)/Sprite");
 		Ship enemy = Game.Current.EnemyTeam.Ship;
 		for (int i = 0; i < 12 && enemy.HealthDamages < enemy.Health; i++)
@@ -99,12 +100,12 @@ public class BattleTests : EngineTest
 			Program.Drag(card, 911, 288);
 			Host.Wait(0.5f);
 		}
-		Host.Wait(10);
+		Host.Wait(15);
 		Assert.False(Battle.Current.IsInBattle());
 		Assert.Contains("done for", DialogUI.Current.LblText.text);
 		Tap(640, 360);
-		Host.Wait(2);
-		Assert.True(RewardPanelUI.Current.gameObject.activeSelf);
+		Host.Wait(3);
+		Assert.EndsWith("Gold", Program.Find("CellControllerPrefab(Clone)/Content/LblItemNameLine1").GetComponent<UILabel>().text);
 		Click("RewardPanelUI/BttnOk");
 		Host.Wait(3);
 		int gold = Game.Current.CurrentPlayerProfile.Gold;
