@@ -127,11 +127,6 @@ public static class Program
 			Host.SetMouseButton(0, false);
 			Host.Step();
 			break;
-		case "drag":
-			GameObject held = Find(words[1]);
-			if (held == null || words.Length < 3) { Console.WriteLine("No active object " + words[1]); return; }
-			Drag(held, float.Parse(words[2].Split(' ')[0]), float.Parse(words[2].Split(' ')[1]));
-			break;
 		case "key":
 			foreach (string name in words.Skip(1).SelectMany(keys => keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
 			{
@@ -140,6 +135,15 @@ public static class Program
 				Host.PressKey(key, key == KeyCode.Return ? '\n' : key >= KeyCode.Space && key < KeyCode.Delete ? (char)key : '\0');
 				Host.Step();
 			}
+			break;
+		case "drag":
+			GameObject item = Find(words[1]), onto = words.Length > 2 ? Find(words[2]) : null;
+			// "drag NAME X Y": onto a point of the screen.
+			string[] point = words.Length > 2 ? words[2].Split(' ') : new string[0];
+			float x, y;
+			if (item != null && point.Length == 2 && float.TryParse(point[0], out x) && float.TryParse(point[1], out y)) { Drag(item, x, y); break; }
+			if (item == null || onto == null) { Console.WriteLine("No active object " + (item == null ? words[1] : words.Length > 2 ? words[2] : "to drop on")); return; }
+			Drag(item, onto);
 			break;
 		case "type":
 			GameObject field = Find(words[1]);
@@ -163,7 +167,7 @@ public static class Program
 			Application.Quit();
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, tap X Y, drag NAME X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
+			Console.WriteLine("Commands: click NAME, drag NAME ONTO, drag NAME X Y, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
 			break;
 		}
 	}
@@ -192,6 +196,23 @@ public static class Program
 		Host.Wait(0.6f);
 		Host.SetMouseButton(0, false);
 		held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+	}
+
+	/// <summary>
+	/// What a player's drag of an object onto another does: press, drag start, the drag over the other object,
+	/// drag end and release there.
+	/// </summary>
+	public static void Drag(GameObject item, GameObject onto)
+	{
+		item.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+		item.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+		UICamera.hoveredObject = onto;
+		item.SendMessage("OnDrag", Vector2.one, SendMessageOptions.DontRequireReceiver);
+		item.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+		item.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		onto.SendMessage("OnDrop", item, SendMessageOptions.DontRequireReceiver);
 		Host.Step();
 	}
 
