@@ -63,6 +63,7 @@ T Welcome to the station, captain. Our shop, hangar and star gate are open to yo
 C 501
 C 502
 C 505
+C 1001 |Swift
 C 504 z=2
 C 16 |Mission1-2
 C 241 x=100 |PirateAttack
