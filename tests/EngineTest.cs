@@ -25,7 +25,7 @@ public abstract class EngineTest : IDisposable
 		PlayerPrefsWrapper.HasShownPatchUpdateInfoDialog = true;
 	}
 
-	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission and ship-store state once a process;
+	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store and maintenance state once a process;
 	// each test (and the next test class) is a fresh launch.
 	static void FreshLaunch()
 	{
@@ -37,6 +37,7 @@ public abstract class EngineTest : IDisposable
 		typeof(ShipDrawer).GetField("mRoomPrefabs", Static).SetValue(null, null);
 		typeof(BellaRo.MissionManager).GetField("mInstance", Static).SetValue(null, null);
 		typeof(ShipStore).GetField("mInstance", Static).SetValue(null, null);
+		typeof(MaintenanceManager).GetField("mInstance", Static).SetValue(null, null);
 	}
 
 	/// <summary>

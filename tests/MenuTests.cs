@@ -69,12 +69,9 @@ public class MenuTests : EngineTest
 		Host.Wait(1);
 	}
 
-	// A new game: the first mission (the captain pays the pirates off) unlocks the menus, and once it ends the HUD menu button opens them all.
-	[Fact]
-	public void FirstMissionUnlocksTheMenusThatTheHudMenuOpens()
+	// The new game's first mission ended as a captain with 5000 gold may end it (paying the pirates off), then the HUD menu button.
+	static MainMenuUIPage OpenMenuAfterTheFirstMission()
 	{
-		Profile.IsUnlockBankMenu = Profile.IsUnlockCargoMenu = Profile.IsUnlockCrewManagementMenu = false;
-		Profile.IsUnlockMaintenanceMenu = Profile.IsUnlockModuleInstallMenu = Profile.IsUnlockCashStoreMenu = false;
 		Profile.EarnGold(5000 - Profile.Gold);
 		TapScreen();
 		Click(Program.Find("Choices2").transform);
@@ -83,7 +80,16 @@ public class MenuTests : EngineTest
 		Host.Wait(1);
 		Click(BattleUI.Current.MenuSprite);
 		Host.Wait(1);
-		MainMenuUIPage menu = Assert.IsType<MainMenuUIPage>(InGameMenuController.Current.CurrentPage);
+		return Assert.IsType<MainMenuUIPage>(InGameMenuController.Current.CurrentPage);
+	}
+
+	// A new game: the first mission (the captain pays the pirates off) unlocks the menus, and once it ends the HUD menu button opens them all.
+	[Fact]
+	public void FirstMissionUnlocksTheMenusThatTheHudMenuOpens()
+	{
+		Profile.IsUnlockBankMenu = Profile.IsUnlockCargoMenu = Profile.IsUnlockCrewManagementMenu = false;
+		Profile.IsUnlockMaintenanceMenu = Profile.IsUnlockModuleInstallMenu = Profile.IsUnlockCashStoreMenu = false;
+		MainMenuUIPage menu = OpenMenuAfterTheFirstMission();
 		Assert.True(menu.BttnMaintenance.enabled && menu.BttnCargo.enabled && menu.BttnCrew.enabled && menu.BttnCustomiseModule.enabled && menu.BttnCashStore.enabled);
 		Click(menu.BttnBank);
 		Assert.IsType<BankUIPage>(InGameMenuController.Current.CurrentPage);
@@ -188,6 +194,141 @@ public class MenuTests : EngineTest
 		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
 		Host.Wait(2);
 		Assert.False(Battle.Current.IsAddingCrewInProgress);
+	}
+
+	// A tap at a world point as the given camera shows it.
+	static void TapAt(Camera camera, Vector3 world)
+	{
+		Vector3 point = camera.WorldToScreenPoint(world);
+		Host.SetMousePosition(point.x, point.y);
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Wait(1);
+	}
+
+	// The install page's module carousel dragged to a slot: what its scroll view does on a drag (start, the content moved, release).
+	static void DragCarouselTo(ModuleInstallingUIPage page, int slot)
+	{
+		page.scroller.onDragStarted();
+		page.scrollerTransform.localPosition = new Vector3(-170 * slot, 4, 0);
+		page.scroller.onDragFinished();
+		Host.Wait(1);
+	}
+
+	// Module install from the HUD menu: a tap on the weapon room, its carousel dragged to the cargo's laser, a tap off the room fits it;
+	// the laser it held goes to the cargo, and back on the main menu the team is saved with the new one.
+	[Fact]
+	public void ModuleInstallFitsACargoModuleIntoARoom()
+	{
+		Ship ship = Game.Current.Team.Ship;
+		WeaponModule weapon = ship.GetComponentsInChildren<WeaponModule>(true)[0];
+		string fitted = weapon.ItemName;
+		ModuleItem laser = ModuleItemDB.CachedAllModuleItemsDB.QueryAllWeaponItems().First(item => item.Name != fitted);
+		ship.Cargo.AddItem(laser);
+		Click(OpenMenuAfterTheFirstMission().BttnCustomiseModule);
+		ModuleInstallingUIPage page = Assert.IsType<ModuleInstallingUIPage>(InGameMenuController.Current.CurrentPage);
+		TapAt(page.shipCamera, weapon.transform.position + new Vector3(0.5f, 0.3f, 0));
+		// The weapon room's slots: empty, the fitted laser, the cargo's laser.
+		DragCarouselTo(page, 2);
+		TapAt(page.shipCamera, weapon.transform.position + new Vector3(0.5f, 3f, 0));
+		Assert.Equal(fitted, ship.Cargo.GetItemAt(0).Name);
+		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
+		Assert.IsType<MainMenuUIPage>(InGameMenuController.Current.CurrentPage);
+		Team saved = new Team();
+		Hangar.Current.LoadTeam(saved, Game.Current.Team.ReferenceGuid);
+		Assert.Equal(laser.Name, saved.Ship.GetComponentsInChildren<WeaponModule>(true)[0].ItemName);
+	}
+
+	// A room emptied while the cargo is full could not take its module back: the page says so and keeps the player, back included.
+	[Fact]
+	public void ModuleInstallRefusesToEmptyARoomIntoAFullCargo()
+	{
+		Ship ship = Game.Current.Team.Ship;
+		MainMenuUIPage menu = OpenMenuAfterTheFirstMission();
+		while (ship.Cargo.GetNumberOfAvailableSlots() > 0) ship.Cargo.AddItem(AnyModule());
+		Click(menu.BttnCustomiseModule);
+		ModuleInstallingUIPage page = Assert.IsType<ModuleInstallingUIPage>(InGameMenuController.Current.CurrentPage);
+		Vector3 weapon = ship.GetComponentsInChildren<WeaponModule>(true)[0].transform.position;
+		TapAt(page.shipCamera, weapon + new Vector3(0.5f, 0.3f, 0));
+		DragCarouselTo(page, 0);
+		TapAt(page.shipCamera, weapon + new Vector3(0.5f, 3f, 0));
+		Assert.Contains("cargo is full", ConfirmDialogUI.Instance.regularMessage.text);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
+		Assert.Same(page, InGameMenuController.Current.CurrentPage);
+	}
+
+	// A hull and missile job queued for the flown, damaged ship, due after the given time, as earlier builds saved timed jobs;
+	// the battle scene then shows it on the HUD.
+	static MaintenanceInProgressWidgetController QueueMaintenance(double seconds)
+	{
+		Team team = Game.Current.Team;
+		team.Ship.HealthDamages = 5;
+		team.Missiles = 0;
+		Hangar.Current.SaveTeam(team, team.ReferenceGuid);
+		TeamMaintenanceJob job = MaintenanceManager.Current.CreateNewTeamMaintenanceJob(team.ReferenceGuid, false, true, true, 0, 0);
+		job.AppointmentDate = DateTime.Now.AddSeconds(seconds);
+		MaintenanceManager.Current.EnqueueMaintenanceJob(job);
+		Battle.Current.ChangeSceneMode(Battle.SceneMode.Battle);
+		Host.Wait(2);
+		return BattleUI.Current.MaintenanceInProgressWidget;
+	}
+
+	static bool Repaired(Team team)
+	{
+		return team.Ship.HealthDamages == 0 && team.Missiles == team.Ship.MagazineSize && !MaintenanceManager.Current.IsTeamInMaintenance(team.ReferenceGuid);
+	}
+
+	[Fact]
+	public void QueuedMaintenanceShowsOnTheHudAndFinishesAtItsTime()
+	{
+		MaintenanceInProgressWidgetController widget = QueueMaintenance(1);
+		Assert.True(widget.gameObject.activeInHierarchy);
+		Assert.False(Repaired(Game.Current.Team));
+		System.Threading.Thread.Sleep(1000);
+		Host.Wait(1);
+		Assert.True(Repaired(Game.Current.Team));
+		Assert.False(widget.gameObject.activeInHierarchy);
+	}
+
+	// The HUD widget finishes the job at once: refused without the gems it asks (3 for the hull, 3 for the missiles), else for them,
+	// or for watching an advert (no ad service: it counts as watched).
+	[Fact]
+	public void MaintenanceWidgetFinishesTheJobForGemsOrAnAdvert()
+	{
+		Team team = Game.Current.Team;
+		MaintenanceInProgressWidgetController widget = QueueMaintenance(3600);
+		Assert.Equal("6", widget.LblNumberOfGems.text);
+		Profile.EarnGem(5 - Profile.Gem);
+		Click(widget.BttnPurchaseNow);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.False(Repaired(team));
+		Profile.EarnGem(1);
+		Click(widget.BttnPurchaseNow);
+		Click(ConfirmDialogUI.GetConfirmButton());
+		Assert.True(Repaired(team));
+		Assert.Equal(0, Profile.Gem);
+
+		QueueMaintenance(3600);
+		Click(widget.BttnWatchAds);
+		Assert.True(Repaired(team));
+		Assert.False(widget.gameObject.activeInHierarchy);
+	}
+
+	// While the flown ship is in maintenance the main menu keeps its cargo, crew and modules shut, and the maintenance page shows the job.
+	[Fact]
+	public void MaintenanceUnderWayLocksTheShipMenus()
+	{
+		QueueMaintenance(3600);
+		MainMenuUIPage menu = OpenMainMenu();
+		Assert.False(menu.BttnCargo.enabled || menu.BttnCrew.enabled || menu.BttnCustomiseModule.enabled);
+		Click(menu.BttnMaintenance);
+		MaintenanceUIPage page = Assert.IsType<MaintenanceUIPage>(InGameMenuController.Current.CurrentPage);
+		Assert.True(page.InProgressMode.activeSelf);
+		Click(page.MaintenanceInProgressWidgetController.BttnWatchAds);
+		Assert.True(page.OrderingMode.activeSelf);
+		Assert.True(Repaired(Game.Current.Team));
 	}
 
 	[Fact]

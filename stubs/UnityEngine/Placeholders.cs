@@ -44,8 +44,10 @@ namespace UnityEngine
 		internal static bool IsGameScript(Type t)
 		{
 			if (t.Assembly == typeof(Object).Assembly) return false;
-			// NGUI's widgets and the game's own NGUI buttons and effects are many to a scene: one each.
-			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI") || t.Name.Contains("UIButton"));
+			// NGUI's widgets and the game's own NGUI buttons, effects, widget controllers (the HUD's maintenance widget, the maintenance
+			// page's) and header bars (the star map's, the menu's) are many to a scene: one each.
+			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI")
+				|| t.Name.Contains("UIButton") || t.Name.EndsWith("WidgetController") || t.Name == "NavigationPanelUI");
 		}
 
 		// The type itself when it can be made, else the first concrete subclass in its assembly, else null.
