@@ -55,17 +55,32 @@ public static class Program
 			}
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
-		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props, the star gate's sector buttons.
+		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props,
+		// the star gate's sector buttons, the battle's damage numbers.
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
-			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3" };
+			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3",
+			"BattleUI.DamageDisplayControllers 8" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 		// The player token's jump radius, the one the code measures with when there is no star map.
 		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
 		// The patch notes are for the build named in the dialog, set in the scene.
 		Host.SetSceneValue("UpdatePatchInfoDialog.AndroidBUildVersionName", "1.6.0");
+		// The battle's split view: each camera hangs under the parent the split moves, a linear half-second pan to a 70/30 split.
+		Host.SetSceneValue("CameraSplit.LeftCamera.parent", "LeftParent");
+		Host.SetSceneValue("CameraSplit.RightCamera.parent", "RightParent");
+		Host.SetSceneValue("CameraSplit.PanDuration", 0.5f);
+		Host.SetSceneValue("CameraSplit.PanCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+		Host.SetSceneValue("CameraSplit.SwingXPercentage", 0.7f);
+		// A task card's highlight fades in once; each ship's cloak sprite fades in to cloak and out to uncloak.
+		Host.SetSceneValue("TaskCardController.HilightSprite.TweenAlpha", new[] { "style=Once" });
+		foreach (string cloak in new[] { "BattleUI.PlayerCloakSprite.TweenAlpha", "BattleUI.EnemyCloakSprite.TweenAlpha" })
+			Host.SetSceneValue(cloak, new[] { "from=0 to=1", "from=1 to=0" });
+		// The reward panel's cells are item cards.
+		foreach (string cell in new[] { "BoxCollider", "PTFItemTableViewCellController" })
+			Host.SetSceneValue("RewardTableViewController.CellControllerPrefab." + cell, new[] { "" });
 		// The title's dialogs and the star map's travel dialog start hidden; dialog buttons take input on the dialog layer.
 		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog", "StarMapUI.TravelDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);
@@ -123,6 +138,10 @@ public static class Program
 			break;
 		case "drag":
 			GameObject item = Find(words[1]), onto = words.Length > 2 ? Find(words[2]) : null;
+			// "drag NAME X Y": onto a point of the screen.
+			string[] point = words.Length > 2 ? words[2].Split(' ') : new string[0];
+			float x, y;
+			if (item != null && point.Length == 2 && float.TryParse(point[0], out x) && float.TryParse(point[1], out y)) { Drag(item, x, y); break; }
 			if (item == null || onto == null) { Console.WriteLine("No active object " + (item == null ? words[1] : words.Length > 2 ? words[2] : "to drop on")); return; }
 			Drag(item, onto);
 			break;
@@ -148,7 +167,7 @@ public static class Program
 			Application.Quit();
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, drag NAME ONTO, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
+			Console.WriteLine("Commands: click NAME, drag NAME ONTO, drag NAME X Y, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
 			break;
 		}
 	}
@@ -162,6 +181,21 @@ public static class Program
 		Host.Step();
 		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Host.Step();
+	}
+
+	/// <summary>
+	/// A finger pressed on a HUD object, dragged to screen pixels x y and lifted there. The HUD's layout is not in the
+	/// scenes, so the touch is reported at x y throughout.
+	/// </summary>
+	public static void Drag(GameObject held, float x, float y)
+	{
+		Host.SetMousePosition(x, y);
+		Host.SetMouseButton(0, true);
+		held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.Wait(0.6f);
+		Host.SetMouseButton(0, false);
+		held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		Host.Step();
 	}
 

@@ -48,7 +48,6 @@ R 14 15 13
  C 8 |pilot
  T The pirates are done for. There is a station at the edge of this galaxy, let us head there.
  C 23 |gold low
- C 22
  C 511
  C 512
  C 513
@@ -57,6 +56,7 @@ R 14 15 13
  C 516
  C 504 z=1
  C 2 |Mission1-2@Quest1-2
+ C -2
 = MainStory/Mission1-2
 C 8 |operator
 T Welcome to the station, captain. Our shop, hangar and star gate are open to you.
@@ -77,7 +77,7 @@ C 921
 C 4
 R 14 15 13
  C 31
- C 22
+ C -2
 = ArenaLoseCutscene
 C 8 |operator
 T You lost this round of the arena. Come back tomorrow.
@@ -93,7 +93,7 @@ C 12 |pirate
 C 4
 R 14 15 13
  C 23 |gold low
- C 22
+ C -2
 = DistressSignal
 C 8 |civilian
 T Mayday! Pirates are boarding us!
@@ -101,7 +101,7 @@ C 13 x=1 y=1 |pirate
 C 4
 R 14 15 13
  C 23 |gold med
- C 22
+ C -2
 = MysteriousShip
 C 8 |pilot
 T A ship without a flag hails us. Its captain wants a duel.
@@ -109,7 +109,7 @@ C 922
 C 4
 R 14 15 13
  C 23 |gold low
- C 22
+ C -2
 = SideQuest1
 C 1052 |SideQuest1
 C 8 |civilian
@@ -132,7 +132,7 @@ C 13 x=1 y=1 |rebel
 C 4
 R 14 15 13
  C 23 |gold med
- C 22
+ C -2
 ";
 
 	public static void Main(string[] args)
@@ -271,10 +271,12 @@ R 14 15 13
 		ship.ShipName = name;
 		ship.Faction = name.StartsWith("RD-P") ? "Pirate" : name.StartsWith("RD-R") ? "Rebel" : name.StartsWith("RD-W") || name.StartsWith("Wolf") ? "Wolf" : string.Empty;
 		ship.Style = 1;
-		ship.BaseHealth = ship.Health = 20;
+		// The first mission's ship is a light one: a thinner hull and no shield.
+		bool light = name == "RD-RS-103";
+		ship.BaseHealth = ship.Health = (byte)(light ? 4 : 20);
 		Vector3 offset = (Vector3)typeof(Ship).GetField("Offset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ship);
 		int column = 0;
-		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", "Shield Mk1", null })
+		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", light ? null : "Shield Mk1", null })
 		{
 			ModuleData data = item != null ? items.First(i => i.Name == item).Data : ModuleData.CreateModuleData(Settings.ROOM_EMPTY);
 			if (item == null) data.Style = Settings.ROOM_SHIELD;
