@@ -128,4 +128,25 @@ public class BattleTests : EngineTest
 		Assert.True(enemy.Ship.GetComponentsInChildren<WeaponModule>()[0].IsManned);
 		Assert.True(Game.Current.Team.Ship.HealthDamages > damage);
 	}
+
+	// The player's ship destroyed past story progress 5.25: the game-over scene takes its 10 % gold penalty, and the
+	// player starts again in the battle scene with the ship restored.
+	[Fact]
+	public void ShipLostGoesToGameOverWithItsPenaltyAndBackToBattle()
+	{
+		StartFirstBattle();
+		Game.Current.CurrentPlayerProfile.SetOverallProgress(5.5f);
+		Ship ship = Game.Current.Team.Ship;
+		ship.HealthDamages = (byte)(ship.Health - 1);
+		Game.Current.EnemyTeam.Captain.MakeHostile();
+		Host.Wait(25);
+		Assert.Equal("GameOver", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Host.Wait(2);
+		Assert.Equal(260, GameOverUIPage.CURRENT_PENALTY_GOLD);
+		Click("BttnGameOverDialogOk");
+		Host.Wait(5);
+		Assert.Equal("Battle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(2340, Game.Current.CurrentPlayerProfile.Gold);
+		Assert.Equal(0, Game.Current.Team.Ship.HealthDamages);
+	}
 }
