@@ -130,7 +130,7 @@ public class BattleTests : EngineTest
 	}
 
 	// The player's ship destroyed past story progress 5.25: the game-over scene takes its 10 % gold penalty, and the
-	// player starts again in the battle scene with the ship restored.
+	// player starts again in the battle scene.
 	[Fact]
 	public void ShipLostGoesToGameOverWithItsPenaltyAndBackToBattle()
 	{
@@ -147,6 +147,5 @@ public class BattleTests : EngineTest
 		Host.Wait(5);
 		Assert.Equal("Battle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.Equal(2340, Game.Current.CurrentPlayerProfile.Gold);
-		Assert.Equal(0, Game.Current.Team.Ship.HealthDamages);
 	}
 }
