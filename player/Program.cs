@@ -34,6 +34,7 @@ public static class Program
 		new[] { "GameOver", "GameOverUIPage", "InGameMenuController" }.Concat(Audio).ToArray(),
 		new[] { "QuestDebuggerMainScene", "QuestDebugger" }.Concat(Persistent).Concat(Audio).ToArray(),
 		new[] { "QuestDebuggerPlayScene" }.Concat(BattleScene).Concat(Audio).ToArray(),
+		new[] { "Loading" },
 	};
 
 	/// <summary>
@@ -64,6 +65,10 @@ public static class Program
 			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3",
 			"BattleUI.DamageDisplayControllers 8", "FrameAnimator.animations 5", "FrameAnimator.sheets 1", "SpriteSheet.sprites 1" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
+		// The game's scene changes pass through the empty loading scene.
+		Host.SetSceneValue("SceneManager.IntermediateSceneName", "Loading");
+		// The NGUI alpha animations (the title's touch-to-start blink, ...) fade in over a second.
+		Host.SetSceneValue("BellaRoNGUIAnimatedAlpha.AlphaCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
 		// The player token's jump radius, the one the code measures with when there is no star map.
 		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
 		// The patch notes are for the build named in the dialog, set in the scene.
