@@ -59,6 +59,8 @@ namespace UnityEngine.SceneManagement
 			int index = sPending;
 			sPending = -1;
 			Load(index);
+			// What destroyed itself while the scene woke (a duplicate singleton) is gone before any Start or Update, as in Unity.
+			Engine.ProcessDestroyQueue();
 		}
 
 		// Destroys every object but DontDestroyOnLoad ones, then creates the scene's root scripts, filled as placeholders.
