@@ -148,4 +148,27 @@ public class BattleTests : EngineTest
 		Assert.Equal("Battle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.Equal(2340, Game.Current.CurrentPlayerProfile.Gold);
 	}
+
+	// A script's surrender threshold (command 253, set before the battle starts): the player's first hit takes the
+	// enemy to it, the enemy surrenders and the mission's reaction scene plays.
+	[Fact]
+	public void EnemySurrendersAtItsHullThreshold()
+	{
+		EnterBattle();
+		Host.Wait(2);
+		Tap(640, 360);
+		Host.Wait(1);
+		Click("Choices0");
+		while (Game.Current.EnemyTeam.Captain == null) Host.Step();
+		Game.Current.EnemyTeam.Captain.SurrenderHullPercent = 75;
+		Host.Wait(8);
+		Team team = Game.Current.Team;
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		Host.Wait(3);
+		Game.Current.EnemyTeam.Captain.MakeHostile();
+		Program.Drag(Program.Find("WeaponCardPrefab(Clone)/Sprite"), 911, 288);
+		Host.Wait(15);
+		Assert.Equal(1, Game.Current.EnemyTeam.Ship.HealthDamages);
+		Assert.Contains("done for", DialogUI.Current.LblText.text);
+	}
 }
