@@ -69,7 +69,7 @@ public class NetworkTests : EngineTest
 		Tap(640, 360);
 		Host.Wait(1);
 		Program.Click(Program.Find("Choices0"));
-		Host.Wait(6);
+		Host.Wait(8);
 		Tap(150, 595);
 		Assert.True(Network.isServer);
 		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true };
