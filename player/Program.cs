@@ -185,14 +185,16 @@ public static class Program
 	}
 
 	/// <summary>
-	/// A finger pressed on a HUD object, dragged to screen pixels x y and lifted there. The HUD's layout is not in the
-	/// scenes, so the touch is reported at x y throughout.
+	/// A finger pressed on a HUD object where it last touched the screen, dragged to screen pixels x y and lifted there.
+	/// The HUD's layout is not in the scenes, so the object is taken to be under the finger.
 	/// </summary>
 	public static void Drag(GameObject held, float x, float y)
 	{
-		Host.SetMousePosition(x, y);
+		Vector2 from = Input.mousePosition;
 		Host.SetMouseButton(0, true);
 		held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.SetMousePosition(x, y);
+		held.SendMessage("OnDrag", new Vector2(x, y) - from, SendMessageOptions.DontRequireReceiver);
 		Host.Wait(0.6f);
 		Host.SetMouseButton(0, false);
 		held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);

@@ -207,12 +207,11 @@ public class MenuTests : EngineTest
 		Host.Wait(1);
 	}
 
-	// The install page's module carousel dragged to a slot: what its scroll view does on a drag (start, the content moved, release).
+	// The install page's module carousel dragged by the player's finger from its middle to a slot's place (170 pixels a slot).
 	static void DragCarouselTo(ModuleInstallingUIPage page, int slot)
 	{
-		page.scroller.onDragStarted();
-		page.scrollerTransform.localPosition = new Vector3(-170 * slot, 4, 0);
-		page.scroller.onDragFinished();
+		Host.SetMousePosition(640 + page.scrollerTransform.localPosition.x, 40);
+		Program.Drag(page.scroller.gameObject, 640 - 170 * slot, 40);
 		Host.Wait(1);
 	}
 

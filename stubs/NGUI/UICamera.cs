@@ -176,10 +176,10 @@ public class UICamera : MonoBehaviour
 		return depth == int.MaxValue ? 0 : depth;
 	}
 
-	// A screen position on the UI camera's near plane, in world space.
+	// A screen position on the UI camera's near plane, in world space; with no UI camera, a pixel is a unit.
 	internal static Vector3 ScreenToWorld(Vector2 pos)
 	{
 		Camera cam = currentCamera != null ? currentCamera : (mList.Count > 0 ? mList[0].cachedCamera : null);
-		return cam != null ? cam.ScreenPointToRay(pos).origin : Vector3.zero;
+		return cam != null ? cam.ScreenPointToRay(pos).origin : (Vector3)pos;
 	}
 }

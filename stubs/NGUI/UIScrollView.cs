@@ -17,6 +17,7 @@ public class UIScrollView : MonoBehaviour
 	bool mDragStarted;
 	bool mCalculatedBounds;
 	Bounds mBounds;
+	Vector2 mLastPos;
 
 	UIPanel panel { get { if (mPanel == null) mPanel = NGUITools.Get<UIPanel>(gameObject); return mPanel; } }
 	bool canMoveHorizontally { get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; } }
@@ -80,6 +81,7 @@ public class UIScrollView : MonoBehaviour
 		{
 			mPressed = true;
 			mDragStarted = false;
+			mLastPos = Input.mousePosition;
 			mCalculatedBounds = false;
 			SpringPanel sp = NGUITools.Get<SpringPanel>(gameObject);
 			if (sp != null) sp.enabled = false;
@@ -94,18 +96,17 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	// Called by UIDragScrollView while the touch moves: follows UICamera.currentTouch.
+	// Called by UIDragScrollView while the touch (the mouse) moves: follows it from where it was pressed, as NGUI does.
 	internal void Drag()
 	{
-		UICamera.MouseOrTouch touch = UICamera.currentTouch;
-		if (!enabled || !mPressed || touch == null) return;
+		if (!enabled || !mPressed) return;
 		if (!mDragStarted)
 		{
 			mDragStarted = true;
 			if (onDragStarted != null) onDragStarted();
 		}
 		Transform parent = transform.parent;
-		Vector3 a = UICamera.ScreenToWorld(touch.pos - touch.delta), b = UICamera.ScreenToWorld(touch.pos);
+		Vector3 a = UICamera.ScreenToWorld(mLastPos), b = UICamera.ScreenToWorld(mLastPos = Input.mousePosition);
 		Vector3 d = parent != null ? parent.InverseTransformPoint(b) - parent.InverseTransformPoint(a) : b - a;
 		MoveRelative(new Vector3(canMoveHorizontally ? d.x : 0f, canMoveVertically ? d.y : 0f, 0f));
 	}
