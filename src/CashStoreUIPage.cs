@@ -142,7 +142,7 @@ public class CashStoreUIPage : UIPage, IStoreListener {
 
 		InputWrapper.SetEnable(255);
 
-		ForceSetTap(openTabIndex);
+		StartCoroutine(iOS_LoadStoreKitProductList(openTabIndex));
 
 
 		JALRATOAdjustHelper.TRACK_EVENT_GEM_SHOP_OPENED();

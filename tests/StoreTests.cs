@@ -8,7 +8,7 @@ using BellaRo.Entity;
 using UnityEngine;
 using Xunit;
 
-public class StoreTests : EngineTest
+public class StoreTests : EngineTest, IDisposable
 {
 	public StoreTests()
 	{
@@ -155,5 +155,74 @@ public class StoreTests : EngineTest
 		book.DailyTask_DidClaimReward(ok => book.GiveReward(task.Reward, (given, message) => { }));
 		Assert.Equal(gold + task.Reward.Amount, Game.Current.CurrentPlayerProfile.Gold);
 		Assert.True(task.WasClaimed());
+	}
+
+	// The battle scene with the cash store open at the tab; the device online (the reachability check finds this machine).
+	CashStoreUIPage OpenCashStore(CashStoreUIPage.TabType tab)
+	{
+		mNet.Start();
+		Environment.SetEnvironmentVariable("INTERNET_REACHABILITY_HOST", "127.0.0.1:" + ((System.Net.IPEndPoint)mNet.LocalEndpoint).Port);
+		LoadGame();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
+		Host.Wait(3);
+		// The confirmation dialog's buttons are on the dialog layer in its prefab, the one layer Show leaves on.
+		ConfirmDialogUI.GetConfirmButton().InputLayer = ConfirmDialogUI.GetCancelButton().InputLayer = Settings.INPUT_LAYER_DIALOG;
+		InGameMenuController.Current.Open(UIPage.MenuPageType.CashStore, new CashStoreUIPage.CashStoreUIPageArgument { OpenTab = tab });
+		Host.Wait(3);
+		return (CashStoreUIPage)InGameMenuController.Current.CurrentPage;
+	}
+
+	readonly System.Net.Sockets.TcpListener mNet = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+
+	public new void Dispose()
+	{
+		Environment.SetEnvironmentVariable("INTERNET_REACHABILITY_HOST", null);
+		mNet.Stop();
+		base.Dispose();
+	}
+
+	static StoreTableViewCellController Cell(CashStoreUIPage page, int col)
+	{
+		return (StoreTableViewCellController)page.storeTable.GetDisplayCellControllerAt(0, col);
+	}
+
+	[Fact]
+	public void CashStoreListsGemsWithStorePricesAndRefusesAnUnpaidPurchase()
+	{
+		CashStoreUIPage page = OpenCashStore(CashStoreUIPage.TabType.Gem);
+		Assert.Equal("25 Catmium", Cell(page, 0).name.text);
+		Assert.Equal("USD 0.99", Cell(page, 0).price.text);
+		int gems = Game.Current.CurrentPlayerProfile.Gem;
+		// An anonymous player is refused before the store is asked.
+		Click(Cell(page, 4).button.gameObject);
+		Host.Wait(2);
+		Assert.False(ConfirmDialogUI.IsShowing());
+		// A player with an account is asked to pay, and the store answers unpaid.
+		Game.Current.CurrentRemoteUser.Username = "captain";
+		Click(Cell(page, 4).button.gameObject);
+		Host.Wait(2);
+		Assert.Equal("Purchasing failed due to server error [Reason:PaymentDeclined].", ConfirmDialogUI.Instance.regularMessage.text);
+		Assert.Equal(gems, Game.Current.CurrentPlayerProfile.Gem);
+	}
+
+	[Fact]
+	public void HangarEnhancementsAreBoughtWithGems()
+	{
+		CashStoreUIPage page = OpenCashStore(CashStoreUIPage.TabType.Slot);
+		PlayerProfile profile = Game.Current.CurrentPlayerProfile;
+		profile.EarnGem(200 - profile.Gem);
+		int cargo = Hangar.Current.Cargo.GetSize(), crew = Hangar.Current.CrewSlots, ships = Hangar.Current.ShipSlots;
+		for (int col = 0; col < 3; col++)
+		{
+			InGameMenuController.Current.Open(UIPage.MenuPageType.CashStore, new CashStoreUIPage.CashStoreUIPageArgument { OpenTab = CashStoreUIPage.TabType.Slot });
+			Host.Wait(3);
+			Click(Cell(page, col).button.gameObject);
+			Host.Wait(1);
+			Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+			Host.Wait(1);
+		}
+		Assert.Equal(new[] { cargo + 10, crew + 5, ships + 1 }, new[] { Hangar.Current.Cargo.GetSize(), Hangar.Current.CrewSlots, Hangar.Current.ShipSlots });
+		Assert.Equal(0, profile.Gem);
+		Assert.Equal(UIPage.MenuPageType.HangarShipMng, InGameMenuController.Current.CurrentPage.PageType);
 	}
 }

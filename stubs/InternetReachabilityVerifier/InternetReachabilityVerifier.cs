@@ -1,4 +1,4 @@
-// Stands in for the "Internet Reachability Verifier" asset: verified when a TCP socket to a well-known host opens.
+// Stands in for the "Internet Reachability Verifier" asset: verified when a TCP socket to a well-known host (or to the setting INTERNET_REACHABILITY_HOST, host:port) opens.
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -68,13 +68,15 @@ public class InternetReachabilityVerifier : MonoBehaviour
 
 	private static bool CanOpenSocket()
 	{
-		foreach (string host in sHosts)
+		string setting = System.Environment.GetEnvironmentVariable("INTERNET_REACHABILITY_HOST");
+		foreach (string host in setting != null ? new[] { setting } : sHosts)
 		{
 			try
 			{
 				using (TcpClient client = new TcpClient())
 				{
-					if (client.ConnectAsync(host, 443).Wait(3000) && client.Connected)
+					string[] address = (host + ":443").Split(':');
+					if (client.ConnectAsync(address[0], int.Parse(address[1])).Wait(3000) && client.Connected)
 					{
 						return true;
 					}

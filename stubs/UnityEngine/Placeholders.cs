@@ -89,6 +89,9 @@ namespace UnityEngine
 					value = array;
 				}
 				else value = Make(f.FieldType, f.Name, owner, depth);
+				// Two fields of one script that hold the same game script are two objects in its prefab (a store's two tables).
+				if (value is MonoBehaviour && SerializedFields(target.GetType()).Any(o => o != f && o.GetValue(target) == value))
+					value = Engine.AddComponent(Child(owner, f.Name), Concrete(f.FieldType), true);
 				if (value != null) f.SetValue(target, value);
 				foreach (KeyValuePair<string, object> v in sValues)
 				{
