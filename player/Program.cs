@@ -59,8 +59,13 @@ public static class Program
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
-			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4" };
+			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
+			// A crew sprite's colour palettes (a style's palette is style / 21, a byte), a frame each in the placeholder art.
+			"FrameAnimator.sheets 13", "SpriteSheet.sprites 1" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
+		// The gacha detail's table makes its cells from the detail's cell prefab; a table links each cell it makes to itself.
+		Host.SetSceneValue("JALRATOTableViewCellController.TableView", null);
+		Host.SetSceneValue("GachaponDetailUI.table.CellControllerPrefab", Resources.Load<GameObject>("Prefab/UI/GachaponDetailTableviewCellController"));
 		// The patch notes are for the build named in the dialog, set in the scene.
 		Host.SetSceneValue("UpdatePatchInfoDialog.AndroidBUildVersionName", "1.6.0");
 		// The title's dialogs start hidden; dialog buttons take input on the dialog layer.

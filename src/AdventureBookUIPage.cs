@@ -444,6 +444,10 @@ public class AdventureBookUIPage : UIPage
 			Debug.Log("Number of items: " + BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.BountyHunter_GetNumberOfTotalBountyHunters ());
 			return BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.BountyHunter_GetNumberOfTotalBountyHunters ();
 		}
+		else if(mCurrentMode == MODE_DAILY_MISSION)
+		{
+			return BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.GetNumberOfTotalDailyTasks();
+		}
 		return 0;
 	}
 	

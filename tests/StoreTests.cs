@@ -131,6 +131,22 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void GachaDetailListsThePrizesWithTheirDropRates()
+	{
+		LoadGame();
+		GajapongUIPage page = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/InGameMenu/GajapongUIPage")).GetComponent<GajapongUIPage>();
+		Click(page.BttnDetails.gameObject);
+		Host.Wait(1);
+		GachaponDetailUI detail = GachaponDetailUI.Instance;
+		Assert.Equal("CREW", detail.Header.text);
+		var crew = BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.LoadFromResouresFolder(Settings.GAJAPONG_TYPE_CREW);
+		string key = crew.GetAllItemKeyInGacha()[0];
+		var tier = crew.GetTierDataByKeyName(key);
+		Assert.Equal(CrewDataDB.CachedCrewDataDB.QueryByDatabaseKey(key).CrewName, detail.GetItemCellAt(0, 0).name.text);
+		Assert.Equal(string.Format("({0:0.00}%)", tier.ChanceInPercent / tier.ItemKeys.Count), detail.GetItemCellAt(0, 0).rate.text);
+	}
+
+	[Fact]
 	public void DailyTaskIsCountedAndClaimedForItsReward()
 	{
 		LoadGame();
@@ -157,19 +173,25 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.True(task.WasClaimed());
 	}
 
-	// The battle scene with the cash store open at the tab; the device online (the reachability check finds this machine).
-	CashStoreUIPage OpenCashStore(CashStoreUIPage.TabType tab)
+	// The new game's battle scene with a menu page open, as the player opens it.
+	T OpenPage<T>(UIPage.MenuPageType type, UIPageArgument arg) where T : UIPage
 	{
-		mNet.Start();
-		Environment.SetEnvironmentVariable("INTERNET_REACHABILITY_HOST", "127.0.0.1:" + ((System.Net.IPEndPoint)mNet.LocalEndpoint).Port);
 		LoadGame();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
 		Host.Wait(3);
 		// The confirmation dialog's buttons are on the dialog layer in its prefab, the one layer Show leaves on.
 		ConfirmDialogUI.GetConfirmButton().InputLayer = ConfirmDialogUI.GetCancelButton().InputLayer = Settings.INPUT_LAYER_DIALOG;
-		InGameMenuController.Current.Open(UIPage.MenuPageType.CashStore, new CashStoreUIPage.CashStoreUIPageArgument { OpenTab = tab });
+		InGameMenuController.Current.Open(type, arg);
 		Host.Wait(3);
-		return (CashStoreUIPage)InGameMenuController.Current.CurrentPage;
+		return (T)InGameMenuController.Current.CurrentPage;
+	}
+
+	// The cash store open at the tab; the device online (the reachability check finds this machine).
+	CashStoreUIPage OpenCashStore(CashStoreUIPage.TabType tab)
+	{
+		mNet.Start();
+		Environment.SetEnvironmentVariable("INTERNET_REACHABILITY_HOST", "127.0.0.1:" + ((System.Net.IPEndPoint)mNet.LocalEndpoint).Port);
+		return OpenPage<CashStoreUIPage>(UIPage.MenuPageType.CashStore, new CashStoreUIPage.CashStoreUIPageArgument { OpenTab = tab });
 	}
 
 	readonly System.Net.Sockets.TcpListener mNet = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -224,5 +246,34 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal(new[] { cargo + 10, crew + 5, ships + 1 }, new[] { Hangar.Current.Cargo.GetSize(), Hangar.Current.CrewSlots, Hangar.Current.ShipSlots });
 		Assert.Equal(0, profile.Gem);
 		Assert.Equal(UIPage.MenuPageType.HangarShipMng, InGameMenuController.Current.CurrentPage.PageType);
+	}
+
+	[Fact]
+	public void AccountPageNamesThePlayerShowsStatsAndResetsProgressAfterTwoConfirmations()
+	{
+		var logs = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (message, stack, type) => logs.Add(message);
+		AccountMngUIPage page = OpenPage<AccountMngUIPage>(UIPage.MenuPageType.AccountMng, null);
+		page.InputDisplayName.value = "Cap tain!";
+		page.InputDisplayName.Submit();
+		Assert.Equal("Captain", Game.Current.CurrentRemoteUser.DisplayName);
+		Assert.Equal("Captain", page.InputDisplayName.value);
+		Assert.Equal("0", page.lblGameOver.text);
+		// An anonymous player's backup button is disabled; restore only tells that it is gone.
+		Click(page.BttnBackup.gameObject);
+		Click(page.BttnRestore.gameObject);
+		Assert.Equal(new[] { Settings.OBSOLETE_FEATURE_SINCE_V_1_6 }, logs.Where(l => l.StartsWith("Not support")));
+		int gems = Game.Current.CurrentPlayerProfile.Gem + 7;
+		Game.Current.CurrentPlayerProfile.Gem = gems;
+		Game.Current.CurrentPlayerProfile.OverallProgress = 3;
+		Click(page.BttnResetProgress.gameObject);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		Assert.Equal(3f, Game.Current.CurrentPlayerProfile.OverallProgress);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		Assert.Equal("SplashScreen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(0f, Game.Current.CurrentPlayerProfile.OverallProgress);
+		Assert.Equal(gems, Game.Current.CurrentPlayerProfile.Gem);
 	}
 }
