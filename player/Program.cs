@@ -20,7 +20,8 @@ public static class Program
 	// The battle scene's root scripts; the quest debugger's play scene is a copy of it.
 	static readonly string[] BattleScene = { "StarMapController", "Battle+Terminal", "BattleUI", "CameraSplit", "StarMapUI", "DialogUI",
 		"MissionSceneController", "InGameMenuController", "GameResourceUIWidget", "TutorialController", "TutorialUI",
-		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController", "BattleNet" };
+		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController", "BattleNet",
+		"TwoStepRatingDialogUI" };
 
 	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject, "-A" starts hidden.
 	// The title's dialogs are the objects its inspector links give (TitleScene.SettingsDialog, ...).
@@ -55,14 +56,14 @@ public static class Program
 			}
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
-		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props, the star gate's sector buttons, crew sprite palettes.
+		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props, the star gate's sector buttons, crew sprite palettes, the rating dialog's stars.
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
 			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3",
 			// A crew sprite's colour palettes (a style's palette is style / 21, a byte), a frame each in the placeholder art.
-			"FrameAnimator.sheets 13", "SpriteSheet.sprites 1" };
+			"FrameAnimator.sheets 13", "SpriteSheet.sprites 1", "TwoStepRatingDialogUI.btnStars 5" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 		// The player token's jump radius, the one the code measures with when there is no star map.
 		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
@@ -75,7 +76,8 @@ public static class Program
 		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog", "StarMapUI.TravelDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);
 		foreach (string button in new[] { "TitleSceneSettingsDialog.BttnResetProgress", "TechnicalInfoDialog.BttnJoinBetaGroup", "TechnicalInfoDialog.BttnContactSupport", "UpdatePatchInfoDialog.BttnClose",
-			"ConfirmDialogUI.confirmButton", "ConfirmDialogUI.cancelButton" })
+			"ConfirmDialogUI.confirmButton", "ConfirmDialogUI.cancelButton", "ArenaDialogUI.BttnLetsBattle", "ArenaDialogUI.BttnNotNow", "ArenaDialogUI.BttnClose",
+			"ArenaDialogUI.BttnWatchAd", "ArenaDialogUI.BttnOfflineClose", "ArenaDialogUI.BttnCheckingClose" })
 			Host.SetSceneValue(button + ".InputLayer", BellaRo.Settings.INPUT_LAYER_DIALOG);
 	}
 

@@ -147,6 +147,29 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void AdventureBookTabsListTheirEntriesOnceTheStoryOpensThem()
+	{
+		AdventureBookUIPage page = OpenPage<AdventureBookUIPage>(UIPage.MenuPageType.AdventureBook, null);
+		var book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
+		// Before the story opens the book, a tab stays shut.
+		Click(page.BttnTabLocation.gameObject);
+		Assert.False(page.LocationTableViewController.gameObject.activeSelf);
+		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_ENEMY_1_3_WAS_DEFEATED;
+		Game.Current.SaveData();
+		Host.Wait(1);
+		Click(page.BttnTabDailyMission.gameObject);
+		Assert.Equal(book.GetNumberOfTotalDailyTasks(), page.DailyTableViewController.GetComponentsInChildren<AdventureBookTableViewCellController>().Length);
+		Assert.NotEqual("", ((AdventureBookTableViewCellController)page.DailyTableViewController.GetCellControllerBy(0)).LblTitle.text);
+		Click(page.BttnTabLocation.gameObject);
+		Assert.Equal(book.AncientLocation_GetLocationAtIndex(0).Name.ToUpper(), ((AdventureBookTableViewCellController)page.LocationTableViewController.GetCellControllerBy(0)).LblTitle.text.Trim());
+		Click(page.BttnTabTreasure.gameObject);
+		Assert.Equal(book.Treasure_GetTreasureAtIndex(0).Name.ToUpper(), ((AdventureBookTableViewCellController)page.TreasureTableViewController.GetCellControllerBy(0)).LblTitle.text.Trim());
+		Click(page.BttnTabBountyHunter.gameObject);
+		Assert.Equal(book.BountyHunter_GetBountyHunterAtIndex(0).Name.ToUpper(), page.GetBountyTableVieCellController(0).LblTitle.text.Trim());
+		Assert.False(page.LocationTableViewController.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void DailyTaskIsCountedAndClaimedForItsReward()
 	{
 		LoadGame();
@@ -173,14 +196,18 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.True(task.WasClaimed());
 	}
 
-	// The new game's battle scene with a menu page open, as the player opens it.
-	T OpenPage<T>(UIPage.MenuPageType type, UIPageArgument arg) where T : UIPage
+	// The new game's battle scene.
+	void LoadBattle()
 	{
 		LoadGame();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
 		Host.Wait(3);
-		// The confirmation dialog's buttons are on the dialog layer in its prefab, the one layer Show leaves on.
-		ConfirmDialogUI.GetConfirmButton().InputLayer = ConfirmDialogUI.GetCancelButton().InputLayer = Settings.INPUT_LAYER_DIALOG;
+	}
+
+	// The battle scene with a menu page open, as the player opens it.
+	T OpenPage<T>(UIPage.MenuPageType type, UIPageArgument arg) where T : UIPage
+	{
+		LoadBattle();
 		InGameMenuController.Current.Open(type, arg);
 		Host.Wait(3);
 		return (T)InGameMenuController.Current.CurrentPage;
@@ -275,5 +302,108 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal("SplashScreen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.Equal(0f, Game.Current.CurrentPlayerProfile.OverallProgress);
 		Assert.Equal(gems, Game.Current.CurrentPlayerProfile.Gem);
+	}
+
+	[Fact]
+	public void RatingDialogSendsLowStarsToFeedbackMailAndHighStarsToTheStore()
+	{
+		var urls = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("Application.OpenURL: ")) urls.Add(message.Substring(21)); };
+		LoadBattle();
+		TwoStepRatingDialogUI dialog = TwoStepRatingDialogUI.GetInstance();
+		// What script command 755 does.
+		Game.Current.ShowRateAppDialog();
+		Host.Wait(1);
+		Click(dialog.btnStars[1].gameObject);
+		Click(dialog.btnSubmit.gameObject);
+		Host.Wait(2);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Assert.StartsWith("mailto:", Assert.Single(urls));
+		Assert.True(PlayerPrefsWrapper.AlreadyRateApp);
+		// The dialog opens with all stars: the store's page (none on a desktop build, which has no store).
+		Game.Current.ShowRateAppDialog();
+		Host.Wait(1);
+		Click(dialog.btnSubmit.gameObject);
+		Assert.Equal(new[] { "" }, urls.Skip(1));
+	}
+
+	[Fact]
+	public void ArenaDialogOffersTheRoundShutsAfterALossAndWatchingAnAdReopensIt()
+	{
+		LoadBattle();
+		ArenaManager arena = ArenaManager.Instance;
+		// What the arena planet's button does.
+		Battle.Current.ShowArenaDialog();
+		Host.Step();
+		ArenaDialogUI dialog = UnityEngine.Object.FindObjectOfType<ArenaDialogUI>();
+		Assert.True(dialog.ConfirmDialog.activeSelf);
+		Click(dialog.BttnLetsBattle.gameObject);
+		Assert.Equal("ArenaBattle", MissionManager.Current.Mission.QuestName);
+		arena.ReportCurrentStageLose();
+		Battle.Current.ShowArenaDialog();
+		Host.Step();
+		Assert.True(dialog.CloseDialog.activeSelf);
+		Click(dialog.BttnWatchAd.gameObject);
+		Assert.True(dialog.ConfirmDialog.activeSelf);
+		Assert.Equal(1, arena.GetArenaBattleStage());
+	}
+
+	[Fact]
+	public void ArenaRoundOpensAgainAtMidnight()
+	{
+		LoadGame();
+		ArenaManager arena = ArenaManager.Instance;
+		arena.EvaluateSelf();
+		arena.BeginCurrentRound();
+		arena.ReportCurrentStageWin();
+		arena.ReportCurrentStageLose();
+		arena.Save();
+		arena.EvaluateSelf();
+		Assert.False(arena.IsArenaRoundAvailableNow());
+		// The saved reset time as a save of yesterday holds it: today's midnight has passed.
+		string file = Path.Combine(FileManager.GetUserDataFolder(Game.Current.CurrentRemoteUser), "arena.dat");
+		byte[] data = File.ReadAllBytes(file);
+		BitConverter.GetBytes(DateTime.Today.ToBinary()).CopyTo(data, data.Length - 8);
+		File.WriteAllBytes(file, data);
+		arena.Load();
+		arena.EvaluateSelf();
+		Assert.True(arena.IsArenaRoundAvailableNow());
+		Assert.Equal(1, arena.GetArenaBattleStage());
+		Assert.Equal(DateTime.Today.AddDays(1), arena.GetNextRoundAvailableTime());
+	}
+
+	[Fact]
+	public void PushInstallationIsSavedAtLaunch()
+	{
+		LoadGame();
+		Host.Wait(2);
+		Parse.ParseInstallation saved = new Parse.ParseQuery<Parse.ParseInstallation>().FirstOrDefaultAsync().Result;
+		Assert.Equal(Parse.ParseInstallation.CurrentInstallation["installationId"], saved["installationId"]);
+	}
+
+	[Fact]
+	public void DailyTasksStartOverAtLocalMidnightOrWhenTheClockWentBack()
+	{
+		LoadGame();
+		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_ENEMY_1_3_WAS_DEFEATED;
+		Game.Current.SaveData();
+		var book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
+		new GameObject("Galaxy").AddComponent<GalaxyController>();
+		book.Update(0);
+		book.DailyTask_ReportShipWasDestroyed(Settings.SHIP_FACTION_PIRATE, "RD-PS-103");
+		string file = Path.Combine(FileManager.GetUserDataFolder(Game.Current.CurrentRemoteUser), "AdventureBook", "DailyTasks.dat");
+		foreach (DateTime savedReset in new[] { DateTime.Today, DateTime.Today.AddDays(3) })
+		{
+			book.SaveDailyTasks();
+			byte[] data = File.ReadAllBytes(file);
+			BitConverter.GetBytes(savedReset.ToBinary()).CopyTo(data, 4);
+			File.WriteAllBytes(file, data);
+			book.LoadDailyTasks();
+			book.Update(0);
+			// After the starter day, four tasks of the first tier, none begun; the next reset at the coming midnight.
+			Assert.Equal(4, book.GetNumberOfTotalDailyTasks());
+			Assert.All(Enumerable.Range(0, 4).Select(book.GetDailyTaskAtIndex), t => Assert.Equal(0f, t.GetProgressInPercent()));
+			Assert.InRange((DateTime.Today.AddDays(1) - DateTime.Now - book.DailyTask_GetCommonTimeLeft()).TotalSeconds, -5, 5);
+		}
 	}
 }
