@@ -70,6 +70,9 @@ public static class Program
 		// The gacha detail's table makes its cells from the detail's cell prefab; a table links each cell it makes to itself.
 		Host.SetSceneValue("JALRATOTableViewCellController.TableView", null);
 		Host.SetSceneValue("GachaponDetailUI.table.CellControllerPrefab", Resources.Load<GameObject>("Prefab/UI/GachaponDetailTableviewCellController"));
+		// The adventure book's tables list their entries a row each.
+		foreach (string table in new[] { "Daily", "Location", "Treasure", "Bounty" })
+			Host.SetSceneValue("AdventureBookUIPage." + table + "TableViewController.Orientation", JALRATOTableViewOrientation.Vertical);
 		// The patch notes are for the build named in the dialog, set in the scene.
 		Host.SetSceneValue("UpdatePatchInfoDialog.AndroidBUildVersionName", "1.6.0");
 		// The title's dialogs and the star map's travel dialog start hidden; dialog buttons take input on the dialog layer.

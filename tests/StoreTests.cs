@@ -158,7 +158,8 @@ public class StoreTests : EngineTest, IDisposable
 		Game.Current.SaveData();
 		Host.Wait(1);
 		Click(page.BttnTabDailyMission.gameObject);
-		Assert.Equal(book.GetNumberOfTotalDailyTasks(), page.DailyTableViewController.GetComponentsInChildren<AdventureBookTableViewCellController>().Length);
+		int tasks = book.GetNumberOfTotalDailyTasks();
+		Assert.Equal(tasks, Enumerable.Range(0, tasks + 1).Count(row => page.DailyTableViewController.GetCellControllerBy(row).gameObject.activeSelf));
 		Assert.NotEqual("", ((AdventureBookTableViewCellController)page.DailyTableViewController.GetCellControllerBy(0)).LblTitle.text);
 		Click(page.BttnTabLocation.gameObject);
 		Assert.Equal(book.AncientLocation_GetLocationAtIndex(0).Name.ToUpper(), ((AdventureBookTableViewCellController)page.LocationTableViewController.GetCellControllerBy(0)).LblTitle.text.Trim());
@@ -318,6 +319,7 @@ public class StoreTests : EngineTest, IDisposable
 		Click(dialog.btnSubmit.gameObject);
 		Host.Wait(2);
 		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
 		Assert.StartsWith("mailto:", Assert.Single(urls));
 		Assert.True(PlayerPrefsWrapper.AlreadyRateApp);
 		// The dialog opens with all stars: the store's page (none on a desktop build, which has no store).
