@@ -240,8 +240,8 @@ public class StoreTests : EngineTest, IDisposable
 	public void CashStoreListsGemsWithStorePricesAndRefusesAnUnpaidPurchase()
 	{
 		CashStoreUIPage page = OpenCashStore(CashStoreUIPage.TabType.Gem);
-		Assert.Equal("25 Catmium", Cell(page, 0).name.text);
-		Assert.Equal("USD 0.99", Cell(page, 0).price.text);
+		Assert.Equal("1000 Catmium", Cell(page, 4).name.text);
+		Assert.Equal("USD 24.99", Cell(page, 4).price.text);
 		int gems = Game.Current.CurrentPlayerProfile.Gem;
 		// An anonymous player is refused before the store is asked.
 		Click(Cell(page, 4).button.gameObject);
@@ -407,5 +407,19 @@ public class StoreTests : EngineTest, IDisposable
 			Assert.All(Enumerable.Range(0, 4).Select(book.GetDailyTaskAtIndex), t => Assert.Equal(0f, t.GetProgressInPercent()));
 			Assert.InRange((DateTime.Today.AddDays(1) - DateTime.Now - book.DailyTask_GetCommonTimeLeft()).TotalSeconds, -5, 5);
 		}
+	}
+
+	[Fact]
+	public void LaunchWithARedeemCodeStopsAtTheNetworkHookThatNothingSets()
+	{
+		// The title's inspector field that stands for a launch from a redeem link.
+		Host.SetSceneValue("TitleScene.DebugLaunchedWithRedeemCode", true);
+		Host.SetSceneValue("TitleScene.DebugRedeemCode", "GIFT30");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Wait(12);
+		Assert.StartsWith("Sorry, we cannot process your request. Due to the connection problem.", ConfirmDialogUI.Instance.regularMessage.text);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		Assert.False(TitleScene.WasLaunchedWithRedeemCode);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in of Unity IAP (UnityEngine.Purchasing): a store that initialises, lists the products, and fails every purchase as unpaid unless a test sets UnityPurchasing.PurchasesSucceed.
+// Stand-in of Unity IAP (UnityEngine.Purchasing): a store that initialises, lists the products of its catalog (Resources/IAPProductCatalog) at their prices, and fails every purchase as unpaid unless a test sets UnityPurchasing.PurchasesSucceed.
 using System;
 using System.Collections.Generic;
 
@@ -87,10 +87,10 @@ namespace UnityEngine.Purchasing
 
 	public class Product
 	{
-		internal Product(ProductDefinition definition)
+		internal Product(ProductDefinition definition, decimal price)
 		{
 			this.definition = definition;
-			metadata = new ProductMetadata("$0.99", definition.id, "", "USD", 0.99m);
+			metadata = new ProductMetadata(price.ToString("$0.00", System.Globalization.CultureInfo.InvariantCulture), definition.id, "", "USD", price);
 		}
 
 		public ProductDefinition definition { get; private set; }
@@ -142,7 +142,13 @@ namespace UnityEngine.Purchasing
 		internal Store(IStoreListener listener, List<ProductDefinition> definitions)
 		{
 			mListener = listener;
-			mProducts = new ProductCollection(definitions.ConvertAll(d => new Product(d)).ToArray());
+			// The store lists the products its catalog holds, at the catalog's prices ({"products": [{"id", "googlePrice": {"num"}}]}).
+			TextAsset catalog = Resources.Load<TextAsset>("IAPProductCatalog");
+			var prices = new Dictionary<string, decimal>();
+			if (catalog != null)
+				foreach (Dictionary<string, object> p in (List<object>)((Dictionary<string, object>)Json.Parse(catalog.text))["products"])
+					prices[(string)p["id"]] = decimal.Parse((string)((Dictionary<string, object>)p["googlePrice"])["num"], System.Globalization.CultureInfo.InvariantCulture);
+			mProducts = new ProductCollection(definitions.FindAll(d => prices.ContainsKey(d.id)).ConvertAll(d => new Product(d, prices[d.id])).ToArray());
 		}
 
 		internal void Initialized()

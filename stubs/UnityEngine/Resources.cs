@@ -32,7 +32,7 @@ namespace UnityEngine
 		static Object Read(string path, Type type)
 		{
 			string name = path.Substring(path.LastIndexOf('/') + 1);
-			string prefab = Find(path + ".prefab"), text = Find(path + ".bytes") ?? Find(path + ".txt"), asset = Find(path + ".asset");
+			string prefab = Find(path + ".prefab"), text = Find(path + ".bytes") ?? Find(path + ".txt") ?? Find(path + ".json"), asset = Find(path + ".asset");
 			bool any = type == typeof(Object);
 			if (type == typeof(GameObject) || any && prefab != null)
 			{
