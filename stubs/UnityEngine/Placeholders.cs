@@ -33,7 +33,7 @@ namespace UnityEngine
 			if (depth > 0 && (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))) return false;
 			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), 1);
 			if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0], 1);
-			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) || t.IsValueType && t.Namespace == "UnityEngine";
+			return t.IsDefined(typeof(SerializableAttribute), false) && t != typeof(object) && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) || t.IsValueType && t.Namespace == "UnityEngine";
 		}
 
 		// A scene load or an Instantiate: game scripts made for fields within it are shared by type.
@@ -45,7 +45,7 @@ namespace UnityEngine
 		{
 			if (t.Assembly == typeof(Object).Assembly) return false;
 			// NGUI's widgets and the game's own NGUI buttons and effects are many to a scene: one each.
-			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI"));
+			return t.Namespace != null || !(t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("Spring") || t.Name.Contains("NGUI") || t.Name.Contains("UIButton"));
 		}
 
 		// The type itself when it can be made, else the first concrete subclass in its assembly, else null.
