@@ -147,7 +147,7 @@ namespace UnityEngine.Purchasing
 			var prices = new Dictionary<string, decimal>();
 			if (catalog != null)
 				foreach (Dictionary<string, object> p in (List<object>)((Dictionary<string, object>)Json.Parse(catalog.text))["products"])
-					prices[(string)p["id"]] = decimal.Parse((string)((Dictionary<string, object>)p["googlePrice"])["num"], System.Globalization.CultureInfo.InvariantCulture);
+					prices[(string)p["id"]] = decimal.Parse(((Json.Number)((Dictionary<string, object>)p["googlePrice"])["num"]).Text, System.Globalization.CultureInfo.InvariantCulture);
 			mProducts = new ProductCollection(definitions.FindAll(d => prices.ContainsKey(d.id)).ConvertAll(d => new Product(d, prices[d.id])).ToArray());
 		}
 
