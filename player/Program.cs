@@ -80,7 +80,8 @@ public static class Program
 			Host.SetSceneValue(dialog + ".activeSelf", false);
 		foreach (string button in new[] { "TitleSceneSettingsDialog.BttnResetProgress", "TechnicalInfoDialog.BttnJoinBetaGroup", "TechnicalInfoDialog.BttnContactSupport", "UpdatePatchInfoDialog.BttnClose",
 			"ConfirmDialogUI.confirmButton", "ConfirmDialogUI.cancelButton", "ArenaDialogUI.BttnLetsBattle", "ArenaDialogUI.BttnNotNow", "ArenaDialogUI.BttnClose",
-			"ArenaDialogUI.BttnWatchAd", "ArenaDialogUI.BttnOfflineClose", "ArenaDialogUI.BttnCheckingClose" })
+			"ArenaDialogUI.BttnWatchAd", "ArenaDialogUI.BttnOfflineClose", "ArenaDialogUI.BttnCheckingClose", "RedeemDialog.bttnRedeem", "RedeemDialog.bttnCancel",
+			"RedeemDialog.bttnCancelWhileProgress", "RedeemDialog.bttnRedeemSuccessDone", "RedeemDialog.bttnRedeemFailRetry", "RedeemDialog.bttnRedeemFailClose" })
 			Host.SetSceneValue(button + ".InputLayer", BellaRo.Settings.INPUT_LAYER_DIALOG);
 	}
 

@@ -46,8 +46,6 @@ public class StoreTests : EngineTest, IDisposable
 			LoadGame();
 			int gems = Game.Current.CurrentPlayerProfile.Gem;
 			RedeemDialog dialog = RedeemDialog.CreateNew();
-			// The prefab puts the dialog's buttons on the dialog layer, which Show leaves enabled.
-			foreach (NGUIButtonEvent button in dialog.GetComponentsInChildren<NGUIButtonEvent>(true)) button.InputLayer = Settings.INPUT_LAYER_DIALOG;
 			dialog.Show();
 			Host.Step();
 			Func<string, GameObject> redeem = code =>
