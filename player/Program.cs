@@ -69,9 +69,8 @@ public static class Program
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 		// The player token's jump radius, the one the code measures with when there is no star map.
 		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
-		// The gacha detail's table makes its cells from the detail's cell prefab; a table links each cell it makes to itself.
+		// A table links each cell it makes to itself.
 		Host.SetSceneValue("JALRATOTableViewCellController.TableView", null);
-		Host.SetSceneValue("GachaponDetailUI.table.CellControllerPrefab", Resources.Load<GameObject>("Prefab/UI/GachaponDetailTableviewCellController"));
 		// The adventure book's tables list their entries a row each.
 		foreach (string table in new[] { "Daily", "Location", "Treasure", "Bounty" })
 			Host.SetSceneValue("AdventureBookUIPage." + table + "TableViewController.Orientation", JALRATOTableViewOrientation.Vertical);

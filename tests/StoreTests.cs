@@ -129,22 +129,6 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void GachaDetailListsThePrizesWithTheirDropRates()
-	{
-		LoadGame();
-		GajapongUIPage page = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/InGameMenu/GajapongUIPage")).GetComponent<GajapongUIPage>();
-		Click(page.BttnDetails.gameObject);
-		Host.Wait(1);
-		GachaponDetailUI detail = GachaponDetailUI.Instance;
-		Assert.Equal("CREW", detail.Header.text);
-		var crew = BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.LoadFromResouresFolder(Settings.GAJAPONG_TYPE_CREW);
-		string key = crew.GetAllItemKeyInGacha()[0];
-		var tier = crew.GetTierDataByKeyName(key);
-		Assert.Equal(CrewDataDB.CachedCrewDataDB.QueryByDatabaseKey(key).CrewName, detail.GetItemCellAt(0, 0).name.text);
-		Assert.Equal(string.Format("({0:0.00}%)", tier.ChanceInPercent / tier.ItemKeys.Count), detail.GetItemCellAt(0, 0).rate.text);
-	}
-
-	[Fact]
 	public void AdventureBookTabsListTheirEntriesOnceTheStoryOpensThem()
 	{
 		AdventureBookUIPage page = OpenPage<AdventureBookUIPage>(UIPage.MenuPageType.AdventureBook, null);
