@@ -57,15 +57,13 @@ public static class Program
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
 		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props,
-		// the star gate's sector buttons, the battle's damage numbers, crew sprite palettes, the rating dialog's stars.
+		// the star gate's sector buttons, the battle's damage numbers, a crew sprite's clips (BellaRo.AnimationType) and its one palette of blank frames, the rating dialog's stars.
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
 			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3",
-			"BattleUI.DamageDisplayControllers 8",
-			// A crew sprite's colour palettes (a style's palette is style / 21, a byte), a frame each in the placeholder art.
-			"FrameAnimator.sheets 13", "SpriteSheet.sprites 1", "TwoStepRatingDialogUI.btnStars 5" };
+			"BattleUI.DamageDisplayControllers 8", "FrameAnimator.animations 5", "FrameAnimator.sheets 1", "SpriteSheet.sprites 1", "TwoStepRatingDialogUI.btnStars 5" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 		// The player token's jump radius, the one the code measures with when there is no star map.
 		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
@@ -195,14 +193,16 @@ public static class Program
 	}
 
 	/// <summary>
-	/// A finger pressed on a HUD object, dragged to screen pixels x y and lifted there. The HUD's layout is not in the
-	/// scenes, so the touch is reported at x y throughout.
+	/// A finger pressed on a HUD object where it last touched the screen, dragged to screen pixels x y and lifted there.
+	/// The HUD's layout is not in the scenes, so the object is taken to be under the finger.
 	/// </summary>
 	public static void Drag(GameObject held, float x, float y)
 	{
-		Host.SetMousePosition(x, y);
+		Vector2 from = Input.mousePosition;
 		Host.SetMouseButton(0, true);
 		held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Host.SetMousePosition(x, y);
+		held.SendMessage("OnDrag", new Vector2(x, y) - from, SendMessageOptions.DontRequireReceiver);
 		Host.Wait(0.6f);
 		Host.SetMouseButton(0, false);
 		held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);

@@ -128,4 +128,47 @@ public class BattleTests : EngineTest
 		Assert.True(enemy.Ship.GetComponentsInChildren<WeaponModule>()[0].IsManned);
 		Assert.True(Game.Current.Team.Ship.HealthDamages > damage);
 	}
+
+	// The player's ship destroyed past story progress 5.25: the game-over scene takes its 10 % gold penalty, and the
+	// player starts again in the battle scene.
+	[Fact]
+	public void ShipLostGoesToGameOverWithItsPenaltyAndBackToBattle()
+	{
+		StartFirstBattle();
+		Game.Current.CurrentPlayerProfile.SetOverallProgress(5.5f);
+		Ship ship = Game.Current.Team.Ship;
+		ship.HealthDamages = (byte)(ship.Health - 1);
+		Game.Current.EnemyTeam.Captain.MakeHostile();
+		Host.Wait(25);
+		Assert.Equal("GameOver", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Host.Wait(2);
+		Assert.Equal(260, GameOverUIPage.CURRENT_PENALTY_GOLD);
+		Click("BttnGameOverDialogOk");
+		Host.Wait(5);
+		Assert.Equal("Battle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(2340, Game.Current.CurrentPlayerProfile.Gold);
+	}
+
+	// A script's surrender threshold (command 253, set before the battle starts): the player's first hit takes the
+	// enemy to it, the enemy surrenders and the mission's reaction scene plays.
+	[Fact]
+	public void EnemySurrendersAtItsHullThreshold()
+	{
+		EnterBattle();
+		Host.Wait(2);
+		Tap(640, 360);
+		Host.Wait(1);
+		Click("Choices0");
+		while (Game.Current.EnemyTeam.Captain == null) Host.Step();
+		Game.Current.EnemyTeam.Captain.SurrenderHullPercent = 75;
+		Host.Wait(8);
+		Team team = Game.Current.Team;
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		Host.Wait(3);
+		Game.Current.EnemyTeam.Captain.MakeHostile();
+		Program.Drag(Program.Find("WeaponCardPrefab(Clone)/Sprite"), 911, 288);
+		Host.Wait(15);
+		Assert.Equal(1, Game.Current.EnemyTeam.Ship.HealthDamages);
+		Assert.Contains("done for", DialogUI.Current.LblText.text);
+	}
 }

@@ -207,12 +207,11 @@ public class MenuTests : EngineTest
 		Host.Wait(1);
 	}
 
-	// The install page's module carousel dragged to a slot: what its scroll view does on a drag (start, the content moved, release).
+	// The install page's module carousel dragged by the player's finger from its middle to a slot's place (170 pixels a slot).
 	static void DragCarouselTo(ModuleInstallingUIPage page, int slot)
 	{
-		page.scroller.onDragStarted();
-		page.scrollerTransform.localPosition = new Vector3(-170 * slot, 4, 0);
-		page.scroller.onDragFinished();
+		Host.SetMousePosition(640 + page.scrollerTransform.localPosition.x, 40);
+		Program.Drag(page.scroller.gameObject, 640 - 170 * slot, 40);
 		Host.Wait(1);
 	}
 
@@ -411,5 +410,18 @@ public class MenuTests : EngineTest
 		Click(bank.BttnExchange);
 		Assert.Equal(gems + 2, Profile.Gem);
 		Assert.Equal(600, Profile.Gold);
+	}
+
+	// The star map has a navigation panel of its own: the menu's back button over it closes the menu, not the star map.
+	[Fact]
+	public void MenuBackOverTheStarMapClosesOnlyTheMenu()
+	{
+		Battle.Current.OpenStarMap();
+		Host.Wait(2);
+		OpenMainMenu();
+		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
+		Host.Wait(2);
+		Assert.False(InGameMenuController.Current.NavigationPanel.gameObject.activeSelf);
+		Assert.Equal(Battle.SceneMode.StarMap, Battle.Current.Mode);
 	}
 }
