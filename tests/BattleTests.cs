@@ -171,4 +171,55 @@ public class BattleTests : EngineTest
 		Assert.Equal(1, Game.Current.EnemyTeam.Ship.HealthDamages);
 		Assert.Contains("done for", DialogUI.Current.LblText.text);
 	}
+
+	// The hit roll (Ship.CanDodgeBullet, 0.01 × (accuracy + 50 − evasion) against a roll; evasion counts once the enemy
+	// mans its bridge): a ship evading far past any accuracy dodges every shot. A shot that lands on a room
+	// (Ship.OnBulletHit) damages the hull, the room's module and the crew standing in it.
+	[Fact]
+	public void ShotAtAnEvasiveShipMissesAndOneThatLandsDamagesTheRoomAndItsCrew()
+	{
+		StartFirstBattle();
+		Team team = Game.Current.Team;
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		team.SetInvincible(true);
+		Team enemy = Game.Current.EnemyTeam;
+		enemy.Captain.MakeHostile();
+		Host.Wait(12);
+		UnityEngine.Random.InitState(1);
+		GameObject card = Program.Find("WeaponCardPrefab(Clone)/Sprite");
+		enemy.Ship.Evasion = 255;
+		for (int i = 0; i < 3; i++)
+		{
+			Program.Drag(card, 911, 288);
+			Host.Wait(3);
+		}
+		Assert.Equal(0, enemy.Ship.HealthDamages);
+		enemy.Ship.Evasion = 0;
+		WeaponModule room = enemy.Ship.GetComponentsInChildren<WeaponModule>()[0];
+		Crew gunner = enemy.CrewsOnBoard.Find(crew => crew.Block.Module == room);
+		Program.Drag(card, 911, 288);
+		for (int i = 0; i < 90 && enemy.Ship.HealthDamages == 0; i++) Host.Step();
+		Assert.True(enemy.Ship.HealthDamages > 0);
+		Assert.True(room.HealthDamages > 0);
+		Assert.True(gunner.HealthDamages > 0);
+	}
+
+	// A script's `gold high` reward scales with the player's sector: sector 3 gives 800 to 950 gold.
+	[Fact]
+	public void ScriptGoldRewardScalesWithTheSector()
+	{
+		EnterBattle();
+		Host.Wait(2);
+		PlayerProfile profile = Game.Current.CurrentPlayerProfile;
+		profile.Sector = 3;
+		int gold = profile.Gold;
+		Battle.Current.ClearAllReward();
+#pragma warning disable CS0618
+		CommandScene reward = new CommandScene(CommandScene.COMMAND_REWARD) { Text = "gold high" };
+#pragma warning restore CS0618
+		reward.Initial();
+		reward.Update(0);
+		Battle.Current.CommitReward();
+		Assert.InRange(profile.Gold - gold, 800, 950);
+	}
 }
