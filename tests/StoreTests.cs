@@ -8,7 +8,7 @@ using BellaRo.Entity;
 using UnityEngine;
 using Xunit;
 
-public class StoreTests : EngineTest
+public class StoreTests : EngineTest, IDisposable
 {
 	public StoreTests()
 	{
@@ -46,8 +46,6 @@ public class StoreTests : EngineTest
 			LoadGame();
 			int gems = Game.Current.CurrentPlayerProfile.Gem;
 			RedeemDialog dialog = RedeemDialog.CreateNew();
-			// The prefab puts the dialog's buttons on the dialog layer, which Show leaves enabled.
-			foreach (NGUIButtonEvent button in dialog.GetComponentsInChildren<NGUIButtonEvent>(true)) button.InputLayer = Settings.INPUT_LAYER_DIALOG;
 			dialog.Show();
 			Host.Step();
 			Func<string, GameObject> redeem = code =>
@@ -131,6 +129,30 @@ public class StoreTests : EngineTest
 	}
 
 	[Fact]
+	public void AdventureBookTabsListTheirEntriesOnceTheStoryOpensThem()
+	{
+		AdventureBookUIPage page = OpenPage<AdventureBookUIPage>(UIPage.MenuPageType.AdventureBook, null);
+		var book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
+		// Before the story opens the book, a tab stays shut.
+		Click(page.BttnTabLocation.gameObject);
+		Assert.False(page.LocationTableViewController.gameObject.activeSelf);
+		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_ENEMY_1_3_WAS_DEFEATED;
+		Game.Current.SaveData();
+		Host.Wait(1);
+		Click(page.BttnTabDailyMission.gameObject);
+		int tasks = book.GetNumberOfTotalDailyTasks();
+		Assert.Equal(tasks, Enumerable.Range(0, tasks + 1).Count(row => page.DailyTableViewController.GetCellControllerBy(row).gameObject.activeSelf));
+		Assert.NotEqual("", ((AdventureBookTableViewCellController)page.DailyTableViewController.GetCellControllerBy(0)).LblTitle.text);
+		Click(page.BttnTabLocation.gameObject);
+		Assert.Equal(book.AncientLocation_GetLocationAtIndex(0).Name.ToUpper(), ((AdventureBookTableViewCellController)page.LocationTableViewController.GetCellControllerBy(0)).LblTitle.text.Trim());
+		Click(page.BttnTabTreasure.gameObject);
+		Assert.Equal(book.Treasure_GetTreasureAtIndex(0).Name.ToUpper(), ((AdventureBookTableViewCellController)page.TreasureTableViewController.GetCellControllerBy(0)).LblTitle.text.Trim());
+		Click(page.BttnTabBountyHunter.gameObject);
+		Assert.Equal(book.BountyHunter_GetBountyHunterAtIndex(0).Name.ToUpper(), page.GetBountyTableVieCellController(0).LblTitle.text.Trim());
+		Assert.False(page.LocationTableViewController.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void DailyTaskIsCountedAndClaimedForItsReward()
 	{
 		LoadGame();
@@ -155,5 +177,231 @@ public class StoreTests : EngineTest
 		book.DailyTask_DidClaimReward(ok => book.GiveReward(task.Reward, (given, message) => { }));
 		Assert.Equal(gold + task.Reward.Amount, Game.Current.CurrentPlayerProfile.Gold);
 		Assert.True(task.WasClaimed());
+	}
+
+	// The new game's battle scene.
+	void LoadBattle()
+	{
+		LoadGame();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
+		Host.Wait(3);
+	}
+
+	// The battle scene with a menu page open, as the player opens it.
+	T OpenPage<T>(UIPage.MenuPageType type, UIPageArgument arg) where T : UIPage
+	{
+		LoadBattle();
+		InGameMenuController.Current.Open(type, arg);
+		Host.Wait(3);
+		return (T)InGameMenuController.Current.CurrentPage;
+	}
+
+	// The cash store open at the tab; the device online (the reachability check finds this machine).
+	CashStoreUIPage OpenCashStore(CashStoreUIPage.TabType tab)
+	{
+		mNet.Start();
+		Environment.SetEnvironmentVariable("INTERNET_REACHABILITY_HOST", "127.0.0.1:" + ((System.Net.IPEndPoint)mNet.LocalEndpoint).Port);
+		return OpenPage<CashStoreUIPage>(UIPage.MenuPageType.CashStore, new CashStoreUIPage.CashStoreUIPageArgument { OpenTab = tab });
+	}
+
+	readonly System.Net.Sockets.TcpListener mNet = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+
+	public new void Dispose()
+	{
+		Environment.SetEnvironmentVariable("INTERNET_REACHABILITY_HOST", null);
+		mNet.Stop();
+		base.Dispose();
+	}
+
+	static StoreTableViewCellController Cell(CashStoreUIPage page, int col)
+	{
+		return (StoreTableViewCellController)page.storeTable.GetDisplayCellControllerAt(0, col);
+	}
+
+	[Fact]
+	public void CashStoreListsGemsWithStorePricesAndRefusesAnUnpaidPurchase()
+	{
+		CashStoreUIPage page = OpenCashStore(CashStoreUIPage.TabType.Gem);
+		Assert.Equal("1000 Catmium", Cell(page, 4).name.text);
+		Assert.Equal("USD 24.99", Cell(page, 4).price.text);
+		int gems = Game.Current.CurrentPlayerProfile.Gem;
+		// An anonymous player is refused before the store is asked.
+		Click(Cell(page, 4).button.gameObject);
+		Host.Wait(2);
+		Assert.False(ConfirmDialogUI.IsShowing());
+		// A player with an account is asked to pay, and the store answers unpaid.
+		Game.Current.CurrentRemoteUser.Username = "captain";
+		Click(Cell(page, 4).button.gameObject);
+		Host.Wait(2);
+		Assert.Equal("Purchasing failed due to server error [Reason:PaymentDeclined].", ConfirmDialogUI.Instance.regularMessage.text);
+		Assert.Equal(gems, Game.Current.CurrentPlayerProfile.Gem);
+	}
+
+	[Fact]
+	public void HangarEnhancementsAreBoughtWithGems()
+	{
+		CashStoreUIPage page = OpenCashStore(CashStoreUIPage.TabType.Slot);
+		PlayerProfile profile = Game.Current.CurrentPlayerProfile;
+		profile.EarnGem(200 - profile.Gem);
+		int cargo = Hangar.Current.Cargo.GetSize(), crew = Hangar.Current.CrewSlots, ships = Hangar.Current.ShipSlots;
+		for (int col = 0; col < 3; col++)
+		{
+			InGameMenuController.Current.Open(UIPage.MenuPageType.CashStore, new CashStoreUIPage.CashStoreUIPageArgument { OpenTab = CashStoreUIPage.TabType.Slot });
+			Host.Wait(3);
+			Click(Cell(page, col).button.gameObject);
+			Host.Wait(1);
+			Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+			Host.Wait(1);
+		}
+		Assert.Equal(new[] { cargo + 10, crew + 5, ships + 1 }, new[] { Hangar.Current.Cargo.GetSize(), Hangar.Current.CrewSlots, Hangar.Current.ShipSlots });
+		Assert.Equal(0, profile.Gem);
+		Assert.Equal(UIPage.MenuPageType.HangarShipMng, InGameMenuController.Current.CurrentPage.PageType);
+	}
+
+	[Fact]
+	public void AccountPageNamesThePlayerShowsStatsAndResetsProgressAfterTwoConfirmations()
+	{
+		var logs = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (message, stack, type) => logs.Add(message);
+		AccountMngUIPage page = OpenPage<AccountMngUIPage>(UIPage.MenuPageType.AccountMng, null);
+		page.InputDisplayName.value = "Cap tain!";
+		page.InputDisplayName.Submit();
+		Assert.Equal("Captain", Game.Current.CurrentRemoteUser.DisplayName);
+		Assert.Equal("Captain", page.InputDisplayName.value);
+		Assert.Equal("0", page.lblGameOver.text);
+		// An anonymous player's backup button is disabled; restore only tells that it is gone.
+		Click(page.BttnBackup.gameObject);
+		Click(page.BttnRestore.gameObject);
+		Assert.Equal(new[] { Settings.OBSOLETE_FEATURE_SINCE_V_1_6 }, logs.Where(l => l.StartsWith("Not support")));
+		int gems = Game.Current.CurrentPlayerProfile.Gem + 7;
+		Game.Current.CurrentPlayerProfile.Gem = gems;
+		Game.Current.CurrentPlayerProfile.OverallProgress = 3;
+		Click(page.BttnResetProgress.gameObject);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		Assert.Equal(3f, Game.Current.CurrentPlayerProfile.OverallProgress);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		Assert.Equal("SplashScreen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(0f, Game.Current.CurrentPlayerProfile.OverallProgress);
+		Assert.Equal(gems, Game.Current.CurrentPlayerProfile.Gem);
+	}
+
+	[Fact]
+	public void RatingDialogSendsLowStarsToFeedbackMailAndHighStarsToTheStore()
+	{
+		var urls = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("Application.OpenURL: ")) urls.Add(message.Substring(21)); };
+		LoadBattle();
+		TwoStepRatingDialogUI dialog = TwoStepRatingDialogUI.GetInstance();
+		// What script command 755 does.
+		Game.Current.ShowRateAppDialog();
+		Host.Wait(1);
+		Click(dialog.btnStars[1].gameObject);
+		Click(dialog.btnSubmit.gameObject);
+		Host.Wait(2);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		Assert.StartsWith("mailto:", Assert.Single(urls));
+		Assert.True(PlayerPrefsWrapper.AlreadyRateApp);
+		// The dialog opens with all stars: the store's page (none on a desktop build, which has no store).
+		Game.Current.ShowRateAppDialog();
+		Host.Wait(1);
+		Click(dialog.btnSubmit.gameObject);
+		Assert.Equal(new[] { "" }, urls.Skip(1));
+	}
+
+	[Fact]
+	public void ArenaDialogOffersTheRoundShutsAfterALossAndWatchingAnAdReopensIt()
+	{
+		LoadBattle();
+		ArenaManager arena = ArenaManager.Instance;
+		// What the arena planet's button does.
+		Battle.Current.ShowArenaDialog();
+		Host.Step();
+		ArenaDialogUI dialog = UnityEngine.Object.FindObjectOfType<ArenaDialogUI>();
+		Assert.True(dialog.ConfirmDialog.activeSelf);
+		Click(dialog.BttnLetsBattle.gameObject);
+		Assert.Equal("ArenaBattle", MissionManager.Current.Mission.QuestName);
+		arena.ReportCurrentStageLose();
+		Battle.Current.ShowArenaDialog();
+		Host.Step();
+		Assert.True(dialog.CloseDialog.activeSelf);
+		Click(dialog.BttnWatchAd.gameObject);
+		Assert.True(dialog.ConfirmDialog.activeSelf);
+		Assert.Equal(1, arena.GetArenaBattleStage());
+	}
+
+	[Fact]
+	public void ArenaRoundOpensAgainAtMidnight()
+	{
+		LoadGame();
+		ArenaManager arena = ArenaManager.Instance;
+		arena.EvaluateSelf();
+		arena.BeginCurrentRound();
+		arena.ReportCurrentStageWin();
+		arena.ReportCurrentStageLose();
+		arena.Save();
+		arena.EvaluateSelf();
+		Assert.False(arena.IsArenaRoundAvailableNow());
+		// The saved reset time as a save of yesterday holds it: today's midnight has passed.
+		string file = Path.Combine(FileManager.GetUserDataFolder(Game.Current.CurrentRemoteUser), "arena.dat");
+		byte[] data = File.ReadAllBytes(file);
+		BitConverter.GetBytes(DateTime.Today.ToBinary()).CopyTo(data, data.Length - 8);
+		File.WriteAllBytes(file, data);
+		arena.Load();
+		arena.EvaluateSelf();
+		Assert.True(arena.IsArenaRoundAvailableNow());
+		Assert.Equal(1, arena.GetArenaBattleStage());
+		Assert.Equal(DateTime.Today.AddDays(1), arena.GetNextRoundAvailableTime());
+	}
+
+	[Fact]
+	public void PushInstallationIsSavedAtLaunch()
+	{
+		LoadGame();
+		Host.Wait(2);
+		Parse.ParseInstallation saved = new Parse.ParseQuery<Parse.ParseInstallation>().FirstOrDefaultAsync().Result;
+		Assert.Equal(Parse.ParseInstallation.CurrentInstallation["installationId"], saved["installationId"]);
+	}
+
+	[Fact]
+	public void DailyTasksStartOverAtLocalMidnightOrWhenTheClockWentBack()
+	{
+		LoadGame();
+		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_ENEMY_1_3_WAS_DEFEATED;
+		Game.Current.SaveData();
+		var book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
+		new GameObject("Galaxy").AddComponent<GalaxyController>();
+		book.Update(0);
+		book.DailyTask_ReportShipWasDestroyed(Settings.SHIP_FACTION_PIRATE, "RD-PS-103");
+		string file = Path.Combine(FileManager.GetUserDataFolder(Game.Current.CurrentRemoteUser), "AdventureBook", "DailyTasks.dat");
+		foreach (DateTime savedReset in new[] { DateTime.Today, DateTime.Today.AddDays(3) })
+		{
+			book.SaveDailyTasks();
+			byte[] data = File.ReadAllBytes(file);
+			BitConverter.GetBytes(savedReset.ToBinary()).CopyTo(data, 4);
+			File.WriteAllBytes(file, data);
+			book.LoadDailyTasks();
+			book.Update(0);
+			// After the starter day, four tasks of the first tier, none begun; the next reset at the coming midnight.
+			Assert.Equal(4, book.GetNumberOfTotalDailyTasks());
+			Assert.All(Enumerable.Range(0, 4).Select(book.GetDailyTaskAtIndex), t => Assert.Equal(0f, t.GetProgressInPercent()));
+			Assert.InRange((DateTime.Today.AddDays(1) - DateTime.Now - book.DailyTask_GetCommonTimeLeft()).TotalSeconds, -5, 5);
+		}
+	}
+
+	[Fact]
+	public void LaunchWithARedeemCodeStopsAtTheNetworkHookThatNothingSets()
+	{
+		// The title's inspector field that stands for a launch from a redeem link.
+		Host.SetSceneValue("TitleScene.DebugLaunchedWithRedeemCode", true);
+		Host.SetSceneValue("TitleScene.DebugRedeemCode", "GIFT30");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Wait(12);
+		Assert.StartsWith("Sorry, we cannot process your request. Due to the connection problem.", ConfirmDialogUI.Instance.regularMessage.text);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		Assert.False(TitleScene.WasLaunchedWithRedeemCode);
 	}
 }
