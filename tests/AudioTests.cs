@@ -23,11 +23,6 @@ public class AudioTests : EngineTest
 	}
 
 	// The player's "click" command.
-	static void Click(string name)
-	{
-		Program.Click(Program.Find(name));
-	}
-
 	[Fact]
 	public void MutingSoundEffectsStopsThemAndLastsAcrossRestart()
 	{

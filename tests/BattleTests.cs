@@ -7,28 +7,9 @@ public class BattleTests : EngineTest
 {
 	static void EnterBattle()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
+		LoadNewGame();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
 		Host.Step();
-	}
-
-	static void Tap(float x, float y)
-	{
-		Host.SetMousePosition(x, y);
-		Host.SetMouseButton(0, true);
-		Host.Step();
-		Host.SetMouseButton(0, false);
-		Host.Step();
-	}
-
-	static void Click(string name)
-	{
-		GameObject target = Program.Find(name);
-		Assert.NotNull(target);
-		Program.Click(target);
 	}
 
 	// A new game starts the main story at the start beacon: its text, its question, then the enemy and the battle.

@@ -113,10 +113,7 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void AdventureBookBackupTesterRestoresTheBookItBackedUp()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
+		LoadNewGame();
 		new GameObject("TestAdventureBookBackup").AddComponent<TestAdventureBookBackup>();
 		BellaRo.Entity.AdventureBook.AdventureBookManager book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
 		string bounty = book.GetBountyHunterList()[0].Key;

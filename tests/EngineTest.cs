@@ -25,6 +25,33 @@ public abstract class EngineTest : IDisposable
 		PlayerPrefsWrapper.HasShownPatchUpdateInfoDialog = true;
 	}
 
+	// A new game's save, loaded as the preparation scene does once the title has brought the persistent objects.
+	protected static void LoadNewGame()
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
+		Host.Step();
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+	}
+
+	// Mouse button 0 at screen pixels for a frame, as the player's tap command.
+	protected static void Tap(float x, float y)
+	{
+		Host.SetMousePosition(x, y);
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		Host.SetMouseButton(0, false);
+		Host.Step();
+	}
+
+	// The player's click on the active object of that name, which must be there.
+	protected static void Click(string name)
+	{
+		GameObject target = Program.Find(name);
+		Xunit.Assert.NotNull(target);
+		Program.Click(target);
+	}
+
 	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store and maintenance state once a process;
 	// each test (and the next test class) is a fresh launch.
 	static void FreshLaunch()

@@ -13,10 +13,7 @@ public class HangarTests : EngineTest
 	// The new game's battle scene, with the hangar and the star gate the story opens (script commands 502, 505).
 	public HangarTests()
 	{
-		Scenes.LoadScene("TitleScene");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
+		LoadNewGame();
 		Scenes.LoadScene("Battle");
 		Host.Wait(3);
 		ConfirmDialogUI.GetConfirmButton().InputLayer = ConfirmDialogUI.GetCancelButton().InputLayer = Settings.INPUT_LAYER_DIALOG;

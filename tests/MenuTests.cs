@@ -13,10 +13,7 @@ public class MenuTests : EngineTest
 	// The new game's battle scene: the title brings the persistent objects, the save is loaded as the preparation scene does.
 	public MenuTests()
 	{
-		Scenes.LoadScene("TitleScene");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
+		LoadNewGame();
 		Scenes.LoadScene("Battle");
 		Host.Wait(3);
 		// The confirmation dialog's buttons are on the dialog layer in its prefab, the one layer Show leaves on.

@@ -16,21 +16,9 @@ public class NetworkTests : EngineTest
 {
 	static void EnterBattle()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
+		LoadNewGame();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
 		Host.Wait(2);
-	}
-
-	static void Tap(float x, float y)
-	{
-		Host.SetMousePosition(x, y);
-		Host.SetMouseButton(0, true);
-		Host.Step();
-		Host.SetMouseButton(0, false);
-		Host.Step();
 	}
 
 	static void Run(string command) { Program.Run(command.Split(' ')); }

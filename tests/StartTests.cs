@@ -8,13 +8,6 @@ using Scenes = UnityEngine.SceneManagement.SceneManager;
 /// </summary>
 public class StartTests : EngineTest
 {
-	static void Click(string name)
-	{
-		GameObject target = Program.Find(name);
-		Assert.NotNull(target);
-		Program.Click(target);
-	}
-
 	// Splash and title, to the end of its opening animation.
 	static void Launch()
 	{

@@ -19,10 +19,7 @@ public class StoreTests : EngineTest, IDisposable
 	// The title scene brings the persistent singletons; the save is loaded as Preparation does.
 	void LoadGame()
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene("TitleScene");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
+		LoadNewGame();
 	}
 
 	static void Click(GameObject button)

@@ -45,15 +45,6 @@ public class SupportTests : EngineTest, IDisposable
 		return button;
 	}
 
-	static void Tap(float x, float y)
-	{
-		Host.SetMousePosition(x, y);
-		Host.SetMouseButton(0, true);
-		Host.Step();
-		Host.SetMouseButton(0, false);
-		Host.Step();
-	}
-
 	[Fact]
 	public void ButtonOnDisabledLayerIgnoresClick()
 	{

@@ -13,10 +13,7 @@ public class TravelTests : EngineTest
 	// The new game's battle scene, its first mission's text showing: the title brings the persistent objects, the save is loaded as the preparation scene does.
 	public TravelTests()
 	{
-		Scenes.LoadScene("TitleScene");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
+		LoadNewGame();
 		Scenes.LoadScene("Battle");
 		Host.Wait(2);
 	}
@@ -30,13 +27,6 @@ public class TravelTests : EngineTest
 		Host.Step();
 		Host.SetMouseButton(0, false);
 		Host.Step();
-	}
-
-	static void Click(string name)
-	{
-		GameObject target = Program.Find(name);
-		Assert.NotNull(target);
-		Program.Click(target);
 	}
 
 	// The first mission's orders given, its battle begins; a crew member sent to the bridge mans it, and the bridge's jump card opens the star map.
