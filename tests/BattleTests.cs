@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using BellaRo;
 using UnityEngine;
 using Xunit;
@@ -32,14 +33,24 @@ public class BattleTests : EngineTest
 	}
 
 	// The first battle as a new player reaches it: the mission's text, the first answer, then the split view settles.
-	static void StartFirstBattle()
+	// A weapon item, when given, is fitted into the weapon room first, as the module install page fits one.
+	static void StartFirstBattle(string weapon = null)
 	{
 		EnterBattle();
 		Host.Wait(2);
+		if (weapon != null) Fit(weapon);
 		Tap(640, 360);
 		Host.Wait(1);
 		Click("Choices0");
 		Host.Wait(8);
+	}
+
+	static void Fit(string weapon)
+	{
+		WeaponModule room = Game.Current.Team.Ship.GetComponentsInChildren<WeaponModule>(true)[0];
+		room.CopyFromModuleData(ModuleItemDB.CachedAllModuleItemsDB.QueryByName(weapon).Data);
+		room.UpdateToSelfModuleData();
+		room.UpdateModuleAppearance();
 	}
 
 	// The player taps a crew member, then a room: the crew walks there.
@@ -202,5 +213,101 @@ public class BattleTests : EngineTest
 		reward.Update(0);
 		Battle.Current.CommitReward();
 		Assert.InRange(profile.Gold - gold, 800, 950);
+	}
+
+	// In the first battle with that weapon fitted, against an enemy that cannot be destroyed, the player mans the weapon and
+	// drags its card onto the enemy's weapon room once; the shot flies, strikes and its effects run their course.
+	static Ship FireFittedWeaponOnce(string weapon, float seconds)
+	{
+		StartFirstBattle(weapon);
+		Team team = Game.Current.Team;
+		Game.Current.EnemyTeam.SetInvincible(true);
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		Host.Wait(3);
+		Assert.Equal(8, team.Missiles);
+		Program.Drag(Program.Find("WeaponCardPrefab(Clone)/Sprite"), 911, 288);
+		Host.Wait(seconds);
+		return Game.Current.EnemyTeam.Ship;
+	}
+
+	// A missile hits the room aimed at and spends one of the team's missiles.
+	[Fact]
+	public void MissileHitsTheRoomAndSpendsAMissile()
+	{
+		Ship enemy = FireFittedWeaponOnce("Missile Mk1", 8);
+		Assert.Equal(1, enemy.HealthDamages);
+		Assert.Equal(1, enemy.GetComponentsInChildren<WeaponModule>()[0].HealthDamages);
+		Assert.Equal(7, Game.Current.Team.Missiles);
+	}
+
+	// A beam charges, then sweeps the whole row of the room aimed at: each room on that row is damaged, the hull once,
+	// and no missile is spent.
+	[Fact]
+	public void BeamSweepsTheRowOfItsTarget()
+	{
+		Ship enemy = FireFittedWeaponOnce("Beam Mk1", 8);
+		Assert.Equal(1, enemy.HealthDamages);
+		Assert.True(enemy.GetComponentsInChildren<Module>().Count(module => module.HealthDamages > 0) > 1);
+		Assert.Equal(8, Game.Current.Team.Missiles);
+	}
+
+	// A bomb sticks to the room it hits and goes off after its countdown (prefab Bomb 1: 3 seconds).
+	[Fact]
+	public void BombGoesOffAfterItsCountdown()
+	{
+		Ship enemy = FireFittedWeaponOnce("Bomb Mk1", 0.5f);
+		Host.Wait(Game.Current.Bullets.ElementAt(0).TimeToReachTarget + 1);
+		Assert.Equal(0, enemy.HealthDamages);
+		Assert.Equal(7, Game.Current.Team.Missiles);
+		Host.Wait(2.5f);
+		Assert.Equal(1, enemy.HealthDamages);
+		Assert.Equal(1, enemy.GetComponentsInChildren<WeaponModule>()[0].HealthDamages);
+	}
+
+	// A cluster missile spends one missile and splits into its three sub-missiles over the cells around its target.
+	[Fact]
+	public void ClusterMissileSplitsIntoSubMissiles()
+	{
+		FireFittedWeaponOnce("Cluster Missile Mk1", 0.5f);
+		Assert.Equal(7, Game.Current.Team.Missiles);
+		// The cluster and its sub-missiles, until it leaves.
+		Assert.Equal(4, Game.Current.Bullets.Count);
+	}
+
+	// Elemental shots at the hostile enemy's manned weapon room (Ship.OnBulletHit), each weapon fitted in turn: fire sets the
+	// room burning, ice freezes it and puts the fire out, gas puts its gunner to sleep, an ion shot short-circuits its module.
+	[Fact]
+	public void ElementalShotsBurnFreezeGasAndShortCircuitTheRoomTheyHit()
+	{
+		StartFirstBattle();
+		Team team = Game.Current.Team, enemy = Game.Current.EnemyTeam;
+		team.SetInvincible(true);
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		enemy.Captain.MakeHostile();
+		Host.Wait(12);
+		UnityEngine.Random.InitState(1);
+		WeaponModule room = enemy.Ship.GetComponentsInChildren<WeaponModule>()[0];
+		Crew gunner = enemy.CrewsOnBoard.Find(crew => crew.Block.Module == room);
+		Func<bool>[] effects = { () => gunner.Block.IsOnFire, () => gunner.Block.IsFreezed && !gunner.Block.IsOnFire, () => gunner.State == CrewState.Sleep, () => room.IsShortCircuit };
+		string[] weapons = { "Fire Laser", "Ice Laser", "Gas Laser", "Ion Laser" };
+		for (int i = 0; i < weapons.Length; i++)
+		{
+			Fit(weapons[i]);
+			Host.Wait(1.5f);
+			Program.Drag(Program.Find("WeaponCardPrefab(Clone)/Sprite"), 911, 288);
+			for (int step = 0; step < 300 && enemy.Ship.HealthDamages == i; step++) Host.Step();
+			Assert.True(effects[i](), weapons[i]);
+		}
+	}
+
+	// Auto-fire (the battle's auto-fire button): once the player has fired at a room, the weapon fires at it again each time
+	// it has charged.
+	[Fact]
+	public void AutoFireFiresTheChargedWeaponAgainAtItsLastTarget()
+	{
+		Ship enemy = FireFittedWeaponOnce(null, 0.5f);
+		Click("AutoFire_Button");
+		Host.Wait(12);
+		Assert.True(enemy.HealthDamages > 1);
 	}
 }

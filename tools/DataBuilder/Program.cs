@@ -151,9 +151,19 @@ R 14 15 13
 		new[] { ("Laser Mk2", Settings.ROOM_WEAPON, 2, 300), ("Infirmary Mk1", Settings.ROOM_INFIRMARY, 2, 300), ("Engine Mk1 Plus", Settings.ROOM_ENGINE, 2, 300), ("Shield Mk1 Plus", Settings.ROOM_SHIELD, 2, 300) },
 		new[] { ("Laser Mk3", Settings.ROOM_WEAPON, 3, 600), ("Cloak Mk1", Settings.ROOM_CLOAK, 3, 600) },
 		new[] { ("Laser Mk4", Settings.ROOM_WEAPON, 4, 1000), ("Shield Mk2", Settings.ROOM_SHIELD, 4, 1000) },
-		new[] { ("Engine Mk2", Settings.ROOM_ENGINE, 5, 1500) },
-		new[] { ("Bridge Mk2", Settings.ROOM_BRIDGE, 6, 2000) },
-		new[] { ("Laser Mk5", Settings.ROOM_WEAPON, 7, 3000) },
+		new[] { ("Engine Mk2", Settings.ROOM_ENGINE, 5, 1500), ("Missile Mk1", Settings.ROOM_WEAPON, 5, 1500), ("Bomb Mk1", Settings.ROOM_WEAPON, 5, 1500) },
+		new[] { ("Bridge Mk2", Settings.ROOM_BRIDGE, 6, 2000), ("Beam Mk1", Settings.ROOM_WEAPON, 6, 2000), ("Cluster Missile Mk1", Settings.ROOM_WEAPON, 6, 2000) },
+		new[] { ("Laser Mk5", Settings.ROOM_WEAPON, 7, 3000), ("Fire Laser", Settings.ROOM_WEAPON, 7, 3000), ("Ice Laser", Settings.ROOM_WEAPON, 7, 3000),
+			("Gas Laser", Settings.ROOM_WEAPON, 7, 3000), ("Ion Laser", Settings.ROOM_WEAPON, 7, 3000) },
+	};
+
+	// Weapons other than plain lasers: bullet type and element.
+	static readonly Dictionary<string, (byte Bullet, byte Element)> WEAPONS = new Dictionary<string, (byte, byte)>
+	{
+		["Missile Mk1"] = (Settings.BULLET_TYPE_MISSILE, Settings.WEAPON_ELEMENT_TYPE_NONE), ["Bomb Mk1"] = (Settings.BULLET_TYPE_BOMB, Settings.WEAPON_ELEMENT_TYPE_NONE),
+		["Beam Mk1"] = (Settings.BULLET_TYPE_BEAM, Settings.WEAPON_ELEMENT_TYPE_NONE), ["Cluster Missile Mk1"] = (Settings.BULLET_TYPE_CLUSTER_MISSILE, Settings.WEAPON_ELEMENT_TYPE_NONE),
+		["Fire Laser"] = (Settings.BULLET_TYPE_GUN, Settings.WEAPON_ELEMENT_TYPE_FIRE), ["Ice Laser"] = (Settings.BULLET_TYPE_GUN, Settings.WEAPON_ELEMENT_TYPE_ICE),
+		["Gas Laser"] = (Settings.BULLET_TYPE_GUN, Settings.WEAPON_ELEMENT_TYPE_GAS), ["Ion Laser"] = (Settings.BULLET_TYPE_GUN, Settings.WEAPON_ELEMENT_TYPE_ELECTRIC),
 	};
 
 	// Crew database: key, name, character type. The first two man every ship.
@@ -254,8 +264,18 @@ R 14 15 13
 		data.Health = 4;
 		data.RedemptionPrice = price / 5;
 		if (data is EngineModuleData) ((EngineModuleData)data).ChargingRate = 1;
-		// A laser is a gun of its tier's level: one shot a charge, aimed at 80 %.
-		if (data is WeaponModuleData) { ((WeaponModuleData)data).BulletType = Settings.BULLET_TYPE_GUN; ((WeaponModuleData)data).WeaponLevel = (byte)rarity; ((WeaponModuleData)data).BaseAccuracy = 80; }
+		// A weapon of its tier's level, aimed at 80 %: a laser is a gun, one shot a charge. Missiles and bombs go through shields,
+		// a cluster missile splits in three, a fire weapon sets the room it hits on fire.
+		if (data is WeaponModuleData weapon)
+		{
+			(weapon.BulletType, weapon.ElementType) = WEAPONS.TryGetValue(name, out var kind) ? kind : (Settings.BULLET_TYPE_GUN, Settings.WEAPON_ELEMENT_TYPE_NONE);
+			weapon.WeaponLevel = (byte)rarity;
+			weapon.BaseAccuracy = 80;
+			weapon.BreachChance = (byte)(weapon.BulletType == Settings.BULLET_TYPE_MISSILE || weapon.BulletType == Settings.BULLET_TYPE_BOMB || weapon.BulletType == Settings.BULLET_TYPE_CLUSTER_MISSILE ? 100 : 0);
+			weapon.ShotPerCharge = weapon.BulletType == Settings.BULLET_TYPE_CLUSTER_MISSILE ? 3 : 1;
+			weapon.FireChance = (byte)(weapon.ElementType == Settings.WEAPON_ELEMENT_TYPE_FIRE ? 100 : 0);
+			weapon.InitialHeatStrength = weapon.FireChance > 0 ? 1 : 0;
+		}
 		return ModuleItem.CreateFromModuleData(type, data, price);
 	}
 
