@@ -52,7 +52,7 @@ public abstract class EngineTest : IDisposable
 		Program.Click(target);
 	}
 
-	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store and maintenance state once a process;
+	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store, maintenance and stat state once a process;
 	// each test (and the next test class) is a fresh launch.
 	static void FreshLaunch()
 	{
@@ -65,6 +65,7 @@ public abstract class EngineTest : IDisposable
 		typeof(BellaRo.MissionManager).GetField("mInstance", Static).SetValue(null, null);
 		typeof(ShipStore).GetField("mInstance", Static).SetValue(null, null);
 		typeof(MaintenanceManager).GetField("mInstance", Static).SetValue(null, null);
+		typeof(UserStatRecorder).GetField("mInstance", Static).SetValue(null, null);
 	}
 
 	/// <summary>

@@ -339,6 +339,8 @@ public class TravelTests : EngineTest
 	[Fact]
 	public void MysteriousShipTokenPlaysItsQuestWhereItStays()
 	{
+		// A fixed draw keeps the tokens on beacons of their own.
+		UnityEngine.Random.InitState(1);
 		OpenStarMapFromTheFirstBattle();
 		Profile.SetOverallProgress(5.5f);
 		Host.Wait(1);
