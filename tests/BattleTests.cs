@@ -288,7 +288,8 @@ public class BattleTests : EngineTest
 		UnityEngine.Random.InitState(1);
 		WeaponModule room = enemy.Ship.GetComponentsInChildren<WeaponModule>()[0];
 		Crew gunner = enemy.CrewsOnBoard.Find(crew => crew.Block.Module == room);
-		Func<bool>[] effects = { () => gunner.Block.IsOnFire, () => gunner.Block.IsFreezed && !gunner.Block.IsOnFire, () => gunner.State == CrewState.Sleep, () => room.IsShortCircuit };
+		Block block = gunner.Block;
+		Func<bool>[] effects = { () => block.IsOnFire, () => block.IsFreezed && !block.IsOnFire, () => gunner.State == CrewState.Sleep, () => room.IsShortCircuit };
 		string[] weapons = { "Fire Laser", "Ice Laser", "Gas Laser", "Ion Laser" };
 		for (int i = 0; i < weapons.Length; i++)
 		{
