@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using BellaRo;
 using BellaRo.Utilities;
@@ -9,7 +10,7 @@ using Xunit;
 
 /// <summary>
 /// The developer tools: the quest debugger, the captain debugger, the ship builder helper, the adventure-book backup tester, the server purge,
-/// the galaxy creator and the nearest-beacon tester.
+/// the galaxy creator, the nearest-beacon tester, the table-view tester and the ship testers of a battle scene.
 /// </summary>
 public class DevToolsTests : EngineTest
 {
@@ -186,5 +187,59 @@ public class DevToolsTests : EngineTest
 		Beacon? nearest = (Beacon?)typeof(GalaxyTestFindNearestBeaconController).GetField("mNearestBeacon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tester);
 		Assert.True(nearest.HasValue);
 		Assert.InRange(Vector2.Distance(new Vector2(700, 700), new Vector2(nearest.Value.x, nearest.Value.y)), 100f, 400f);
+	}
+
+	// The table-view tester's two tables list ten random module items, as a mission's "module" reward makes them, each on an item card.
+	[Fact]
+	public void TableViewTesterShowsTenRandomModuleItemsOnCards()
+	{
+		foreach (string cell in new[] { "BoxCollider", "JALRATOTestTableViewCellController" })
+			Host.SetSceneValue("JALRATOTestTableViewController.CellControllerPrefab." + cell, new[] { "" });
+		Host.RegisterScene("TableViewTools", typeof(JALRATOMaterialBox), typeof(TestJALRATOTableView));
+		UnityEngine.SceneManagement.SceneManager.LoadScene("TableViewTools");
+		Host.Step(2);
+
+		ItemCardController[] cards = Array.FindAll(UnityEngine.Object.FindObjectsOfType<ItemCardController>(), card => card.Item != null);
+		Assert.Equal(10, cards.Select(card => card.Item).Distinct().Count());
+		Assert.All(cards, card => Assert.Equal(card.Item.GetThumbnailSpriteName(), card.ItemThumbnail.spriteName));
+	}
+
+	// A developer's battle scene: the player's battle scene with the tool beside its root scripts, on a new game's save.
+	static T LoadBattleToolScene<T>() where T : MonoBehaviour
+	{
+		Type[] types = typeof(Game).Assembly.GetTypes();
+		Host.RegisterScene("BattleTools", Program.Scenes.First(scene => scene[0] == "Battle").Skip(1)
+			.Select(root => root.Split('+').Select(name => types.First(type => type.Name == name)).ToArray()).Append(new[] { typeof(T) }).ToArray());
+		LoadNewGame();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("BattleTools");
+		Host.Wait(2);
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	// The ship-drawer tester loads a saved ship and, toggled on, fades each room on a material of its own.
+	[Fact]
+	public void ShipDrawerTesterFadesTheRoomsOfTheShipItLoaded()
+	{
+		Host.SetSceneValue("TestShipDrawer.ShipName", "playercontest06");
+		TestShipDrawer tester = LoadBattleToolScene<TestShipDrawer>();
+		tester.TestAdjustingAlpha = true;
+		Host.Step(4);
+
+		Ship ship = Array.Find(UnityEngine.Object.FindObjectsOfType<Ship>(), shown => shown.ShipName == "playercontest06");
+		Assert.All(ship.GetComponentsInChildren<BellaRo.Module>(), module => Assert.True(module.Drawer.IsUsingIndividualMaterial));
+		Assert.All(ship.GetComponentsInChildren<BellaRo.Module>().Select(module => module.Drawer).OfType<GenericModuleDrawer>(), room => Assert.InRange(room.RoomBackground.GetComponent<Renderer>().material.color.a, 0.01f, 0.99f));
+	}
+
+	// The performance tester puts the same saved ship on both sides; each click hides one more set of the player ship's parts.
+	[Fact]
+	public void PerformanceTesterLoadsOneShipOnBothSidesAndClicksThroughItsViews()
+	{
+		WP620PerfTester tester = LoadBattleToolScene<WP620PerfTester>();
+		Assert.Equal("playercontest10", Battle.Current.Team.Ship.ShipName);
+		Assert.Equal("playercontest10", Battle.Current.EnemyTeam.Ship.ShipName);
+		Assert.Same(tester.ContainerEnemy, Battle.Current.EnemyTeam.Ship.transform.parent);
+
+		for (int view = 0; view <= 4; view++) Tap(640, 360);
+		Assert.All(Battle.Current.Team.Ship.GetComponentsInChildren<BellaRo.Module>().Select(module => module.Drawer).OfType<GenericModuleDrawer>(), room => Assert.False(room.RoomBackground.activeSelf));
 	}
 }

@@ -58,7 +58,9 @@ public class NetworkTests : EngineTest
 		Host.Wait(1);
 		Program.Click(Program.Find("Choices0"));
 		Host.Wait(8);
-		Tap(150, 595);
+		// The server's port is the code's own (BattleNet.cs:33); while another run on this machine holds it, Start server is pressed again.
+		Stopwatch clock = Stopwatch.StartNew();
+		for (Tap(150, 595); !Network.isServer && clock.Elapsed.TotalMinutes < 5; Tap(150, 595)) System.Threading.Thread.Sleep(1000);
 		Assert.True(Network.isServer);
 		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true };
 		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(SaveFolder, "guest");
@@ -73,7 +75,7 @@ public class NetworkTests : EngineTest
 				+ "click bttnScreenInteruptButton\nwait 0.5\nclick bttnSkipIntro\nwait 10\ntap 150 545\nwait 0.5\ntap 450 595\nwait 1\nclick Choices0\nwait 6\nscreen\n");
 			guest.StandardInput.Flush();
 			WaitForLine(output, "Scene: Battle");
-			Stopwatch clock = Stopwatch.StartNew();
+			clock.Restart();
 			while (!(Battle.Current.EnemyTeam.Captain is RemoteCaptain) && clock.Elapsed.TotalSeconds < 60) Host.Step();
 			Assert.Equal("Guest", Battle.Current.EnemyTeam.Ship.ShipName);
 			Assert.Equal(2, Battle.Current.EnemyTeam.CrewsOnBoard.Count);

@@ -55,7 +55,7 @@ namespace BellaRo
 		public byte TutorialReferID;
 
 
-		public string ItemName;
+		public string ItemName = string.Empty;
 		public int RedemptionPrice;
 		public string ShortBriefText;
 		public string LongBriefText;
