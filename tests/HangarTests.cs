@@ -52,6 +52,18 @@ public class HangarTests : EngineTest
 		return Assert.IsType<T>(InGameMenuController.Current.CurrentPage);
 	}
 
+	// The ship store from the hangar's free ship slot, the blueprint unlocked and 5000 gold to spend.
+	static ShipStoreUIPage OpenShipStore(string blueprint)
+	{
+		ShipStore.Current.UnLockStoreShipByName(blueprint);
+		Hangar.Current.IncreaseShipSlots(1);
+		Profile.EarnGold(5000 - Profile.Gold);
+		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
+		Click(page.BttnMoveRight);
+		Click(page.BttnBuyShip);
+		return Assert.IsType<ShipStoreUIPage>(InGameMenuController.Current.CurrentPage);
+	}
+
 	// The page that a button of the hangar's ship page opens, the flown ship shown.
 	static T OpenFromHangar<T>(Func<HangarShipMngUIPage, Component> button) where T : UIPage
 	{
@@ -130,17 +142,10 @@ public class HangarTests : EngineTest
 	[Fact]
 	public void ShipStoreSellsAnUnlockedShipIntoTheHangar()
 	{
-		ShipStore.Current.UnLockStoreShipByName("Swift");
-		Hangar.Current.IncreaseShipSlots(1);
-		Profile.EarnGold(5000 - Profile.Gold);
-		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
-		Click(page.BttnMoveRight);
-		Click(page.BttnBuyShip);
-		ShipStoreUIPage store = Assert.IsType<ShipStoreUIPage>(InGameMenuController.Current.CurrentPage);
-		Click(store.BttnBuyShip);
+		Click(OpenShipStore("Swift").BttnBuyShip);
 		Click(ConfirmDialogUI.GetConfirmButton());
 		Host.Wait(1);
-		Assert.Same(page, InGameMenuController.Current.CurrentPage);
+		Assert.IsType<HangarShipMngUIPage>(InGameMenuController.Current.CurrentPage);
 		Assert.Equal(2, Hangar.Current.NumberOfTotalTeams);
 		Assert.Equal(2000, Profile.Gold);
 	}
@@ -235,15 +240,9 @@ public class HangarTests : EngineTest
 	[Fact]
 	public void ShipStoreShowsUnlockedBlueprintsAndChargesEachInItsCurrency()
 	{
-		ShipStore.Current.UnLockStoreShipByName("Comet");
-		Hangar.Current.IncreaseShipSlots(1);
-		Profile.EarnGold(5000 - Profile.Gold);
 		Profile.PayGem(Profile.Gem);
 		Profile.EarnGem(99);
-		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
-		Click(page.BttnMoveRight);
-		Click(page.BttnBuyShip);
-		ShipStoreUIPage store = Assert.IsType<ShipStoreUIPage>(InGameMenuController.Current.CurrentPage);
+		ShipStoreUIPage store = OpenShipStore("Comet");
 		Assert.Equal("Comet", store.LblShipName.text);
 		Assert.Equal("1/1", store.LblShipNumber.text);
 		Click(store.BttnBuyShip);
@@ -252,7 +251,7 @@ public class HangarTests : EngineTest
 		InGameMenuController.Current.Back(null);
 		Host.Wait(1);
 		Profile.EarnGem(1);
-		Click(page.BttnBuyShip);
+		Click(((HangarShipMngUIPage)InGameMenuController.Current.CurrentPage).BttnBuyShip);
 		Click(store.BttnBuyShip);
 		Click(ConfirmDialogUI.GetConfirmButton());
 		Host.Wait(1);

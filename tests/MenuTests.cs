@@ -236,6 +236,28 @@ public class MenuTests : EngineTest
 		Assert.Equal(laser.Name, saved.Ship.GetComponentsInChildren<WeaponModule>(true)[0].ItemName);
 	}
 
+	// A room emptied in the install page takes a module back: the empty room stands for the room type it was (its prefab's Style).
+	[Fact]
+	public void ModuleInstallPutsAModuleBackIntoAnEmptiedRoom()
+	{
+		Ship ship = Game.Current.Team.Ship;
+		Click(OpenMenuAfterTheFirstMission().BttnCustomiseModule);
+		ModuleInstallingUIPage page = Assert.IsType<ModuleInstallingUIPage>(InGameMenuController.Current.CurrentPage);
+		WeaponModule weapon = ship.GetComponentsInChildren<WeaponModule>(true)[0];
+		string fitted = weapon.ItemName;
+		Vector3 room = weapon.transform.position;
+		TapAt(page.shipCamera, room + new Vector3(0.5f, 0.3f, 0));
+		DragCarouselTo(page, 0);
+		TapAt(page.shipCamera, room + new Vector3(0.5f, 3f, 0));
+		Assert.Empty(ship.GetComponentsInChildren<WeaponModule>(true));
+		// The emptied room's slots: empty, the laser now in the cargo.
+		TapAt(page.shipCamera, room + new Vector3(0.5f, 0.3f, 0));
+		DragCarouselTo(page, 1);
+		TapAt(page.shipCamera, room + new Vector3(0.5f, 3f, 0));
+		Assert.Equal(fitted, ship.GetComponentsInChildren<WeaponModule>(true)[0].ItemName);
+		Assert.Equal(0, ship.Cargo.GetNumberOfTotalItems());
+	}
+
 	// A room emptied while the cargo is full could not take its module back: the page says so and keeps the player, back included.
 	[Fact]
 	public void ModuleInstallRefusesToEmptyARoomIntoAFullCargo()

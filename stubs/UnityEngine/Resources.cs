@@ -83,7 +83,7 @@ namespace UnityEngine
 			{
 				// "field/field: Type Type" puts components on the placeholder child that the root's fields made.
 				string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-				if (words.Length == 3 && words[1] == "=") { Link(go, words[0], go.transform.Find(words[2])); continue; }
+				if (words.Length == 3 && words[1] == "=") { Link(go, words[0], words[2]); continue; }
 				string path = words[0].TrimEnd(':');
 				Transform child = words[0].EndsWith(":") ? go.transform.Find(path) : go.transform;
 				// A child that no field made ("Chassis/Body:") is the prefab's own content, made under its parent.
@@ -101,16 +101,18 @@ namespace UnityEngine
 		}
 
 		// "field/field = field/field": the field (last name) of a component on the object the path before it names (the root
-		// when there is none) holds the other object, or its component of the field's type, as scene content refers across objects.
-		static void Link(GameObject root, string path, Transform target)
+		// when there is none) holds the other object, or its component of the field's type, as scene content refers across objects;
+		// a number or bool field ("Style = 3") holds the value written.
+		static void Link(GameObject root, string path, string value)
 		{
+			Transform target = root.transform.Find(value);
 			int slash = path.LastIndexOf('/');
 			Transform owner = slash < 0 ? root.transform : root.transform.Find(path.Substring(0, slash));
 			foreach (Component c in owner.gameObject.GetComponents<Component>())
 			{
 				System.Reflection.FieldInfo f = Placeholders.SerializedFields(c.GetType()).FirstOrDefault(field => field.Name == path.Substring(slash + 1));
 				if (f == null) continue;
-				f.SetValue(c, f.FieldType == typeof(GameObject) ? target.gameObject : f.FieldType == typeof(Transform) ? target : (object)target.gameObject.GetComponent(f.FieldType));
+				f.SetValue(c, f.FieldType.IsPrimitive ? Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture) : f.FieldType == typeof(GameObject) ? target.gameObject : f.FieldType == typeof(Transform) ? target : (object)target.gameObject.GetComponent(f.FieldType));
 				return;
 			}
 			Debug.LogError("Resources.Load: no field " + path + " in " + root.name);
