@@ -102,7 +102,7 @@ namespace UnityEngine
 
 		// "field/field = field/field": the field (last name) of a component on the object the path before it names (the root
 		// when there is none) holds the other object, or its component of the field's type, as scene content refers across objects;
-		// a number field holds the number given ("CountdownTime = 3"), as a prefab's inspector value.
+		// a number or bool field ("Style = 3") holds the value written.
 		static void Link(GameObject root, string path, string value)
 		{
 			Transform target = root.transform.Find(value);
