@@ -120,6 +120,10 @@ public class BattleCountdownClockController  {
                 if( OnResumed != null)
                     OnResumed.Invoke();
             }
+            else if( (mNextState == StateEnum.Running) && (OnStarted != null) )
+            {
+                OnStarted.Invoke();
+            }
 
             if( mNextState == StateEnum.Stopped )
             {

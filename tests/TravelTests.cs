@@ -306,7 +306,7 @@ public class TravelTests : EngineTest
 
 	// Past story progress 5.25 a distress signal is bookmarked on the map with a navigator arrow; there, its quest plays.
 	[Fact]
-	public void DistressSignalIsBookmarkedAndPlaysThere()
+	public void DistressSignalIsBookmarkedAndItsCountdownBattlePlaysThere()
 	{
 		// The mysterious ships and the distress signal take random beacons: a fixed draw keeps them apart.
 		UnityEngine.Random.InitState(1);
@@ -319,6 +319,18 @@ public class TravelTests : EngineTest
 		WarpTo(distress.Beacon);
 		Assert.Equal("DistressSignal", MissionManager.Current.Mission.QuestName);
 		Assert.Equal("Mayday! Pirates are boarding us!", DialogUI.Current.LblText.text);
+		// Its battle starts a countdown (commands 1021, 1022): its start reaction, then the clock on the HUD; at the timeout its reaction plays.
+		Tap(new Vector3(640, 360));
+		Host.Wait(6);
+		Assert.Equal("They will be through our airlock in thirty seconds!", DialogUI.Current.LblText.text);
+		Tap(new Vector3(640, 360));
+		Host.Wait(3);
+		Assert.True(BattleUI.Current.CountDownClock.containerWidget.gameObject.activeInHierarchy);
+		Assert.Equal("Boarding", BattleUI.Current.CountDownClock.lblCountdownText.text);
+		Assert.InRange(Battle.Current.CountdownClock().GetTimeLeft(), 1, 29);
+		Host.Wait(30);
+		Assert.Equal(BattleCountdownClockController.StateEnum.Timeout, Battle.Current.CountdownClock().GetState());
+		Assert.Equal("Too late... they have taken our ship.", DialogUI.Current.LblText.text);
 	}
 
 	// Quest expiry: a distress signal past its time is dropped with its bookmark, and the next one is spawned.
@@ -359,5 +371,24 @@ public class TravelTests : EngineTest
 		Assert.Equal(token, UnityEngine.Object.FindObjectOfType<GalaxyEnemyTokenController>().EnemyToken);
 		WarpTo(token.Beacon);
 		Assert.Equal("PirateAttack", MissionManager.Current.Mission.QuestName);
+	}
+
+	// A random quest's pirates turn hostile and flee at half hull (commands 251, 252 before the battle starts): once their
+	// bridge is manned they jump away, the battle ends and the quest's escape reaction plays.
+	[Fact]
+	public void PiratesAtTheirEscapeHullFleeAndTheReactionPlays()
+	{
+		OpenStarMapFromTheFirstBattle();
+		TravelTo("Quest1-2");
+		Tap(new Vector3(640, 360));
+		Host.Wait(8);
+		Ship enemy = Game.Current.EnemyTeam.Ship;
+		Assert.Equal(BattleState.HOSTILE, Game.Current.EnemyTeam.Captain.State);
+		enemy.HealthDamages = (byte)(enemy.Health / 2);
+		Host.Wait(10);
+		Assert.Equal(BattleState.ESCAPED, Game.Current.EnemyTeam.Captain.State);
+		Assert.False(Battle.Current.IsInBattle());
+		Assert.Null(Game.Current.EnemyTeam.Ship);
+		Assert.Equal("They fled. Not worth the chase.", DialogUI.Current.LblText.text);
 	}
 }

@@ -91,18 +91,35 @@ C -1
 C 8 |pirate
 T Hand over your cargo!
 C 12 |pirate
+C 252 z=50
+C 251 |hostile
 C 4
 R 14 15 13
  C 23 |gold low
  C -2
+R 12
+ C 8 |pilot
+ T They fled. Not worth the chase.
+ C -1
 = DistressSignal
 C 8 |civilian
 T Mayday! Pirates are boarding us!
 C 13 x=1 y=1 |pirate
+C 1021
+C 1022 x=30 |Boarding
 C 4
 R 14 15 13
+ C 1025
  C 23 |gold med
  C -2
+R 45
+ C 8 |civilian
+ T Too late... they have taken our ship.
+ C -1
+R 40
+ C 8 |civilian
+ T They will be through our airlock in thirty seconds!
+ C -1
 = MysteriousShip
 C 8 |pilot
 T A ship without a flag hails us. Its captain wants a duel.
