@@ -33,24 +33,33 @@ public class BattleTests : EngineTest
 	}
 
 	// The first battle as a new player reaches it: the mission's text, the first answer, then the split view settles.
-	// A weapon item, when given, is fitted into the weapon room first, as the module install page fits one.
-	static void StartFirstBattle(string weapon = null)
+	// A module item, when given, is fitted first.
+	static void StartFirstBattle(string item = null)
 	{
 		EnterBattle();
 		Host.Wait(2);
-		if (weapon != null) Fit(weapon);
+		if (item != null) Fit(item);
 		Tap(640, 360);
 		Host.Wait(1);
 		Click("Choices0");
 		Host.Wait(8);
 	}
 
-	static void Fit(string weapon)
+	// A module item fitted as the module install page fits one: over the room of its type, or into the empty slot that
+	// stands for it (the starter ship's last slot stands for a cloak).
+	static void Fit(string name)
 	{
-		WeaponModule room = Game.Current.Team.Ship.GetComponentsInChildren<WeaponModule>(true)[0];
-		room.CopyFromModuleData(ModuleItemDB.CachedAllModuleItemsDB.QueryByName(weapon).Data);
-		room.UpdateToSelfModuleData();
-		room.UpdateModuleAppearance();
+		ModuleItem item = ModuleItemDB.CachedAllModuleItemsDB.QueryByName(name);
+		Ship ship = Game.Current.Team.Ship;
+		Module room = ship.GetComponentsInChildren<Module>(true).First(m => m.RoomType == item.GetModuleType() || (m as EmptySpaceModule)?.SubtitueRoomType == item.GetModuleType());
+		Module module = room is EmptySpaceModule ? UnityEngine.Object.Instantiate(ShipDrawer.GetRoomPrefab(item.GetModuleType(), 1), room.transform.position, Quaternion.identity).GetComponent<Module>() : room;
+		module.CopyFromModuleData(item.Data);
+		module.UpdateToSelfModuleData();
+		module.UpdateModuleAppearance();
+		if (module == room) return;
+		Assert.True(ship.ReplaceModule(room, module));
+		UnityEngine.Object.Destroy(room.gameObject);
+		BattleUI.Current.RefreshWeaponSkillCards();
 	}
 
 	// The player taps a crew member, then a room: the crew walks there.
@@ -299,6 +308,27 @@ public class BattleTests : EngineTest
 			for (int step = 0; step < 300 && enemy.Ship.HealthDamages == i; step++) Host.Step();
 			Assert.True(effects[i](), weapons[i]);
 		}
+	}
+
+	// The player mans a fitted cloak and the bridge and taps the cloak card once it has charged (10 s from the battle start):
+	// the ship cloaks, and its evasion, which the enemy's hit roll counts against, rises by the cloak's 50 for 5 seconds.
+	[Fact]
+	public void CloakRaisesTheShipsEvasionForItsDuration()
+	{
+		StartFirstBattle("Cloak Mk1");
+		Team team = Game.Current.Team;
+		CloakModule cloak = team.Ship.GetComponentsInChildren<CloakModule>()[0];
+		SendCrew(team.CrewsOnBoard[0], cloak);
+		SendCrew(team.CrewsOnBoard[1], team.Ship.GetComponentsInChildren<BridgeModule>()[0]);
+		Host.Wait(4);
+		int evasion = team.Ship.GetActiveEvasion();
+		Program.Click(BattleUI.Current.GetCloakTaskCard().TaskButton.gameObject);
+		Host.Step();
+		Assert.True(cloak.IsCloaking);
+		Assert.Equal(evasion + 50, team.Ship.GetActiveEvasion());
+		Host.Wait(5);
+		Assert.False(cloak.IsCloaking);
+		Assert.Equal(evasion, team.Ship.GetActiveEvasion());
 	}
 
 	// Auto-fire (the battle's auto-fire button): once the player has fired at a room, the weapon fires at it again each time

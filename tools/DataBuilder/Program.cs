@@ -281,6 +281,8 @@ R 14 15 13
 		data.Health = 4;
 		data.RedemptionPrice = price / 5;
 		if (data is EngineModuleData) ((EngineModuleData)data).ChargingRate = 1;
+		// A cloak hides the ship for 5 seconds, adds 50 to its evasion and recharges in 10.
+		if (data is CloakModuleData) { ((CloakModuleData)data).CloakDuration = 5; ((CloakModuleData)data).RechargeRate = 10; ((CloakModuleData)data).Evasion = 50; }
 		// A weapon of its tier's level, aimed at 80 %: a laser is a gun, one shot a charge. Missiles and bombs go through shields,
 		// a cluster missile splits in three, a fire weapon sets the room it hits on fire.
 		if (data is WeaponModuleData weapon)
@@ -317,7 +319,8 @@ R 14 15 13
 		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", light ? null : "Shield Mk1", null })
 		{
 			ModuleData data = item != null ? items.First(i => i.Name == item).Data : ModuleData.CreateModuleData(Settings.ROOM_EMPTY);
-			if (item == null) data.Style = Settings.ROOM_SHIELD;
+			// An empty slot stands for the room that fits there: the shield's, and after it a cloak's.
+			if (item == null) data.Style = column > 4 ? Settings.ROOM_CLOAK : Settings.ROOM_SHIELD;
 			string prefab = item != null ? "Prefab/Room/" + Room.GetRoomTypeAsString(items.First(i => i.Name == item).GetModuleType()) : "Prefab/EmptyRoom/" + Room.GetRoomTypeAsString(data.Style);
 			Module module = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefab))).GetComponent<Module>();
 			module.transform.parent = ship.transform;
