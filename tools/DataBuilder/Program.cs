@@ -17,7 +17,7 @@ public static class Program
 	// One scene a line, one space of indent per level. "= Quest" starts a quest's bootstrap mission
 	// (Mission/Quest/<Quest>), "= Quest/Mission" a mission of it (Mission/<Quest>/<Mission>).
 	// T text · Q question, its answers one level deeper · A answer, its branch one level deeper ·
-	// C code [x=int] [y=int] [z=float] [|Text[|Text2]] · R type [type...], its chain one level deeper.
+	// C code [x=int] [y=int] [z=float] [|Text[|Text2]] · R type [type...], its chain one level deeper · + Name: the SHARED lines of that name, at its indent.
 	const string SCRIPTS = @"
 = MainStory
 C 8 |pilot
@@ -35,27 +35,13 @@ Q What are your orders?
   C 651 z=3000 |min_gold
   C 172 x=-3000
   T They take the gold and leave. There is a station at the edge of this galaxy, let us head there.
-  C 511
-  C 512
-  C 513
-  C 514
-  C 515
-  C 516
-  C 504 z=1
-  C 2 |Mission1-2@Quest1-2
+  + ToStation
   C -1
 R 14 15 13
  C 8 |pilot
  T The pirates are done for. There is a station at the edge of this galaxy, let us head there.
  C 23 |gold low
- C 511
- C 512
- C 513
- C 514
- C 515
- C 516
- C 504 z=1
- C 2 |Mission1-2@Quest1-2
+ + ToStation
  C -2
 = MainStory/Mission1-2
 C 8 |operator
@@ -152,6 +138,12 @@ R 14 15 13
  C 23 |gold med
  C -2
 ";
+
+	// Lines that several scripts share: the first mission's ends unlock the menus (511-516), set progress 1 and bookmark the station mission.
+	static readonly Dictionary<string, string[]> SHARED = new Dictionary<string, string[]>
+	{
+		["ToStation"] = new[] { "C 511", "C 512", "C 513", "C 514", "C 515", "C 516", "C 504 z=1", "C 2 |Mission1-2@Quest1-2" },
+	};
 
 	public static void Main(string[] args)
 	{
@@ -338,7 +330,7 @@ R 14 15 13
 	{
 		foreach (string block in SCRIPTS.Split("\n= ", StringSplitOptions.RemoveEmptyEntries))
 		{
-			string[] lines = block.Split('\n');
+			string[] lines = block.Split('\n').SelectMany(l => l.TrimStart(' ').StartsWith("+ ") ? SHARED[l.Trim().Substring(2)].Select(shared => l.Substring(0, l.IndexOf('+')) + shared) : new[] { l }).ToArray();
 			string[] name = lines[0].Trim().Split('/');
 			List<Line> top = Tree(lines.Skip(1).Where(l => l.Trim().Length > 0).Select(l => new Line { Depth = l.Length - l.TrimStart(' ').Length, Kind = l.TrimStart(' ')[0], Rest = l.TrimStart(' ').Substring(1).Trim() }).ToList());
 			string path = name.Length == 1 ? Path.Combine(folder, "Quest", name[0] + ".bytes") : Path.Combine(folder, name[0], name[1] + ".bytes");
