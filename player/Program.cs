@@ -87,6 +87,8 @@ public static class Program
 		Host.SetSceneValue("CameraSplit.SwingXPercentage", 0.7f);
 		// A task card's highlight fades in once; each ship's cloak sprite fades in to cloak and out to uncloak.
 		Host.SetSceneValue("TaskCardController.HilightSprite.TweenAlpha", new[] { "style=Once" });
+		// A task card's drag messages reach its card event on the card's sprite, the object pressed.
+		Host.SetSceneValue("TaskCardController.Sprite.TaskCardEvent", new[] { "" });
 		foreach (string cloak in new[] { "BattleUI.PlayerCloakSprite.TweenAlpha", "BattleUI.EnemyCloakSprite.TweenAlpha" })
 			Host.SetSceneValue(cloak, new[] { "from=0 to=1", "from=1 to=0" });
 		// The reward panel's cells are item cards.
@@ -208,6 +210,7 @@ public static class Program
 		held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		Host.SetMousePosition(x, y);
 		held.SendMessage("OnDrag", new Vector2(x, y) - from, SendMessageOptions.DontRequireReceiver);
+		held.SendMessage("OnDragOut", held, SendMessageOptions.DontRequireReceiver);
 		Host.Wait(0.6f);
 		Host.SetMouseButton(0, false);
 		held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);

@@ -331,13 +331,19 @@ public class BattleTests : EngineTest
 		Assert.Equal(evasion, team.Ship.GetActiveEvasion());
 	}
 
-	// Auto-fire (the battle's auto-fire button): once the player has fired at a room, the weapon fires at it again each time
-	// it has charged.
+	// Auto-fire (the battle's auto-fire button, turned on first): the player drags the weapon card onto the enemy's weapon room
+	// once, and the weapon fires at that room again each time it has charged.
 	[Fact]
 	public void AutoFireFiresTheChargedWeaponAgainAtItsLastTarget()
 	{
-		Ship enemy = FireFittedWeaponOnce(null, 0.5f);
+		StartFirstBattle();
 		Click("AutoFire_Button");
+		Team team = Game.Current.Team;
+		Ship enemy = Game.Current.EnemyTeam.Ship;
+		Game.Current.EnemyTeam.SetInvincible(true);
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		Host.Wait(3);
+		Program.Drag(Program.Find("WeaponCardPrefab(Clone)/Sprite"), 911, 288);
 		Host.Wait(12);
 		Assert.True(enemy.HealthDamages > 1);
 	}
