@@ -72,8 +72,11 @@ public static class Program
 		Host.SetSceneValue("BellaRoNGUIAnimatedAlpha.AlphaCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
 		// The player token's jump radius, the one the code measures with when there is no star map.
 		Host.SetSceneValue("PlayerTokenController.MoveRadius", 100f);
-		// A table links each cell it makes to itself.
+		// A table links each cell it makes to itself; the gacha detail's table makes its cells from the detail's cell prefab.
 		Host.SetSceneValue("JALRATOTableViewCellController.TableView", null);
+		Host.SetSceneValue("GachaponDetailUI.table", typeof(GachaponDetailTableviewController));
+		Host.SetSceneValue("GachaponDetailTableviewController.CellControllerPrefab.BoxCollider", new[] { "size=200,200,1" });
+		Host.SetSceneValue("GachaponDetailTableviewController.CellControllerPrefab.GachaponDetailTableviewCellController", new[] { "" });
 		// The adventure book's tables list their entries a row each.
 		foreach (string table in new[] { "Daily", "Location", "Treasure", "Bounty" })
 			Host.SetSceneValue("AdventureBookUIPage." + table + "TableViewController.Orientation", JALRATOTableViewOrientation.Vertical);

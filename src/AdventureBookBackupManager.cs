@@ -189,7 +189,11 @@ public class AdventureBookBackupManager : MonoBehaviour
             this._rewardGemAmount = rewardGemAmount;
             GemBackupManager.OnGemUpdated += OnGemUpdate;
             GemBackupManager.Instance.UpdateGemOnParse(Game.Current.CurrentPlayerProfile.Gem + this._rewardGemAmount, string.Empty);
-        }        
+        }
+        else
+        {
+            Callback(true, "Reported");
+        }
     }
 
     private IEnumerator _ReportClaim()

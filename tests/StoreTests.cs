@@ -126,6 +126,22 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void GachaDetailListsThePrizesWithTheirDropRates()
+	{
+		LoadGame();
+		GajapongUIPage page = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/InGameMenu/GajapongUIPage")).GetComponent<GajapongUIPage>();
+		Click(page.BttnDetails.gameObject);
+		Host.Wait(1);
+		GachaponDetailUI detail = GachaponDetailUI.Instance;
+		Assert.Equal("CREW", detail.Header.text);
+		var crew = BellaRo.Entity.Gajapong.Data.GajapongScriptableObject.LoadFromResouresFolder(Settings.GAJAPONG_TYPE_CREW);
+		string key = crew.GetAllItemKeyInGacha()[0];
+		var tier = crew.GetTierDataByKeyName(key);
+		Assert.Equal(CrewDataDB.CachedCrewDataDB.QueryByDatabaseKey(key).CrewName, detail.GetItemCellAt(0, 0).name.text);
+		Assert.Equal(string.Format("({0:0.00}%)", tier.ChanceInPercent / tier.ItemKeys.Count), detail.GetItemCellAt(0, 0).rate.text);
+	}
+
+	[Fact]
 	public void AdventureBookTabsListTheirEntriesOnceTheStoryOpensThem()
 	{
 		AdventureBookUIPage page = OpenPage<AdventureBookUIPage>(UIPage.MenuPageType.AdventureBook, null);
@@ -150,16 +166,9 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void DailyTaskIsCountedAndClaimedForItsReward()
+	public void DailyTaskIsCountedShownOnTheBadgesAndClaimedForItsReward()
 	{
-		LoadGame();
-		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_ENEMY_1_3_WAS_DEFEATED;
-		// Saved as the story has by then (the book's folders come with the first save).
-		Game.Current.SaveData();
-		var book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
-		// The battle scene's star map; with it there, the book's daily update starts the day's tasks.
-		new GameObject("Galaxy").AddComponent<GalaxyController>();
-		book.Update(0);
+		var book = OpenBook();
 		// The first day's starter tasks: those of the tier matrix among traveler, destroy ships, missiles and attacks.
 		Assert.Equal(2, book.GetNumberOfTotalDailyTasks());
 		Assert.InRange((DateTime.Today.AddDays(1) - DateTime.Now - book.DailyTask_GetCommonTimeLeft()).TotalSeconds, -5, 5);
@@ -167,13 +176,29 @@ public class StoreTests : EngineTest, IDisposable
 		int reports = 0;
 		for (; !task.IsCompleted() && reports < 10; reports++) book.DailyTask_ReportShipWasDestroyed(Settings.SHIP_FACTION_PIRATE, "RD-PS-103");
 		Assert.Equal(3, reports);
-		Assert.True(task.IsCompleted());
+		// The claimable task shows on the HUD's book button, the main menu's book button and the book's daily tab.
+		JALRATOBadgeWidget[] badges = { BattleUI.Current.AdventureBookNotificationNumber, null, null };
+		Assert.Equal("1", badges[0].LblBadgeNumber.text);
+		InGameMenuController.Current.Open(UIPage.MenuPageType.MainMenu, new MainMenuUIPage.MainMenuUIPageArgument { OpeningPurpose = MainMenuUIPage.Purpose.ShowAllOptions });
+		Host.Wait(1);
+		var menu = (MainMenuUIPage)InGameMenuController.Current.CurrentPage;
+		badges[1] = menu.BadgeAdventureBook;
+		Assert.True(badges[1].LblBadgeNumber.gameObject.activeSelf);
+		Assert.Equal("1", badges[1].LblBadgeNumber.text);
+		Click(menu.BttnAdventureBook.gameObject);
+		Host.Wait(1);
+		var page = (AdventureBookUIPage)InGameMenuController.Current.CurrentPage;
+		badges[2] = page.BadgeDailyMission;
+		Assert.Equal("1", badges[2].LblBadgeNumber.text);
+		Assert.True(page.DailyTableViewController.gameObject.activeSelf);
 		int gold = Game.Current.CurrentPlayerProfile.Gold;
-		// What the task's cell does on "claim".
-		task.Claim();
-		book.DailyTask_DidClaimReward(ok => book.GiveReward(task.Reward, (given, message) => { }));
+		var cell = Enumerable.Range(0, 2).Select(row => (AdventureBookTableViewCellController)page.DailyTableViewController.GetCellControllerBy(row)).First(c => c.BttnClaim.LabelText.text == "CLAIM");
+		Click(cell.BttnClaim.gameObject);
+		Host.Wait(1);
 		Assert.Equal(gold + task.Reward.Amount, Game.Current.CurrentPlayerProfile.Gold);
 		Assert.True(task.WasClaimed());
+		Assert.Equal(0, book.TotalNotifications);
+		Assert.All(badges, badge => Assert.False(badge.LblBadgeNumber.gameObject.activeSelf));
 	}
 
 	// The new game's battle scene.
@@ -182,6 +207,17 @@ public class StoreTests : EngineTest, IDisposable
 		LoadGame();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
 		Host.Wait(3);
+	}
+
+	// The battle scene once the story has opened the adventure book, saved as by then (the book's folders come with the first save);
+	// the game's update then starts the day's tasks.
+	BellaRo.Entity.AdventureBook.AdventureBookManager OpenBook()
+	{
+		LoadBattle();
+		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_ENEMY_1_3_WAS_DEFEATED;
+		Game.Current.SaveData();
+		Host.Wait(1);
+		return BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
 	}
 
 	// The battle scene with a menu page open, as the player opens it.
@@ -365,12 +401,7 @@ public class StoreTests : EngineTest, IDisposable
 	[Fact]
 	public void DailyTasksStartOverAtLocalMidnightOrWhenTheClockWentBack()
 	{
-		LoadGame();
-		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_ENEMY_1_3_WAS_DEFEATED;
-		Game.Current.SaveData();
-		var book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
-		new GameObject("Galaxy").AddComponent<GalaxyController>();
-		book.Update(0);
+		var book = OpenBook();
 		book.DailyTask_ReportShipWasDestroyed(Settings.SHIP_FACTION_PIRATE, "RD-PS-103");
 		string file = Path.Combine(FileManager.GetUserDataFolder(Game.Current.CurrentRemoteUser), "AdventureBook", "DailyTasks.dat");
 		foreach (DateTime savedReset in new[] { DateTime.Today, DateTime.Today.AddDays(3) })

@@ -78,7 +78,9 @@ namespace UnityEngine
 				// A value given for the script's own type ("RewardTableViewController.CellControllerPrefab") goes before one for the declaring type.
 				string key = sValues.Keys.Any(k => k.StartsWith(target.GetType().Name + "." + f.Name + ".")) ? target.GetType().Name + "." + f.Name : f.DeclaringType.Name + "." + f.Name;
 				object value;
-				if (sValues.TryGetValue(key, out value)) { f.SetValue(target, Convert.ChangeType(value, f.FieldType)); continue; }
+				// A type given for a field of a base type ("GachaponDetailUI.table") is the script the scene holds there.
+				if (sValues.TryGetValue(key, out value) && !(value is Type)) { f.SetValue(target, Convert.ChangeType(value, f.FieldType)); continue; }
+				Type held = value as Type ?? f.FieldType;
 				value = f.GetValue(target);
 				if (value is IEnumerable && !(value is string) && depth < 7)
 					foreach (object item in (IEnumerable)value) FillNested(item, owner, depth);
@@ -91,7 +93,7 @@ namespace UnityEngine
 					for (int i = 0; i < length; i++) array.SetValue(Make(f.FieldType.GetElementType(), f.Name + i, owner, depth), i);
 					value = array;
 				}
-				else value = Make(f.FieldType, f.Name, owner, depth);
+				else value = Make(held, f.Name, owner, depth);
 				// Two fields of one script that hold the same game script are two objects in its prefab (a store's two tables).
 				if (value is MonoBehaviour && SerializedFields(target.GetType()).Any(o => o != f && o.GetValue(target) == value))
 					value = Engine.AddComponent(Child(owner, f.Name), Concrete(f.FieldType), true);
@@ -114,7 +116,9 @@ namespace UnityEngine
 							{
 								FieldInfo field = added.GetType().GetField(setting.Split('=')[0]);
 								string text = setting.Split('=')[1];
-								field.SetValue(added, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, text) : Convert.ChangeType(text, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+								// A vector by its components ("size=200,200,1").
+								float[] xyz = field.FieldType == typeof(Vector3) ? Array.ConvertAll(text.Split(','), n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)) : null;
+								field.SetValue(added, xyz != null ? new Vector3(xyz[0], xyz[1], xyz[2]) : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, text) : Convert.ChangeType(text, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
 							}
 						}
 					else if (value.GetType().GetField(member) != null) value.GetType().GetField(member).SetValue(value, Convert.ChangeType(v.Value, value.GetType().GetField(member).FieldType));
