@@ -58,13 +58,17 @@ public static class Program
 			Host.RegisterScene(scene[0], roots.ToArray());
 		}
 		// Arrays of the scenes' content that the game indexes: the dialog's answer buttons, beacon meshes by planet group, nebulae, stars, background props,
-		// the star gate's sector buttons, the battle's damage numbers, a crew sprite's clips (BellaRo.AnimationType) and its one palette of blank frames, the rating dialog's stars.
+		// the star gate's sector buttons, the battle's damage numbers, a crew sprite's clips (BellaRo.AnimationType) and its one palette of blank frames, the rating dialog's stars,
+		// the gacha machine's materials and its page's pictures for its crew, weapon and module looks.
 		string[] arrays = { "DialogUI.Choices 4", "VisitableBeacon.beaconPlanetNormalType_Meshes 3", "VisitableBeacon.beaconPlanetAbandonedStationType_Meshes 3",
 			"VisitableBeacon.beaconPlanetNewEarthType_Meshes 3", "VisitableBeacon.beaconPlanetAsteroidType_Meshes 3", "VisitableBeacon.beaconPlanetUnvisitedType_Meshes 3",
 			"BackgroundController.NebulaPrefabs 2", "GalaxyController.NebulaPrefabs 2", "GalaxyController.StarsPrefabs 2",
 			"BackgroundSprites.newEarth 4", "BackgroundSprites.questSpaceship 3", "CrewInfoCardController.ExpLabel 4", "CrewInfoCardController.ExpBar 4",
 			"StarGateUIPage.BttnSectors 3", "StarGateUIPage.BttnSectorImages 3", "StarGateUIPage.BttnSectorBackgrounds 3", "StarGateUIPage.TextureThumbnailSectors 3", "StarGateUIPage.SectorSpriteName 3",
-			"BattleUI.DamageDisplayControllers 8", "FrameAnimator.animations 5", "FrameAnimator.sheets 1", "SpriteSheet.sprites 1", "TwoStepRatingDialogUI.btnStars 5" };
+			"BattleUI.DamageDisplayControllers 8", "FrameAnimator.animations 5", "FrameAnimator.sheets 1", "SpriteSheet.sprites 1", "TwoStepRatingDialogUI.btnStars 5",
+			"GajapongMachineController.HeadMateiralSet 3", "GajapongMachineController.LeftArmMateiralSet 3", "GajapongMachineController.RightArmMateiralSet 3",
+			"GajapongMachineController.BaseMateiralSet 3", "GajapongMachineController.LogoMaterialSet 3",
+			"GajapongUIPage.BannerTextures 3", "GajapongUIPage.DetailTextures 3", "GajapongUIPage.MachineLogoTextures 3" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
 		// The game's scene changes pass through the empty loading scene.
 		Host.SetSceneValue("SceneManager.IntermediateSceneName", "Loading");

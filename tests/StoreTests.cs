@@ -113,16 +113,25 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void GachaDrawWithTooFewGemsIsRefused()
+	public void GachaDrawIsRefusedWithTooFewGemsAndPaidWithEnough()
 	{
-		LoadGame();
-		Assert.True(Hangar.Current.LoadTeam(Game.Current.Team, Hangar.Current.GetTeamGuids(0)));
-		Game.Current.CurrentPlayerProfile.EarnGem(249 - Game.Current.CurrentPlayerProfile.Gem);
-		GajapongUIPage page = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/UI/InGameMenu/GajapongUIPage")).GetComponent<GajapongUIPage>();
+		GajapongUIPage page = OpenPage<GajapongUIPage>(UIPage.MenuPageType.Gajapong, null);
+		PlayerProfile profile = Game.Current.CurrentPlayerProfile;
+		profile.EarnGem(249 - profile.Gem);
 		Click(page.BttnCallOnce.gameObject);
 		Host.Step();
 		Assert.Equal("You have not enough catmium!", ConfirmDialogUI.Instance.regularMessage.text);
-		Assert.Equal(249, Game.Current.CurrentPlayerProfile.Gem);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		profile.EarnGem(1);
+		int crew = Game.Current.Team.CrewsOnBoard.Count;
+		Click(page.BttnCallOnce.gameObject);
+		Host.Step();
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(12);
+		// The machine's crew prize joins the ship.
+		Assert.NotEqual("", page.LblItemName.text);
+		Assert.Equal(crew + 1, Game.Current.Team.CrewsOnBoard.Count);
+		Assert.Equal(0, profile.Gem);
 	}
 
 	[Fact]

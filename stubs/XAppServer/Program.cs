@@ -21,7 +21,9 @@ static class Program
 		}
 		var used = new HashSet<string>(File.Exists(usedFile) ? File.ReadAllLines(usedFile) : new string[0]);
 		var listener = new HttpListener();
+		// Requests name the host as the game's setting does (localhost) or by address.
 		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		listener.Prefixes.Add("http://localhost:" + port + "/");
 		listener.Start();
 		Console.WriteLine("XAppServer listening on 127.0.0.1:" + port + ", codes from " + codesFile);
 		while (true)
