@@ -52,7 +52,7 @@ public abstract class EngineTest : IDisposable
 		Program.Click(target);
 	}
 
-	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store, maintenance and stat state once a process;
+	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store, maintenance, stat and adventure-book state once a process;
 	// each test (and the next test class) is a fresh launch.
 	static void FreshLaunch()
 	{
@@ -66,6 +66,7 @@ public abstract class EngineTest : IDisposable
 		typeof(ShipStore).GetField("mInstance", Static).SetValue(null, null);
 		typeof(MaintenanceManager).GetField("mInstance", Static).SetValue(null, null);
 		typeof(UserStatRecorder).GetField("mInstance", Static).SetValue(null, null);
+		typeof(BellaRo.Entity.AdventureBook.AdventureBookManager).GetField("mInstance", Static).SetValue(null, null);
 	}
 
 	/// <summary>
