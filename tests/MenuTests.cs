@@ -410,11 +410,16 @@ public class MenuTests : EngineTest
 	{
 		Team team = Game.Current.Team;
 		int crews = team.CrewsOnBoard.Count;
+		Crew second = team.CrewsOnBoard[1];
 		Click(OpenMainMenu().BttnCrew);
 		CrewManagementUIPage page = Assert.IsType<CrewManagementUIPage>(InGameMenuController.Current.CurrentPage);
+		// The second crew's cell, whose first child is its thumbnail, selects that crew.
+		Click(page.crewTable.GetComponentsInChildren<DragDropItemController>()[1]);
+		Assert.Equal(second.CrewName, page.LblCrewName.text);
 		Click(page.BttnDismiss);
 		Click(ConfirmDialogUI.GetConfirmButton());
 		Assert.Equal(crews - 1, team.CrewsOnBoard.Count);
+		Assert.DoesNotContain(second, team.CrewsOnBoard);
 	}
 
 	[Fact]

@@ -17,7 +17,7 @@ public class StartTests : EngineTest
 	}
 
 	[Fact]
-	public void NewGameReachesTheFirstMissionAndTheNextStartResumesTheSave()
+	public void NewGameReachesTheFirstMissionAndLaterStartsResumeTheSave()
 	{
 		PlayerPrefsWrapper.HasShownPatchUpdateInfoDialog = false;
 		Launch();
@@ -51,5 +51,19 @@ public class StartTests : EngineTest
 		Host.Wait(8);
 		Assert.Equal("Battle", Scenes.GetActiveScene().name);
 		Assert.Equal("Captain", Game.Current.CurrentRemoteUser.DisplayName);
+
+		// The third start (no fan page followed, none opened for 14 days) shows the patch notes, then the tech info with the
+		// fan-page button; a tap outside closes each.
+		Host.Reset();
+		Program.RegisterScenes();
+		Launch();
+		Tap(5, 5);
+		Host.Wait(1);
+		Assert.NotNull(Program.Find("TechnicalInfoDialog"));
+		Tap(5, 5);
+		Host.Wait(1);
+		Click("BttnTouchToStart");
+		Host.Wait(8);
+		Assert.Equal("Battle", Scenes.GetActiveScene().name);
 	}
 }

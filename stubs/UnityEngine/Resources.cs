@@ -79,6 +79,7 @@ namespace UnityEngine
 			go.mPlaceholder = true;
 			IEnumerable<string> names = file != null ? File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")) : new[] { name };
 			Placeholders.BeginContext();
+			List<Component> content = new List<Component>();
 			foreach (string line in names)
 			{
 				// "field/field: Type Type" puts components on the placeholder child that the root's fields made.
@@ -92,10 +93,13 @@ namespace UnityEngine
 				foreach (string typeName in words.Skip(child != go.transform ? 1 : 0))
 				{
 					Type type = TypeByName(typeName);
-					if (child != null && type != null && typeof(Component).IsAssignableFrom(type)) child.gameObject.AddComponent(type);
+					if (child == go.transform && type != null && typeof(Component).IsAssignableFrom(type)) child.gameObject.AddComponent(type);
+					else if (child != null && type != null && typeof(Component).IsAssignableFrom(type)) content.Add(Engine.AddComponent(child.gameObject, type, false));
 					else if (file != null) Debug.LogError("Resources.Load: no component type " + typeName + " or child " + words[0] + " for " + file);
 				}
 			}
+			// A child's components are filled once the lines have linked their fields, so a linked field makes no placeholder child.
+			foreach (Component c in content) Placeholders.Fill(c);
 			Placeholders.EndContext();
 			return go;
 		}
