@@ -85,6 +85,9 @@ public static class Program
 		Host.SetSceneValue("CameraSplit.PanDuration", 0.5f);
 		Host.SetSceneValue("CameraSplit.PanCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
 		Host.SetSceneValue("CameraSplit.SwingXPercentage", 0.7f);
+		// The player's side is the scene's main camera, which the hint pointer (a prefab, with no camera of its own) points through.
+		Host.SetSceneValue("CameraSplit.LeftCamera.tag", "MainCamera");
+		Host.SetSceneValue("HintPointerController.InGameCamera", null);
 		// A task card's highlight fades in once; each ship's cloak sprite fades in to cloak and out to uncloak.
 		Host.SetSceneValue("TaskCardController.HilightSprite.TweenAlpha", new[] { "style=Once" });
 		foreach (string cloak in new[] { "BattleUI.PlayerCloakSprite.TweenAlpha", "BattleUI.EnemyCloakSprite.TweenAlpha" })

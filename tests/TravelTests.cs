@@ -287,6 +287,15 @@ public class TravelTests : EngineTest
 		Assert.Equal("SideQuest1", MissionManager.Current.Mission.QuestName);
 		Assert.Equal(BellaRo.Entity.SideQuest.SideQuestStatusEnum.Seen, BellaRo.Entity.SideQuest.SideQuestManager.GetSideQuestStatus("SideQuest1"));
 		Assert.Equal(DateTime.MaxValue, MissionManager.Current.GetQuestFromGuid(MissionManager.Current.Mission.QuestReferenceGuid).ExpiredTime);
+		// Its reward, and a crew member recruited from the crew database (commands 141, 142, 149) who joins the ship and gets the new-crew badge.
+		Tap(new Vector3(640, 360));
+		Host.Wait(3);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(3);
+		Assert.Equal(3, Game.Current.Team.CrewsOnBoard.Count);
+		Crew recruit = Game.Current.Team.CrewsOnBoard[2];
+		Assert.Equal(CharacterType.Lynx, recruit.characterType);
+		Assert.Contains(recruit.CrewName, PlayerPrefsWrapper.GetNewCrewBadgeList);
 	}
 
 	// An undiscovered ancient location plays its quest, which marks it discovered in the adventure book.
@@ -392,5 +401,66 @@ public class TravelTests : EngineTest
 		Assert.False(Battle.Current.IsInBattle());
 		Assert.Null(Game.Current.EnemyTeam.Ship);
 		Assert.Equal("They fled. Not worth the chase.", DialogUI.Current.LblText.text);
+	}
+
+	// A crew member knocked out in the first battle is revived when the ship arrives after its jump.
+	[Fact]
+	public void CrewKnockedOutInBattleIsRevivedOnArrival()
+	{
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		Click("Choices0");
+		Host.Wait(8);
+		Crew crew = Game.Current.Team.CrewsOnBoard[1];
+		crew.OnReceiveDamage(255, 0);
+		Assert.Equal(1, Game.Current.Team.GetNumberOfUnConciousCrews());
+		OpenStarMap();
+		TravelTo("Quest1-2");
+		Assert.Equal(0, Game.Current.Team.GetNumberOfUnConciousCrews());
+		Assert.Contains(crew, Game.Current.Team.CrewsOnBoard);
+	}
+
+	// The first battle won and its reward collected, the bridge tutorial (command 310) points the way with its hint pointer: a crew member
+	// to the bridge, the jump card, the bookmarked station and its travel button. The ship arrives there and the save holds it.
+	[Fact]
+	public void BridgeTutorialAfterTheFirstBattleTakesTheShipToTheStation()
+	{
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		Click("Choices0");
+		Host.Wait(8);
+		Camera camera = CameraSplit.Current.LeftCamera;
+		Team team = Game.Current.Team;
+		Tap(camera.WorldToScreenPoint(team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0)));
+		Tap(camera.WorldToScreenPoint(team.Ship.GetComponentsInChildren<WeaponModule>()[0].transform.position + new Vector3(0.5f, 0.3f, 0)));
+		Host.Wait(3);
+		Ship enemy = Game.Current.EnemyTeam.Ship;
+		for (int i = 0; i < 12 && enemy.HealthDamages < enemy.Health; i++)
+		{
+			Program.Drag(Program.Find("WeaponCardPrefab(Clone)/Sprite"), 911, 288);
+			Host.Wait(0.5f);
+		}
+		Host.Wait(15);
+		Tap(new Vector3(640, 360));
+		Host.Wait(3);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(6);
+		Assert.False(TutorialController.Current.IsTutorialFinish);
+		Assert.Equal("Send a crew member to the [00ffff]bridge[-].", TutorialUI.Current.LabelMessage.text);
+		camera = CameraSplit.Current.LeftCamera;
+		Tap(camera.WorldToScreenPoint(team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0)));
+		Tap(camera.WorldToScreenPoint(team.Ship.GetComponentsInChildren<BridgeModule>()[0].transform.position + new Vector3(0.5f, 0.3f, 0)));
+		Host.Wait(5);
+		Tap(BellaRo.Utilities.Utility.GetUIWidgetBoundaryInScreenSpace(BattleUI.Current.UICamera, BattleUI.Current.GetBridgeTaskCard().TaskButton.transform).center);
+		Host.Wait(3);
+		TapBeacon("Quest1-2");
+		Click("BttnTravelAccept");
+		Host.Wait(9);
+		Assert.True(TutorialController.Current.IsTutorialFinish);
+		Assert.Equal("Welcome to the station, captain. Our shop, hangar and star gate are open to you.", DialogUI.Current.LblText.text);
+		Beacon station = Profile.CurrentBeacon;
+		Assert.Equal("Quest1-2", station.name);
+		Game.Current.LoadData();
+		Assert.True(Profile.CurrentBeacon == station);
 	}
 }

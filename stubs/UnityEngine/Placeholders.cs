@@ -102,6 +102,7 @@ namespace UnityEngine
 					string member = v.Key.Substring(key.Length + 1);
 					GameObject made = value as GameObject ?? (value as Component)?.gameObject;
 					if (value is GameObject && member == "activeSelf") ((GameObject)value).mActiveSelf = (bool)v.Value;
+					else if (made != null && member == "tag") made.tag = (string)v.Value;
 					// "CameraSplit.LeftCamera.parent" = "LeftParent": the object hangs under what a field made before it holds.
 					else if (made != null && member == "parent") made.transform.SetParent(((Component)target.GetType().GetField((string)v.Value).GetValue(target)).transform, false);
 					// "BattleUI.PlayerCloakSprite.TweenAlpha" = { "to=1", "to=0" }: the object carries a component of the type for each

@@ -57,6 +57,7 @@ R 14 15 13
  C 504 z=1
  C 2 |Mission1-2@Quest1-2
  C -2
+ C 310 |UseBridgeTutorial
 = MainStory/Mission1-2
 C 8 |operator
 T Welcome to the station, captain. Our shop, hangar and star gate are open to you.
@@ -131,9 +132,12 @@ R 14 15 13
 = SideQuest1
 C 1052 |SideQuest1
 C 8 |civilian
-T Thank you for stopping by, captain. Take this for your trouble.
+T Thank you for stopping by, captain. Take this for your trouble, and one of ours who wants to see the galaxy.
 C 23 |fuel low
 C 22
+C 141
+C 142 |Lynx01
+C 149
 C 1053 |SideQuest1
 = AncientRuins1
 C 8 |pilot
