@@ -329,6 +329,51 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal(gems, Game.Current.CurrentPlayerProfile.Gem);
 	}
 
+	// The station's mission bookmarks the main story's third on its beacon; that mission's battle won opens the adventure book
+	// (progress 3) and, once its reward is collected, asks for a rating (script command 755).
+	[Fact]
+	public void MainStoryThirdMissionWonOpensTheAdventureBookAndAsksForARating()
+	{
+		LoadBattle();
+		// The first question's answer for a captain with 3000 gold: the pirates leave and the station's mission is bookmarked.
+		Game.Current.CurrentPlayerProfile.EarnGold(3000);
+		Tap(640, 360);
+		Host.Wait(1);
+		Click("Choices2");
+		Host.Wait(2);
+		Tap(640, 360);
+		Host.Wait(2);
+		WarpTo("Quest1-2");
+		Tap(640, 360);
+		Host.Wait(7);
+		Tap(640, 360);
+		Host.Wait(2);
+		Assert.Contains(GalaxyController.Current.Galaxy.Bookmarks.GetValues(), bookmark => bookmark.Beacon.name == "Quest1-3");
+		Assert.False(Game.Current.IsAdventureBookAvailable());
+		WarpTo("Quest1-3");
+		Tap(640, 360);
+		Host.Wait(2);
+		Ship enemy = Game.Current.EnemyTeam.Ship;
+		enemy.ReceiveDamage(enemy.Health);
+		Host.Wait(15);
+		Tap(640, 360);
+		Host.Wait(3);
+		Assert.True(Game.Current.IsAdventureBookAvailable());
+		Assert.False(TwoStepRatingDialogUI.GetInstance().gameObject.activeSelf);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(2);
+		Assert.True(TwoStepRatingDialogUI.GetInstance().gameObject.activeSelf);
+	}
+
+	// Warps to the named beacon as the travel dialog's confirmation does.
+	static void WarpTo(string name)
+	{
+		Beacon beacon;
+		Assert.True(StaticBeaconManager.Current.TryGetStaticBeacon(name, out beacon));
+		Battle.Current.ChangeToBattleSceneAndDoWarpingPlayerShip(1, 1, beacon);
+		Host.Wait(9);
+	}
+
 	[Fact]
 	public void RatingDialogSendsLowStarsToFeedbackMailAndHighStarsToTheStore()
 	{

@@ -52,9 +52,24 @@ C 505
 C 1001 |Swift
 C 504 z=2
 C 16 |Mission1-2
+C 2 |Mission1-3@Quest1-3
 C 241 x=100 |PirateAttack
 C 310 |StargateTutorial
 C -1
+= MainStory/Mission1-3
+C 8 |pirate
+T So you are the captain who chased off our friends. Now you will pay for it!
+C 1 |RD-RS-103
+C 9
+C 4
+R 14 15 13
+ C 8 |pilot
+ T Their leader is beaten. Word of this will travel fast.
+ C 504 z=3
+ C 16 |Mission1-3
+ C 23 |gold med
+ C -2
+ C 755
 = AllCrewDie
 C 8 |pilot
 T Our whole crew is down. The ship drifts away...
