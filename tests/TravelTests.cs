@@ -318,7 +318,7 @@ public class TravelTests : EngineTest
 	public void DistressSignalIsBookmarkedAndItsCountdownBattlePlaysThere()
 	{
 		// The mysterious ships and the distress signal take random beacons: a fixed draw keeps them apart.
-		UnityEngine.Random.InitState(1);
+		UnityEngine.Random.InitState(2);
 		OpenStarMapFromTheFirstBattle();
 		Profile.SetOverallProgress(5.5f);
 		Host.Wait(1);
