@@ -52,6 +52,13 @@ public abstract class EngineTest : IDisposable
 		Program.Click(target);
 	}
 
+	// Warps to a beacon of the first galaxy, also out of the jump radius, as the travel dialog's confirmation does.
+	protected static void WarpTo(Beacon beacon)
+	{
+		Battle.Current.ChangeToBattleSceneAndDoWarpingPlayerShip(1, 1, beacon);
+		Host.Wait(9);
+	}
+
 	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store, maintenance, stat and adventure-book state once a process;
 	// each test (and the next test class) is a fresh launch.
 	static void FreshLaunch()

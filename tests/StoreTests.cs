@@ -370,8 +370,7 @@ public class StoreTests : EngineTest, IDisposable
 	{
 		Beacon beacon;
 		Assert.True(StaticBeaconManager.Current.TryGetStaticBeacon(name, out beacon));
-		Battle.Current.ChangeToBattleSceneAndDoWarpingPlayerShip(1, 1, beacon);
-		Host.Wait(9);
+		WarpTo(beacon);
 	}
 
 	[Fact]

@@ -83,13 +83,6 @@ public class TravelTests : EngineTest
 		Host.Wait(2);
 	}
 
-	// Warps to a beacon out of the jump radius as the travel dialog's confirmation does.
-	static void WarpTo(Beacon beacon)
-	{
-		Battle.Current.ChangeToBattleSceneAndDoWarpingPlayerShip(1, 1, beacon);
-		Host.Wait(9);
-	}
-
 	// From the ship, with no mission playing: the jump card, then the travel.
 	static void TravelFromBattle(string name)
 	{
