@@ -93,8 +93,11 @@ namespace UnityEngine
 				foreach (string typeName in words.Skip(child != go.transform ? 1 : 0))
 				{
 					Type type = TypeByName(typeName);
-					if (child == go.transform && type != null && typeof(Component).IsAssignableFrom(type)) child.gameObject.AddComponent(type);
-					else if (child != null && type != null && typeof(Component).IsAssignableFrom(type)) content.Add(Engine.AddComponent(child.gameObject, type, false));
+					if (child != null && type != null && typeof(Component).IsAssignableFrom(type))
+					{
+						if (child == go.transform) child.gameObject.AddComponent(type);
+						else content.Add(Engine.AddComponent(child.gameObject, type, false));
+					}
 					else if (file != null) Debug.LogError("Resources.Load: no component type " + typeName + " or child " + words[0] + " for " + file);
 				}
 			}
