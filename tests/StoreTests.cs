@@ -330,7 +330,7 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	// The station's mission bookmarks the main story's third on its beacon; that mission's battle won opens the adventure book
-	// (progress 3) and, once its reward is collected, asks for a rating (script command 755).
+	// (progress 3) and, once its reward is collected, asks for a rating (script command 755); the story goes on at the hangar and the arena.
 	[Fact]
 	public void MainStoryThirdMissionWonOpensTheAdventureBookAndAsksForARating()
 	{
@@ -363,6 +363,18 @@ public class StoreTests : EngineTest, IDisposable
 		Click("RewardPanelUI/BttnOk");
 		Host.Wait(2);
 		Assert.True(TwoStepRatingDialogUI.GetInstance().gameObject.activeSelf);
+		// The next mission, at the hangar beacon, opens the arena (progress 5.25); the arena beacon's marks the first visit.
+		Click("btnSubmit");
+		Assert.False(Game.Current.CurrentPlayerProfile.IsUnlockArena);
+		WarpTo("Dock");
+		Tap(640, 360);
+		Host.Wait(2);
+		Assert.True(Game.Current.CurrentPlayerProfile.IsUnlockArena);
+		WarpTo("Colosseum");
+		Tap(640, 360);
+		Host.Wait(5);
+		Assert.True(Game.Current.CurrentPlayerProfile.VisitedArena);
+		Assert.False(MissionManager.Current.IsPlaying);
 	}
 
 	// Warps to the named beacon as the travel dialog's confirmation does.

@@ -68,9 +68,25 @@ R 14 15 13
  T Their leader is beaten. Word of this will travel fast.
  C 504 z=3
  C 16 |Mission1-3
+ C 2 |Mission1-4@Dock
  C 23 |gold med
  C -2
  C 755
+= MainStory/Mission1-4
+C 8 |operator
+T Welcome to the hangar, captain. Here your ships, crews and cargo are kept, and the arena nearby is open to you now.
+C 310 |UseHangarTutorial
+C 504 z=5.25
+C 16 |Mission1-4
+C 2 |Mission1-5@Colosseum
+C -1
+= MainStory/Mission1-5
+C 8 |operator
+T Welcome to the arena, captain.
+C 330
+C 310 |ArenaTutorial
+C 16 |Mission1-5
+C -1
 = AllCrewDie
 C 8 |pilot
 T Our whole crew is down. The ship drifts away...
