@@ -41,6 +41,7 @@ public class TestHangar : MonoBehaviour
 
             mTeam.ResetData();
             BellaRo.Utilities.Utility.LoadTeam(mTeam, fileName);
+            yield return null;
 
             ShipDrawer shipDrawer = this.PreviewShip.Drawer;
             this.mModuleDrawers.Clear();

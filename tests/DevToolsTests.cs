@@ -10,7 +10,7 @@ using Xunit;
 
 /// <summary>
 /// The developer tools: the quest debugger, the captain debugger, the ship builder helper, the adventure-book backup tester, the server purge,
-/// the galaxy creator, the nearest-beacon tester, the table-view tester and the ship testers of a battle scene.
+/// the galaxy creator, the nearest-beacon tester, the table-view tester, the hangar tester and the ship testers of a battle scene.
 /// </summary>
 public class DevToolsTests : EngineTest
 {
@@ -202,6 +202,25 @@ public class DevToolsTests : EngineTest
 		ItemCardController[] cards = Array.FindAll(UnityEngine.Object.FindObjectsOfType<ItemCardController>(), card => card.Item != null);
 		Assert.Equal(10, cards.Select(card => card.Item).Distinct().Count());
 		Assert.All(cards, card => Assert.Equal(card.Item.GetThumbnailSpriteName(), card.ItemThumbnail.spriteName));
+	}
+
+	// The hangar tester loads the next contest ship at each K press and shows it bare: crew hidden, empty rooms faded out.
+	[Fact]
+	public void HangarTesterShowsTheNextContestShipBareAtEachKeyPress()
+	{
+		LoadNewGame();
+		Host.RegisterScene("HangarTools", typeof(TestHangar));
+		UnityEngine.SceneManagement.SceneManager.LoadScene("HangarTools");
+		Host.Step(2);
+		Host.PressKey(KeyCode.K);
+		Host.Step(3);
+
+		BellaRo.Ship ship = UnityEngine.Object.FindObjectOfType<BellaRo.Ship>();
+		Assert.Equal("playercontest06", ship.ShipName);
+		Assert.All(ship.Team.CrewsOnBoard, crew => Assert.False(crew.gameObject.activeSelf));
+		EmptyModuleDrawer[] emptyRooms = ship.GetComponentsInChildren<EmptyModuleDrawer>();
+		Assert.NotEmpty(emptyRooms);
+		Assert.All(emptyRooms, room => Assert.Equal(0f, room.RoomBackground.GetComponent<Renderer>().material.color.a));
 	}
 
 	// A developer's battle scene: the player's battle scene with the tool beside its root scripts, on a new game's save.
