@@ -101,9 +101,9 @@ public static class Program
 		Host.SetSceneValue("TaskCardController.Sprite.TaskCardEvent", new[] { "" });
 		foreach (string cloak in new[] { "BattleUI.PlayerCloakSprite.TweenAlpha", "BattleUI.EnemyCloakSprite.TweenAlpha" })
 			Host.SetSceneValue(cloak, new[] { "from=0 to=1", "from=1 to=0" });
-		// The reward panel's cells are item cards.
-		foreach (string cell in new[] { "BoxCollider", "PTFItemTableViewCellController" })
-			Host.SetSceneValue("RewardTableViewController.CellControllerPrefab." + cell, new[] { "" });
+		// The reward panel's cells are item cards (200 square, as the gacha detail's: its table makes the few on screen).
+		Host.SetSceneValue("RewardTableViewController.CellControllerPrefab.BoxCollider", new[] { "size=200,200,1" });
+		Host.SetSceneValue("RewardTableViewController.CellControllerPrefab.PTFItemTableViewCellController", new[] { "" });
 		// The title's dialogs and the star map's travel dialog start hidden; dialog buttons take input on the dialog layer.
 		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog", "StarMapUI.TravelDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);

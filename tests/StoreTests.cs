@@ -210,6 +210,21 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.All(badges, badge => Assert.False(badge.LblBadgeNumber.gameObject.activeSelf));
 	}
 
+	// Once the story has opened the book, an ancient location's quest marks it discovered (script command 901): the HUD, hidden
+	// during the quest's dialog, pops the book's notification balloon up as it shows again, for a few seconds.
+	[Fact]
+	public void QuestUpdatingTheBookPopsUpItsNotificationBalloon()
+	{
+		var book = OpenBook();
+		WarpTo(book.AncientLocation_GetLocationAtIndex(0).Planets[0].PlanetBeacon);
+		Tap(640, 360);
+		Host.Wait(1.5f);
+		GameObject balloon = BattleUI.Current.AdventureBookNotificationBalloon;
+		Assert.True(balloon.activeInHierarchy);
+		Host.Wait(7);
+		Assert.False(balloon.activeSelf);
+	}
+
 	// The new game's battle scene.
 	void LoadBattle()
 	{

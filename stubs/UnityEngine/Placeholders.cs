@@ -71,6 +71,13 @@ namespace UnityEngine
 			EndContext();
 		}
 
+		// A setting's text as the value of a field of the type: a vector by its components ("200,200,1"), an enum by name, a number or bool.
+		internal static object Value(string text, Type type)
+		{
+			float[] xyz = type == typeof(Vector3) ? Array.ConvertAll(text.Split(','), n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)) : null;
+			return xyz != null ? new Vector3(xyz[0], xyz[1], xyz[2]) : type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
 		internal static void Fill(object target, GameObject owner, int depth)
 		{
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
@@ -116,10 +123,7 @@ namespace UnityEngine
 							foreach (string setting in item.Split(' ', StringSplitOptions.RemoveEmptyEntries))
 							{
 								FieldInfo field = added.GetType().GetField(setting.Split('=')[0]);
-								string text = setting.Split('=')[1];
-								// A vector by its components ("size=200,200,1").
-								float[] xyz = field.FieldType == typeof(Vector3) ? Array.ConvertAll(text.Split(','), n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)) : null;
-								field.SetValue(added, xyz != null ? new Vector3(xyz[0], xyz[1], xyz[2]) : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, text) : Convert.ChangeType(text, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+								field.SetValue(added, Value(setting.Split('=')[1], field.FieldType));
 							}
 						}
 					else if (value.GetType().GetField(member) != null) value.GetType().GetField(member).SetValue(value, Convert.ChangeType(v.Value, value.GetType().GetField(member).FieldType));

@@ -109,7 +109,7 @@ namespace UnityEngine
 
 		// "field/field = field/field": the field (last name) of a component on the object the path before it names (the root
 		// when there is none) holds the other object, or its component of the field's type, as scene content refers across objects;
-		// a number or bool field ("Style = 3") holds the value written.
+		// a number, bool, enum or vector field ("Style = 3", "size = 200,200,1") holds the value written.
 		static void Link(GameObject root, string path, string value)
 		{
 			Transform target = root.transform.Find(value);
@@ -119,7 +119,7 @@ namespace UnityEngine
 			{
 				System.Reflection.FieldInfo f = Placeholders.SerializedFields(c.GetType()).FirstOrDefault(field => field.Name == path.Substring(slash + 1));
 				if (f == null) continue;
-				f.SetValue(c, f.FieldType.IsPrimitive ? Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture) : f.FieldType == typeof(GameObject) ? target.gameObject : f.FieldType == typeof(Transform) ? target : (object)target.gameObject.GetComponent(f.FieldType));
+				f.SetValue(c, f.FieldType.IsValueType ? Placeholders.Value(value, f.FieldType) : f.FieldType == typeof(GameObject) ? target.gameObject : f.FieldType == typeof(Transform) ? target : (object)target.gameObject.GetComponent(f.FieldType));
 				return;
 			}
 			Debug.LogError("Resources.Load: no field " + path + " in " + root.name);
