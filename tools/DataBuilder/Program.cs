@@ -93,6 +93,7 @@ T Our whole crew is down. The ship drifts away...
 C 8001
 = ArenaBattle
 C 921
+C 251 |hostile
 C 4
 R 14 15 13
  C 31
