@@ -158,8 +158,8 @@ namespace UnityEngine
 					if (sShared != null)
 						foreach (Component shared in sShared.Values)
 							if (type.IsInstanceOfType(shared) && shared) return shared;
-					// A live object of that type (a persistent singleton, say) is the one already made.
-					Object live = Object.FindObjectOfType(type);
+					// A live object of that type (a persistent singleton, say) is the one already made; a prefab refers to none.
+					Object live = owner.transform.root.gameObject.mAsset ? null : Object.FindObjectOfType(type);
 					if (live != null) return live;
 				}
 				Type concrete = Concrete(type);
