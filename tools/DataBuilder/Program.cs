@@ -143,6 +143,7 @@ R 40
 C 8 |pilot
 T A ship without a flag hails us. Its captain wants a duel.
 C 922
+C 251 |hostile
 C 4
 R 14 15 13
  C 23 |gold low
