@@ -62,16 +62,6 @@ public class BattleTests : EngineTest
 		BattleUI.Current.RefreshWeaponSkillCards();
 	}
 
-	// The player taps a crew member, then a room: the crew walks there.
-	static void SendCrew(Crew crew, Module room)
-	{
-		Camera camera = CameraSplit.Current.LeftCamera;
-		Vector3 point = camera.WorldToScreenPoint(crew.Block.Position + new Vector3(0.5f, 0.3f, 0));
-		Tap(point.x, point.y);
-		point = camera.WorldToScreenPoint(room.transform.position + new Vector3(0.5f, 0.3f, 0));
-		Tap(point.x, point.y);
-	}
-
 	// In the first battle, the player taps a crew member, then the weapon room: the crew walks there and mans it.
 	[Fact]
 	public void CrewSentToTheWeaponRoomMansIt()

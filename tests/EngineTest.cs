@@ -52,6 +52,30 @@ public abstract class EngineTest : IDisposable
 		Program.Click(target);
 	}
 
+	// The player taps a crew member, then a room: the crew walks there.
+	protected static void SendCrew(Crew crew, Module room)
+	{
+		Camera camera = CameraSplit.Current.LeftCamera;
+		Vector3 point = camera.WorldToScreenPoint(crew.Block.Position + new Vector3(0.5f, 0.3f, 0));
+		Tap(point.x, point.y);
+		point = camera.WorldToScreenPoint(room.transform.position + new Vector3(0.5f, 0.3f, 0));
+		Tap(point.x, point.y);
+	}
+
+	// The first question's answer for a captain with 3000 gold: the pirates leave and the story goes on without a battle.
+	protected static void PayThePiratesOff()
+	{
+		PlayerProfile profile = Game.Current.CurrentPlayerProfile;
+		profile.EarnGold(5000 - profile.Gold);
+		Tap(640, 360);
+		Host.Wait(1);
+		Xunit.Assert.Equal(3, Xunit.Assert.IsType<QuestionScene>(MissionManager.Current.Scene).Answers.Length);
+		Click("Choices2");
+		Host.Wait(2);
+		Tap(640, 360);
+		Host.Wait(2);
+	}
+
 	// Warps to a beacon of the first galaxy, also out of the jump radius, as the travel dialog's confirmation does.
 	protected static void WarpTo(Beacon beacon)
 	{

@@ -350,14 +350,8 @@ public class StoreTests : EngineTest, IDisposable
 	public void MainStoryThirdMissionWonOpensTheAdventureBookAndAsksForARating()
 	{
 		LoadBattle();
-		// The first question's answer for a captain with 3000 gold: the pirates leave and the station's mission is bookmarked.
-		Game.Current.CurrentPlayerProfile.EarnGold(3000);
-		Tap(640, 360);
-		Host.Wait(1);
-		Click("Choices2");
-		Host.Wait(2);
-		Tap(640, 360);
-		Host.Wait(2);
+		// The pirates paid off, the station's mission is bookmarked.
+		PayThePiratesOff();
 		WarpTo("Quest1-2");
 		Tap(640, 360);
 		Host.Wait(7);

@@ -29,22 +29,25 @@ public class TravelTests : EngineTest
 		Host.Step();
 	}
 
-	// The first mission's orders given, its battle begins; a crew member sent to the bridge mans it, and the bridge's jump card opens the star map.
-	static void OpenStarMapFromTheFirstBattle()
+	// The first mission's orders given, its battle begins.
+	static void StartTheFirstBattle()
 	{
 		Tap(new Vector3(640, 360));
 		Host.Wait(1);
 		Click("Choices0");
 		Host.Wait(8);
+	}
+
+	// A crew member sent to the bridge mans it, and the bridge's jump card opens the star map.
+	static void OpenStarMapFromTheFirstBattle()
+	{
+		StartTheFirstBattle();
 		OpenStarMap();
 	}
 
 	static void OpenStarMap()
 	{
-		Camera camera = CameraSplit.Current.LeftCamera;
-		BridgeModule bridge = Game.Current.Team.Ship.GetComponentsInChildren<BridgeModule>()[0];
-		Tap(camera.WorldToScreenPoint(Game.Current.Team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0)));
-		Tap(camera.WorldToScreenPoint(bridge.transform.position + new Vector3(0.5f, 0.3f, 0)));
+		SendCrew(Game.Current.Team.CrewsOnBoard[0], Game.Current.Team.Ship.GetComponentsInChildren<BridgeModule>()[0]);
 		Host.Wait(5);
 		Program.Click(BattleUI.Current.GetBridgeTaskCard().TaskButton.gameObject);
 		Host.Wait(3);
@@ -56,19 +59,6 @@ public class TravelTests : EngineTest
 		BeaconController beacon = GalaxyController.Current.BeaconControllersInCamera.First(controller => controller.Beacon.name == name);
 		Tap(StarMapController.Instance.ControlledCamera.WorldToScreenPoint(beacon.transform.position));
 		Host.Wait(1);
-	}
-
-	// The first question's answer for a captain with 3000 gold: the pirates leave and the story goes on without a battle.
-	static void PayThePiratesOff()
-	{
-		Profile.EarnGold(5000 - Profile.Gold);
-		Tap(new Vector3(640, 360));
-		Host.Wait(1);
-		Assert.Equal(3, Assert.IsType<QuestionScene>(MissionManager.Current.Scene).Answers.Length);
-		Click("Choices2");
-		Host.Wait(2);
-		Tap(new Vector3(640, 360));
-		Host.Wait(2);
 	}
 
 	// The first question answered with the gold, the jump to the station and its mission played to its end.
@@ -400,10 +390,7 @@ public class TravelTests : EngineTest
 	[Fact]
 	public void CrewKnockedOutInBattleIsRevivedOnArrival()
 	{
-		Tap(new Vector3(640, 360));
-		Host.Wait(1);
-		Click("Choices0");
-		Host.Wait(8);
+		StartTheFirstBattle();
 		Crew crew = Game.Current.Team.CrewsOnBoard[1];
 		crew.OnReceiveDamage(255, 0);
 		Assert.Equal(1, Game.Current.Team.GetNumberOfUnConciousCrews());
@@ -418,14 +405,9 @@ public class TravelTests : EngineTest
 	[Fact]
 	public void BridgeTutorialAfterTheFirstBattleTakesTheShipToTheStation()
 	{
-		Tap(new Vector3(640, 360));
-		Host.Wait(1);
-		Click("Choices0");
-		Host.Wait(8);
-		Camera camera = CameraSplit.Current.LeftCamera;
+		StartTheFirstBattle();
 		Team team = Game.Current.Team;
-		Tap(camera.WorldToScreenPoint(team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0)));
-		Tap(camera.WorldToScreenPoint(team.Ship.GetComponentsInChildren<WeaponModule>()[0].transform.position + new Vector3(0.5f, 0.3f, 0)));
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
 		Host.Wait(3);
 		Ship enemy = Game.Current.EnemyTeam.Ship;
 		for (int i = 0; i < 12 && enemy.HealthDamages < enemy.Health; i++)
@@ -440,9 +422,7 @@ public class TravelTests : EngineTest
 		Host.Wait(6);
 		Assert.False(TutorialController.Current.IsTutorialFinish);
 		Assert.Equal("Send a crew member to the [00ffff]bridge[-].", TutorialUI.Current.LabelMessage.text);
-		camera = CameraSplit.Current.LeftCamera;
-		Tap(camera.WorldToScreenPoint(team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0)));
-		Tap(camera.WorldToScreenPoint(team.Ship.GetComponentsInChildren<BridgeModule>()[0].transform.position + new Vector3(0.5f, 0.3f, 0)));
+		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<BridgeModule>()[0]);
 		Host.Wait(5);
 		Tap(BellaRo.Utilities.Utility.GetUIWidgetBoundaryInScreenSpace(BattleUI.Current.UICamera, BattleUI.Current.GetBridgeTaskCard().TaskButton.transform).center);
 		Host.Wait(3);
