@@ -762,12 +762,7 @@ public class AdventureBookTableViewCellController : JALRATOTableViewCellControll
 	{
 		if (result)
 		{
-			// For a non-gem daily task the activity indicator stays up after the reward panel
-			// opens; it is hidden here only for gems or for location, treasure and bounty claims.
-			if (_reward.RewardType == AdventureBookReward.REWARD_TYPE_GEM || !(mCurrentContent is BaseDailyTask))
-			{
-				ActivityIndicatorUI.Current.Hide();
-			}
+			ActivityIndicatorUI.Current.Hide();
 
 			Item rewardItemToBeShow = CreateItemFromAdventureBookReward(_reward);
 

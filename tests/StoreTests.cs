@@ -208,6 +208,12 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.True(task.WasClaimed());
 		Assert.Equal(0, book.TotalNotifications);
 		Assert.All(badges, badge => Assert.False(badge.LblBadgeNumber.gameObject.activeSelf));
+		// The reward panel closed, the book answers again: its back button returns to the menu.
+		Click(RewardPanelUI.Current.BttnOk.gameObject);
+		Host.Wait(1);
+		Click("InGameMenuController/NavigationPanel/BttnBack");
+		Host.Wait(1);
+		Assert.Same(menu, InGameMenuController.Current.CurrentPage);
 	}
 
 	// Once the story has opened the book, an ancient location's quest marks it discovered (script command 901): the HUD, hidden
@@ -253,12 +259,18 @@ public class StoreTests : EngineTest, IDisposable
 		return (T)InGameMenuController.Current.CurrentPage;
 	}
 
-	// The cash store open at the tab; the device online (the reachability check finds this machine).
+	// The cash store open at the tab.
 	CashStoreUIPage OpenCashStore(CashStoreUIPage.TabType tab)
+	{
+		GoOnline();
+		return OpenPage<CashStoreUIPage>(UIPage.MenuPageType.CashStore, new CashStoreUIPage.CashStoreUIPageArgument { OpenTab = tab });
+	}
+
+	// The device online (the reachability check finds this machine).
+	void GoOnline()
 	{
 		mNet.Start();
 		Environment.SetEnvironmentVariable("INTERNET_REACHABILITY_HOST", "127.0.0.1:" + ((System.Net.IPEndPoint)mNet.LocalEndpoint).Port);
-		return OpenPage<CashStoreUIPage>(UIPage.MenuPageType.CashStore, new CashStoreUIPage.CashStoreUIPageArgument { OpenTab = tab });
 	}
 
 	readonly System.Net.Sockets.TcpListener mNet = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -313,6 +325,30 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal(new[] { cargo + 10, crew + 5, ships + 1 }, new[] { Hangar.Current.Cargo.GetSize(), Hangar.Current.CrewSlots, Hangar.Current.ShipSlots });
 		Assert.Equal(0, profile.Gem);
 		Assert.Equal(UIPage.MenuPageType.HangarShipMng, InGameMenuController.Current.CurrentPage.PageType);
+	}
+
+	// Cargo slots bought in the cash store that the menu opened: the game moves on to the hangar cargo, whose back button answers.
+	[Fact]
+	public void CargoSlotsBoughtInTheMenusCashStoreLeaveTheHangarCargoAnswering()
+	{
+		GoOnline();
+		LoadBattle();
+		Game.Current.CurrentPlayerProfile.IsUnlockCashStoreMenu = true;
+		Game.Current.CurrentPlayerProfile.EarnGem(100);
+		InGameMenuController.Current.Open(UIPage.MenuPageType.MainMenu, null);
+		Host.Wait(3);
+		Click(((MainMenuUIPage)InGameMenuController.Current.CurrentPage).BttnCashStore.gameObject);
+		Host.Wait(3);
+		var page = (CashStoreUIPage)InGameMenuController.Current.CurrentPage;
+		Click(page.slotButton.gameObject);
+		Click(Cell(page, 0).button.gameObject);
+		Host.Wait(1);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(3);
+		Assert.Equal(UIPage.MenuPageType.HangarCargoMng, InGameMenuController.Current.CurrentPage.PageType);
+		Click("InGameMenuController/NavigationPanel/BttnBack");
+		Host.Wait(2);
+		Assert.Same(page, InGameMenuController.Current.CurrentPage);
 	}
 
 	[Fact]

@@ -39,6 +39,8 @@ namespace UnityEngine
 		internal IEnumerator mRoutine;
 		internal string mMethodName;
 		internal bool mDone;
+		internal bool mRunning;
+		internal bool mStopped;
 		internal object mWait;
 		internal double mWakeTime;
 		internal List<Coroutine> mWaiters = new List<Coroutine>();
@@ -68,7 +70,12 @@ namespace UnityEngine
 		internal static void Stop(MonoBehaviour owner, Predicate<Coroutine> match)
 		{
 			foreach (Coroutine c in sRunning.ToArray())
-				if (c.mOwner == (object)owner && !c.mDone && match(c)) Finish(c);
+				if (c.mOwner == (object)owner && !c.mDone && match(c))
+				{
+					// A routine stopped from its own step (its object deactivated) runs that step to its end before its waiters go on, as in Unity.
+					if (c.mRunning) c.mStopped = true;
+					else Finish(c);
+				}
 		}
 
 		internal static bool Any(MonoBehaviour owner, string methodName)
@@ -88,10 +95,12 @@ namespace UnityEngine
 		static void Step(Coroutine c)
 		{
 			bool more = c.mOwner != null;
+			c.mRunning = true;
 			try { more = more && c.mRoutine.MoveNext(); }
 			catch (Exception e) { Debug.LogException(e); more = false; }
+			c.mRunning = false;
 			if (c.mDone) return;
-			if (!more) { Finish(c); return; }
+			if (!more || c.mStopped) { Finish(c); return; }
 			object wait = c.mRoutine.Current;
 			if (wait is IEnumerator && !(wait is CustomYieldInstruction))
 				wait = Start(c.mOwner, (IEnumerator)wait, null);
