@@ -97,8 +97,8 @@ public class Game : MonoBehaviour
 		Tokens = new List<GalaxyToken>();
 		IsAllowSaveData = true;
 
-		// The vibration option lives only in the prefs; the audio options are read from them by
-		// AudioController.
+		// The options are kept in the prefs (LoadData copies them onto the profile); the audio ones
+		// are read from them by AudioController.
 		InputWrapper.IsVibrateEnabled = PlayerPrefsWrapper.EnableVibration;
 
 		Initialize();
@@ -181,6 +181,16 @@ public class Game : MonoBehaviour
 		mRemoteUserTokensSector = 0;
 
 		MissionManager.Current.Reset();
+
+		// The star map's galaxy goes with the game too: its bookmarks are dropped and its travel
+		// history read again from the save (none after a reset), so that no save writes the old
+		// game's into the next one.
+		if (GalaxyController.Current != null && GalaxyController.Current.Galaxy != null)
+		{
+			GalaxyController.Current.Galaxy.ClearBookmark();
+			GalaxyController.Current.Galaxy.LoadTravelHistoryData();
+		}
+
 		mIsCachePlayerTeamLevelOutdate = true;
 		IsPaused = false;
 	}
@@ -240,6 +250,11 @@ public class Game : MonoBehaviour
 				profile.RestoreData(reader, version);
 			}
 		}
+		// The options set since the title are in the prefs; the profile carries them over a reset,
+		// whose DeleteAll wipes the prefs, and SaveData puts them back.
+		profile.IsMuteBGM = PlayerPrefsWrapper.MuteBMG;
+		profile.IsMuteSoundEffect = PlayerPrefsWrapper.MuteSFX;
+		profile.IsEnablePhoneVibrate = PlayerPrefsWrapper.EnableVibration;
 		CurrentPlayerProfile = profile;
 
 		Hangar.Current.Load();
@@ -266,9 +281,9 @@ public class Game : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Saves everything the player has: profile, flown team, hangar, quests, managers, the current
-	/// galaxy's bookmarks and travel history, and the galaxy tokens. Does nothing while saving is
-	/// not allowed.
+	/// Saves everything the player has: the profile's options back into the prefs, profile, remote
+	/// user, flown team, hangar, quests, managers, the current galaxy's bookmarks and travel
+	/// history, and the galaxy tokens. Does nothing while saving is not allowed.
 	/// </summary>
 	public void SaveData()
 	{
@@ -277,7 +292,11 @@ public class Game : MonoBehaviour
 			return;
 		}
 
+		SetBGMOption(!CurrentPlayerProfile.IsMuteBGM);
+		SetSoundEffectOption(!CurrentPlayerProfile.IsMuteSoundEffect);
+		SetVibrationOption(CurrentPlayerProfile.IsEnablePhoneVibrate);
 		SavePlayerProfile();
+		CurrentRemoteUser.SaveToLocalUserData();
 
 		if (Team.Ship != null && Team.ReferenceGuid != Guid.Empty)
 		{

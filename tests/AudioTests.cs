@@ -37,10 +37,41 @@ public class AudioTests : EngineTest
 		Assert.False(hum.isPlaying);
 
 		// After a restart the setting still holds: playing takes no source at all.
-		Host.Reset();
-		Program.RegisterScenes();
+		Restart();
 		StartTitle();
 		Assert.Null(PlayHum());
+	}
+
+	// Reset progress keeps the music option: turned off on the title before a reset, it is off after it and after a restart.
+	[Fact]
+	public void MusicTurnedOffStaysOffAcrossAResetAndARestart()
+	{
+		StartTitle();
+		Click("BttnSettings");
+		Click("BttnBGMOptionOff");
+		Click("BttnResetProgress");
+		Host.Wait(1);
+		Click("confirmButton");
+		Host.Wait(1);
+		Click("confirmButton");
+		Host.Wait(1);
+		Assert.Equal("SplashScreen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.True(AudioController.Instance.MuteBgm);
+
+		Restart();
+		StartTitle();
+		Assert.True(AudioController.Instance.MuteBgm);
+
+		// Turned on again on the title (past the patch notes, which the reset shows again), before the save is loaded: the
+		// game's next save keeps it on.
+		Click("BttnClose");
+		Host.Wait(1);
+		Click("BttnSettings");
+		Click("BttnBGMOptionOn");
+		Game.Current.LoadLastPlayedRemoteUser();
+		Game.Current.LoadData();
+		Game.Current.SaveData();
+		Assert.False(AudioController.Instance.MuteBgm);
 	}
 
 	static List<string> RecordAchievementReports()

@@ -34,6 +34,13 @@ public abstract class EngineTest : IDisposable
 		Game.Current.LoadData();
 	}
 
+	// The game closed and started again on the same save: a fresh engine with the player's scene list.
+	protected static void Restart()
+	{
+		Host.Reset();
+		Program.RegisterScenes();
+	}
+
 	// Mouse button 0 at screen pixels for a frame, as the player's tap command.
 	protected static void Tap(float x, float y)
 	{

@@ -44,8 +44,7 @@ public class StartTests : EngineTest
 		Assert.Equal("Captain, an unknown ship is closing in on us. It does not answer our calls.", Program.Find("DialogUI/LblText").GetComponent<UILabel>().text);
 
 		// A second start: the name and the intro were once only; the same user.
-		Host.Reset();
-		Program.RegisterScenes();
+		Restart();
 		Launch();
 		Click("BttnTouchToStart");
 		Host.Wait(8);
@@ -54,8 +53,7 @@ public class StartTests : EngineTest
 
 		// The third start (no fan page followed, none opened for 14 days) shows the patch notes, then the tech info with the
 		// fan-page button; a tap outside closes each.
-		Host.Reset();
-		Program.RegisterScenes();
+		Restart();
 		Launch();
 		Tap(5, 5);
 		Host.Wait(1);

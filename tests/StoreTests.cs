@@ -333,6 +333,10 @@ public class StoreTests : EngineTest, IDisposable
 		int gems = Game.Current.CurrentPlayerProfile.Gem + 7;
 		Game.Current.CurrentPlayerProfile.Gem = gems;
 		Game.Current.CurrentPlayerProfile.OverallProgress = 3;
+		// The old game has been to the third mission's beacon and has its story bookmarked there.
+		StaticBeaconManager.Current.TryGetStaticBeacon("Quest1-3", out Beacon beacon);
+		GalaxyController.Current.Galaxy.AddBeaconBookmark(beacon, "Mission1-3", Settings.BOOKMARK_TYPE_MISSION, false);
+		Assert.True(GalaxyController.Current.Galaxy.MarkBeaconVisited(beacon));
 		Click(page.BttnResetProgress.gameObject);
 		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
 		Host.Wait(1);
@@ -342,6 +346,26 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal("SplashScreen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.Equal(0f, Game.Current.CurrentPlayerProfile.OverallProgress);
 		Assert.Equal(gems, Game.Current.CurrentPlayerProfile.Gem);
+
+		// The new game's galaxy has nothing of the old one.
+		logs.Clear();
+		LoadBattle();
+		Assert.Contains("Load bookmarks: 0", logs);
+		Assert.False(GalaxyController.Current.Galaxy.IsBeaconVisited(beacon));
+	}
+
+	// A name changed on the account page is saved with the game and shown there again after a restart.
+	[Fact]
+	public void AccountPageNameIsSavedWithTheGame()
+	{
+		AccountMngUIPage page = OpenPage<AccountMngUIPage>(UIPage.MenuPageType.AccountMng, null);
+		page.InputDisplayName.value = "Nova";
+		page.InputDisplayName.Submit();
+		Game.Current.SaveData();
+
+		Restart();
+		page = OpenPage<AccountMngUIPage>(UIPage.MenuPageType.AccountMng, null);
+		Assert.Equal("Nova", page.InputDisplayName.value);
 	}
 
 	// The station's mission bookmarks the main story's third on its beacon; that mission's battle won opens the adventure book
