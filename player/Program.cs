@@ -104,6 +104,10 @@ public static class Program
 		// The reward panel's cells are item cards (200 square, as the gacha detail's: its table makes the few on screen).
 		Host.SetSceneValue("RewardTableViewController.CellControllerPrefab.BoxCollider", new[] { "size=200,200,1" });
 		Host.SetSceneValue("RewardTableViewController.CellControllerPrefab.PTFItemTableViewCellController", new[] { "" });
+		// The game-over page's penalty dialog tells what the crew lose (Crew.ApplyPenaltySkillExpWhenDie).
+		Host.SetSceneValue("GameOverUIPage.LblCrewExpLostDescription.parent", "PenaltyDialog");
+		Host.SetSceneValue("GameOverUIPage.LblCrewExpLostDescription.text",
+			string.Format("Each crew member loses {0}% of each skill's experience", BellaRo.Settings.PENALTY_REDUCE_EACH_CREW_EXP_IN_PERCENT));
 		// The title's dialogs and the star map's travel dialog start hidden; dialog buttons take input on the dialog layer.
 		foreach (string dialog in new[] { "TitleScene.SettingsDialog", "TitleScene.TechnicalInfoDialog", "TitleScene.UpdatePatchDialog", "StarMapUI.TravelDialog" })
 			Host.SetSceneValue(dialog + ".activeSelf", false);

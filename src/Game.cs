@@ -231,8 +231,8 @@ public class Game : MonoBehaviour
 
 	/// <summary>
 	/// Loads the current user's save: the profile (a fresh one when there is none yet), the
-	/// hangar, the managers' files and the tokens of the profile's galaxy. Exceptions are let out,
-	/// so the caller can report a broken save.
+	/// hangar and its flown team, the managers' files and the tokens of the profile's galaxy.
+	/// Exceptions are let out, so the caller can report a broken save.
 	/// </summary>
 	public void LoadData()
 	{
@@ -257,7 +257,10 @@ public class Game : MonoBehaviour
 		profile.IsEnablePhoneVibrate = PlayerPrefsWrapper.EnableVibration;
 		CurrentPlayerProfile = profile;
 
+		// The flown team is the hangar's first, as the battle scene flies it; a scene loaded after
+		// Initialize (the game over) finds it here.
 		Hangar.Current.Load();
+		Hangar.Current.LoadTeam(Team, Hangar.Current.GetTeamGuids(0));
 		MaintenanceManager.Current.DoMigrationIfNeed();
 		MaintenanceManager.Current.Load();
 		UserStatRecorder.Instance.Load();

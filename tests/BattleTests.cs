@@ -120,8 +120,8 @@ public class BattleTests : EngineTest
 		Assert.True(Game.Current.Team.Ship.HealthDamages > damage);
 	}
 
-	// The player's ship destroyed past story progress 5.25: the game-over scene takes its 10 % gold penalty, and the
-	// player starts again in the battle scene.
+	// The player's ship destroyed past story progress 5.25: the game-over scene takes its 10 % gold penalty and some of
+	// each crew member's experience, which its page tells, and the player starts again in the battle scene.
 	[Fact]
 	public void ShipLostGoesToGameOverWithItsPenaltyAndBackToBattle()
 	{
@@ -129,12 +129,17 @@ public class BattleTests : EngineTest
 		Game.Current.CurrentPlayerProfile.SetOverallProgress(5.5f);
 		Ship ship = Game.Current.Team.Ship;
 		ship.HealthDamages = (byte)(ship.Health - 1);
+		int experience = Game.Current.Team.CrewsOnBoard[0].PilotSkillExperience += 400;
+		Game.Current.Team.CrewsOnBoard[1].PilotSkillExperience = 100;
 		Game.Current.EnemyTeam.Captain.MakeHostile();
 		Host.Wait(25);
 		Assert.Equal("GameOver", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Host.Wait(2);
 		Assert.Equal(260, GameOverUIPage.CURRENT_PENALTY_GOLD);
+		Assert.Contains("1% of each skill's experience", Program.Find("PenaltyDialog/LblCrewExpLostDescription").GetComponent<UILabel>().text);
 		Click("BttnGameOverDialogOk");
+		Assert.InRange(Game.Current.Team.CrewsOnBoard[0].PilotSkillExperience, experience - 400, experience - 1);
+		Assert.Equal(100, Game.Current.Team.CrewsOnBoard[1].PilotSkillExperience);
 		Host.Wait(5);
 		Assert.Equal("Battle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.Equal(2340, Game.Current.CurrentPlayerProfile.Gold);

@@ -506,15 +506,20 @@ namespace BellaRo
 
 		/// <summary>
 		/// Takes PENALTY_REDUCE_EACH_CREW_EXP_IN_PERCENT off each skill, never below the minimum of
-		/// the skill's level.
+		/// the skill's level; experience already under it is kept.
 		/// </summary>
 		public void ApplyPenaltySkillExpWhenDie()
 		{
+			PilotSkillExperience = PenalisedExperience(PilotSkillLevel, PilotSkillExperience);
+			EngineeringSkillExperience = PenalisedExperience(EngineeringSkillLevel, EngineeringSkillExperience);
+			WeaponSkillExperience = PenalisedExperience(WeaponSkillLevel, WeaponSkillExperience);
+			ScienceSkillExperience = PenalisedExperience(ScienceSkillLevel, ScienceSkillExperience);
+		}
+
+		private static int PenalisedExperience(byte level, int experience)
+		{
 			float keep = 1f - Settings.PENALTY_REDUCE_EACH_CREW_EXP_IN_PERCENT / 100f;
-			PilotSkillExperience = Mathf.Max(CrewData.CalculateRequiredExperienceForLevel(PilotSkillLevel), Mathf.FloorToInt(PilotSkillExperience * keep));
-			EngineeringSkillExperience = Mathf.Max(CrewData.CalculateRequiredExperienceForLevel(EngineeringSkillLevel), Mathf.FloorToInt(EngineeringSkillExperience * keep));
-			WeaponSkillExperience = Mathf.Max(CrewData.CalculateRequiredExperienceForLevel(WeaponSkillLevel), Mathf.FloorToInt(WeaponSkillExperience * keep));
-			ScienceSkillExperience = Mathf.Max(CrewData.CalculateRequiredExperienceForLevel(ScienceSkillLevel), Mathf.FloorToInt(ScienceSkillExperience * keep));
+			return Mathf.Max(Mathf.Min(CrewData.CalculateRequiredExperienceForLevel(level), experience), Mathf.FloorToInt(experience * keep));
 		}
 
 		/// <summary>

@@ -113,7 +113,12 @@ namespace UnityEngine
 					if (value is GameObject && member == "activeSelf") ((GameObject)value).mActiveSelf = (bool)v.Value;
 					else if (made != null && member == "tag") made.tag = (string)v.Value;
 					// "CameraSplit.LeftCamera.parent" = "LeftParent": the object hangs under what a field made before it holds.
-					else if (made != null && member == "parent") made.transform.SetParent(((Component)target.GetType().GetField((string)v.Value).GetValue(target)).transform, false);
+					else if (made != null && member == "parent")
+					{
+						// The field holds a component or, as "GameOverUIPage.LblCrewExpLostDescription.parent" = "PenaltyDialog", an object.
+						object parent = target.GetType().GetField((string)v.Value).GetValue(target);
+						made.transform.SetParent((parent as GameObject ?? ((Component)parent).gameObject).transform, false);
+					}
 					// "BattleUI.PlayerCloakSprite.TweenAlpha" = { "to=1", "to=0" }: the object carries a component of the type for each
 					// item, with the item's fields set.
 					else if (made != null && v.Value is string[])
@@ -127,6 +132,8 @@ namespace UnityEngine
 							}
 						}
 					else if (value.GetType().GetField(member) != null) value.GetType().GetField(member).SetValue(value, Convert.ChangeType(v.Value, value.GetType().GetField(member).FieldType));
+					// "GameOverUIPage.LblCrewExpLostDescription.text": a widget's text is a property.
+					else if (value.GetType().GetProperty(member) != null) value.GetType().GetProperty(member).SetValue(value, v.Value);
 				}
 			}
 		}

@@ -264,11 +264,14 @@ R 14 15 13
 			db.SaveToFile(Path.Combine(data, "CashStoreData", file));
 		}
 
+		// Every skill at level 1, with that level's experience as the cash store gives its crew theirs.
 		CrewDataDB crews = new CrewDataDB();
+		int experience = CrewData.CalculateRequiredExperienceForLevel(1);
 		foreach (var row in CREW)
 		{
 			crews.AddCrewData(new CrewData { DatabaseKey = row.Key, CrewName = row.Name, Style = (byte)row.Type, BaseHealth = 60, BaseRepairRate = 2, PilotSkillLevel = 1,
-				EngineeringSkillLevel = 1, WeaponSkillLevel = 1, ScienceSkillLevel = 1, RedemptionPrice = 100, SurviveRate = 50, MoveSpeed = 50 }, row.Key);
+				EngineeringSkillLevel = 1, WeaponSkillLevel = 1, ScienceSkillLevel = 1, PilotSkillExperience = experience, EngineeringSkillExperience = experience,
+				WeaponSkillExperience = experience, ScienceSkillExperience = experience, RedemptionPrice = 100, SurviveRate = 50, MoveSpeed = 50 }, row.Key);
 		}
 		crews.SaveToFile(Path.Combine(data, "CrewData.dat"));
 
