@@ -155,7 +155,7 @@ public class Game : MonoBehaviour
 
 	/// <summary>
 	/// Resets the game state: a new profile, both teams emptied (their agents destroyed), no
-	/// galaxy tokens and no running mission. LoadData follows.
+	/// galaxy tokens, no running mission and none of the star map's bookmarks. LoadData follows.
 	/// </summary>
 	public void Initialize()
 	{
