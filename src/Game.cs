@@ -97,8 +97,8 @@ public class Game : MonoBehaviour
 		Tokens = new List<GalaxyToken>();
 		IsAllowSaveData = true;
 
-		// The vibration option lives only in the prefs; the audio options are read from them by
-		// AudioController.
+		// The options are kept in the prefs (LoadData copies them onto the profile); the audio ones
+		// are read from them by AudioController.
 		InputWrapper.IsVibrateEnabled = PlayerPrefsWrapper.EnableVibration;
 
 		Initialize();
@@ -155,7 +155,7 @@ public class Game : MonoBehaviour
 
 	/// <summary>
 	/// Resets the game state: a new profile, both teams emptied (their agents destroyed), no
-	/// galaxy tokens and no running mission. LoadData follows.
+	/// galaxy tokens, no running mission and none of the star map's bookmarks. LoadData follows.
 	/// </summary>
 	public void Initialize()
 	{
@@ -181,6 +181,16 @@ public class Game : MonoBehaviour
 		mRemoteUserTokensSector = 0;
 
 		MissionManager.Current.Reset();
+
+		// The star map's galaxy goes with the game too: its bookmarks are dropped and its travel
+		// history read again from the save (none after a reset), so that no save writes the old
+		// game's into the next one.
+		if (GalaxyController.Current != null && GalaxyController.Current.Galaxy != null)
+		{
+			GalaxyController.Current.Galaxy.ClearBookmark();
+			GalaxyController.Current.Galaxy.LoadTravelHistoryData();
+		}
+
 		mIsCachePlayerTeamLevelOutdate = true;
 		IsPaused = false;
 	}
@@ -221,8 +231,8 @@ public class Game : MonoBehaviour
 
 	/// <summary>
 	/// Loads the current user's save: the profile (a fresh one when there is none yet), the
-	/// hangar, the managers' files and the tokens of the profile's galaxy. Exceptions are let out,
-	/// so the caller can report a broken save.
+	/// hangar and its flown team, the managers' files and the tokens of the profile's galaxy.
+	/// Exceptions are let out, so the caller can report a broken save.
 	/// </summary>
 	public void LoadData()
 	{
@@ -240,9 +250,17 @@ public class Game : MonoBehaviour
 				profile.RestoreData(reader, version);
 			}
 		}
+		// The options set since the title are in the prefs; the profile carries them over a reset,
+		// whose DeleteAll wipes the prefs, and SaveData puts them back.
+		profile.IsMuteBGM = PlayerPrefsWrapper.MuteBMG;
+		profile.IsMuteSoundEffect = PlayerPrefsWrapper.MuteSFX;
+		profile.IsEnablePhoneVibrate = PlayerPrefsWrapper.EnableVibration;
 		CurrentPlayerProfile = profile;
 
+		// The flown team is the hangar's first, as the battle scene flies it; a scene loaded after
+		// Initialize (the game over) finds it here.
 		Hangar.Current.Load();
+		Hangar.Current.LoadTeam(Team, Hangar.Current.GetTeamGuids(0));
 		MaintenanceManager.Current.DoMigrationIfNeed();
 		MaintenanceManager.Current.Load();
 		UserStatRecorder.Instance.Load();
@@ -266,9 +284,9 @@ public class Game : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Saves everything the player has: profile, flown team, hangar, quests, managers, the current
-	/// galaxy's bookmarks and travel history, and the galaxy tokens. Does nothing while saving is
-	/// not allowed.
+	/// Saves everything the player has: the profile's options back into the prefs, profile, remote
+	/// user, flown team, hangar, quests, managers, the current galaxy's bookmarks and travel
+	/// history, and the galaxy tokens. Does nothing while saving is not allowed.
 	/// </summary>
 	public void SaveData()
 	{
@@ -277,7 +295,11 @@ public class Game : MonoBehaviour
 			return;
 		}
 
+		SetBGMOption(!CurrentPlayerProfile.IsMuteBGM);
+		SetSoundEffectOption(!CurrentPlayerProfile.IsMuteSoundEffect);
+		SetVibrationOption(CurrentPlayerProfile.IsEnablePhoneVibrate);
 		SavePlayerProfile();
+		CurrentRemoteUser.SaveToLocalUserData();
 
 		if (Team.Ship != null && Team.ReferenceGuid != Guid.Empty)
 		{
