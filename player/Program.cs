@@ -23,9 +23,19 @@ public static class Program
 		"RewardPanelUI", "ActivityIndicatorUI", "JALRATOMaterialBox", "BackgroundController", "HintPointerController", "BattleNet",
 		"TwoStepRatingDialogUI" };
 
+	// The developer tools work on the game's persistent objects with the star map or with the battle scene.
+	static readonly string[] OnStarMap = new[] { "StarMapController", "StarMapUI" }.Concat(Persistent).ToArray();
+	static readonly string[] InBattle = BattleScene.Concat(Persistent).Concat(Audio).ToArray();
+
+	// A developer tool's scene, named after it: the roots it works on, then the tool's object.
+	static string[] Scene(string name, IEnumerable<string> roots, string tool = null)
+	{
+		return new[] { name }.Concat(roots).Append(tool ?? name).ToArray();
+	}
+
 	// Scene name, then its root scripts; "A+B" puts both scripts on one GameObject, "-A" starts hidden.
 	// The title's dialogs are the objects its inspector links give (TitleScene.SettingsDialog, ...).
-	public static readonly string[][] Scenes =
+	public static readonly string[][] Scenes = new[]
 	{
 		new[] { "SplashScreen", "SplashScreenScene" },
 		new[] { "TitleScene", "TitleScene" }.Concat(Persistent).Concat(Audio).ToArray(),
@@ -36,20 +46,50 @@ public static class Program
 		new[] { "QuestDebuggerMainScene", "QuestDebugger" }.Concat(Persistent).Concat(Audio).ToArray(),
 		new[] { "QuestDebuggerPlayScene" }.Concat(BattleScene).Concat(Audio).ToArray(),
 		new[] { "Loading" },
-	};
+		// The developer tools' scenes, each named after its tool (start one with its name as the player's argument).
+		Scene("CaptainDebugger", InBattle, "CaptainDebugger+DebugOnInspector"),
+		Scene("ShipDebugger", Persistent, "Ship+ShipDebugger"),
+		Scene("BellaRoMoreDetailDebugger", Persistent, "Crew+BellaRoMoreDetailDebugger"),
+		Scene("GalaxyCreatorBootStrap", OnStarMap),
+		Scene("StarMapTestSceneController", OnStarMap),
+		Scene("GalaxyTestFindBeaconController", OnStarMap),
+		Scene("GalaxyTestFindNearestBeaconController", OnStarMap),
+		Scene("PlayerTokenTester", OnStarMap),
+		Scene("ShipBuilderHelper", InBattle),
+		Scene("TestShipDrawer", InBattle),
+		Scene("TestHangar", Persistent),
+		Scene("TestShipCargo", Persistent, "Ship+TestShipCargo"),
+		Scene("TestAddCrewOnFly", InBattle),
+		Scene("TestAddDailyQuest", InBattle),
+		Scene("TestRewardPanelUI", Persistent.Concat(new[] { "JALRATOMaterialBox" }), "RewardPanelUI+TestRewardPanelUI"),
+		Scene("TestJALRATOTableView", new[] { "JALRATOMaterialBox" }),
+		Scene("CrewDatabaseSceneTester", Persistent),
+		Scene("DialogTest", Persistent.Concat(new[] { "DialogUI", "MissionSceneController" })),
+		Scene("TestAdventureBookBackup", Persistent),
+		Scene("TestRedeem", new[] { "XSystemInitializer" }),
+		Scene("TestAdjustRenderQueueDynamic", new string[0], "TestAdjustRenderQueueDynamic+MeshRenderer"),
+		Scene("TestCoroutine", new[] { "ConfirmDialogUI" }),
+		Scene("WP620PerfTester", InBattle),
+		Scene("TestParseIOS", Persistent),
+		Scene("TestGameCenter_iOS", Persistent),
+		Scene("TestAchievement_iOS", Persistent),
+		Scene("TestInAppPurchase_WP8", new[] { "OnScreenDebugUI" }),
+		Scene("TestWP8Integration", new[] { "OnScreenDebugUI" }),
+	}.Concat(("OnScreenDebugUI DebugWindowUI GalaxyTestGeneralController TestUnreachablePlanets TestMissionReader TestColorPicker TestSharedMaterial TestAOTCompiler " +
+		"TestScriptableObject WP8PerformanceTest TestParseWP8 TestIOSRateApp TestIOSAdjust TestIOSNotification WP8TestFailure").Split(' ').Select(tool => Scene(tool, new string[0]))).ToArray();
 
 	/// <summary>
 	/// Registers the scene list with the engine; scripts not in the build are left out with a warning.
 	/// </summary>
 	public static void RegisterScenes()
 	{
-		Type[] types = typeof(BellaRo.Settings).Assembly.GetTypes();
+		Type[] types = typeof(BellaRo.Settings).Assembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes()).ToArray();
 		foreach (string[] scene in Scenes)
 		{
 			var roots = new List<object>();
 			foreach (string root in scene.Skip(1))
 			{
-				Type[] group = root.TrimStart('-').Split('+').Select(name => types.FirstOrDefault(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t))).ToArray();
+				Type[] group = root.TrimStart('-').Split('+').Select(name => types.FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))).ToArray();
 				if (group.Contains(null)) Console.Error.WriteLine("Scene " + scene[0] + ": " + root + " is not in the build");
 				group = group.Where(t => t != null).ToArray();
 				if (group.Length > 0) roots.Add(group);
@@ -112,12 +152,17 @@ public static class Program
 			"ArenaDialogUI.BttnWatchAd", "ArenaDialogUI.BttnOfflineClose", "ArenaDialogUI.BttnCheckingClose", "RedeemDialog.bttnRedeem", "RedeemDialog.bttnCancel",
 			"RedeemDialog.bttnCancelWhileProgress", "RedeemDialog.bttnRedeemSuccessDone", "RedeemDialog.bttnRedeemFailRetry", "RedeemDialog.bttnRedeemFailClose" })
 			Host.SetSceneValue(button + ".InputLayer", BellaRo.Settings.INPUT_LAYER_DIALOG);
+		// The tools' scenes: the ship the drawer tester loads, the table-view tester's cells.
+		Host.SetSceneValue("TestShipDrawer.ShipName", "playercontest06");
+		foreach (string cell in new[] { "BoxCollider", "JALRATOTestTableViewCellController" })
+			Host.SetSceneValue("JALRATOTestTableViewController.CellControllerPrefab." + cell, new[] { "" });
 	}
 
-	public static int Main()
+	public static int Main(string[] args)
 	{
 		RegisterScenes();
-		Host.LoadFirstScene();
+		if (args.Length > 0) StartScene(args[0]);
+		else Host.LoadFirstScene();
 		Host.Step();
 		string line;
 		while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
@@ -134,6 +179,21 @@ public static class Program
 			}
 		}
 		return 0;
+	}
+
+	/// <summary>
+	/// Starts the named scene instead of scene 0, as a developer presses play in it. A scene that holds the game
+	/// starts on the last played save, loaded before the scene as the preparation scene loads it.
+	/// </summary>
+	public static void StartScene(string name)
+	{
+		if (Scenes.Any(scene => scene[0] == name && scene.Contains("Game")))
+		{
+			new GameObject("Game").AddComponent<Game>();
+			Game.Current.LoadLastPlayedRemoteUser();
+			Game.Current.LoadData();
+		}
+		UnityEngine.SceneManagement.SceneManager.LoadScene(name);
 	}
 
 	public static void Run(string[] words)
@@ -187,12 +247,43 @@ public static class Program
 			{
 				if (label.gameObject.activeInHierarchy) Console.WriteLine(PathOf(label.transform) + ": " + label.text);
 			}
+			QuestDebugger shown = QuestDebugger.Instance;
+			if (shown == null || !shown.HasBeenStarted) break;
+			// The debugger's window: the current mission's scenes, ">" the current one, "*" a breakpoint.
+			Console.WriteLine("QuestDebugger: " + shown.QuestName + ", mission " + shown.CurrentMissionName + ", " + shown.CurrentPlayingState);
+			for (int i = 0; i < shown.CachedCurrentMissionScenesAsArray.Length; i++)
+			{
+				BellaRo.MissionScene scene = shown.CachedCurrentMissionScenesAsArray[i];
+				Console.WriteLine((shown.IsCurrentMissionScene(scene) ? ">" : " ") + (shown.HasSetBreakpointAt(scene) ? "*" : " ") + i + " " + scene);
+			}
+			break;
+		case "debug":
+			// The quest debugger's window: "debug QUEST" begins it in the play scene, "debug N" sets a breakpoint at
+			// the Nth scene of the current mission (see screen), "debug step" lets one scene pass, "debug play" and "debug over".
+			QuestDebugger debugger = QuestDebugger.Instance;
+			int index;
+			if (debugger == null || words.Length < 2) { Console.WriteLine("No quest debugger here (scene QuestDebuggerMainScene)"); return; }
+			if (words[1] == "step") debugger.TriggerNextStep();
+			else if (words[1] == "play") debugger.SetPlayingState(QuestDebugger.PlayingState.Play);
+			else if (words[1] == "over") debugger.StartOver();
+			else if (int.TryParse(words[1], out index)) debugger.SetBreakpointAt(debugger.CachedCurrentMissionScenesAsArray[index]);
+			else debugger.BeginDebug(words[1], "Default");
+			Host.Step();
+			break;
+		case "inspect":
+			// The inspector's part: "inspect Script.field" shows a field of the scene's script, "inspect Script.field VALUE" sets it.
+			string[] member = words[1].Split('.');
+			UnityEngine.Object script = UnityEngine.Object.FindObjectOfType(typeof(BellaRo.Settings).Assembly.GetTypes().First(t => t.Name == member[0] && typeof(Component).IsAssignableFrom(t)));
+			System.Reflection.FieldInfo inspected = script.GetType().GetField(member[1]);
+			if (words.Length > 2) inspected.SetValue(script, Convert.ChangeType(words[2], inspected.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			Console.WriteLine(words[1] + ": " + inspected.GetValue(script));
+			Host.Step();
 			break;
 		case "quit":
 			Application.Quit();
 			break;
 		default:
-			Console.WriteLine("Commands: click NAME, drag NAME ONTO, drag NAME X Y, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, quit");
+			Console.WriteLine("Commands: click NAME, drag NAME ONTO, drag NAME X Y, tap X Y, key KEYCODE..., type NAME TEXT, wait SECONDS, screen, debug QUEST|N|step|play|over, inspect SCRIPT.FIELD [VALUE], quit");
 			break;
 		}
 	}

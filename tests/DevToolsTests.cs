@@ -14,12 +14,25 @@ using Xunit;
 /// </summary>
 public class DevToolsTests : EngineTest
 {
-	// The debugger's main scene, then a debug run of the quest on the starter team.
+	// A player's command line.
+	static void Command(string line)
+	{
+		Program.Run(line.Split(' ', 3));
+	}
+
+	// The tool's scene started from the player, as a developer presses play in it.
+	static T StartTool<T>(string scene = null) where T : MonoBehaviour
+	{
+		Program.StartScene(scene ?? typeof(T).Name);
+		Host.Step();
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	// The debugger's main scene, then a debug run of the quest through the player's command.
 	static QuestDebugger BeginDebug(string quest)
 	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene("QuestDebuggerMainScene");
-		Host.Step();
-		QuestDebugger.Instance.BeginDebug(quest, "Default");
+		StartTool<QuestDebugger>("QuestDebuggerMainScene");
+		Command("debug " + quest);
 		Host.Wait(6);
 		return QuestDebugger.Instance;
 	}
@@ -34,8 +47,8 @@ public class DevToolsTests : EngineTest
 		Assert.Equal(Settings.BOOTSTRAP_MISSION_NAME, debugger.CurrentMissionName);
 		Assert.NotEmpty(debugger.CachedCurrentMissionScenesAsArray);
 
-		debugger.StartOver();
-		Host.Step(2);
+		Command("debug over");
+		Host.Step();
 		Assert.Equal("QuestDebuggerMainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.Same(debugger, QuestDebugger.Instance);
 		Assert.False(debugger.HasBeenStarted);
@@ -59,19 +72,21 @@ public class DevToolsTests : EngineTest
 	public void QuestDebuggerHoldsTheMissionAtABreakpointUntilStepped()
 	{
 		QuestDebugger debugger = BeginDebug("MainStory");
-		MissionScene question = Array.Find(debugger.CachedCurrentMissionScenesAsArray, scene => scene is QuestionScene);
-		Assert.True(debugger.SetBreakpointAt(question));
+		int index = Array.FindIndex(debugger.CachedCurrentMissionScenesAsArray, scene => scene is QuestionScene);
+		MissionScene question = debugger.CachedCurrentMissionScenesAsArray[index];
+		Command("debug " + index);
+		Assert.True(debugger.HasSetBreakpointAt(question));
 		AnswerTheFirstQuestion();
 		Host.Wait(1);
 		Assert.Same(question, MissionManager.Current.Scene);
 
-		debugger.TriggerNextStep();
+		Command("debug step");
 		Host.Wait(1);
 		Assert.IsType<CommandScene>(MissionManager.Current.Scene);
 		Assert.Equal(QuestDebugger.PlayingState.Step, debugger.CurrentPlayingState);
 		Assert.False(Battle.Current.IsInBattle());
 
-		debugger.SetPlayingState(QuestDebugger.PlayingState.Play);
+		Command("debug play");
 		Host.Wait(2);
 		Assert.True(Battle.Current.IsInBattle());
 	}
@@ -80,7 +95,8 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void CaptainDebuggerListsTheEnemyCaptainsTasksInBattle()
 	{
-		BeginDebug("MainStory");
+		StartTool<CaptainDebugger>();
+		Host.Wait(2);
 		AnswerTheFirstQuestion();
 		Host.Wait(2);
 		Game.Current.EnemyTeam.Captain.MakeHostile();
@@ -92,16 +108,13 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void ShipBuilderHelperSavesEachShipOfTheSceneAsATeamFileThatLoadsBack()
 	{
-		new GameObject("Game").AddComponent<Game>();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
-		Team built = new Team();
-		Hangar.Current.LoadTeam(built, Hangar.Current.GetTeamGuids(0));
-		built.Ship.GetComponent<ShipDrawer>().FileName = "Built";
-		ShipBuilderHelper helper = new GameObject("ShipBuilderHelper").AddComponent<ShipBuilderHelper>();
-		Host.Step();
-		helper.SaveAllShipsInScene = true;
-		Host.Wait(1);
+		StartTool<ShipBuilderHelper>();
+		Host.Wait(2);
+		AnswerTheFirstQuestion();
+		Host.Wait(2);
+		Game.Current.Team.Ship.GetComponent<ShipDrawer>().FileName = "Built";
+		Command("inspect ShipBuilderHelper.SaveAllShipsInScene true");
+		Host.Wait(2);
 
 		Team back = new Team();
 		Utility.LoadTeam(back, Path.Combine(FileManager.GetGameDataShipDataFolder(), "Built.team"));
@@ -114,8 +127,7 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void AdventureBookBackupTesterRestoresTheBookItBackedUp()
 	{
-		LoadNewGame();
-		new GameObject("TestAdventureBookBackup").AddComponent<TestAdventureBookBackup>();
+		StartTool<TestAdventureBookBackup>();
 		BellaRo.Entity.AdventureBook.AdventureBookManager book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
 		string bounty = book.GetBountyHunterList()[0].Key;
 		book.SetBountyMission(bounty, AdventureBookBackupManager.MissionProgress.Finished, 0);
@@ -152,21 +164,10 @@ public class DevToolsTests : EngineTest
 		}
 	}
 
-	// A developer's star-map scene: the game, the star map (which loads the current galaxy) and the tool.
-	static T LoadGalaxyScene<T>() where T : MonoBehaviour
-	{
-		Host.RegisterScene("GalaxyTools", typeof(Game), typeof(StarMapController), typeof(T));
-		UnityEngine.SceneManagement.SceneManager.LoadScene("GalaxyTools");
-		Host.Step();
-		Game.Current.LoadLastPlayedRemoteUser();
-		Game.Current.LoadData();
-		return UnityEngine.Object.FindObjectOfType<T>();
-	}
-
 	[Fact]
 	public void GalaxyCreatorPutsThePlayerTokenOnTheStoryStartBeacon()
 	{
-		LoadGalaxyScene<GalaxyCreatorBootStrap>();
+		StartTool<GalaxyCreatorBootStrap>();
 		Host.Wait(2);
 		Beacon start;
 		Assert.True(StaticBeaconManager.Current.TryGetStaticBeacon("Quest1-1", out start));
@@ -176,7 +177,7 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void NearestBeaconTesterFindsABeaconBeyondTheMinimumRange()
 	{
-		GalaxyTestFindNearestBeaconController tester = LoadGalaxyScene<GalaxyTestFindNearestBeaconController>();
+		GalaxyTestFindNearestBeaconController tester = StartTool<GalaxyTestFindNearestBeaconController>();
 		Host.Step(2);
 		tester.currentGalaxyController = GalaxyController.Current;
 		tester.currentBeaconController.Beacon = new Beacon(700, 700, 500, 250, 15);
@@ -193,11 +194,8 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void TableViewTesterShowsTenRandomModuleItemsOnCards()
 	{
-		foreach (string cell in new[] { "BoxCollider", "JALRATOTestTableViewCellController" })
-			Host.SetSceneValue("JALRATOTestTableViewController.CellControllerPrefab." + cell, new[] { "" });
-		Host.RegisterScene("TableViewTools", typeof(JALRATOMaterialBox), typeof(TestJALRATOTableView));
-		UnityEngine.SceneManagement.SceneManager.LoadScene("TableViewTools");
-		Host.Step(2);
+		StartTool<TestJALRATOTableView>();
+		Host.Step();
 
 		ItemCardController[] cards = Array.FindAll(UnityEngine.Object.FindObjectsOfType<ItemCardController>(), card => card.Item != null);
 		Assert.Equal(10, cards.Select(card => card.Item).Distinct().Count());
@@ -208,10 +206,8 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void HangarTesterShowsTheNextContestShipBareAtEachKeyPress()
 	{
-		LoadNewGame();
-		Host.RegisterScene("HangarTools", typeof(TestHangar));
-		UnityEngine.SceneManagement.SceneManager.LoadScene("HangarTools");
-		Host.Step(2);
+		StartTool<TestHangar>();
+		Host.Step();
 		Host.PressKey(KeyCode.K);
 		Host.Step(3);
 
@@ -223,25 +219,13 @@ public class DevToolsTests : EngineTest
 		Assert.All(emptyRooms, room => Assert.Equal(0f, room.RoomBackground.GetComponent<Renderer>().material.color.a));
 	}
 
-	// A developer's battle scene: the player's battle scene with the tool beside its root scripts, on a new game's save.
-	static T LoadBattleToolScene<T>() where T : MonoBehaviour
-	{
-		Type[] types = typeof(Game).Assembly.GetTypes();
-		Host.RegisterScene("BattleTools", Program.Scenes.First(scene => scene[0] == "Battle").Skip(1)
-			.Select(root => root.Split('+').Select(name => types.First(type => type.Name == name)).ToArray()).Append(new[] { typeof(T) }).ToArray());
-		LoadNewGame();
-		UnityEngine.SceneManagement.SceneManager.LoadScene("BattleTools");
-		Host.Wait(2);
-		return UnityEngine.Object.FindObjectOfType<T>();
-	}
-
 	// The ship-drawer tester loads a saved ship and, toggled on, fades each room on a material of its own.
 	[Fact]
 	public void ShipDrawerTesterFadesTheRoomsOfTheShipItLoaded()
 	{
-		Host.SetSceneValue("TestShipDrawer.ShipName", "playercontest06");
-		TestShipDrawer tester = LoadBattleToolScene<TestShipDrawer>();
-		tester.TestAdjustingAlpha = true;
+		StartTool<TestShipDrawer>();
+		Host.Wait(2);
+		Command("inspect TestShipDrawer.TestAdjustingAlpha true");
 		Host.Step(4);
 
 		Ship ship = Array.Find(UnityEngine.Object.FindObjectsOfType<Ship>(), shown => shown.ShipName == "playercontest06");
@@ -253,7 +237,8 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void PerformanceTesterLoadsOneShipOnBothSidesAndClicksThroughItsViews()
 	{
-		WP620PerfTester tester = LoadBattleToolScene<WP620PerfTester>();
+		WP620PerfTester tester = StartTool<WP620PerfTester>();
+		Host.Wait(2);
 		Assert.Equal("playercontest10", Battle.Current.Team.Ship.ShipName);
 		Assert.Equal("playercontest10", Battle.Current.EnemyTeam.Ship.ShipName);
 		Assert.Same(tester.ContainerEnemy, Battle.Current.EnemyTeam.Ship.transform.parent);

@@ -1,3 +1,4 @@
+// Stands in for the game's native iOS plugin SPCIOSBridge (its alerts): an alert is logged and answered with its first button.
 using System;
 using UnityEngine;
 
