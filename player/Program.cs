@@ -47,7 +47,7 @@ public static class Program
 		new[] { "QuestDebuggerPlayScene" }.Concat(BattleScene).Concat(Audio).ToArray(),
 		new[] { "Loading" },
 		// The developer tools' scenes, each named after its tool (start one with its name as the player's argument).
-		Scene("CaptainDebugger", InBattle, "CaptainDebugger+DebugOnInspector"),
+		Scene("CaptainDebugger", new[] { "QuestDebugger" }.Concat(Persistent).Concat(Audio), "CaptainDebugger+DebugOnInspector"),
 		Scene("ShipDebugger", Persistent, "Ship+ShipDebugger"),
 		Scene("BellaRoMoreDetailDebugger", Persistent, "Crew+BellaRoMoreDetailDebugger"),
 		Scene("GalaxyCreatorBootStrap", OnStarMap),
@@ -152,10 +152,11 @@ public static class Program
 			"ArenaDialogUI.BttnWatchAd", "ArenaDialogUI.BttnOfflineClose", "ArenaDialogUI.BttnCheckingClose", "RedeemDialog.bttnRedeem", "RedeemDialog.bttnCancel",
 			"RedeemDialog.bttnCancelWhileProgress", "RedeemDialog.bttnRedeemSuccessDone", "RedeemDialog.bttnRedeemFailRetry", "RedeemDialog.bttnRedeemFailClose" })
 			Host.SetSceneValue(button + ".InputLayer", BellaRo.Settings.INPUT_LAYER_DIALOG);
-		// The tools' scenes: the ship the drawer tester loads, the table-view tester's cells.
+		// The tools' scenes: the ship the drawer tester loads, the table-view tester's cells, the on-screen debug lines.
 		Host.SetSceneValue("TestShipDrawer.ShipName", "playercontest06");
 		foreach (string cell in new[] { "BoxCollider", "JALRATOTestTableViewCellController" })
 			Host.SetSceneValue("JALRATOTestTableViewController.CellControllerPrefab." + cell, new[] { "" });
+		Host.SetArrayLength("OnScreenDebugUI.LblMessages", 5);
 	}
 
 	public static int Main(string[] args)
@@ -246,6 +247,12 @@ public static class Program
 			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			{
 				if (label.gameObject.activeInHierarchy) Console.WriteLine(PathOf(label.transform) + ": " + label.text);
+			}
+			// What the scripts draw with OnGUI, and the debug lines they show in the inspector.
+			foreach (string text in Host.GuiTexts) Console.WriteLine("GUI: " + text);
+			foreach (DebugOnInspector inspector in UnityEngine.Object.FindObjectsOfType<DebugOnInspector>())
+			{
+				foreach (string line in inspector.Lines) Console.WriteLine(PathOf(inspector.transform) + ": " + line);
 			}
 			QuestDebugger shown = QuestDebugger.Instance;
 			if (shown == null || !shown.HasBeenStarted) break;

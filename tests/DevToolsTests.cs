@@ -91,16 +91,15 @@ public class DevToolsTests : EngineTest
 		Assert.True(Battle.Current.IsInBattle());
 	}
 
-	// In a battle, the captain debugger lists what each of the hostile enemy captain's tasks is doing.
+	// In a debug run of the pirates' attack (they turn hostile), the captain debugger lists what each of the enemy captain's tasks is doing.
 	[Fact]
 	public void CaptainDebuggerListsTheEnemyCaptainsTasksInBattle()
 	{
 		StartTool<CaptainDebugger>();
-		Host.Wait(2);
-		AnswerTheFirstQuestion();
-		Host.Wait(2);
-		Game.Current.EnemyTeam.Captain.MakeHostile();
-		Host.Step();
+		Command("debug PirateAttack");
+		Host.Wait(6);
+		Tap(640, 360);
+		Host.Wait(1);
 
 		Assert.Contains(CaptainDebugger.Instance.Debugger.Lines, line => line.StartsWith("(Weapon)"));
 	}

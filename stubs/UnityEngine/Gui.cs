@@ -1,5 +1,7 @@
-// Stand-in of Unity's immediate-mode GUI (GUI, GUISkin, GUITexture), Gizmos and Handheld: nothing is drawn; buttons and text fields answer the host's mouse and keys.
+// Stand-in of Unity's immediate-mode GUI (GUI, GUISkin, GUITexture), Gizmos and Handheld: nothing is drawn (the host reads the texts of
+// the last repaint); buttons and text fields answer the host's mouse and keys.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,6 +17,13 @@ namespace UnityEngine
 	public static class GUI
 	{
 		static string sNextName, sFocused;
+		// The texts of the frame's repaint: labels, buttons (in brackets) and text fields.
+		internal static readonly List<string> sDrawn = new List<string>();
+
+		static void Draw(string text)
+		{
+			if (Event.current != null && Event.current.type == EventType.Repaint) sDrawn.Add(text);
+		}
 
 		public static Color color { get; set; } = Color.white;
 		public static GUISkin skin { get; set; }
@@ -27,12 +36,13 @@ namespace UnityEngine
 			return position.Contains(new Vector2(m.x, Screen.height - m.y));
 		}
 
-		public static void Label(Rect position, string text) { sNextName = null; }
+		public static void Label(Rect position, string text) { sNextName = null; Draw(text); }
 
 		// True once, in the frame's repaint, when mouse button 0 was released over the button.
 		public static bool Button(Rect position, string text)
 		{
 			sNextName = null;
+			Draw("[" + text + "]");
 			Event e = Event.current;
 			return enabled && e != null && e.type == EventType.Repaint && Input.GetMouseButtonUp(0) && MouseIn(position);
 		}
@@ -43,6 +53,7 @@ namespace UnityEngine
 			string name = sNextName;
 			sNextName = null;
 			text = text ?? "";
+			Draw(text);
 			Event e = Event.current;
 			if (e == null || e.type != EventType.KeyDown || name == null || name != sFocused)
 				return text;

@@ -104,6 +104,7 @@ namespace UnityEngine
 			Coroutines.Resume(Coroutines.Phase.Update);
 			Engine.RunStarts();
 			Engine.Broadcast("LateUpdate");
+			GUI.sDrawn.Clear();
 			foreach (Event e in Input.GuiEvents())
 			{
 				Event.current = e;
@@ -120,6 +121,9 @@ namespace UnityEngine
 				QuitRequested = true;
 			}
 		}
+
+		/// <summary>The texts that the last frame's OnGUI drew: labels, buttons (in brackets) and text fields.</summary>
+		public static IReadOnlyList<string> GuiTexts { get { return GUI.sDrawn; } }
 
 		/// <summary>Mouse position in screen pixels (origin bottom left) from the next frame on.</summary>
 		public static void SetMousePosition(float x, float y) { Input.sMousePosition = new Vector3(x, y, 0); }
