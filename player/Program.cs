@@ -152,11 +152,15 @@ public static class Program
 			"ArenaDialogUI.BttnWatchAd", "ArenaDialogUI.BttnOfflineClose", "ArenaDialogUI.BttnCheckingClose", "RedeemDialog.bttnRedeem", "RedeemDialog.bttnCancel",
 			"RedeemDialog.bttnCancelWhileProgress", "RedeemDialog.bttnRedeemSuccessDone", "RedeemDialog.bttnRedeemFailRetry", "RedeemDialog.bttnRedeemFailClose" })
 			Host.SetSceneValue(button + ".InputLayer", BellaRo.Settings.INPUT_LAYER_DIALOG);
-		// The tools' scenes: the ship the drawer tester loads, the table-view tester's cells, the on-screen debug lines.
+		// The tools' scenes: the ship the drawer tester loads, the table-view tester's cells, the on-screen debug lines,
+		// the colour picker's red, green and blue sliders, the Parse tester's full run ticked.
 		Host.SetSceneValue("TestShipDrawer.ShipName", "playercontest06");
 		foreach (string cell in new[] { "BoxCollider", "JALRATOTestTableViewCellController" })
 			Host.SetSceneValue("JALRATOTestTableViewController.CellControllerPrefab." + cell, new[] { "" });
 		Host.SetArrayLength("OnScreenDebugUI.LblMessages", 5);
+		Host.SetArrayLength("TestColorPicker.Sliders", 3);
+		Host.SetArrayLength("TestColorPicker.ColorText", 3);
+		Host.SetSceneValue("TestParseIOS.Step01_Test_Full", true);
 	}
 
 	public static int Main(string[] args)
@@ -247,6 +251,10 @@ public static class Program
 			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			{
 				if (label.gameObject.activeInHierarchy) Console.WriteLine(PathOf(label.transform) + ": " + label.text);
+			}
+			foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+			{
+				if (text.gameObject.activeInHierarchy) Console.WriteLine(PathOf(text.transform) + ": " + text.text);
 			}
 			// What the scripts draw with OnGUI, and the debug lines they show in the inspector.
 			foreach (string text in Host.GuiTexts) Console.WriteLine("GUI: " + text);
