@@ -48,13 +48,12 @@ public static class Program
 		new[] { "Loading" },
 		// The developer tools' scenes, each named after its tool (start one with its name as the player's argument).
 		Scene("CaptainDebugger", new[] { "QuestDebugger" }.Concat(Persistent).Concat(Audio), "CaptainDebugger+DebugOnInspector"),
-		Scene("ShipDebugger", Persistent, "Ship+ShipDebugger"),
-		Scene("BellaRoMoreDetailDebugger", Persistent, "Crew+BellaRoMoreDetailDebugger"),
 		Scene("GalaxyCreatorBootStrap", OnStarMap),
 		Scene("StarMapTestSceneController", OnStarMap),
 		Scene("GalaxyTestFindBeaconController", OnStarMap),
 		Scene("GalaxyTestFindNearestBeaconController", OnStarMap),
 		Scene("PlayerTokenTester", OnStarMap),
+		Scene("TestUnreachablePlanets", OnStarMap),
 		Scene("ShipBuilderHelper", InBattle),
 		Scene("TestShipDrawer", InBattle),
 		Scene("TestHangar", Persistent),
@@ -75,7 +74,7 @@ public static class Program
 		Scene("TestAchievement_iOS", Persistent),
 		Scene("TestInAppPurchase_WP8", new[] { "OnScreenDebugUI" }),
 		Scene("TestWP8Integration", new[] { "OnScreenDebugUI" }),
-	}.Concat(("OnScreenDebugUI DebugWindowUI GalaxyTestGeneralController TestUnreachablePlanets TestMissionReader TestColorPicker TestSharedMaterial TestAOTCompiler " +
+	}.Concat(("OnScreenDebugUI DebugWindowUI GalaxyTestGeneralController TestMissionReader TestColorPicker TestSharedMaterial TestAOTCompiler " +
 		"TestScriptableObject WP8PerformanceTest TestParseWP8 TestIOSRateApp TestIOSAdjust TestIOSNotification WP8TestFailure").Split(' ').Select(tool => Scene(tool, new string[0]))).ToArray();
 
 	/// <summary>
@@ -286,11 +285,13 @@ public static class Program
 			Host.Step();
 			break;
 		case "inspect":
-			// The inspector's part: "inspect Script.field" shows a field of the scene's script, "inspect Script.field VALUE" sets it.
+			// The inspector's part: "inspect Script.field" shows a field of the scene's script, "inspect Script.field VALUE" sets it
+			// (a link to a script: the active object of that name or path, as one is dragged onto the field).
 			string[] member = words[1].Split('.');
 			UnityEngine.Object script = UnityEngine.Object.FindObjectOfType(typeof(BellaRo.Settings).Assembly.GetTypes().First(t => t.Name == member[0] && typeof(Component).IsAssignableFrom(t)));
 			System.Reflection.FieldInfo inspected = script.GetType().GetField(member[1]);
-			if (words.Length > 2) inspected.SetValue(script, Convert.ChangeType(words[2], inspected.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			if (words.Length > 2) inspected.SetValue(script, typeof(Component).IsAssignableFrom(inspected.FieldType) ? Find(words[2]).GetComponent(inspected.FieldType)
+				: Convert.ChangeType(words[2], inspected.FieldType, System.Globalization.CultureInfo.InvariantCulture));
 			Console.WriteLine(words[1] + ": " + inspected.GetValue(script));
 			Host.Step();
 			break;
