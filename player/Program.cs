@@ -67,7 +67,7 @@ public static class Program
 		Scene("TestAdventureBookBackup", Persistent),
 		Scene("TestRedeem", new[] { "XSystemInitializer" }),
 		Scene("TestAdjustRenderQueueDynamic", new string[0], "TestAdjustRenderQueueDynamic+MeshRenderer"),
-		Scene("TestCoroutine", new[] { "ConfirmDialogUI" }),
+		Scene("TestCoroutine", new[] { "ConfirmDialogUI" }.Concat(Audio)),
 		Scene("WP620PerfTester", InBattle),
 		Scene("TestParseIOS", Persistent),
 		Scene("TestGameCenter_iOS", Persistent),
