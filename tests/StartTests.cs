@@ -66,4 +66,15 @@ public class StartTests : EngineTest
 		Host.Wait(8);
 		Assert.Equal("Battle", Scenes.GetActiveScene().name);
 	}
+
+	// More Games leaves the game for the store's page; back from it, the title takes input again: Settings opens.
+	[Fact]
+	public void TitleTakesInputAgainAfterMoreGames()
+	{
+		Launch();
+		Click("BttnMoreGames");
+		Host.Wait(1);
+		Click("BttnSettings");
+		Assert.True(Object.FindObjectOfType<TitleScene>().SettingsDialog.activeSelf);
+	}
 }

@@ -374,6 +374,11 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.True(TwoStepRatingDialogUI.GetInstance().gameObject.activeSelf);
 		// The next mission, at the hangar beacon, opens the arena (progress 5.25); the arena beacon's marks the first visit.
 		Click("btnSubmit");
+		// Back from the store's page, where the five stars took the player out of the battle, the in-game menu is open.
+		Host.Wait(2);
+		Assert.Equal(Battle.SceneMode.Menu, Battle.Current.Mode);
+		Click("InGameMenuController/NavigationPanel/BttnBack");
+		Host.Wait(2);
 		Assert.False(Game.Current.CurrentPlayerProfile.IsUnlockArena);
 		WarpTo("Dock");
 		Tap(640, 360);

@@ -42,7 +42,8 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = 30;
 		public static bool runInBackground { get; set; }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+		/// <summary>Logs the URL; the game goes to the background for the page at the end of the frame and comes back (Host).</summary>
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); Host.sLeftForPage = true; }
 		public static void Quit() { Host.sQuitPending = true; }
 	}
 

@@ -32,6 +32,8 @@ namespace UnityEngine
 		/// <summary>True once Application.Quit was called (after OnApplicationQuit has been sent).</summary>
 		public static bool QuitRequested { get; internal set; }
 		internal static bool sQuitPending;
+		// A page opened (Application.OpenURL) takes the player out of the game until the frame ends.
+		internal static bool sLeftForPage;
 
 		/// <summary>Adds the next scene of the build's list (index 0 first): each root is a Type (a GameObject with that script)
 		/// or a Type[] (one GameObject with those scripts, named after the first).</summary>
@@ -80,7 +82,7 @@ namespace UnityEngine
 			Time.sDeltaTime = Time.sUnscaledDeltaTime = 0;
 			Time.sFrameCount = 0;
 			Time.timeScale = 1f;
-			QuitRequested = sQuitPending = false;
+			QuitRequested = sQuitPending = sLeftForPage = false;
 			Input.Reset();
 			Resources.Reset();
 			PlayerPrefs.Reset();
@@ -111,6 +113,13 @@ namespace UnityEngine
 			}
 			Event.current = null;
 			Coroutines.Resume(Coroutines.Phase.EndOfFrame);
+			if (sLeftForPage)
+			{
+				// The player has left for the page and comes back, as from a phone's browser or store.
+				sLeftForPage = false;
+				Pause(true);
+				Pause(false);
+			}
 			Engine.ProcessDestroyQueue();
 			SceneManagement.SceneManager.LoadPending();
 			if (sQuitPending)
