@@ -70,6 +70,8 @@ public static class Program
 			"GajapongMachineController.BaseMateiralSet 3", "GajapongMachineController.LogoMaterialSet 3",
 			"GajapongUIPage.BannerTextures 3", "GajapongUIPage.DetailTextures 3", "GajapongUIPage.MachineLogoTextures 3" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
+		// The star map's pictures of the ancient locations, each named after its location's ThumbnailSpriteName (AdventureBook/AncientLocation.asset).
+		Host.SetSceneValue("VisitableBeacon.ancientLocationBeaconTextures", new[] { new Texture2D(1, 1) { name = "ancient_ruins" } });
 		// The game's scene changes pass through the empty loading scene.
 		Host.SetSceneValue("SceneManager.IntermediateSceneName", "Loading");
 		// The NGUI alpha animations (the title's touch-to-start blink, ...) fade in over a second.

@@ -294,6 +294,10 @@ public class TravelTests : EngineTest
 		Host.Wait(2);
 		BellaRo.Entity.AdventureBook.AncientLocation location = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.AncientLocation_TryGetAncientLocationByBeacon(1, 1, Profile.CurrentBeacon);
 		Assert.True(location.HasAlreadyDiscovered(1, 1, Profile.CurrentBeacon));
+		// The star map then draws its beacon with the location's picture.
+		OpenStarMap();
+		BeaconController ruins = GalaxyController.Current.BeaconControllersInCamera.First(controller => controller.Beacon.name == "Ruins");
+		Assert.Equal(location.ThumbnailSpriteName, ruins.GetComponent<MeshRenderer>().sharedMaterial.mainTexture.name);
 	}
 
 	// Past story progress 5.25 a distress signal is bookmarked on the map with a navigator arrow; there, its quest plays.
