@@ -157,11 +157,17 @@ public static class Program
 		case "key":
 			foreach (string name in words.Skip(1).SelectMany(keys => keys.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
 			{
-				// A key a frame; a printable key types its character (its code is that character), Return a new line.
-				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
-				Host.PressKey(key, key == KeyCode.Return ? '\n' : key >= KeyCode.Space && key < KeyCode.Delete ? (char)key : '\0');
+				// A key a frame; a printable key types its character (its code is that character), Return a new line;
+				// a digit is its key ("1" is Alpha1), and "Shift+R" holds Shift for the capital.
+				bool shift = name.StartsWith("Shift+", StringComparison.OrdinalIgnoreCase);
+				string code = shift ? name.Substring(6) : name;
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), code.Length == 1 && char.IsDigit(code[0]) ? "Alpha" + code : code, true);
+				char typed = key == KeyCode.Return ? '\n' : key >= KeyCode.Space && key < KeyCode.Delete ? (char)key : '\0';
+				Host.SetKey(KeyCode.LeftShift, shift);
+				Host.PressKey(key, shift ? char.ToUpperInvariant(typed) : typed);
 				Host.Step();
 			}
+			Host.SetKey(KeyCode.LeftShift, false);
 			break;
 		case "drag":
 			GameObject item = Find(words[1]), onto = words.Length > 2 ? Find(words[2]) : null;
@@ -252,13 +258,16 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The active object of that name, or whose path ends with the given a/b/c path.
+	/// The active object of that name, or whose path ends with the given a/b/c path; "NAME#2" is the second of that name.
 	/// </summary>
 	public static GameObject Find(string path)
 	{
+		int hash = path.LastIndexOf('#'), nth;
+		if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out nth)) nth = 1;
+		else path = path.Substring(0, hash);
 		foreach (Transform transform in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			if (transform.gameObject.activeInHierarchy && ("/" + PathOf(transform)).EndsWith("/" + path)) return transform.gameObject;
+			if (transform.gameObject.activeInHierarchy && ("/" + PathOf(transform)).EndsWith("/" + path) && --nth == 0) return transform.gameObject;
 		}
 		return null;
 	}
