@@ -52,6 +52,8 @@ namespace UnityEngine
 			try
 			{
 				sListener = new TcpListener(IPAddress.Loopback, listenPort);
+				// A server started again at once takes its port back, as Unity's does, while the last run's connections close.
+				sListener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 				sListener.Start();
 			}
 			catch (SocketException e)
