@@ -451,8 +451,8 @@ public class TutorialController : MonoBehaviour
 
     /// <summary>
     /// First-launch repair tutorial. It expects the ship to contain rooms 2, 3, 4, 8 and 13 and
-    /// crew with refer IDs 1 and 2. Scene changes stay locked from the start until every module has
-    /// HealthDamages of 0.
+    /// crew with refer IDs 1 and 2. Scene changes, the menu and autofire stay locked from the start until
+    /// every module has HealthDamages of 0.
     /// </summary>
     System.Collections.IEnumerator FirstTutorial()
     {
@@ -626,6 +626,9 @@ public class TutorialController : MonoBehaviour
         yield return StartCoroutine(ShowHintMessage("All rooms have been repaired. We are ready to go!", -1));
         HideHintMessage();
         Battle.Current.UnlockChangeScene();
+        // The menu and autofire come back as UseWeaponTutorial brings them back after turning them off.
+        BattleUI.Current.EnableMenuButton();
+        BattleUI.Current.EnableAutoFire();
         IsTutorialFinish = true;
         
         // Completion is reported one frame after IsTutorialFinish is set.

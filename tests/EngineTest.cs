@@ -62,6 +62,40 @@ public abstract class EngineTest : IDisposable
 		Tap(point.x, point.y);
 	}
 
+	// The first tutorial, which a new game starts before the first mission's text, played as the player does: its messages
+	// tapped through, Jack sent to the shield room, Anna (standing in the medbay) tapped, then the two rooms it points at
+	// manned, Jack in the weapon room and Anna mending the damaged engine.
+	protected static void PlayTheFirstTutorial()
+	{
+		Ship ship = Game.Current.Team.Ship;
+		for (int i = 0; i < 3; i++)
+		{
+			Tap(640, 360);
+			Host.Wait(1);
+		}
+		SendCrew(Game.Current.Team.CrewsOnBoard[0], ship.FindModule(Settings.ROOM_SHIELD));
+		Host.Wait(8);
+		for (int i = 0; i < 2; i++)
+		{
+			Tap(640, 360);
+			Host.Wait(1);
+		}
+		Camera camera = CameraSplit.Current.LeftCamera;
+		Vector3 point = camera.WorldToScreenPoint(Game.Current.Team.CrewsOnBoard[1].Block.Position + new Vector3(0.5f, 0.3f, 0));
+		Tap(point.x, point.y);
+		Host.Wait(2);
+		for (int i = 0; i < 3; i++)
+		{
+			Tap(640, 360);
+			Host.Wait(1);
+		}
+		SendCrew(Game.Current.Team.CrewsOnBoard[0], ship.FindModule(Settings.ROOM_WEAPON));
+		SendCrew(Game.Current.Team.CrewsOnBoard[1], ship.FindModule(Settings.ROOM_ENGINE));
+		Host.Wait(15);
+		Tap(640, 360);
+		Host.Wait(2);
+	}
+
 	// The first question's answer for a captain with 3000 gold: the pirates leave and the story goes on without a battle.
 	protected static void PayThePiratesOff()
 	{

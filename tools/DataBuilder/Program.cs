@@ -20,6 +20,7 @@ public static class Program
 	// C code [x=int] [y=int] [z=float] [|Text[|Text2]] · R type [type...], its chain one level deeper · + Name: the SHARED lines of that name, at its indent.
 	const string SCRIPTS = @"
 = MainStory
+C 310 |FirstTutorial
 C 8 |pilot
 T Captain, an unknown ship is closing in on us. It does not answer our calls.
 Q What are your orders?
@@ -36,10 +37,12 @@ Q What are your orders?
   C 172 x=-3000
   T They take the gold and leave. There is a station at the edge of this galaxy, let us head there.
   + ToStation
-  C -1
+  C 21
+  C -2
 R 14 15 13
  C 8 |pilot
  T The pirates are done for. There is a station at the edge of this galaxy, let us head there.
+ C 21
  C 23 |gold low
  + ToStation
  C -2
@@ -56,12 +59,16 @@ C 16 |Mission1-2
 C 2 |Mission1-3@Quest1-3
 C 241 x=100 |PirateAttack
 C 310 |StargateTutorial
-C -1
+C 21
+C -2
+C 310 |UseMaintenanceTutorial
 = MainStory/Mission1-3
 C 8 |pirate
 T So you are the captain who chased off our friends. Now you will pay for it!
 C 1 |RD-RS-103
 C 9
+C 253 z=50
+C 251 |hostile
 C 4
 R 14 15 13
  C 8 |pilot
@@ -69,6 +76,7 @@ R 14 15 13
  C 504 z=3
  C 16 |Mission1-3
  C 2 |Mission1-4@Dock
+ C 21
  C 23 |gold med
  C -2
  C 755
@@ -79,14 +87,17 @@ C 310 |UseHangarTutorial
 C 504 z=5.25
 C 16 |Mission1-4
 C 2 |Mission1-5@Colosseum
-C -1
+C 21
+C -2
 = MainStory/Mission1-5
 C 8 |operator
 T Welcome to the arena, captain.
 C 330
 C 310 |ArenaTutorial
+C 504 z=5.5
 C 16 |Mission1-5
-C -1
+C 21
+C -2
 = AllCrewDie
 C 8 |pilot
 T Our whole crew is down. The ship drifts away...
@@ -96,6 +107,7 @@ C 921
 C 251 |hostile
 C 4
 R 14 15 13
+ C 21
  C 31
  C -2
 = ArenaLoseCutscene
@@ -114,6 +126,7 @@ C 252 z=50
 C 251 |hostile
 C 4
 R 14 15 13
+ C 21
  C 23 |gold low
  C -2
 R 12
@@ -129,6 +142,7 @@ C 1022 x=30 |Boarding
 C 4
 R 14 15 13
  C 1025
+ C 21
  C 23 |gold med
  C -2
 R 45
@@ -146,18 +160,21 @@ C 922
 C 251 |hostile
 C 4
 R 14 15 13
+ C 21
  C 23 |gold low
  C -2
 = SideQuest1
 C 1052 |SideQuest1
 C 8 |civilian
 T Thank you for stopping by, captain. Take this for your trouble, and one of ours who wants to see the galaxy.
-C 23 |fuel low
-C 22
+C 21
+C 23 |module Missile Mk1
 C 141
 C 142 |Lynx01
 C 149
 C 1053 |SideQuest1
+C -2
+C 310 |ModuleInstallTutorial
 = AncientRuins1
 C 8 |pilot
 T These ruins are older than any chart of this sector.
@@ -172,6 +189,7 @@ T A rebel ship with a bounty on its captain hides near this planet.
 C 13 x=1 y=1 |rebel
 C 4
 R 14 15 13
+ C 21
  C 23 |gold med
  C -2
 ";
@@ -328,7 +346,8 @@ R 14 15 13
 	}
 
 	// A one-deck ship built as the ship editor builds one: room prefabs (bridge, engine, weapon,
-	// shield, an empty room) placed on the block grid and read back by the ship's drawer; with two crew.
+	// shield, an empty room; the starter ship also an infirmary) placed on the block grid and read back by the ship's drawer;
+	// with two crew, the tutorials' crew 1 and 2. The weapon room is the tutorials' room 1.
 	static Team BuildTeam(string name, List<ModuleItem> items)
 	{
 		Team team = new Team();
@@ -345,7 +364,7 @@ R 14 15 13
 		ship.BaseHealth = ship.Health = (byte)(light ? 4 : 20);
 		Vector3 offset = (Vector3)typeof(Ship).GetField("Offset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ship);
 		int column = 0;
-		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", light ? null : "Shield Mk1", null })
+		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", light ? null : "Shield Mk1", null }.Concat(name == "Starcat" ? new[] { "Infirmary Mk1" } : new string[0]))
 		{
 			ModuleData data = item != null ? items.First(i => i.Name == item).Data : ModuleData.CreateModuleData(Settings.ROOM_EMPTY);
 			// An empty slot stands for the room that fits there: the shield's, and after it a cloak's.
@@ -355,10 +374,12 @@ R 14 15 13
 			module.transform.parent = ship.transform;
 			module.transform.position = offset + new Vector3(column * Block.WIDTH, 2 * Block.HEIGHT, 0);
 			module.CopyFromModuleData(data);
+			if (module.RoomType == Settings.ROOM_WEAPON) { module.TutorialReferID = 1; module.UpdateToSelfModuleData(); }
 			column += ship.GetRoomSize(module.RoomType, module.Style);
 		}
 		ship.GetComponent<ShipDrawer>().ReloadModulesFromGameObject();
-		foreach (var row in CREW.Take(2)) Game.Current.CreateAndAddCrewFromCrewData(CrewDataDB.CachedCrewDataDB.QueryByDatabaseKey(row.Key), team);
+		byte refer = 0;
+		foreach (var row in CREW.Take(2)) Game.Current.CreateAndAddCrewFromCrewData(CrewDataDB.CachedCrewDataDB.QueryByDatabaseKey(row.Key), team).TutorialReferID = ++refer;
 		return team;
 	}
 	class Line { public int Depth; public char Kind; public string Rest; public List<Line> Children = new List<Line>(); }

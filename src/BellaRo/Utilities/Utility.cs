@@ -118,7 +118,7 @@ namespace BellaRo.Utilities
 
 		/// <summary>
 		/// Copies the catalogue stats of each module's item into the module, so balance changes
-		/// reach saved ships. Damage stays; a module whose item is not in the catalogue is left as
+		/// reach saved ships. Damage and the tutorials' refer ID stay; a module whose item is not in the catalogue is left as
 		/// it is.
 		/// </summary>
 		public static void SyncShipModulesAttributesWithDatabase(Ship ship, ModuleItemDB db)
@@ -132,8 +132,10 @@ namespace BellaRo.Utilities
 					continue;
 				}
 				byte healthDamages = module.HealthDamages;
+				byte tutorialReferID = module.TutorialReferID;
 				module.CopyFromModuleData(item.Data);
 				module.HealthDamages = healthDamages;
+				module.TutorialReferID = tutorialReferID;
 				module.UpdateToSelfModuleData();
 			}
 		}
@@ -148,7 +150,7 @@ namespace BellaRo.Utilities
 
 		/// <summary>
 		/// Copies the catalogue stats of the entry with the record's database key into the record.
-		/// The crew's own name, look, positions and damage stay, and so do its experience and skill
+		/// The crew's own name, look, positions, damage and tutorial refer ID stay, and so do its experience and skill
 		/// levels when keepProgress is set. A record with no entry is left as it is.
 		/// </summary>
 		public static void SyncCrewDataAttributeWithDatabase(CrewData data, CrewDataDB db, bool keepProgress)
@@ -168,6 +170,7 @@ namespace BellaRo.Utilities
 			data.MarkPosX = own.MarkPosX;
 			data.MarkPosY = own.MarkPosY;
 			data.HealthDamages = own.HealthDamages;
+			data.TutorialReferID = own.TutorialReferID;
 			if (keepProgress)
 			{
 				data.PilotSkillExperience = own.PilotSkillExperience;
