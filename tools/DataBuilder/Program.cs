@@ -174,7 +174,6 @@ C 142 |Lynx01
 C 149
 C 1053 |SideQuest1
 C -2
-C 310 |ModuleInstallTutorial
 = AncientRuins1
 C 8 |pilot
 T These ruins are older than any chart of this sector.
@@ -347,7 +346,7 @@ R 14 15 13
 
 	// A one-deck ship built as the ship editor builds one: room prefabs (bridge, engine, weapon,
 	// shield, an empty room; the starter ship also an infirmary) placed on the block grid and read back by the ship's drawer;
-	// with two crew, the tutorials' crew 1 and 2. The weapon room is the tutorials' room 1.
+	// with two crew, the tutorials' crew 1 and 2.
 	static Team BuildTeam(string name, List<ModuleItem> items)
 	{
 		Team team = new Team();
@@ -374,7 +373,6 @@ R 14 15 13
 			module.transform.parent = ship.transform;
 			module.transform.position = offset + new Vector3(column * Block.WIDTH, 2 * Block.HEIGHT, 0);
 			module.CopyFromModuleData(data);
-			if (module.RoomType == Settings.ROOM_WEAPON) { module.TutorialReferID = 1; module.UpdateToSelfModuleData(); }
 			column += ship.GetRoomSize(module.RoomType, module.Style);
 		}
 		ship.GetComponent<ShipDrawer>().ReloadModulesFromGameObject();

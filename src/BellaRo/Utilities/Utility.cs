@@ -118,7 +118,7 @@ namespace BellaRo.Utilities
 
 		/// <summary>
 		/// Copies the catalogue stats of each module's item into the module, so balance changes
-		/// reach saved ships. Damage and the tutorials' refer ID stay; a module whose item is not in the catalogue is left as
+		/// reach saved ships. Damage stays; a module whose item is not in the catalogue is left as
 		/// it is.
 		/// </summary>
 		public static void SyncShipModulesAttributesWithDatabase(Ship ship, ModuleItemDB db)
@@ -132,10 +132,8 @@ namespace BellaRo.Utilities
 					continue;
 				}
 				byte healthDamages = module.HealthDamages;
-				byte tutorialReferID = module.TutorialReferID;
 				module.CopyFromModuleData(item.Data);
 				module.HealthDamages = healthDamages;
-				module.TutorialReferID = tutorialReferID;
 				module.UpdateToSelfModuleData();
 			}
 		}
