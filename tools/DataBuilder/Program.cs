@@ -67,19 +67,14 @@ C 8 |pirate
 T So you are the captain who chased off our friends. Now you will pay for it!
 C 1 |RD-RS-103
 C 9
-C 253 z=50
+C 253 z=75
 C 251 |hostile
 C 4
-R 14 15 13
- C 8 |pilot
- T Their leader is beaten. Word of this will travel fast.
- C 504 z=3
- C 16 |Mission1-3
- C 2 |Mission1-4@Dock
- C 21
- C 23 |gold med
- C -2
- C 755
+R 14 15
+ + LeaderBeaten
+R 13
+ C 5
+ + LeaderBeaten
 = MainStory/Mission1-4
 C 8 |operator
 T Welcome to the hangar, captain. Here your ships, crews and cargo are kept, and the arena nearby is open to you now.
@@ -193,10 +188,14 @@ R 14 15 13
  C -2
 ";
 
-	// Lines that several scripts share: the first mission's ends unlock the menus (511-516), set progress 1 and bookmark the station mission.
+	// Lines that several scripts share: the first mission's ends unlock the menus (511-516), set progress 1 and bookmark the station mission;
+	// the third mission's ends (its enemy destroyed, or surrendered and the battle ended) pan back to the player's ship, set progress 3,
+	// pay and ask for a rating.
 	static readonly Dictionary<string, string[]> SHARED = new Dictionary<string, string[]>
 	{
 		["ToStation"] = new[] { "C 511", "C 512", "C 513", "C 514", "C 515", "C 516", "C 504 z=1", "C 2 |Mission1-2@Quest1-2" },
+		["LeaderBeaten"] = new[] { "C 8 |pilot", "T Their leader is beaten. Word of this will travel fast.", "C -1", "C 504 z=3", "C 16 |Mission1-3", "C 2 |Mission1-4@Dock",
+			"C 21", "C 23 |gold med", "C -2", "C 755" },
 	};
 
 	public static void Main(string[] args)
