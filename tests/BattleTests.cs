@@ -6,11 +6,13 @@ using Xunit;
 
 public class BattleTests : EngineTest
 {
+	// A new game's battle scene, its first tutorial played.
 	static void EnterBattle()
 	{
 		LoadNewGame();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
-		Host.Step();
+		Host.Wait(3);
+		PlayTheFirstTutorial();
 	}
 
 	// A new game starts the main story at the start beacon: its text, its question, then the enemy and the battle.
@@ -62,16 +64,16 @@ public class BattleTests : EngineTest
 		BattleUI.Current.RefreshWeaponSkillCards();
 	}
 
-	// In the first battle, the player taps a crew member, then the weapon room: the crew walks there and mans it.
+	// In the first battle, the player taps a crew member, then the shield room: the crew walks there and mans it.
 	[Fact]
-	public void CrewSentToTheWeaponRoomMansIt()
+	public void CrewSentToTheShieldRoomMansIt()
 	{
 		StartFirstBattle();
-		WeaponModule weapon = Game.Current.Team.Ship.GetComponentsInChildren<WeaponModule>()[0];
-		Assert.False(weapon.IsManned);
-		SendCrew(Game.Current.Team.CrewsOnBoard[0], weapon);
+		ShieldModule shield = Game.Current.Team.Ship.GetComponentsInChildren<ShieldModule>()[0];
+		Assert.False(shield.IsManned);
+		SendCrew(Game.Current.Team.CrewsOnBoard[1], shield);
 		Host.Wait(5);
-		Assert.True(weapon.IsManned);
+		Assert.True(shield.IsManned);
 	}
 
 	// The player mans the weapon and drags the weapon card onto the enemy's weapon room (on screen once the enemy
@@ -140,27 +142,58 @@ public class BattleTests : EngineTest
 		Assert.Equal(2340, Game.Current.CurrentPlayerProfile.Gold);
 	}
 
-	// A script's surrender threshold (command 253, set before the battle starts): the player's first hit takes the
-	// enemy to it, the enemy surrenders and the mission's reaction scene plays.
-	[Fact]
-	public void EnemySurrendersAtItsHullThreshold()
+	// The main story's third mission, at the beacon the station's mission bookmarks (the pirates of the first paid off), its
+	// text tapped away: its pirate's battle begins.
+	static void StartTheThirdMission()
 	{
 		EnterBattle();
 		Host.Wait(2);
+		PayThePiratesOff();
+		Beacon beacon;
+		StaticBeaconManager.Current.TryGetStaticBeacon("Quest1-2", out beacon);
+		WarpTo(beacon);
+		PlayTheStationMission();
+		StaticBeaconManager.Current.TryGetStaticBeacon("Quest1-3", out beacon);
+		WarpTo(beacon);
 		Tap(640, 360);
-		Host.Wait(1);
-		Click("Choices0");
-		while (Game.Current.EnemyTeam.Captain == null) Host.Step();
-		Game.Current.EnemyTeam.Captain.SurrenderHullPercent = 75;
-		Host.Wait(8);
+		Host.Wait(2);
+	}
+
+	// The third mission's pirate is made hostile by its script (command 251): it mans its weapon and fires at the player's ship.
+	[Fact]
+	public void ThirdMissionsPirateFiresAtThePlayer()
+	{
+		StartTheThirdMission();
+		Assert.Equal(BattleState.HOSTILE, Game.Current.EnemyTeam.Captain.State);
+		int damage = Game.Current.Team.Ship.HealthDamages;
+		Host.Wait(12);
+		Assert.True(Game.Current.Team.Ship.HealthDamages > damage);
+	}
+
+	// The third mission's surrender threshold (command 253, three quarters of the hull): the player's first hit takes the pirate
+	// to it, it surrenders, the battle ends and the mission's reaction plays once, paying its reward.
+	[Fact]
+	public void EnemySurrendersAtItsHullThreshold()
+	{
+		StartTheThirdMission();
+		Assert.Equal(75f, Game.Current.EnemyTeam.Captain.SurrenderHullPercent);
 		Team team = Game.Current.Team;
+		team.SetInvincible(true);
+		Host.Wait(6);
 		SendCrew(team.CrewsOnBoard[0], team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
 		Host.Wait(3);
-		Game.Current.EnemyTeam.Captain.MakeHostile();
+		int gold = Game.Current.CurrentPlayerProfile.Gold;
 		Program.Drag(Program.Find("WeaponCardPrefab(Clone)/Sprite"), 911, 288);
 		Host.Wait(15);
 		Assert.Equal(1, Game.Current.EnemyTeam.Ship.HealthDamages);
-		Assert.Contains("done for", DialogUI.Current.LblText.text);
+		Assert.False(Battle.Current.IsInBattle());
+		Assert.Contains("leader is beaten", DialogUI.Current.LblText.text);
+		Tap(640, 360);
+		Host.Wait(3);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(3);
+		Assert.InRange(Game.Current.CurrentPlayerProfile.Gold - gold, 200, 350);
+		Assert.Equal(3f, Game.Current.CurrentPlayerProfile.OverallProgress);
 	}
 
 	// The hit roll (Ship.CanDodgeBullet, 0.01 × (accuracy + 50 − evasion) against a roll; evasion counts once the enemy

@@ -42,9 +42,10 @@ public class DevToolsTests : EngineTest
 		Assert.True(Game.Current.IsAllowSaveData);
 	}
 
-	// The main story's text tapped away, then its first answer chosen.
+	// The main story's first tutorial played and its text tapped away, then its first answer chosen.
 	static void AnswerTheFirstQuestion()
 	{
+		PlayTheFirstTutorial();
 		Host.SetMousePosition(640, 360);
 		Host.SetMouseButton(0, true);
 		Host.Step();
@@ -106,7 +107,7 @@ public class DevToolsTests : EngineTest
 		Team back = new Team();
 		Utility.LoadTeam(back, Path.Combine(FileManager.GetGameDataShipDataFolder(), "Built.team"));
 		Assert.Equal("Starcat", back.Ship.ShipName);
-		Assert.Equal(5, back.Ship.GetComponentsInChildren<BellaRo.Module>().Length);
+		Assert.Equal(6, back.Ship.GetComponentsInChildren<BellaRo.Module>().Length);
 		Assert.Equal(2, back.CrewsOnBoard.Count);
 	}
 
@@ -223,13 +224,15 @@ public class DevToolsTests : EngineTest
 		Assert.All(emptyRooms, room => Assert.Equal(0f, room.RoomBackground.GetComponent<Renderer>().material.color.a));
 	}
 
-	// A developer's battle scene: the player's battle scene with the tool beside its root scripts, on a new game's save.
+	// A developer's battle scene: the player's battle scene with the tool beside its root scripts, on a new game's save past its
+	// start (the story's first tutorial would take the tool's taps).
 	static T LoadBattleToolScene<T>() where T : MonoBehaviour
 	{
 		Type[] types = typeof(Game).Assembly.GetTypes();
 		Host.RegisterScene("BattleTools", Program.Scenes.First(scene => scene[0] == "Battle").Skip(1)
 			.Select(root => root.Split('+').Select(name => types.First(type => type.Name == name)).ToArray()).Append(new[] { typeof(T) }).ToArray());
 		LoadNewGame();
+		Game.Current.CurrentPlayerProfile.SetOverallProgress(1);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("BattleTools");
 		Host.Wait(2);
 		return UnityEngine.Object.FindObjectOfType<T>();

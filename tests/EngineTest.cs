@@ -107,6 +107,32 @@ public abstract class EngineTest : IDisposable
 		Click("Choices2");
 		Host.Wait(2);
 		Tap(640, 360);
+		Host.Wait(3);
+		// The mission's end commits its result (the reward panel, empty) and saves it.
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(2);
+	}
+
+	// The station's mission as the player plays it: its text, its tutorial, its end (the reward panel, empty), then the maintenance
+	// tutorial for the hull the new ship lost half of: the menu, maintenance, the hull's repair, confirmed, and its messages.
+	protected static void PlayTheStationMission()
+	{
+		Tap(640, 360);
+		Host.Wait(7);
+		Tap(640, 360);
+		Host.Wait(2);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(3);
+		foreach (string button in new[] { "MenuSprite", "BttnMaintenance", "BttnMaintenanceHull", "confirmButton" })
+		{
+			Click(button);
+			Host.Wait(3);
+		}
+		for (int i = 0; i < 2; i++)
+		{
+			Tap(640, 360);
+			Host.Wait(1);
+		}
 		Host.Wait(2);
 	}
 

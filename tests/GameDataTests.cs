@@ -17,8 +17,10 @@ public class GameDataTests : EngineTest
 		Assert.True(Hangar.Current.LoadTeam(Game.Current.Team, Hangar.Current.GetTeamGuids(0)));
 		Ship ship = Game.Current.Team.Ship;
 		Assert.Equal("Starcat", ship.ShipName);
-		Assert.Equal(new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", "Shield Mk1", "Unnamed" }, ship.GetComponentsInChildren<Module>().Select(m => m.ItemName).OrderBy(n => n, StringComparer.Ordinal));
+		Assert.Equal(new[] { "Bridge Mk1", "Engine Mk1", "Infirmary Mk1", "Laser Mk1", "Shield Mk1", "Unnamed" }, ship.GetComponentsInChildren<Module>().Select(m => m.ItemName).OrderBy(n => n, StringComparer.Ordinal));
 		Assert.Equal(new[] { "CommonF01", "CommonM01" }, Game.Current.Team.CrewsOnBoard.ConvertAll(c => c.Data.DatabaseKey).OrderBy(k => k, StringComparer.Ordinal));
+		// The first tutorial's crew 1 and 2.
+		Assert.Equal(new[] { 1, 2 }, Game.Current.Team.CrewsOnBoard.ConvertAll(c => (int)c.TutorialReferID).OrderBy(id => id));
 	}
 
 	[Fact]
@@ -36,8 +38,8 @@ public class GameDataTests : EngineTest
 				scene.Update(0);
 			}
 		}
-		Assert.Equal(" C8 T Q C1 C9 C4", played);
-		Assert.Equal("RD-RS-103", ((CommandScene)((QuestionScene)mission.OpeningScene.Next.Next).Answers[0].Scene).Text);
+		Assert.Equal(" C310 C8 T Q C1 C9 C4", played);
+		Assert.Equal("RD-RS-103", ((CommandScene)((QuestionScene)mission.OpeningScene.Next.Next.Next).Answers[0].Scene).Text);
 		Assert.NotNull(mission.EnemyDestoryedScene);
 		Assert.NotNull(Mission.CreateFromResource("Mission/MainStory/Mission1-2"));
 	}

@@ -16,6 +16,7 @@ public class HangarTests : EngineTest
 		LoadNewGame();
 		Scenes.LoadScene("Battle");
 		Host.Wait(3);
+		PlayTheFirstTutorial();
 		ConfirmDialogUI.GetConfirmButton().InputLayer = ConfirmDialogUI.GetCancelButton().InputLayer = Settings.INPUT_LAYER_DIALOG;
 		Profile.IsUnlockHangar = Profile.IsUnlockStarGate = true;
 	}

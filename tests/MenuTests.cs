@@ -16,6 +16,7 @@ public class MenuTests : EngineTest
 		LoadNewGame();
 		Scenes.LoadScene("Battle");
 		Host.Wait(3);
+		PlayTheFirstTutorial();
 		// The confirmation dialog's buttons are on the dialog layer in its prefab, the one layer Show leaves on.
 		ConfirmDialogUI.GetConfirmButton().InputLayer = ConfirmDialogUI.GetCancelButton().InputLayer = Settings.INPUT_LAYER_DIALOG;
 		// The menus the story unlocks (script commands 511-516).
@@ -69,12 +70,7 @@ public class MenuTests : EngineTest
 	// The new game's first mission ended as a captain with 5000 gold may end it (paying the pirates off), then the HUD menu button.
 	static MainMenuUIPage OpenMenuAfterTheFirstMission()
 	{
-		Profile.EarnGold(5000 - Profile.Gold);
-		TapScreen();
-		Click(Program.Find("Choices2").transform);
-		Host.Wait(1);
-		TapScreen();
-		Host.Wait(1);
+		PayThePiratesOff();
 		Click(BattleUI.Current.MenuSprite);
 		Host.Wait(1);
 		return Assert.IsType<MainMenuUIPage>(InGameMenuController.Current.CurrentPage);

@@ -41,6 +41,13 @@ public class StartTests : EngineTest
 		Assert.Equal("Starcat", Game.Current.Team.Ship.ShipName);
 		Assert.Equal(2, Game.Current.Team.CrewsOnBoard.Count);
 		Assert.Equal(Settings.BOOTSTRAP_MISSION_NAME, MissionManager.Current.Mission.Name);
+		// The new game begins with the first tutorial (script command 310), on the starter ship's rooms, its medbay included;
+		// played through, it gives the menu back and the first mission's text follows.
+		Assert.Equal("This is your spaceship, Commander.", TutorialUI.Current.LabelMessage.text);
+		Assert.NotNull(Game.Current.Team.Ship.FindRoom(Settings.ROOM_INFIRMARY));
+		PlayTheFirstTutorial();
+		Assert.True(TutorialController.Current.IsTutorialFinish);
+		Assert.True(BattleUI.Current.MenuSprite.GetComponent<NGUIButtonEvent>().enabled);
 		Assert.Equal("Captain, an unknown ship is closing in on us. It does not answer our calls.", Program.Find("DialogUI/LblText").GetComponent<UILabel>().text);
 
 		// A second start: the name and the intro were once only; the same user.

@@ -231,6 +231,7 @@ public class StoreTests : EngineTest, IDisposable
 		LoadGame();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
 		Host.Wait(3);
+		PlayTheFirstTutorial();
 	}
 
 	// The battle scene once the story has opened the adventure book, saved as by then (the book's folders come with the first save);
@@ -353,10 +354,7 @@ public class StoreTests : EngineTest, IDisposable
 		// The pirates paid off, the station's mission is bookmarked.
 		PayThePiratesOff();
 		WarpTo("Quest1-2");
-		Tap(640, 360);
-		Host.Wait(7);
-		Tap(640, 360);
-		Host.Wait(2);
+		PlayTheStationMission();
 		Assert.Contains(GalaxyController.Current.Galaxy.Bookmarks.GetValues(), bookmark => bookmark.Beacon.name == "Quest1-3");
 		Assert.False(Game.Current.IsAdventureBookAvailable());
 		WarpTo("Quest1-3");
@@ -372,18 +370,25 @@ public class StoreTests : EngineTest, IDisposable
 		Click("RewardPanelUI/BttnOk");
 		Host.Wait(2);
 		Assert.True(TwoStepRatingDialogUI.GetInstance().gameObject.activeSelf);
-		// The next mission, at the hangar beacon, opens the arena (progress 5.25); the arena beacon's marks the first visit.
+		// The next mission, at the hangar beacon, opens the arena (progress 5.25); the arena beacon's marks the first visit and takes the
+		// story past 5.25, where distress signals begin: the game bookmarks one on the map.
 		Click("btnSubmit");
 		Assert.False(Game.Current.CurrentPlayerProfile.IsUnlockArena);
 		WarpTo("Dock");
 		Tap(640, 360);
 		Host.Wait(2);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(2);
 		Assert.True(Game.Current.CurrentPlayerProfile.IsUnlockArena);
 		WarpTo("Colosseum");
 		Tap(640, 360);
 		Host.Wait(5);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(2);
 		Assert.True(Game.Current.CurrentPlayerProfile.VisitedArena);
 		Assert.False(MissionManager.Current.IsPlaying);
+		Assert.Equal(5.5f, Game.Current.CurrentPlayerProfile.OverallProgress);
+		Assert.Contains(GalaxyController.Current.Galaxy.Bookmarks.GetValues(), bookmark => bookmark.BookmarkType == BeaconBookmarkType.DISTRESS);
 	}
 
 	// Warps to the named beacon as the travel dialog's confirmation does.

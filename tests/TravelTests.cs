@@ -15,7 +15,8 @@ public class TravelTests : EngineTest
 	{
 		LoadNewGame();
 		Scenes.LoadScene("Battle");
-		Host.Wait(2);
+		Host.Wait(3);
+		PlayTheFirstTutorial();
 	}
 
 	static PlayerProfile Profile { get { return Game.Current.CurrentPlayerProfile; } }
@@ -29,13 +30,15 @@ public class TravelTests : EngineTest
 		Host.Step();
 	}
 
-	// The first mission's orders given, its battle begins.
+	// The first mission's orders given, its battle begins. The first tutorial keeps the bridge off until that battle is won
+	// (the bridge tutorial turns it on); these trips leave the battle through it, turned on as script command 183 does.
 	static void StartTheFirstBattle()
 	{
 		Tap(new Vector3(640, 360));
 		Host.Wait(1);
 		Click("Choices0");
 		Host.Wait(8);
+		Game.Current.Team.Ship.GetComponentsInChildren<BridgeModule>()[0].EnableModule();
 	}
 
 	// A crew member sent to the bridge mans it, and the bridge's jump card opens the star map.
@@ -67,10 +70,7 @@ public class TravelTests : EngineTest
 		PayThePiratesOff();
 		OpenStarMap();
 		TravelTo("Quest1-2");
-		Tap(new Vector3(640, 360));
-		Host.Wait(7);
-		Tap(new Vector3(640, 360));
-		Host.Wait(2);
+		PlayTheStationMission();
 	}
 
 	// From the ship, with no mission playing: the jump card, then the travel.
@@ -138,13 +138,10 @@ public class TravelTests : EngineTest
 		TravelTo("Quest1-2");
 		Assert.Equal("quest_bg_operator", DialogUI.Current.AvatarBackground.mainTexture.name);
 		Assert.Equal("Welcome to the station, captain. Our shop, hangar and star gate are open to you.", DialogUI.Current.LblText.text);
-		Tap(new Vector3(640, 360));
-		Host.Wait(7);
-		Assert.False(TutorialController.Current.IsTutorialFinish);
-		Assert.NotEqual("", TutorialUI.Current.LabelMessage.text);
-		Tap(new Vector3(640, 360));
-		Host.Wait(2);
+		// Its star gate tutorial, its end, then the maintenance tutorial repairs the hull.
+		PlayTheStationMission();
 		Assert.True(TutorialController.Current.IsTutorialFinish);
+		Assert.Equal(0, Game.Current.Team.Ship.HealthDamages);
 		Assert.False(MissionManager.Current.IsPlaying);
 		Assert.True(Profile.IsUnlockShop && Profile.IsUnlockHangar && Profile.IsUnlockStarGate);
 		Assert.Equal(2f, Profile.OverallProgress);
@@ -270,15 +267,24 @@ public class TravelTests : EngineTest
 		Assert.Equal("SideQuest1", MissionManager.Current.Mission.QuestName);
 		Assert.Equal(BellaRo.Entity.SideQuest.SideQuestStatusEnum.Seen, BellaRo.Entity.SideQuest.SideQuestManager.GetSideQuestStatus("SideQuest1"));
 		Assert.Equal(DateTime.MaxValue, MissionManager.Current.GetQuestFromGuid(MissionManager.Current.Mission.QuestReferenceGuid).ExpiredTime);
-		// Its reward, and a crew member recruited from the crew database (commands 141, 142, 149) who joins the ship and gets the new-crew badge.
+		// A crew member recruited from the crew database (commands 141, 142, 149) who joins the ship and gets the new-crew badge,
+		// and its reward, a module (the reward panel lists it alone), which goes to the cargo.
 		Tap(new Vector3(640, 360));
 		Host.Wait(3);
+		Assert.Equal("Missile Mk1", Program.Find("CellControllerPrefab(Clone)/Content/LblItemNameLine1").GetComponent<UILabel>().text);
 		Click("RewardPanelUI/BttnOk");
 		Host.Wait(3);
+		Assert.Equal("Missile Mk1", Game.Current.Team.Ship.Cargo.GetItemAt(0).Name);
 		Assert.Equal(3, Game.Current.Team.CrewsOnBoard.Count);
 		Crew recruit = Game.Current.Team.CrewsOnBoard[2];
 		Assert.Equal(CharacterType.Lynx, recruit.characterType);
 		Assert.Contains(recruit.CrewName, PlayerPrefsWrapper.GetNewCrewBadgeList);
+		// The quest's end saved what it changed: after a restart the recruit is on board and the side quest does not play again.
+		Game.Current.LoadData();
+		Scenes.LoadScene("Battle");
+		Host.Wait(3);
+		Assert.Equal(3, Game.Current.Team.CrewsOnBoard.Count);
+		Assert.False(MissionManager.Current.IsPlaying);
 	}
 
 	// An undiscovered ancient location plays its quest, which marks it discovered in the adventure book.
@@ -433,6 +439,15 @@ public class TravelTests : EngineTest
 		Assert.Equal("Welcome to the station, captain. Our shop, hangar and star gate are open to you.", DialogUI.Current.LblText.text);
 		Beacon station = Profile.CurrentBeacon;
 		Assert.Equal("Quest1-2", station.name);
+		// The station's mission commits its own reward block, which starts from nothing: the first battle's gold is not paid again.
+		int gold = Profile.Gold;
+		Tap(new Vector3(640, 360));
+		Host.Wait(7);
+		Tap(new Vector3(640, 360));
+		Host.Wait(2);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(1);
+		Assert.Equal(gold, Profile.Gold);
 		Game.Current.LoadData();
 		Assert.True(Profile.CurrentBeacon == station);
 	}

@@ -36,6 +36,7 @@ Q What are your orders?
   C 651 z=3000 |min_gold
   C 172 x=-3000
   T They take the gold and leave. There is a station at the edge of this galaxy, let us head there.
+  C 183 |Bridge
   + ToStation
   C 21
   C -2
