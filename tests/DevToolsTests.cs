@@ -55,9 +55,10 @@ public class DevToolsTests : EngineTest
 		Assert.True(Game.Current.IsAllowSaveData);
 	}
 
-	// The main story's text tapped away, then its first answer chosen.
+	// The main story's first tutorial played and its text tapped away, then its first answer chosen.
 	static void AnswerTheFirstQuestion()
 	{
+		PlayTheFirstTutorial();
 		Host.SetMousePosition(640, 360);
 		Host.SetMouseButton(0, true);
 		Host.Step();
@@ -118,7 +119,7 @@ public class DevToolsTests : EngineTest
 		Team back = new Team();
 		Utility.LoadTeam(back, Path.Combine(FileManager.GetGameDataShipDataFolder(), "Built.team"));
 		Assert.Equal("Starcat", back.Ship.ShipName);
-		Assert.Equal(5, back.Ship.GetComponentsInChildren<BellaRo.Module>().Length);
+		Assert.Equal(6, back.Ship.GetComponentsInChildren<BellaRo.Module>().Length);
 		Assert.Equal(2, back.CrewsOnBoard.Count);
 	}
 

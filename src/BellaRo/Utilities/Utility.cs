@@ -148,7 +148,7 @@ namespace BellaRo.Utilities
 
 		/// <summary>
 		/// Copies the catalogue stats of the entry with the record's database key into the record.
-		/// The crew's own name, look, positions and damage stay, and so do its experience and skill
+		/// The crew's own name, look, positions, damage and tutorial refer ID stay, and so do its experience and skill
 		/// levels when keepProgress is set. A record with no entry is left as it is.
 		/// </summary>
 		public static void SyncCrewDataAttributeWithDatabase(CrewData data, CrewDataDB db, bool keepProgress)
@@ -168,6 +168,7 @@ namespace BellaRo.Utilities
 			data.MarkPosX = own.MarkPosX;
 			data.MarkPosY = own.MarkPosY;
 			data.HealthDamages = own.HealthDamages;
+			data.TutorialReferID = own.TutorialReferID;
 			if (keepProgress)
 			{
 				data.PilotSkillExperience = own.PilotSkillExperience;
