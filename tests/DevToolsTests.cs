@@ -20,10 +20,16 @@ public class DevToolsTests : EngineTest
 		Program.Run(line.Split(' ', 3));
 	}
 
-	// The tool's scene started from the player, as a developer presses play in it.
-	static T StartTool<T>(string scene = null) where T : MonoBehaviour
+	// The tool's scene started from the player, as a developer presses play in it; on a save past the story's start
+	// (saved, as a debug run loads the save again), no battle scene starts the first tutorial to take the tool's taps.
+	static T StartTool<T>(string scene = null, bool pastTheStart = false) where T : MonoBehaviour
 	{
 		Program.StartScene(scene ?? typeof(T).Name);
+		if (pastTheStart)
+		{
+			Game.Current.CurrentPlayerProfile.SetOverallProgress(1);
+			Game.Current.SaveData();
+		}
 		Host.Step();
 		return UnityEngine.Object.FindObjectOfType<T>();
 	}
@@ -96,7 +102,7 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void CaptainDebuggerListsTheEnemyCaptainsTasksInBattle()
 	{
-		StartTool<CaptainDebugger>();
+		StartTool<CaptainDebugger>(pastTheStart: true);
 		Command("debug PirateAttack");
 		Host.Wait(6);
 		Tap(640, 360);
@@ -237,7 +243,7 @@ public class DevToolsTests : EngineTest
 	[Fact]
 	public void PerformanceTesterLoadsOneShipOnBothSidesAndClicksThroughItsViews()
 	{
-		WP620PerfTester tester = StartTool<WP620PerfTester>();
+		WP620PerfTester tester = StartTool<WP620PerfTester>(pastTheStart: true);
 		Host.Wait(2);
 		Assert.Equal("playercontest10", Battle.Current.Team.Ship.ShipName);
 		Assert.Equal("playercontest10", Battle.Current.EnemyTeam.Ship.ShipName);
