@@ -19,6 +19,8 @@ namespace UnityEngine
 			LogCallback callback = logMessageReceived;
 			if (callback != null) callback(text, type == LogType.Log ? "" : Environment.StackTrace, type);
 		}
+		// A new run, as a new process, has no listeners of the run before (the log recorder of each run would keep every later line).
+		internal static void Reset() { logMessageReceived = null; }
 
 		/// <summary>Root of the save files: the UNITY_PERSISTENT_DATA_PATH environment variable, by default ~/.spaceship-crew.</summary>
 		public static string persistentDataPath

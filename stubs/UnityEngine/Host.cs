@@ -86,6 +86,7 @@ namespace UnityEngine
 			Input.Reset();
 			Resources.Reset();
 			PlayerPrefs.Reset();
+			Application.Reset();
 		}
 
 		static void Frame()
