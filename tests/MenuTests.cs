@@ -119,6 +119,8 @@ public class MenuTests : EngineTest
 		ItemDetailUIPage detail = Assert.IsType<ItemDetailUIPage>(InGameMenuController.Current.CurrentPage);
 		Click(detail.BttnBuyItem);
 		Click(ConfirmDialogUI.GetConfirmButton());
+		// A module the ship already holds (the starter ship's infirmary) is first asked about: buy another?
+		if (InGameMenuController.Current.CurrentPage == detail) Click(ConfirmDialogUI.GetConfirmButton());
 		Assert.Same(shop, InGameMenuController.Current.CurrentPage);
 		Assert.Equal(1, ship.Cargo.GetNumberOfTotalItems());
 		Assert.Equal(5000 - ship.Cargo.GetItemAt(0).Price, Profile.Gold);
