@@ -59,14 +59,28 @@ public abstract class EngineTest : IDisposable
 		Program.Click(target);
 	}
 
+	// The player taps a block of the ship's view (a crew member's, a room's).
+	static void TapInShip(Vector3 position)
+	{
+		Vector3 point = CameraSplit.Current.LeftCamera.WorldToScreenPoint(position + new Vector3(0.5f, 0.3f, 0));
+		Tap(point.x, point.y);
+	}
+
 	// The player taps a crew member, then a room: the crew walks there.
 	protected static void SendCrew(Crew crew, Module room)
 	{
-		Camera camera = CameraSplit.Current.LeftCamera;
-		Vector3 point = camera.WorldToScreenPoint(crew.Block.Position + new Vector3(0.5f, 0.3f, 0));
-		Tap(point.x, point.y);
-		point = camera.WorldToScreenPoint(room.transform.position + new Vector3(0.5f, 0.3f, 0));
-		Tap(point.x, point.y);
+		TapInShip(crew.Block.Position);
+		TapInShip(room.transform.position);
+	}
+
+	// The player taps the screen's middle past that many messages, a second each.
+	static void TapThrough(int messages)
+	{
+		for (int i = 0; i < messages; i++)
+		{
+			Tap(640, 360);
+			Host.Wait(1);
+		}
 	}
 
 	// The first tutorial, which a new game starts before the first mission's text, played as the player does: its messages
@@ -75,27 +89,13 @@ public abstract class EngineTest : IDisposable
 	protected static void PlayTheFirstTutorial()
 	{
 		Ship ship = Game.Current.Team.Ship;
-		for (int i = 0; i < 3; i++)
-		{
-			Tap(640, 360);
-			Host.Wait(1);
-		}
+		TapThrough(3);
 		SendCrew(Game.Current.Team.CrewsOnBoard[0], ship.FindModule(Settings.ROOM_SHIELD));
 		Host.Wait(8);
-		for (int i = 0; i < 2; i++)
-		{
-			Tap(640, 360);
-			Host.Wait(1);
-		}
-		Camera camera = CameraSplit.Current.LeftCamera;
-		Vector3 point = camera.WorldToScreenPoint(Game.Current.Team.CrewsOnBoard[1].Block.Position + new Vector3(0.5f, 0.3f, 0));
-		Tap(point.x, point.y);
+		TapThrough(2);
+		TapInShip(Game.Current.Team.CrewsOnBoard[1].Block.Position);
 		Host.Wait(2);
-		for (int i = 0; i < 3; i++)
-		{
-			Tap(640, 360);
-			Host.Wait(1);
-		}
+		TapThrough(3);
 		SendCrew(Game.Current.Team.CrewsOnBoard[0], ship.FindModule(Settings.ROOM_WEAPON));
 		SendCrew(Game.Current.Team.CrewsOnBoard[1], ship.FindModule(Settings.ROOM_ENGINE));
 		Host.Wait(15);
@@ -135,11 +135,7 @@ public abstract class EngineTest : IDisposable
 			Click(button);
 			Host.Wait(3);
 		}
-		for (int i = 0; i < 2; i++)
-		{
-			Tap(640, 360);
-			Host.Wait(1);
-		}
+		TapThrough(2);
 		Host.Wait(2);
 	}
 
