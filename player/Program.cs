@@ -109,6 +109,10 @@ public static class Program
 			"GajapongMachineController.BaseMateiralSet 3", "GajapongMachineController.LogoMaterialSet 3",
 			"GajapongUIPage.BannerTextures 3", "GajapongUIPage.DetailTextures 3", "GajapongUIPage.MachineLogoTextures 3" };
 		foreach (string array in arrays) Host.SetArrayLength(array.Split(' ')[0], int.Parse(array.Split(' ')[1]));
+		// The project's script execution order: the tutorial's hint pointer runs after the other scripts, so that a room tapped
+		// through it also reaches the page beneath (the module install tutorial's page reads that release on the pointer's input
+		// layer, which the pointer turns off once tapped).
+		Host.SetExecutionOrder("HintPointerController", 100);
 		// The star map's pictures of the ancient locations, each named after its location's ThumbnailSpriteName (AdventureBook/AncientLocation.asset).
 		Host.SetSceneValue("VisitableBeacon.ancientLocationBeaconTextures", new[] { new Texture2D(1, 1) { name = "ancient_ruins" } });
 		// The game's scene changes pass through the empty loading scene.

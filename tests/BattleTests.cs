@@ -48,13 +48,14 @@ public class BattleTests : EngineTest
 	}
 
 	// A module item fitted as the module install page fits one: over the room of its type, or into the empty slot that
-	// stands for it (the starter ship's last slot stands for a cloak).
+	// stands for it; a cloak, which has no slot on the starter ship (the store's ships have one), over the shield room of its size.
 	static void Fit(string name)
 	{
 		ModuleItem item = ModuleItemDB.CachedAllModuleItemsDB.QueryByName(name);
 		Ship ship = Game.Current.Team.Ship;
-		Module room = ship.GetComponentsInChildren<Module>(true).First(m => m.RoomType == item.GetModuleType() || (m as EmptySpaceModule)?.SubtitueRoomType == item.GetModuleType());
-		Module module = room is EmptySpaceModule ? UnityEngine.Object.Instantiate(ShipDrawer.GetRoomPrefab(item.GetModuleType(), 1), room.transform.position, Quaternion.identity).GetComponent<Module>() : room;
+		Module room = ship.GetComponentsInChildren<Module>(true).OrderBy(m => m is EmptySpaceModule).First(m => m.RoomType == item.GetModuleType()
+			|| (m as EmptySpaceModule)?.SubtitueRoomType == item.GetModuleType() || item.GetModuleType() == Settings.ROOM_CLOAK && m.RoomType == Settings.ROOM_SHIELD);
+		Module module = room.RoomType != item.GetModuleType() ? UnityEngine.Object.Instantiate(ShipDrawer.GetRoomPrefab(item.GetModuleType(), 1), room.transform.position, Quaternion.identity).GetComponent<Module>() : room;
 		module.CopyFromModuleData(item.Data);
 		module.UpdateToSelfModuleData();
 		module.UpdateModuleAppearance();

@@ -125,7 +125,7 @@ public class DevToolsTests : EngineTest
 		Team back = new Team();
 		Utility.LoadTeam(back, Path.Combine(FileManager.GetGameDataShipDataFolder(), "Built.team"));
 		Assert.Equal("Starcat", back.Ship.ShipName);
-		Assert.Equal(6, back.Ship.GetComponentsInChildren<BellaRo.Module>().Length);
+		Assert.Equal(7, back.Ship.GetComponentsInChildren<BellaRo.Module>().Length);
 		Assert.Equal(2, back.CrewsOnBoard.Count);
 	}
 

@@ -17,7 +17,7 @@ public class GameDataTests : EngineTest
 		Assert.True(Hangar.Current.LoadTeam(Game.Current.Team, Hangar.Current.GetTeamGuids(0)));
 		Ship ship = Game.Current.Team.Ship;
 		Assert.Equal("Starcat", ship.ShipName);
-		Assert.Equal(new[] { "Bridge Mk1", "Engine Mk1", "Infirmary Mk1", "Laser Mk1", "Shield Mk1", "Unnamed" }, ship.GetComponentsInChildren<Module>().Select(m => m.ItemName).OrderBy(n => n, StringComparer.Ordinal));
+		Assert.Equal(new[] { "Bridge Mk1", "Engine Mk1", "Infirmary Mk1", "Laser Mk1", "Shield Mk1", "Unnamed", "Unnamed" }, ship.GetComponentsInChildren<Module>().Select(m => m.ItemName).OrderBy(n => n, StringComparer.Ordinal));
 		Assert.Equal(new[] { "CommonF01", "CommonM01" }, Game.Current.Team.CrewsOnBoard.ConvertAll(c => c.Data.DatabaseKey).OrderBy(k => k, StringComparer.Ordinal));
 		// The first tutorial's crew 1 and 2.
 		Assert.Equal(new[] { 1, 2 }, Game.Current.Team.CrewsOnBoard.ConvertAll(c => (int)c.TutorialReferID).OrderBy(id => id));

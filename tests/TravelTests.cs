@@ -287,6 +287,41 @@ public class TravelTests : EngineTest
 		Assert.False(MissionManager.Current.IsPlaying);
 	}
 
+	// The side quest's module, the story's first, starts the module install tutorial: the menu, its modules page, the empty
+	// weapon room it points at, then a swipe to the missile, which the room takes; the tutorial's end lets the game save again.
+	[Fact]
+	public void FirstModuleRewardTeachesItsInstallInTheEmptyWeaponRoom()
+	{
+		PayThePiratesOff();
+		OpenStarMap();
+		TravelTo("Cratejebani");
+		Tap(new Vector3(640, 360));
+		Host.Wait(3);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(3);
+		Assert.Contains("Missile module", TutorialUI.Current.LabelMessage.text);
+		Tap(new Vector3(640, 360));
+		Host.Wait(1);
+		Click("MenuSprite");
+		Host.Wait(3);
+		Click("BttnCustomiseModule");
+		Host.Wait(3);
+		ModuleInstallingUIPage page = Assert.IsType<ModuleInstallingUIPage>(InGameMenuController.Current.CurrentPage);
+		Room room = TutorialController.Current.FindRoomByReferID(Game.Current.Team.Ship, 1);
+		Tap(page.shipCamera.WorldToScreenPoint(room.Blocks[0].Position + new Vector3(0.5f, 0.3f, 0)));
+		Host.Wait(1);
+		Host.SetMousePosition(640, 40);
+		Program.Drag(Program.Find("scroller"), 470, 40);
+		Host.Wait(3);
+		Click("InGameMenuController/NavigationPanel/BttnBack");
+		Host.Wait(3);
+		Assert.Equal("Missile Mk1", room.Module.ItemName);
+		Assert.Equal(0, Game.Current.Team.Ship.Cargo.GetNumberOfTotalItems());
+		Assert.True(TutorialController.Current.IsTutorialFinish);
+		Assert.True(Game.Current.IsAllowSaveData);
+		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
+	}
+
 	// An undiscovered ancient location plays its quest, which marks it discovered in the adventure book.
 	[Fact]
 	public void AncientLocationIsDiscoveredByItsQuest()

@@ -1,6 +1,7 @@
 // Stand-in of Unity's player loop: the live objects, message methods found by reflection, activation and destruction.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -11,6 +12,8 @@ namespace UnityEngine
 		internal static List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
 		static List<KeyValuePair<Object, float>> sDestroyQueue = new List<KeyValuePair<Object, float>>();
 		static Dictionary<(Type, string), MethodInfo> sMethods = new Dictionary<(Type, string), MethodInfo>();
+		// The project's script execution order: scripts named here run before (below 0) or after (above 0) the others.
+		internal static Dictionary<string, int> sExecutionOrder = new Dictionary<string, int>();
 
 		internal static void Reset()
 		{
@@ -183,7 +186,7 @@ namespace UnityEngine
 		internal static void Broadcast(string name, object value = null)
 		{
 			sBehaviours.RemoveAll(b => b.mDestroyed);
-			foreach (MonoBehaviour b in sBehaviours.ToArray())
+			foreach (MonoBehaviour b in sBehaviours.OrderBy(b => sExecutionOrder.TryGetValue(b.GetType().Name, out int order) ? order : 0).ToArray())
 				if (Live(b) && b.mStarted) Invoke(b, name, value);
 		}
 	}

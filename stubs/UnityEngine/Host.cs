@@ -50,6 +50,9 @@ namespace UnityEngine
 		/// <summary>A value the scenes hold: a field ("Class.field") or a member of what it holds ("Class.field.member", "….activeSelf").</summary>
 		public static void SetSceneValue(string path, object value) { Placeholders.sValues[path] = value; }
 
+		/// <summary>A script's place in the project's execution order: below 0 it runs before the others, above 0 after them.</summary>
+		public static void SetExecutionOrder(string script, int order) { Engine.sExecutionOrder[script] = order; }
+
 		/// <summary>The root objects of these scripts start inactive, as a scene's hidden dialogs do, until the game shows them.</summary>
 		public static void StartInactive(params Type[] scripts) { SceneManagement.SceneManager.sInactive.UnionWith(scripts); }
 
@@ -77,6 +80,7 @@ namespace UnityEngine
 			Engine.Reset();
 			Placeholders.sArrayLengths.Clear();
 			Placeholders.sValues.Clear();
+			Engine.sExecutionOrder.Clear();
 			SceneManagement.SceneManager.Reset();
 			Time.sTime = Time.sUnscaledTime = Time.sLevelLoadTime = 0;
 			Time.sDeltaTime = Time.sUnscaledDeltaTime = 0;

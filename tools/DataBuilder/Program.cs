@@ -170,6 +170,7 @@ C 142 |Lynx01
 C 149
 C 1053 |SideQuest1
 C -2
+C 310 |ModuleInstallTutorial
 = AncientRuins1
 C 8 |pilot
 T These ruins are older than any chart of this sector.
@@ -348,7 +349,7 @@ R 14 15 13
 	}
 
 	// A one-deck ship built as the ship editor builds one: room prefabs (bridge, engine, weapon,
-	// shield, an empty room; the starter ship also an infirmary) placed on the block grid and read back by the ship's drawer;
+	// shield, an empty room; the starter ship two empty weapon rooms and an infirmary) placed on the block grid and read back by the ship's drawer;
 	// with two crew, the tutorials' crew 1 and 2.
 	static Team BuildTeam(string name, List<ModuleItem> items)
 	{
@@ -366,11 +367,14 @@ R 14 15 13
 		ship.BaseHealth = ship.Health = (byte)(light ? 4 : 20);
 		Vector3 offset = (Vector3)typeof(Ship).GetField("Offset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ship);
 		int column = 0;
-		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", light ? null : "Shield Mk1", null }.Concat(name == "Starcat" ? new[] { "Infirmary Mk1" } : new string[0]))
+		bool starter = name == "Starcat";
+		foreach (string item in new[] { "Bridge Mk1", "Engine Mk1", "Laser Mk1", light ? null : "Shield Mk1", null }.Concat(starter ? new[] { null, "Infirmary Mk1" } : new string[0]))
 		{
 			ModuleData data = item != null ? items.First(i => i.Name == item).Data : ModuleData.CreateModuleData(Settings.ROOM_EMPTY);
-			// An empty slot stands for the room that fits there: the shield's, and after it a cloak's.
-			if (item == null) data.Style = column > 4 ? Settings.ROOM_CLOAK : Settings.ROOM_SHIELD;
+			// An empty slot stands for the room that fits there: the shield's, and after it a cloak's; the starter
+			// ship's two stand for weapon rooms, the first the module install tutorial's (refer ID 1).
+			if (item == null) data.Style = starter ? Settings.ROOM_WEAPON : column > 4 ? Settings.ROOM_CLOAK : Settings.ROOM_SHIELD;
+			if (item == null && starter && column == 6) data.TutorialReferID = 1;
 			string prefab = item != null ? "Prefab/Room/" + Room.GetRoomTypeAsString(items.First(i => i.Name == item).GetModuleType()) : "Prefab/EmptyRoom/" + Room.GetRoomTypeAsString(data.Style);
 			Module module = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefab))).GetComponent<Module>();
 			module.transform.parent = ship.transform;
