@@ -59,10 +59,10 @@ public abstract class EngineTest : IDisposable
 		Program.Click(target);
 	}
 
-	// The player taps a block of the ship's view (a crew member's, a room's).
-	static void TapInShip(Vector3 position)
+	// The player taps a block of the ship's view (a crew member's, a room's), or of a menu page's view of the ship through its camera.
+	protected static void TapInShip(Vector3 position, Camera camera = null)
 	{
-		Vector3 point = CameraSplit.Current.LeftCamera.WorldToScreenPoint(position + new Vector3(0.5f, 0.3f, 0));
+		Vector3 point = (camera ?? CameraSplit.Current.LeftCamera).WorldToScreenPoint(position + new Vector3(0.5f, 0.3f, 0));
 		Tap(point.x, point.y);
 	}
 

@@ -308,7 +308,7 @@ public class TravelTests : EngineTest
 		Host.Wait(3);
 		ModuleInstallingUIPage page = Assert.IsType<ModuleInstallingUIPage>(InGameMenuController.Current.CurrentPage);
 		Room room = TutorialController.Current.FindRoomByReferID(Game.Current.Team.Ship, 1);
-		Tap(page.shipCamera.WorldToScreenPoint(room.Blocks[0].Position + new Vector3(0.5f, 0.3f, 0)));
+		TapInShip(room.Blocks[0].Position, page.shipCamera);
 		Host.Wait(1);
 		Host.SetMousePosition(640, 40);
 		Program.Drag(Program.Find("scroller"), 470, 40);

@@ -1,7 +1,6 @@
 // Stand-in of Unity's player loop: the live objects, message methods found by reflection, activation and destruction.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -90,7 +89,7 @@ namespace UnityEngine
 			c.mGameObject = go;
 			go.mComponents.Add(c);
 			MonoBehaviour b = c as MonoBehaviour;
-			if (b != null) sBehaviours.Add(b);
+			if (b != null) AddBehaviour(b);
 			added.Add(c);
 			return c;
 		}
@@ -169,6 +168,15 @@ namespace UnityEngine
 			if (!(c is Transform)) c.mDestroyed = true;
 		}
 
+		// A new script joins the live ones at its place in the project's execution order: after those of its order or below.
+		internal static void AddBehaviour(MonoBehaviour b)
+		{
+			int order = Order(b);
+			sBehaviours.Insert(sBehaviours.FindLastIndex(other => Order(other) <= order) + 1, b);
+		}
+
+		static int Order(MonoBehaviour b) { return sExecutionOrder.TryGetValue(b.GetType().Name, out int order) ? order : 0; }
+
 		static bool Live(MonoBehaviour b) { return !b.mDestroyed && b.mAwoken && b.mEnabled && b.mGameObject.activeInHierarchy; }
 
 		internal static void RunStarts()
@@ -186,7 +194,7 @@ namespace UnityEngine
 		internal static void Broadcast(string name, object value = null)
 		{
 			sBehaviours.RemoveAll(b => b.mDestroyed);
-			foreach (MonoBehaviour b in sBehaviours.OrderBy(b => sExecutionOrder.TryGetValue(b.GetType().Name, out int order) ? order : 0).ToArray())
+			foreach (MonoBehaviour b in sBehaviours.ToArray())
 				if (Live(b) && b.mStarted) Invoke(b, name, value);
 		}
 	}

@@ -56,7 +56,7 @@ namespace UnityEngine
 				Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				copy.mGameObject = clone;
 				clone.mComponents.Add(copy);
-				if (copy is MonoBehaviour) Engine.sBehaviours.Add((MonoBehaviour)copy);
+				if (copy is MonoBehaviour) Engine.AddBehaviour((MonoBehaviour)copy);
 				if (c is Behaviour) ((Behaviour)copy).mEnabled = ((Behaviour)c).mEnabled;
 				map[c] = copy;
 			}
