@@ -55,6 +55,9 @@ public static class Program
 		Scene("PlayerTokenTester", OnStarMap),
 		Scene("TestUnreachablePlanets", OnStarMap),
 		Scene("ShipBuilderHelper", InBattle),
+		// The ship debuggers go on the battle's ship, room or crew member while it plays (inspect adds them).
+		new[] { "ShipDebugger" }.Concat(InBattle).ToArray(),
+		new[] { "BellaRoMoreDetailDebugger" }.Concat(InBattle).ToArray(),
 		Scene("TestShipDrawer", InBattle),
 		Scene("TestHangar", Persistent),
 		Scene("TestShipCargo", Persistent, "Ship+TestShipCargo"),
@@ -63,7 +66,7 @@ public static class Program
 		Scene("TestRewardPanelUI", Persistent.Concat(new[] { "JALRATOMaterialBox" }), "RewardPanelUI+TestRewardPanelUI"),
 		Scene("TestJALRATOTableView", new[] { "JALRATOMaterialBox" }),
 		Scene("CrewDatabaseSceneTester", Persistent),
-		Scene("DialogTest", Persistent.Concat(new[] { "DialogUI", "MissionSceneController" })),
+		Scene("DialogTest", Persistent.Concat(new[] { "DialogUI", "MissionSceneController" }).Concat(Audio)),
 		Scene("TestAdventureBookBackup", Persistent),
 		Scene("TestRedeem", new[] { "XSystemInitializer" }),
 		Scene("TestAdjustRenderQueueDynamic", new string[0], "TestAdjustRenderQueueDynamic+MeshRenderer"),
@@ -206,8 +209,12 @@ public static class Program
 			new GameObject("Game").AddComponent<Game>();
 			Game.Current.LoadLastPlayedRemoteUser();
 			Game.Current.LoadData();
+			// The static singleton holds its galaxy's static beacons, as in an editor that has played the game before.
+			StaticBeaconManager.Current.LoadCurrentGalaxyStaticBeacons(Game.Current.CurrentPlayerProfile.Sector, Game.Current.CurrentPlayerProfile.Galaxy);
 		}
 		UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+		// The beacon finders' scenes link the galaxy controller that the star map makes in its first frames.
+		if (name.StartsWith("GalaxyTestFind")) { Host.Step(3); Run(new[] { "inspect", name + ".currentGalaxyController", "GalaxyController(Clone)" }); }
 	}
 
 	public static void Run(string[] words)
@@ -302,13 +309,17 @@ public static class Program
 			break;
 		case "inspect":
 			// The inspector's part: "inspect Script.field" shows a field of the scene's script, "inspect Script.field VALUE" sets it
-			// (a link to a script: the active object of that name or path, as one is dragged onto the field).
+			// (a link to a script: the active object of that name or path, as one is dragged onto the field); "inspect Script OBJECT"
+			// adds the script to the active object of that name or path, as the inspector's Add Component. A list shows its items.
 			string[] member = words[1].Split('.');
-			UnityEngine.Object script = UnityEngine.Object.FindObjectOfType(typeof(BellaRo.Settings).Assembly.GetTypes().First(t => t.Name == member[0] && typeof(Component).IsAssignableFrom(t)));
+			Type scriptType = typeof(BellaRo.Settings).Assembly.GetTypes().First(t => t.Name == member[0] && typeof(Component).IsAssignableFrom(t));
+			if (member.Length == 1) { Find(words[2]).AddComponent(scriptType); Host.Step(); break; }
+			UnityEngine.Object script = UnityEngine.Object.FindObjectOfType(scriptType);
 			System.Reflection.FieldInfo inspected = script.GetType().GetField(member[1]);
 			if (words.Length > 2) inspected.SetValue(script, typeof(Component).IsAssignableFrom(inspected.FieldType) ? Find(words[2]).GetComponent(inspected.FieldType)
 				: Convert.ChangeType(words[2], inspected.FieldType, System.Globalization.CultureInfo.InvariantCulture));
-			Console.WriteLine(words[1] + ": " + inspected.GetValue(script));
+			object value = inspected.GetValue(script);
+			Console.WriteLine(words[1] + ": " + (value is System.Collections.IList ? string.Join(", ", ((System.Collections.IList)value).Cast<object>()) : value));
 			Host.Step();
 			break;
 		case "quit":

@@ -10,7 +10,7 @@ using Xunit;
 
 /// <summary>
 /// The developer tools: the quest debugger, the captain debugger, the ship builder helper, the adventure-book backup tester, the server purge,
-/// the galaxy creator, the nearest-beacon tester, the table-view tester, the hangar tester and the ship testers of a battle scene.
+/// the galaxy creator, the nearest-beacon tester, the ship debugger, the table-view tester, the hangar tester and the ship testers of a battle scene.
 /// </summary>
 public class DevToolsTests : EngineTest
 {
@@ -184,8 +184,6 @@ public class DevToolsTests : EngineTest
 	public void NearestBeaconTesterFindsABeaconBeyondTheMinimumRange()
 	{
 		GalaxyTestFindNearestBeaconController tester = StartTool<GalaxyTestFindNearestBeaconController>();
-		Host.Step(2);
-		tester.currentGalaxyController = GalaxyController.Current;
 		tester.currentBeaconController.Beacon = new Beacon(700, 700, 500, 250, 15);
 		tester.findingNearestBeaconMinimumRange = 100;
 		tester.iSshowNearestBeacon = true;
@@ -194,6 +192,27 @@ public class DevToolsTests : EngineTest
 		Beacon? nearest = (Beacon?)typeof(GalaxyTestFindNearestBeaconController).GetField("mNearestBeacon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tester);
 		Assert.True(nearest.HasValue);
 		Assert.InRange(Vector2.Distance(new Vector2(700, 700), new Vector2(nearest.Value.x, nearest.Value.y)), 100f, 400f);
+	}
+
+	// The ship debugger, added to the battle's ship as the inspector's Add Component does, lists the ship's weapon rooms and,
+	// ticked, damages as many of its crew as asked once a second.
+	[Fact]
+	public void ShipDebuggerOnTheBattleShipListsItsWeaponsAndDamagesItsCrew()
+	{
+		StartTool<ShipDebugger>();
+		Host.Wait(2);
+		Crew jack = Game.Current.Team.CrewsOnBoard[0];
+		float damages = jack.HealthDamages;
+		Command("inspect ShipDebugger Ship(Clone)");
+		Command("inspect ShipDebugger.TestDamageTotalCrewsAtOnce 1");
+		Command("inspect ShipDebugger.TestDamageCrewsDamageValue 10");
+		Command("inspect ShipDebugger.TestDamageCrews true");
+		Host.Wait(1.5f);
+
+		ShipDebugger debugger = Game.Current.Team.Ship.GetComponent<ShipDebugger>();
+		Assert.Equal(new[] { Game.Current.Team.Ship.FindModule(Settings.ROOM_WEAPON) }, debugger.WeaponModules);
+		Assert.Equal(2, debugger.TotalCrews);
+		Assert.Equal(damages + 10, jack.HealthDamages);
 	}
 
 	// The table-view tester's two tables list ten random module items, as a mission's "module" reward makes them, each on an item card.
