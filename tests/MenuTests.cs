@@ -234,26 +234,30 @@ public class MenuTests : EngineTest
 		Assert.Equal(laser.Name, saved.Ship.GetComponentsInChildren<WeaponModule>(true)[0].ItemName);
 	}
 
-	// A room emptied in the install page takes a module back: the empty room stands for the room type it was (its prefab's Style).
+	// A room emptied in the install page takes its module back, each room the page lets the player empty (all but the bridge and the
+	// engine): the empty room stands for the room type it was (its empty-room prefab's Style).
 	[Fact]
 	public void ModuleInstallPutsAModuleBackIntoAnEmptiedRoom()
 	{
 		Ship ship = Game.Current.Team.Ship;
 		Click(OpenMenuAfterTheFirstMission().BttnCustomiseModule);
 		ModuleInstallingUIPage page = Assert.IsType<ModuleInstallingUIPage>(InGameMenuController.Current.CurrentPage);
-		WeaponModule weapon = ship.GetComponentsInChildren<WeaponModule>(true)[0];
-		string fitted = weapon.ItemName;
-		Vector3 room = weapon.transform.position;
-		TapAt(page.shipCamera, room + new Vector3(0.5f, 0.3f, 0));
-		DragCarouselTo(page, 0);
-		TapAt(page.shipCamera, room + new Vector3(0.5f, 3f, 0));
-		Assert.Empty(ship.GetComponentsInChildren<WeaponModule>(true));
-		// The emptied room's slots: empty, the laser now in the cargo.
-		TapAt(page.shipCamera, room + new Vector3(0.5f, 0.3f, 0));
-		DragCarouselTo(page, 1);
-		TapAt(page.shipCamera, room + new Vector3(0.5f, 3f, 0));
-		Assert.Equal(fitted, ship.GetComponentsInChildren<WeaponModule>(true)[0].ItemName);
-		Assert.Equal(0, ship.Cargo.GetNumberOfTotalItems());
+		Func<Vector3, Module> moduleAt = room => ship.GetComponentsInChildren<Module>(true).Single(m => m.transform.position == room);
+		foreach (Module module in ship.GetComponentsInChildren<Module>(true).Where(m => m.RoomType != Room.ROOMTYPE_EMPTY && m.RoomType != 2 && m.RoomType != Room.ROOMTYPE_ENGINE))
+		{
+			string fitted = module.ItemName;
+			Vector3 room = module.transform.position;
+			TapAt(page.shipCamera, room + new Vector3(0.5f, 0.3f, 0));
+			DragCarouselTo(page, 0);
+			TapAt(page.shipCamera, room + new Vector3(0.5f, 3f, 0));
+			Assert.Equal(Room.ROOMTYPE_EMPTY, moduleAt(room).RoomType);
+			// The emptied room's slots: empty, its module now in the cargo.
+			TapAt(page.shipCamera, room + new Vector3(0.5f, 0.3f, 0));
+			DragCarouselTo(page, 1);
+			TapAt(page.shipCamera, room + new Vector3(0.5f, 3f, 0));
+			Assert.Equal(fitted, moduleAt(room).ItemName);
+			Assert.Equal(0, ship.Cargo.GetNumberOfTotalItems());
+		}
 	}
 
 	// A room emptied while the cargo is full could not take its module back: the page says so and keeps the player, back included.
