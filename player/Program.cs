@@ -161,6 +161,9 @@ public static class Program
 			"ArenaDialogUI.BttnWatchAd", "ArenaDialogUI.BttnOfflineClose", "ArenaDialogUI.BttnCheckingClose", "RedeemDialog.bttnRedeem", "RedeemDialog.bttnCancel",
 			"RedeemDialog.bttnCancelWhileProgress", "RedeemDialog.bttnRedeemSuccessDone", "RedeemDialog.bttnRedeemFailRetry", "RedeemDialog.bttnRedeemFailClose" })
 			Host.SetSceneValue(button + ".InputLayer", BellaRo.Settings.INPUT_LAYER_DIALOG);
+		// The revive dialog's buttons take input on the overlay layer, the one its show leaves on.
+		foreach (string button in new[] { "ReviveCrewDialog.BttnRIP", "ReviveCrewDialog.BttnRevive" })
+			Host.SetSceneValue(button + ".InputLayer", (byte)InputMask.ReservedForOverlay);
 		// The tools' scenes: the ship the drawer tester loads, the table-view tester's cells, the on-screen debug lines,
 		// the colour picker's red, green and blue sliders, the Parse tester's full run ticked.
 		Host.SetSceneValue("TestShipDrawer.ShipName", "playercontest06");

@@ -123,21 +123,27 @@ public class BattleTests : EngineTest
 		Assert.True(Game.Current.Team.Ship.HealthDamages > damage);
 	}
 
+	// The player's ship, one hit from its end past story progress 5.25, destroyed by the hostile enemy: the game-over scene.
+	static void LoseTheShipPastProgress5_25()
+	{
+		Game.Current.CurrentPlayerProfile.SetOverallProgress(5.5f);
+		Ship ship = Game.Current.Team.Ship;
+		ship.HealthDamages = (byte)(ship.Health - 1);
+		Game.Current.EnemyTeam.Captain.MakeHostile();
+		Host.Wait(25);
+		Assert.Equal("GameOver", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Host.Wait(2);
+	}
+
 	// The player's ship destroyed past story progress 5.25: the game-over scene takes its 10 % gold penalty and some of
 	// each crew member's experience, which its page tells, and the player starts again in the battle scene.
 	[Fact]
 	public void ShipLostGoesToGameOverWithItsPenaltyAndBackToBattle()
 	{
 		StartFirstBattle();
-		Game.Current.CurrentPlayerProfile.SetOverallProgress(5.5f);
-		Ship ship = Game.Current.Team.Ship;
-		ship.HealthDamages = (byte)(ship.Health - 1);
 		int experience = Game.Current.Team.CrewsOnBoard[0].PilotSkillExperience += 400;
 		Game.Current.Team.CrewsOnBoard[1].PilotSkillExperience = 100;
-		Game.Current.EnemyTeam.Captain.MakeHostile();
-		Host.Wait(25);
-		Assert.Equal("GameOver", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-		Host.Wait(2);
+		LoseTheShipPastProgress5_25();
 		Assert.Equal(260, GameOverUIPage.CURRENT_PENALTY_GOLD);
 		Assert.Contains("1% of each skill's experience", Program.Find("PenaltyDialog/LblCrewExpLostDescription").GetComponent<UILabel>().text);
 		Click("BttnGameOverDialogOk");
@@ -146,6 +152,29 @@ public class BattleTests : EngineTest
 		Host.Wait(5);
 		Assert.Equal("Battle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.Equal(2340, Game.Current.CurrentPlayerProfile.Gold);
+	}
+
+	// A game over past progress 5.25 whose roll dooms a crew member (kept in the revive list, as for a restart during the dialog):
+	// back in battle the revive dialog asks; RIP (confirmed) or Revive (2,000 gold paid) closes it, the ship is restored and the
+	// battle goes on.
+	[Theory]
+	[InlineData("BttnRIP")]
+	[InlineData("BttnRevive")]
+	public void GameOverReviveDialogTakesItsAnswer(string button)
+	{
+		StartFirstBattle();
+		LoseTheShipPastProgress5_25();
+		PlayerPrefsWrapper.AddReviveCrew(Game.Current.Team.CrewsOnBoard[1].CrewName);
+		Click("BttnGameOverDialogOk");
+		Host.Wait(5);
+		Click(button);
+		Host.Wait(1);
+		Click("confirmButton");
+		Host.Wait(2);
+		Assert.Null(Program.Find(button));
+		Assert.Equal(button == "BttnRevive" ? 340 : 2340, Game.Current.CurrentPlayerProfile.Gold);
+		Assert.Equal(0, Game.Current.Team.Ship.HealthDamages);
+		Assert.False(PlayerPrefsWrapper.GameWasOver);
 	}
 
 	// The main story's third mission, at the beacon the station's mission bookmarks (the pirates of the first paid off), its
