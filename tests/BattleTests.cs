@@ -155,8 +155,8 @@ public class BattleTests : EngineTest
 	}
 
 	// A game over past progress 5.25 whose roll dooms a crew member (kept in the revive list, as for a restart during the dialog):
-	// back in battle the revive dialog asks; RIP (confirmed) or Revive (2,000 gold paid) closes it, the ship is restored and the
-	// battle goes on.
+	// back in battle the revive dialog asks; RIP (confirmed) takes the crew member off the team, Revive (2,000 gold paid) keeps
+	// them; either closes it, the ship is restored and the battle goes on.
 	[Theory]
 	[InlineData("BttnRIP")]
 	[InlineData("BttnRevive")]
@@ -164,7 +164,8 @@ public class BattleTests : EngineTest
 	{
 		StartFirstBattle();
 		LoseTheShipPastProgress5_25();
-		PlayerPrefsWrapper.AddReviveCrew(Game.Current.Team.CrewsOnBoard[1].CrewName);
+		string doomed = Game.Current.Team.CrewsOnBoard[1].CrewName;
+		PlayerPrefsWrapper.AddReviveCrew(doomed);
 		Click("BttnGameOverDialogOk");
 		Host.Wait(5);
 		Click(button);
@@ -175,6 +176,7 @@ public class BattleTests : EngineTest
 		Assert.Equal(button == "BttnRevive" ? 340 : 2340, Game.Current.CurrentPlayerProfile.Gold);
 		Assert.Equal(0, Game.Current.Team.Ship.HealthDamages);
 		Assert.False(PlayerPrefsWrapper.GameWasOver);
+		Assert.Equal(button == "BttnRevive", Game.Current.Team.CrewsOnBoard.Exists(crew => crew.CrewName == doomed));
 	}
 
 	// The main story's third mission, at the beacon the station's mission bookmarks (the pirates of the first paid off), its

@@ -72,7 +72,28 @@ namespace BellaRo
 		public string CrewName { get { return mData.CrewName; } set { mData.CrewName = value; } }
 		public byte Health { get { return mData.Health; } set { mData.Health = value; } }
 		public byte BaseHealth { get { return mData.BaseHealth; } set { mData.BaseHealth = value; } }
-		public float HealthDamages { get { return mData.HealthDamages; } set { mData.HealthDamages = value; } }
+		/// <summary>
+		/// Reaching the health knocks the crew out once, however the damages are set (a hit, or a crew doomed at a game over).
+		/// </summary>
+		public float HealthDamages
+		{
+			get { return mData.HealthDamages; }
+			set
+			{
+				bool wasUnconcious = IsUnconcious();
+				mData.HealthDamages = value;
+				if (!wasUnconcious && IsUnconcious())
+				{
+					mPath.Clear();
+					IsHealing = false;
+					PlayAnimation(AnimationType.Down);
+					if (OnDie != null)
+					{
+						OnDie(this);
+					}
+				}
+			}
+		}
 		public byte PilotSkillLevel { get { return mData.PilotSkillLevel; } set { mData.PilotSkillLevel = value; } }
 		public byte WeaponSkillLevel { get { return mData.WeaponSkillLevel; } set { mData.WeaponSkillLevel = value; } }
 		public byte EngineeringSkillLevel { get { return mData.EngineeringSkillLevel; } set { mData.EngineeringSkillLevel = value; } }
@@ -413,7 +434,7 @@ namespace BellaRo
 		}
 
 		/// <summary>
-		/// Fire damage is reduced by the fire resistance. Reaching the health kills the crew once.
+		/// Fire damage is reduced by the fire resistance.
 		/// </summary>
 		public void OnReceiveDamage(byte damage, int damageType)
 		{
@@ -428,16 +449,6 @@ namespace BellaRo
 				State = CrewState.Infected;
 			}
 			HealthDamages = Mathf.Min(Health, HealthDamages + amount);
-			if (IsUnconcious())
-			{
-				mPath.Clear();
-				IsHealing = false;
-				PlayAnimation(AnimationType.Down);
-				if (OnDie != null)
-				{
-					OnDie(this);
-				}
-			}
 		}
 
 		public void ReviveCrewOnCurrentPosition()
