@@ -244,6 +244,7 @@ public class ModuleInstallingUIPage : UIPage
         InGameMenuController.Current.OverrideNavigationBackBehavior(OverriddenNavigateBackHandler);
 
         mOnFinishInstallRewardedModule  = null;
+        changeLogForAnalytic            = new List<string>();
 
         // When the screen opens for a reward, an empty-space room that can become the reward's
         // type is preferred, then any room of that type.
@@ -298,11 +299,7 @@ public class ModuleInstallingUIPage : UIPage
             }
         }
 
-        // The analytics log is created only after a frame. ChangeEquippedModule guards for null
-        // only on its in-place path.
         yield return null;
-
-        changeLogForAnalytic = new List<string>();
 
         // hide module scroller
         StartCoroutine(HideModuleScroller());

@@ -1138,6 +1138,22 @@ public class TutorialController : MonoBehaviour
         // Find weapon1
         room = FindRoomByReferID(Game.Current.Team.Ship, referID:1);
 
+        // Past progress 2 the reward's question may have installed the missile already: with no weapon
+        // left in the cargo there is nothing to install, and the lesson ends at once.
+        bool isExistingWeaponInCargo = false;
+        for (int i = 0; i < Game.Current.Team.Ship.Cargo.GetNumberOfTotalItems(); ++i)
+        {
+            ModuleItem item = Game.Current.Team.Ship.Cargo.GetItemAt(i) as ModuleItem;
+            if (item != null && item.GetModuleType() == Settings.ROOM_WEAPON)
+                isExistingWeaponInCargo = true;
+        }
+
+        if (isExistingWeaponInCargo == false)
+        {
+            IsTutorialFinish = true;
+            yield break;
+        }
+
         // Disable all save to make sure data show is same as before
         // This is the special case while the tutorial might trigger before we ready to show tutorial
         Game.Current.IsAllowSaveData = false;

@@ -287,18 +287,34 @@ public class TravelTests : EngineTest
 		Assert.False(MissionManager.Current.IsPlaying);
 	}
 
-	// The side quest's module, the story's first, starts the module install tutorial: the menu, its modules page, the empty
-	// weapon room it points at, then a swipe to the missile, which the room takes; the tutorial's end lets the game save again.
-	[Fact]
-	public void FirstModuleRewardTeachesItsInstallInTheEmptyWeaponRoom()
+	// The start beacon's side quest, reached from the battle scene, played to its reward panel's OK.
+	static void PlayTheSideQuest()
 	{
-		PayThePiratesOff();
 		OpenStarMap();
 		TravelTo("Cratejebani");
 		Tap(new Vector3(640, 360));
 		Host.Wait(3);
 		Click("RewardPanelUI/BttnOk");
 		Host.Wait(3);
+	}
+
+	// On the module page, a weapon room's scroller swiped to the missile, then back to the battle.
+	static void SwipeToTheMissileAndGoBack()
+	{
+		Host.SetMousePosition(640, 40);
+		Program.Drag(Program.Find("scroller"), 470, 40);
+		Host.Wait(3);
+		Click("InGameMenuController/NavigationPanel/BttnBack");
+		Host.Wait(3);
+	}
+
+	// The side quest's module, the story's first, starts the module install tutorial: the menu, its modules page, the empty
+	// weapon room it points at, then a swipe to the missile, which the room takes; the tutorial's end lets the game save again.
+	[Fact]
+	public void FirstModuleRewardTeachesItsInstallInTheEmptyWeaponRoom()
+	{
+		PayThePiratesOff();
+		PlayTheSideQuest();
 		Assert.Contains("Missile module", TutorialUI.Current.LabelMessage.text);
 		Tap(new Vector3(640, 360));
 		Host.Wait(1);
@@ -310,15 +326,28 @@ public class TravelTests : EngineTest
 		Room room = TutorialController.Current.FindRoomByReferID(Game.Current.Team.Ship, 1);
 		TapInShip(room.Blocks[0].Position, page.shipCamera);
 		Host.Wait(1);
-		Host.SetMousePosition(640, 40);
-		Program.Drag(Program.Find("scroller"), 470, 40);
-		Host.Wait(3);
-		Click("InGameMenuController/NavigationPanel/BttnBack");
-		Host.Wait(3);
+		SwipeToTheMissileAndGoBack();
 		Assert.Equal("Missile Mk1", room.Module.ItemName);
 		Assert.Equal(0, Game.Current.Team.Ship.Cargo.GetNumberOfTotalItems());
 		Assert.True(TutorialController.Current.IsTutorialFinish);
 		Assert.True(Game.Current.IsAllowSaveData);
+		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
+	}
+
+	// Past progress 2 the side quest's missile is offered for installing at once: answered Yes, the module page opens on the
+	// empty weapon room, the swipe installs it, and its install tutorial, with nothing left to install, ends.
+	[Fact]
+	public void ModuleRewardInstalledAtItsQuestionEndsItsInstallTutorial()
+	{
+		PayThePiratesOff();
+		Profile.SetOverallProgress(3);
+		PlayTheSideQuest();
+		Click("confirmButton");
+		Host.Wait(3);
+		SwipeToTheMissileAndGoBack();
+		// The battle's weapon cards take the missile.
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<TaskCardController>(), card => card.Module != null && card.Module.ItemName == "Missile Mk1");
+		Assert.True(TutorialController.Current.IsTutorialFinish);
 		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
 	}
 
