@@ -1053,12 +1053,14 @@ public class HintPointerController : MonoBehaviour
 		// detach crew
 		else if( mCurrentAttachedObjectType == HintPointerAttachObjectType.Crew || mCurrentAttachedObjectType == HintPointerAttachObjectType.Room )
 		{
+			// Re-enables GAME and returns the battle to the game layer, undoing the crew or room
+			// attach.
 			if( Battle.Current != null )
 			{
 				Battle.Current.UnsetLimitedClickableArea();
+				Battle.Current.SetInputLayer( InputLayerMask.GAME );
 			}
-			// Crew and room attaches disabled GAME when attaching, but only POINTER is disabled
-			// here.
+			InputWrapper.SetEnable( InputLayerMask.GAME );
 			InputWrapper.SetDisable(InputLayerMask.POINTER);
 			InputWrapper.UnsetLimitedClickableArea();
 			mCachedTransform.parent = null;

@@ -48,12 +48,14 @@ public class NetworkTests : EngineTest
 		Assert.Empty(lines);
 	}
 
-	// This game hosts from the battle scene's LAN buttons; the player program joins as the guest. The guest's ship becomes the host's
-	// enemy under a remote captain, and the guest player's crew order moves that enemy's crew.
+	// This game hosts from the battle scene's LAN buttons; the player program joins as the guest, each past the first tutorial, whose
+	// hint pointer hands the battle's taps back to the game layer, the one layer the LAN battle keeps. The guest's ship becomes the
+	// host's enemy under a remote captain; the guest player's crew order moves that enemy's crew, and the host's its own on the guest.
 	[Fact]
 	public void LanBattleLoadsTheGuestShipAsTheEnemyAndTakesItsCaptainOrders()
 	{
 		EnterBattle();
+		PlayTheFirstTutorial();
 		Tap(640, 360);
 		Host.Wait(1);
 		Program.Click(Program.Find("Choices0"));
@@ -70,9 +72,12 @@ public class NetworkTests : EngineTest
 		guest.BeginOutputReadLine();
 		try
 		{
-			// A new game to the first mission's question, the LAN buttons (refresh, then the host), then the mission's battle.
+			// A new game, its first tutorial, the first mission's question answered, then the LAN buttons (refresh, then the host).
 			guest.StandardInput.Write("wait 12\nclick BttnClose\nwait 2\nclick BttnTouchToStart\nwait 5\ntype InputDisplayName Captain\nclick BttnOk\nwait 5\n"
-				+ "click bttnScreenInteruptButton\nwait 0.5\nclick bttnSkipIntro\nwait 10\ntap 150 545\nwait 0.5\ntap 450 595\nwait 1\nclick Choices0\nwait 6\nscreen\n");
+				+ "click bttnScreenInteruptButton\nwait 0.5\nclick bttnSkipIntro\nwait 10\ntap 640 360\nwait 1\ntap 640 360\nwait 1\ntap 640 360\nwait 1\n"
+				+ "tap 892 355\nwait 1\ntap 604 355\nwait 8\ntap 640 360\nwait 1\ntap 640 360\nwait 1\ntap 964 355\nwait 2\ntap 640 360\nwait 1\ntap 640 360\n"
+				+ "wait 1\ntap 640 360\nwait 1\ntap 604 355\ntap 532 355\ntap 964 355\ntap 460 355\nwait 15\ntap 640 360\nwait 2\n"
+				+ "tap 640 360\nwait 1\nclick Choices0\nwait 8\ntap 150 545\nwait 0.5\ntap 450 595\nwait 6\nscreen\n");
 			guest.StandardInput.Flush();
 			WaitForLine(output, "Scene: Battle");
 			clock.Restart();
@@ -81,18 +86,25 @@ public class NetworkTests : EngineTest
 			Assert.Equal(2, Battle.Current.EnemyTeam.CrewsOnBoard.Count);
 			Host.Wait(5);
 
-			// The guest taps where this game shows its own first crew member, then its weapon module: an order to move there.
+			// The guest taps where this game shows its own first crew member, then its bridge: an order to move there.
 			Camera camera = CameraSplit.Current.LeftCamera;
+			BellaRo.Module bridge = Battle.Current.Team.Ship.FindModule(Settings.ROOM_BRIDGE);
 			Vector3 crew = camera.WorldToScreenPoint(Battle.Current.Team.CrewsOnBoard[0].Block.Position + new Vector3(0.5f, 0.3f, 0));
-			Vector3 weapon = camera.WorldToScreenPoint(Battle.Current.Team.Ship.GetComponentsInChildren<WeaponModule>(true)[0].transform.position + new Vector3(0.5f, 0.3f, 0));
+			Vector3 room = camera.WorldToScreenPoint(bridge.transform.position + new Vector3(0.5f, 0.3f, 0));
 			Crew enemyCrew = Battle.Current.EnemyTeam.CrewsOnBoard[0];
 			Block before = enemyCrew.Block;
-			guest.StandardInput.Write($"wait 5\ntap {crew.x} {crew.y}\ntap {weapon.x} {weapon.y}\nwait 1\n");
+			guest.StandardInput.Write($"wait 5\ntap {crew.x} {crew.y}\ntap {room.x} {room.y}\nwait 1\n");
 			guest.StandardInput.Flush();
 			WaitForLine(output, "Send message:");
 			clock.Restart();
 			while (enemyCrew.Block == before && clock.Elapsed.TotalSeconds < 30) Host.Step();
 			Assert.NotEqual(before, enemyCrew.Block);
+
+			// This game's player sends the same crew member to its bridge: the guest's view shows the enemy's bridge manned.
+			SendCrew(Battle.Current.Team.CrewsOnBoard[0], bridge);
+			guest.StandardInput.Write("wait 8\nscreen\n");
+			guest.StandardInput.Flush();
+			Assert.Equal("BattleUI/EnemyEvasionLabel: 3", WaitForLine(output, "BattleUI/EnemyEvasionLabel:"));
 		}
 		finally
 		{
@@ -102,11 +114,12 @@ public class NetworkTests : EngineTest
 		}
 	}
 
-	static void WaitForLine(BlockingCollection<string> output, string start)
+	static string WaitForLine(BlockingCollection<string> output, string start)
 	{
 		string line;
 		while (output.TryTake(out line, TimeSpan.FromSeconds(60)))
-			if (line.StartsWith(start)) return;
+			if (line.StartsWith(start)) return line;
 		Assert.Fail("The guest never printed " + start);
+		return null;
 	}
 }
