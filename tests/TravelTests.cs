@@ -186,6 +186,8 @@ public class TravelTests : EngineTest
 		TravelFromBattle("Ruins");
 		Tap(new Vector3(640, 360));
 		Host.Wait(2);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(2);
 		OpenStarMap();
 		Click("BttnReturnToLastHangar");
 		Host.Wait(1);
@@ -322,7 +324,7 @@ public class TravelTests : EngineTest
 		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
 	}
 
-	// An undiscovered ancient location plays its quest, which marks it discovered in the adventure book.
+	// An undiscovered ancient location plays its quest, which marks it discovered in the adventure book and saves it.
 	[Fact]
 	public void AncientLocationIsDiscoveredByItsQuest()
 	{
@@ -333,12 +335,18 @@ public class TravelTests : EngineTest
 		Assert.Equal("AncientRuins1", MissionManager.Current.Mission.QuestName);
 		Tap(new Vector3(640, 360));
 		Host.Wait(2);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(2);
 		BellaRo.Entity.AdventureBook.AncientLocation location = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.AncientLocation_TryGetAncientLocationByBeacon(1, 1, Profile.CurrentBeacon);
 		Assert.True(location.HasAlreadyDiscovered(1, 1, Profile.CurrentBeacon));
 		// The star map then draws its beacon with the location's picture.
 		OpenStarMap();
 		BeaconController ruins = GalaxyController.Current.BeaconControllersInCamera.First(controller => controller.Beacon.name == "Ruins");
 		Assert.Equal(location.ThumbnailSpriteName, ruins.GetComponent<MeshRenderer>().sharedMaterial.mainTexture.name);
+		// The quest's end saved the discovery: the adventure book as a restart loads it has the location discovered.
+		Game.Current.LoadData();
+		location = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.AncientLocation_TryGetAncientLocationByBeacon(1, 1, Profile.CurrentBeacon);
+		Assert.True(location.HasAlreadyDiscovered(1, 1, Profile.CurrentBeacon));
 	}
 
 	// Past story progress 5.25 a distress signal is bookmarked on the map with a navigator arrow; there, its quest plays.

@@ -175,7 +175,8 @@ C 310 |ModuleInstallTutorial
 C 8 |pilot
 T These ruins are older than any chart of this sector.
 C 901
-C -1
+C 21
+C -2
 = DesertedMilitaryBaseB
 C 8 |pilot
 T This military base is deserted. Nobody answers our calls.
