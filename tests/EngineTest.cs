@@ -146,7 +146,7 @@ public abstract class EngineTest : IDisposable
 		Host.Wait(9);
 	}
 
-	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store, maintenance, stat and adventure-book state once a process;
+	// The game unpacks its initial data, caches its room prefabs and keeps its input, mission, ship-store, maintenance, stat, adventure-book and distress state once a process;
 	// each test (and the next test class) is a fresh launch.
 	static void FreshLaunch()
 	{
@@ -161,6 +161,7 @@ public abstract class EngineTest : IDisposable
 		typeof(MaintenanceManager).GetField("mInstance", Static).SetValue(null, null);
 		typeof(UserStatRecorder).GetField("mInstance", Static).SetValue(null, null);
 		typeof(BellaRo.Entity.AdventureBook.AdventureBookManager).GetField("mInstance", Static).SetValue(null, null);
+		typeof(DistressMissionManager).GetField("mInstance", Static).SetValue(null, null);
 	}
 
 	/// <summary>

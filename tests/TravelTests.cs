@@ -349,33 +349,70 @@ public class TravelTests : EngineTest
 		Assert.True(location.HasAlreadyDiscovered(1, 1, Profile.CurrentBeacon));
 	}
 
-	// Past story progress 5.25 a distress signal is bookmarked on the map with a navigator arrow; there, its quest plays.
-	[Fact]
-	public void DistressSignalIsBookmarkedAndItsCountdownBattlePlaysThere()
+	// Past story progress 5.25 a distress signal is bookmarked on the map, with a navigator arrow.
+	static BeaconBookmark DistressSignalBookmark()
 	{
 		// The mysterious ships and the distress signal take random beacons: a fixed draw keeps them apart.
 		UnityEngine.Random.InitState(2);
 		OpenStarMapFromTheFirstBattle();
 		Profile.SetOverallProgress(5.5f);
 		Host.Wait(1);
+		return GalaxyController.Current.Galaxy.Bookmarks.GetValues().Single(b => b.BookmarkType == BeaconBookmarkType.DISTRESS);
+	}
+
+	// The distress signal's quest plays at its beacon; its battle starts a countdown (commands 1021, 1022): its start reaction,
+	// then the clock on the HUD. Left to time out, its reaction ends the battle, so the pirate can no longer be destroyed for
+	// the win's pay, and the quest's end pays nothing.
+	[Fact]
+	public void DistressSignalIsBookmarkedAndItsCountdownBattlePlaysThere()
+	{
+		BeaconBookmark distress = DistressSignalBookmark();
 		Assert.Equal(1, MissionManager.Current.GetTotalDistressActive());
-		BeaconBookmark distress = GalaxyController.Current.Galaxy.Bookmarks.GetValues().Single(b => b.BookmarkType == BeaconBookmarkType.DISTRESS);
 		Assert.Equal(distress.Beacon, GalaxyController.Current.GetNavigatorControllerAtIndex(0).TargetBeacon);
 		WarpTo(distress.Beacon);
 		Assert.Equal("DistressSignal", MissionManager.Current.Mission.QuestName);
 		Assert.Equal("Mayday! Pirates are boarding us!", DialogUI.Current.LblText.text);
-		// Its battle starts a countdown (commands 1021, 1022): its start reaction, then the clock on the HUD; at the timeout its reaction plays.
 		Tap(new Vector3(640, 360));
 		Host.Wait(6);
-		Assert.Equal("They will be through our airlock in thirty seconds!", DialogUI.Current.LblText.text);
+		Assert.Equal("They will be through our airlock in ninety seconds!", DialogUI.Current.LblText.text);
 		Tap(new Vector3(640, 360));
 		Host.Wait(3);
 		Assert.True(BattleUI.Current.CountDownClock.containerWidget.gameObject.activeInHierarchy);
 		Assert.Equal("Boarding", BattleUI.Current.CountDownClock.lblCountdownText.text);
-		Assert.InRange(Battle.Current.CountdownClock().GetTimeLeft(), 1, 29);
-		Host.Wait(30);
-		Assert.Equal(BattleCountdownClockController.StateEnum.Timeout, Battle.Current.CountdownClock().GetState());
+		Assert.InRange(Battle.Current.CountdownClock().GetTimeLeft(), 1, 89);
+		int gold = Profile.Gold;
+		Host.Wait(90);
+		Assert.Equal(0, Battle.Current.CountdownClock().GetTimeLeft());
 		Assert.Equal("Too late... they have taken our ship.", DialogUI.Current.LblText.text);
+		Assert.False(Battle.Current.IsInBattle());
+		Tap(new Vector3(640, 360));
+		Host.Wait(3);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(2);
+		Assert.Equal(gold, Profile.Gold);
+	}
+
+	// A captain who fights at once (Jack from the bridge to the weapon room, the laser's card on autofire) destroys the
+	// boarding pirate with time left on the countdown, and the rescue pays.
+	[Fact]
+	public void DistressSignalFoughtAtOnceIsWonInTimeAndPaid()
+	{
+		WarpTo(DistressSignalBookmark().Beacon);
+		Tap(new Vector3(640, 360));
+		Host.Wait(6);
+		Tap(new Vector3(640, 360));
+		Host.Wait(3);
+		int gold = Profile.Gold;
+		SendCrew(Game.Current.Team.CrewsOnBoard[0], Game.Current.Team.Ship.GetComponentsInChildren<WeaponModule>()[0]);
+		Host.Wait(3);
+		Click("AutoFire_Button");
+		Program.Drag(Program.Find("WeaponCardPrefab(Clone)/Sprite"), 911, 288);
+		Host.Wait(70);
+		Assert.Null(Game.Current.EnemyTeam.Ship);
+		Assert.True(Battle.Current.CountdownClock().GetTimeLeft() > 0);
+		Click("RewardPanelUI/BttnOk");
+		Host.Wait(2);
+		Assert.True(Profile.Gold > gold);
 	}
 
 	// Quest expiry: a distress signal past its time is dropped with its bookmark, and the next one is spawned.

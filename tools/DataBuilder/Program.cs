@@ -134,7 +134,7 @@ C 8 |civilian
 T Mayday! Pirates are boarding us!
 C 13 x=1 y=1 |pirate
 C 1021
-C 1022 x=30 |Boarding
+C 1022 x=90 |Boarding
 C 4
 R 14 15 13
  C 1025
@@ -142,12 +142,15 @@ R 14 15 13
  C 23 |gold med
  C -2
 R 45
+ C 5
  C 8 |civilian
  T Too late... they have taken our ship.
  C -1
+ C 21
+ C -2
 R 40
  C 8 |civilian
- T They will be through our airlock in thirty seconds!
+ T They will be through our airlock in ninety seconds!
  C -1
 = MysteriousShip
 C 8 |pilot
