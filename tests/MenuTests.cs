@@ -243,7 +243,7 @@ public class MenuTests : EngineTest
 		Click(OpenMenuAfterTheFirstMission().BttnCustomiseModule);
 		ModuleInstallingUIPage page = Assert.IsType<ModuleInstallingUIPage>(InGameMenuController.Current.CurrentPage);
 		Func<Vector3, Module> moduleAt = room => ship.GetComponentsInChildren<Module>(true).Single(m => m.transform.position == room);
-		foreach (Module module in ship.GetComponentsInChildren<Module>(true).Where(m => m.RoomType != Room.ROOMTYPE_EMPTY && m.RoomType != 2 && m.RoomType != Room.ROOMTYPE_ENGINE))
+		foreach (Module module in ship.GetComponentsInChildren<Module>(true).Where(m => m.RoomType != Room.ROOMTYPE_EMPTY && m.RoomType != Settings.ROOM_BRIDGE && m.RoomType != Room.ROOMTYPE_ENGINE))
 		{
 			string fitted = module.ItemName;
 			Vector3 room = module.transform.position;
