@@ -3211,11 +3211,13 @@ public class Battle : MonoBehaviour
             PrisonModule[] prisons = Team.Ship.GetComponentsInChildren<PrisonModule>();
             for (int i = 0; i < prisons.Length; i++)
             {
+                prisons[i].OnPrisonBreak -= OnPrisonBreak;
                 prisons[i].OnPrisonBreak += OnPrisonBreak;
             }
             VIPModule[] vips = Team.Ship.GetComponentsInChildren<VIPModule>();
             for (int i = 0; i < vips.Length; i++)
             {
+                vips[i].OnLostVIP -= OnLostVIP;
                 vips[i].OnLostVIP += OnLostVIP;
             }
 
