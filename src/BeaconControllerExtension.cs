@@ -20,7 +20,7 @@ public class BeaconControllerExtension : MonoBehaviour
 	/// This is the last type that was applied. Comparing against it means the index is rewritten
 	/// only when BeaconType changes, not every frame.
 	/// </summary>
-	BeaconTypeEnum mBeaconType;
+	BeaconTypeEnum mBeaconType = (BeaconTypeEnum)(-1);
 	BeaconController mBeaconController;
 	
 	public bool IsSaveAsStaticBeacon;
