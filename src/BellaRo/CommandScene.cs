@@ -2444,7 +2444,7 @@ namespace BellaRo
                     {
                         // Waits until the tutorial reports that it has finished. Ending early
                         // would let the script continue over the tutorial.
-                        if (TutorialController.Current.IsTutorialFinish)
+                        if (TutorialController.Current == null || TutorialController.Current.IsTutorialFinish)
                         {
                             End();
                         }
@@ -3254,6 +3254,7 @@ namespace BellaRo
 
                 case COMMAND_MUSIC_CHALLENGE:
                     {
+                        End();
 
                     }
                     break;
