@@ -257,9 +257,12 @@ namespace BellaRo.Entity.AdventureBook {
 					_states = true;
 				}
 				// The arena tasks are added once, the first time VisitedArena turns true after
-				// Load. They are saved immediately, so a restart keeps them.
+				// Load, unless they are already in the list. They are saved immediately, so a
+				// restart keeps them.
 				if (Game.Current.CurrentPlayerProfile.VisitedArena && !mStartArenaDailyQuest) {
-					AddArenaDailyQuest(true);
+					if (!mDailyTasks.Contains(mArenaVisitDailyTask)) {
+						AddArenaDailyQuest(true);
+					}
 
 					mStartArenaDailyQuest = true;
 
@@ -1733,6 +1736,7 @@ namespace BellaRo.Entity.AdventureBook {
 						object tmp = list[i];
 						list[i] = list[j];
 						list[j] = tmp;
+						list1Value = list2Value;
 					}
 				}
 			}
