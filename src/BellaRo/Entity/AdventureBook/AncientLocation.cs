@@ -171,11 +171,11 @@ namespace BellaRo.Entity.AdventureBook
         {
             writer.Write(mWasClaimed);
 
-            writer.Write(mNumberOfDisconveredPlanet);
-            // The loop indexes the list using the counter, so the counter must never exceed
-            // DiscoveredPlanets.Count. After SetDiscoveredPlanet or SetDiscoveredPlanetsToMax it
-            // can.
-            for (int i = 0; i < NumberOfDiscoveredPlanet; i++)
+            // SetDiscoveredPlanet or SetDiscoveredPlanetsToMax can move the counter past
+            // DiscoveredPlanets.Count; only the planets in the list can be written.
+            int count = Math.Min(mNumberOfDisconveredPlanet, DiscoveredPlanets.Count);
+            writer.Write(count);
+            for (int i = 0; i < count; i++)
             {
                 DiscoveredPlanets[i].WriteData(writer);
             }
