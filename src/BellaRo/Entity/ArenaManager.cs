@@ -254,7 +254,7 @@ namespace BellaRo.Entity {
 
             // The display name is read before the loaded ship object is destroyed. Only the name
             // and username are kept from this team.
-            shipDisplayName = team.Ship.ShipName;
+            shipDisplayName = (team != null && team.Ship != null) ? team.Ship.ShipName : string.Empty;
             if (team != null && team.Ship != null) {
                 GameObject.Destroy(team.Ship.gameObject);
             }
