@@ -139,8 +139,12 @@ namespace BellaRo.Entity.Gajapong.Data
                 randomTier = this.Tiers[randTierIndex];
             }
 
-            // An empty tier gives Range(0, 0) = 0, so the index on the next lines would be out of
-            // range.
+            // An empty tier has no key to index, so it yields an empty key.
+            if (randomTier.ItemKeys.Count == 0)
+            {
+                tierName = randomTier.DisplayLabel;
+                return string.Empty;
+            }
             int itemIndex = UnityEngine.Random.Range(0, randomTier.ItemKeys.Count);
             tierName = randomTier.DisplayLabel;
             return randomTier.ItemKeys[itemIndex];
