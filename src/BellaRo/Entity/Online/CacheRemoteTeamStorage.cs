@@ -179,7 +179,8 @@ namespace BellaRo.Entity.Online
 
 		public string GetDisplayName(string username)
 		{
-			return LoadRemoteTeam(username).Name;
+			RemoteTeam team = LoadRemoteTeam(username);
+			return team != null ? team.Name : Settings.DEFAULT_CACHE_REMOTE_TEAM_NAME_IF_NAME_IS_EMPTY;
 		}
 
 		/// <summary>
