@@ -329,7 +329,7 @@ namespace BellaRo.Entity.Quest.Data
 			float chanceRandom = Random.value * chanceTotal;		// Random.Range(0, chanceTotal); is inclusive (min and max) *
 			// Random.value can return exactly 1, which would put the roll at the total and skip
 			// past every group. Nudging it down keeps it inside the last group.
-			if (chanceRandom == chanceTotal)						// but random.value is from [0.0, 1.0] inclusive
+			if (chanceRandom == chanceTotal && chanceTotal > 0)		// but random.value is from [0.0, 1.0] inclusive
 			{
 				chanceRandom -= 0.01f;
 			}
