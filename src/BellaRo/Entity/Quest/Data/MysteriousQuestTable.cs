@@ -372,7 +372,7 @@ namespace BellaRo.Entity.Quest.Data
 			float rnd = UnityEngine.Random.value * totalChanceInPercent;
 
 			// Random.value may return exactly 1
-			if (rnd == totalChanceInPercent)
+			if (rnd == totalChanceInPercent && totalChanceInPercent > 0)
 			{
 				// Keeps rnd below the total so the last group is still chosen when Random.value is
 				// 1.

@@ -871,7 +871,7 @@ namespace BellaRo.Entity.Quest.Data{
 			float k = UnityEngine.Random.value * totalChance;
 			
 			//roll 100% edge case (rare)
-			if(k == totalChance)
+			if(k == totalChance && totalChance > 0.0f)
 			{
 				k -= 0.01f;
 			}
