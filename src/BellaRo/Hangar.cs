@@ -76,7 +76,10 @@ namespace BellaRo
         {
             List<CrewData> OnTeamCrewData = new List<CrewData>();
             List<Crew> OnTeamCrew = new List<Crew>();
-            for (int i = 0; i < currentTeam.CrewsOnBoard.Count; i++)
+            // Only crew that fit the new ship's free slots or the hangar's free crew slots move;
+            // the rest stay aboard the old ship.
+            int freeCrewSlots = (newTeam.Ship.CrewSlot - newTeam.CrewsOnBoard.Count) + (this.CrewSlots - this.NumberOfTotalCrews);
+            for (int i = 0; i < currentTeam.CrewsOnBoard.Count && OnTeamCrew.Count < freeCrewSlots; i++)
             {
                 Crew crew = currentTeam.CrewsOnBoard[i];
                 // Crew state is copied into its data before the agents are removed, so the saved
@@ -99,7 +102,7 @@ namespace BellaRo
             this.Save();
 
             // Carried-over crew fill the new ship's free slots in order; the rest go to hangar
-            // storage, where AddCrewData may refuse them once the slots are full.
+            // storage.
             while (currentTeam.CrewsOnBoard.Count < newTeam.Ship.CrewSlot && OnTeamCrewData.Count > 0)
             {
                 Crew crew = Game.Current.CreateAndAddCrewFromCrewData(OnTeamCrewData[0], Game.Current.Team);
