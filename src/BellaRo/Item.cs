@@ -331,17 +331,19 @@ namespace BellaRo
 
             this.Data = data;
             this.Price = price;
+            base.Price = price;
         }
         public CrewData Data { get; private set; }
         /// <summary>
         /// Price is read before the crew data, matching WriteData.
         /// </summary>
-        public void RestoreData(BinaryReader reader, int version)
+        public override void RestoreData(BinaryReader reader, int version)
         {
             this.Price = reader.ReadInt32();
+            base.Price = this.Price;
             this.Data.RestoreData(reader, version);
         }
-        public void WriteData(BinaryWriter writer)
+        public override void WriteData(BinaryWriter writer)
         {
             writer.Write(this.Price);
             this.Data.WriteData(writer);
