@@ -81,6 +81,9 @@ namespace BellaRo
 								break;
 							}
 						}
+
+						if(!result)
+							break;
 					}
 				}
 			}
