@@ -138,7 +138,7 @@ namespace BellaRo
 			if (!isAppend)
 				mModuleItems.Clear();
 
-			using (BinaryReader dataInput = new BinaryReader(File.Open(fileName, FileMode.Open)))
+			using (BinaryReader dataInput = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
 			{
 				int version = dataInput.ReadInt32();
 
