@@ -119,6 +119,11 @@ namespace BellaRo
 				tempCompressTime = reader.ReadInt64();
 				this.ExpiredTime = DateTime.FromBinary(tempCompressTime);
 			}
+			else
+			{
+				// Older saves carry no expiry; MaxValue marks the quest as never expiring.
+				this.ExpiredTime = DateTime.MaxValue;
+			}
 		}
 
 		/// <summary>
