@@ -69,8 +69,8 @@ namespace BellaRo
         }
 
         /// <summary>
-        /// Called from IsRequireMoreCrew on the first waiting module only; returning false stops
-        /// new crew being requested.
+        /// Called for each waiting module; returning false stops new crew being requested for that
+        /// module.
         /// </summary>
         protected virtual bool CheckEnterCondition(Module module)
         {
@@ -78,8 +78,8 @@ namespace BellaRo
         }
 
         /// <summary>
-        /// Hands out one waiting module per call; a crew already standing in a waiting module is
-        /// given that one.
+        /// Hands out one waiting module per call, preferring modules that pass the enter condition;
+        /// a crew already standing in such a waiting module is given that one.
         /// </summary>
         public override bool InCharge(Crew crew)
         {
@@ -95,10 +95,18 @@ namespace BellaRo
                 for (int i = 0; i < this.mWaitingModulesForCrew.Count; ++i)
                 {
                     // If crew was assigned to the module before, the crew will return to the module.
-                    if (crew.Block.Module == this.mWaitingModulesForCrew[i])
+                    if (crew.Block.Module == this.mWaitingModulesForCrew[i] && this.CheckEnterCondition(this.mWaitingModulesForCrew[i]))
                     {
                         module = this.mWaitingModulesForCrew[i];
                         break;
+                    }
+                }
+
+                for (int i = 0; module == null && i < this.mWaitingModulesForCrew.Count; ++i)
+                {
+                    if (this.CheckEnterCondition(this.mWaitingModulesForCrew[i]))
+                    {
+                        module = this.mWaitingModulesForCrew[i];
                     }
                 }
 
@@ -178,12 +186,14 @@ namespace BellaRo
 
         public override bool IsRequireMoreCrew(out int amount)
         {
-            int count = this.mWaitingModulesForCrew.Count;
-            // A failed enter condition asks for no crew even if several modules wait.
-            if (count > 0 && !this.CheckEnterCondition(this.mWaitingModulesForCrew[0]))
+            int count = 0;
+            // Only waiting modules that pass the enter condition ask for crew.
+            for (int i = 0; i < this.mWaitingModulesForCrew.Count; ++i)
             {
-                amount = 0;
-                return false;
+                if (this.CheckEnterCondition(this.mWaitingModulesForCrew[i]))
+                {
+                    count = count + 1;
+                }
             }
             if (count > 0)
             {
