@@ -292,9 +292,9 @@ namespace BellaRo
 			{
 				Module module = modules[i];
 				byte roomType = module.RoomType;
-				Vector3 position = module.transform.position - Offset;
+				Vector3 position = module.transform.position - this.transform.position - Offset;
 
-				// The module position is snapped to the nearest grid cell relative to Offset. The
+				// The module position is snapped to the nearest grid cell relative to the ship position plus Offset. The
 				// room then spans GetRoomSize blocks to the right of that cell, and any block that
 				// falls off the grid is skipped.
 				int column = Mathf.RoundToInt(position.x / Block.WIDTH);
@@ -322,7 +322,7 @@ namespace BellaRo
 			for (int i = ladders.Length - 1; i >= 0; i--)
 			{
 				LadderController ladder = ladders[i];
-				Vector3 position = ladder.transform.position - Offset;
+				Vector3 position = ladder.transform.position - this.transform.position - Offset;
 
 				int column = Mathf.RoundToInt(position.x / Block.WIDTH);
 				int row = Mathf.RoundToInt(position.y / Block.HEIGHT);
@@ -336,7 +336,7 @@ namespace BellaRo
 			for (int i = modules.Length - 1; i >= 0; i--)
 			{
 				if (modules[i].HasConsole) {
-					Vector3 position = modules [i].ConsoleMountPoint.position - Offset;
+					Vector3 position = modules [i].ConsoleMountPoint.position - this.transform.position - Offset;
 					int column = Mathf.RoundToInt (position.x / Block.WIDTH);
 					int row = Mathf.RoundToInt (position.y / Block.HEIGHT);
 					Block block = BlockAt (row, column);
@@ -405,8 +405,7 @@ namespace BellaRo
 			{
 				Vector3 position = newModule.ConsoleMountPoint.position - Offset;
 				// ConsoleMountPoint is a world position, so the ship position is also taken off
-				// here to get a local cell. This is unlike ReloadModules, which only takes off
-				// Offset.
+				// here to get a local cell, as ReloadModules does for module positions.
 				position.x -= this.transform.position.x;
 				position.y -= this.transform.position.y;
 				int column = Mathf.RoundToInt(position.x / Block.WIDTH);
