@@ -208,9 +208,8 @@ namespace BellaRo
                     }
 
                     var crew = RestoreCrew(style, reader, version);
-                    // Knocked-out crew come back through AddOnBoardCrew, so after a load they are
-                    // on board and not in the knocked-out list.
-                    AddOnBoardCrew(crew);
+                    // Knocked-out crew go back into the knocked-out list, not on board.
+                    mUnconciousCrews.Add(crew);
                 }
             }
 
@@ -482,6 +481,7 @@ namespace BellaRo
                         crew.ReviveCrewOnCurrentPosition();
                     }
                     AddOnBoardCrew(crew);
+                    Game.Current.AddAgent(crew);
                     mUnconciousCrews.Remove(crew);
                     if (crew.State == CrewState.Sleep)
                     {
