@@ -1017,7 +1017,8 @@ namespace BellaRo
 			randomPosition.y += (UnityEngine.Random.value * 0.4f);
 			Vector3 targetPosition = targetPos + randomPosition;
 
-			this.mCrosshair.ShowAtPosition(targetPosition);
+			if (null != this.mCrosshair)
+				this.mCrosshair.ShowAtPosition(targetPosition);
 		}
 
 		public override string GetTaskSpriteName ()
