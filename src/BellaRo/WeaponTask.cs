@@ -254,9 +254,8 @@ namespace BellaRo
 
                 if (state == 0)
                 {
-                    // Skips MoveTo when the crew is already in the weapon room or stands on a
-                    // block without a module.
-                    if (crew.Block != null && (crew.Block.Module != weapons) && (crew.Block.Module != null) &&
+                    // Skips MoveTo when the crew is already in the weapon room.
+                    if (crew.Block != null && (crew.Block.Module != weapons) &&
                         (weapons != null))
                     {
                         crew.MoveTo(weapons.Room.Blocks[0]);
