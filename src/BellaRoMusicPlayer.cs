@@ -89,6 +89,12 @@ public class BellaRoMusicPlayer : MonoBehaviour
         // Waits a second after asking for the stop fade before the new track starts.
         yield return new WaitForSeconds(1f);
 
+        // Another Play method cleared the flag during the wait, so its theme stays.
+        if (!isPlayingSpaceTheme)
+        {
+            yield break;
+        }
+
         // Only Empire picks the curious theme; every other territory gets the peaceful one.
         if (currentTerritory == Territory.Empire)
         {
