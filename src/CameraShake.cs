@@ -75,7 +75,7 @@ public class CameraShake : MonoBehaviour
 		if(decay <= 0.0f) return;
 		
 		// set member variables
-		mOriginPosition = transform.localPosition;		
+		if( !IsShaking ) mOriginPosition = transform.localPosition;
 		mShakeDecay = decay;
 		mShakeIntensity = intensity;		
 		IsShaking = true;
@@ -85,6 +85,7 @@ public class CameraShake : MonoBehaviour
 
 	public void ShakeConstant( float amplitude, float time )
 	{
+		if( !IsShaking ) mOriginPosition = transform.localPosition;
 		mConstantAmplitude = amplitude;
 		mConstantShakeTimer = time;
 		
