@@ -212,6 +212,7 @@ using BellaRo;
 					mOfferItems.Remove (mOfferItems [i]);
 				}
 			}
+			NumberOfOfferItems = mOfferItems.Count;
 		}
 
 		public GemOfferItem GetGemOfferItemAt(int index) {
