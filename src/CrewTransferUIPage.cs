@@ -246,7 +246,7 @@ public class CrewTransferUIPage : UIPage
 			hangarCrews[i].gameObject.SetActive(false);
 		}
 
-		// This must be cleared before the next OnOpen or Refresh, which append to it instead of
+		// This must be cleared before the next OnOpen, which appends to it instead of
 		// replacing it.
 		cachedOnBoardCrew.Clear();
 
@@ -263,13 +263,12 @@ public class CrewTransferUIPage : UIPage
 	}
 
 	/// <summary>
-	/// Rebuilds both tables from the current team and hangar like OnOpen, but leaves drag locks
-	/// alone. Since it appends to cachedOnBoardCrew without clearing it, it relies on the cache
-	/// already being empty.
+	/// Rebuilds both tables like OnOpen, but leaves drag locks alone. The ship's table shows
+	/// cachedOnBoardCrew, which keeps the moves not yet saved.
 	/// </summary>
 	public void Refresh()
 	{
-		SetShipLabel(team.CrewsOnBoard.Count, team.Ship.CrewSlot);
+		SetShipLabel(cachedOnBoardCrew.Count, team.Ship.CrewSlot);
 		SetHangarLabel(BellaRo.Hangar.Current.NumberOfTotalCrews, BellaRo.Hangar.Current.CrewSlots);
 
 		selectedCrew = null;
@@ -295,13 +294,12 @@ public class CrewTransferUIPage : UIPage
 				shipCrews[i].gameObject.SetActive(true);
 			}
 
-			if (i < team.CrewsOnBoard.Count)
+			if (i < cachedOnBoardCrew.Count)
 			{
-				shipCrews[i].sprite.spriteName = BellaRo.Crew.GetCrewPortraitSpriteName(team.CrewsOnBoard[i].characterType, team.CrewsOnBoard[i].colorPalette.ToString());
-				shipCrews[i].data = team.CrewsOnBoard[i].Data;
+				shipCrews[i].sprite.spriteName = BellaRo.Crew.GetCrewPortraitSpriteName(BellaRo.CrewData.GetCharacterTypeFromCrewStyle(cachedOnBoardCrew[i].Style),
+					BellaRo.CrewData.GetColorPaletteFromCrewStyle(cachedOnBoardCrew[i].Style).ToString());
+				shipCrews[i].data = cachedOnBoardCrew[i];
 				shipCrews[i].GetComponent<Collider>().enabled = true;
-
-				cachedOnBoardCrew.Add(team.CrewsOnBoard[i].Data);
 			}
 			else
 			{
