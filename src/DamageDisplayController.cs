@@ -67,13 +67,12 @@ public class DamageDisplayController : MonoBehaviour
 
 		if (mLastStyle == STYLE_NORMAL)
 		{
-			// StopCoroutine with a new enumerator does not match the running coroutine, so a
-			// running animation is not stopped by this call.
-			StopCoroutine(__ShowStyle1(false));
+			// Stops any running animation, including one restarted by OnEnable.
+			StopAllCoroutines();
 		}
 		else if (mLastStyle == STYLE_CRITICAL_01)
 		{
-			StopCoroutine(__ShowStyle2(false));
+			StopAllCoroutines();
 		}
 
 		if (style == STYLE_NORMAL)
@@ -126,7 +125,8 @@ public class DamageDisplayController : MonoBehaviour
 
 	public void Hide()
 	{
-		StopCoroutine("__Show");
+		StopAllCoroutines();
+		mIsCompleteRunLastTime = true;
 		gameObject.SetActive(false);
 	}
 
