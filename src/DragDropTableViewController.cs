@@ -75,12 +75,12 @@ public class DragDropTableViewController : MonoBehaviour
 				if (i % 2 > 0)
 				{
 					item.body.localPosition = new Vector3(spacing + i/2 % itemPerRow * (itemSize.x + spacing),
-					                                      dragPanel.height - spacing - i / itemPerRow - (itemSize.y + spacing) , 0);
+					                                      dragPanel.height - spacing - i / 2 / itemPerRow * 2 * (itemSize.y + spacing) - (itemSize.y + spacing) , 0);
 				}
 				else
 				{
 					item.body.localPosition = new Vector3(spacing + i/2 % itemPerRow * (itemSize.x + spacing),
-					                                      dragPanel.height - spacing - i / itemPerRow, 0);
+					                                      dragPanel.height - spacing - i / 2 / itemPerRow * 2 * (itemSize.y + spacing), 0);
 				}
 			}
 			
@@ -105,12 +105,12 @@ public class DragDropTableViewController : MonoBehaviour
 			if (index % 2 > 0)
 			{
 				return new Vector3(spacing + index / 2 % itemPerRow * (itemSize.x + spacing),
-				                   dragPanel.height - spacing - index / itemPerRow - (itemSize.y + spacing) , 0);
+				                   dragPanel.height - spacing - index / 2 / itemPerRow * 2 * (itemSize.y + spacing) - (itemSize.y + spacing) , 0);
 			}
 			else
 			{
 				return new Vector3(spacing + index / 2 % itemPerRow * (itemSize.x + spacing),
-				                   dragPanel.height - spacing - index / itemPerRow , 0);
+				                   dragPanel.height - spacing - index / 2 / itemPerRow * 2 * (itemSize.y + spacing) , 0);
 			}
 		}
 	}
