@@ -306,9 +306,9 @@ public class FrameAnimationSettings : ScriptableObject
 		public Vector2 LocalScale { 
 			get {
 				if (localScale == Vector2.zero) { 
-					// Trimmed frame size over spriteSourceSize size; for an untrimmed frame the
+					// Trimmed frame size over sourceSize size; for an untrimmed frame the
 					// two match and the scale is 1.
-					localScale = new Vector2(frame.width / (spriteSourceSize.width), (frame.height) / (spriteSourceSize.height));
+					localScale = new Vector2(frame.width / (sourceSize.width), (frame.height) / (sourceSize.height));
 				}
 				return localScale;
 			}
@@ -317,13 +317,13 @@ public class FrameAnimationSettings : ScriptableObject
 		public Vector2 CompensationTranslate {
 			get {
 				if (compensationTranslate == Vector2.zero) {
-					// Shift of the trimmed frame's centre from the spriteSourceSize centre, x
-					// mirrored, both divided by spriteSourceSize width. A result of zero is
+					// Shift of the trimmed frame's centre from the sourceSize centre, x
+					// mirrored, both divided by sourceSize width. A result of zero is
 					// recomputed on each call, as with LocalScale.
 					compensationTranslate = new Vector2(
-						-(spriteSourceSize.width / 2 - (spriteSourceSize.x + frame.width / 2)),
-						spriteSourceSize.height / 2 - (spriteSourceSize.y + frame.height /2)
-					) / spriteSourceSize.width;
+						-(sourceSize.width / 2 - (spriteSourceSize.x + frame.width / 2)),
+						sourceSize.height / 2 - (spriteSourceSize.y + frame.height /2)
+					) / sourceSize.width;
 				}
 				return compensationTranslate; 
 			}
