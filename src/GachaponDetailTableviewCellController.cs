@@ -106,9 +106,6 @@ public class GachaponDetailTableviewCellController : JALRATOTableViewCellControl
 				panel.spriteName = panelNormalSpriteName;
 			}
 			gameObject.SetActive(true);
-			// This runs after both branches, so the particle always ends hidden whenever data is
-			// present.
-			particle.gameObject.SetActive( false);
 		}
 		else
 		{
