@@ -96,6 +96,8 @@ public class GajapongMachineController : MonoBehaviour
 
 	public void StopOperate()
 	{
+		StopAllCoroutines();
+
 		LeftLightningParticle.gameObject.SetActive(false);
 		RightLightningParticle.gameObject.SetActive(false);
 		MidLightningParticle.gameObject.SetActive(false);
