@@ -405,6 +405,7 @@ public class GajapongUIPage : UIPage
 
     private void BttnCallOnce_OnClicked(NGUIButtonEvent obj)
     {
+        this.mIsCallingForTen = false;
         SystemAudio.Instance.UISelect();
 
         this.StartCoroutine(this._CallOnce());
@@ -753,8 +754,8 @@ public class GajapongUIPage : UIPage
         // at 1, and BttnCall10Times_OnClicked resets it on the next attempt.
         this.mCurrentGajapongCall++;
         int sendTo = 1;
-        // A ten-call needs 2500 gems up front (11 × 250 = 2750 is actually charged, one PayGem per
-        // draw inside the loop).
+        // A ten-call needs 2500 gems up front: the draws inside the loop charge 250 each for the
+        // first ten, and the eleventh is free.
         if (Game.Current != null && Game.Current.Team.Ship != null && Game.Current.CurrentPlayerProfile.Gem < 2500)
         {
             ConfirmDialogUI.Instance.Show(string.Format("You need at least {0} {1} to reinforce.\nBuy more {1}?",
@@ -929,7 +930,7 @@ public class GajapongUIPage : UIPage
                             crew.WeaponSkillLevel = this.GetRandomSkillValue();
                             crew.ResetAllSkillExpToTheMinimumExpOfCurrentLevel();
 
-                            Game.Current.CurrentPlayerProfile.PayGem(250);
+                            Game.Current.CurrentPlayerProfile.PayGem(i < 10 ? 250 : 0);
                         }
                     }
                     else if (sendTo == 2)
@@ -948,7 +949,7 @@ public class GajapongUIPage : UIPage
                             
                             BellaRo.Hangar.Current.AddCrewData(result);
 
-                            Game.Current.CurrentPlayerProfile.PayGem(250);
+                            Game.Current.CurrentPlayerProfile.PayGem(i < 10 ? 250 : 0);
                         }
                     }
                 }
@@ -989,7 +990,7 @@ public class GajapongUIPage : UIPage
                         {
                             Game.Current.Team.Ship.Cargo.AddItem(this.mTempModule);
 
-                            Game.Current.CurrentPlayerProfile.PayGem(250);
+                            Game.Current.CurrentPlayerProfile.PayGem(i < 10 ? 250 : 0);
                         }
                     }
                     else if (sendTo == 2)
@@ -998,7 +999,7 @@ public class GajapongUIPage : UIPage
                         {
                             BellaRo.Hangar.Current.Cargo.AddItem(this.mTempModule);
 
-                            Game.Current.CurrentPlayerProfile.PayGem(250);
+                            Game.Current.CurrentPlayerProfile.PayGem(i < 10 ? 250 : 0);
                         }
                     }
                 }
@@ -1039,7 +1040,7 @@ public class GajapongUIPage : UIPage
                         {
                             Game.Current.Team.Ship.Cargo.AddItem(this.mTempModule);
 
-                            Game.Current.CurrentPlayerProfile.PayGem(250);
+                            Game.Current.CurrentPlayerProfile.PayGem(i < 10 ? 250 : 0);
                         }
                     }
                     else if (sendTo == 2)
@@ -1048,7 +1049,7 @@ public class GajapongUIPage : UIPage
                         {
                             BellaRo.Hangar.Current.Cargo.AddItem(this.mTempModule);
 
-                            Game.Current.CurrentPlayerProfile.PayGem(250);
+                            Game.Current.CurrentPlayerProfile.PayGem(i < 10 ? 250 : 0);
                         }
                     }
                 }
