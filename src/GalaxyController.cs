@@ -107,6 +107,11 @@ using UnityEngine.SceneManagement;
 
         public void SetGalaxy(Galaxy galaxy)
         {
+            if (Galaxy != null)
+            {
+                Galaxy.OnBeaconBookmarkAdded -= Galaxy_OnBeaconBookmarkAdded;
+                Galaxy.OnBeaconBookmarkRemoved -= Galaxy_OnBeaconBookmarkRemoved;
+            }
             Galaxy = galaxy;
 
             if (mGrids == null)
@@ -895,14 +900,16 @@ using UnityEngine.SceneManagement;
 
 		public void ZoomIn()
 		{
-            UpdateCameraTargetZ(1.5f);
+            if (ControlledCamera.orthographic) UpdateCameraTargetOrthoSize(1.5f);
+            else UpdateCameraTargetZ(1.5f);
         }
 
         public void ZoomOut()
         {
             // This is ZoomIn's 1.5 reversed only roughly: 1 / 1.5 is about 0.67, not 0.8. Both
-            // always go through the perspective z path, even for an orthographic camera.
-            UpdateCameraTargetZ(0.8f);		
+            // use the orthographic size path for an orthographic camera and the z path otherwise.
+            if (ControlledCamera.orthographic) UpdateCameraTargetOrthoSize(0.8f);
+            else UpdateCameraTargetZ(0.8f);		
 		}
 
 		public void SetCameraPositionToPlayerToken()
