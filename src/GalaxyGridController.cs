@@ -179,6 +179,8 @@ public class GalaxyGridController : MonoBehaviour
             mRightColumn = focusColumn + 2;
             mTopRow = focusRow - 2;
             mBottomRow = focusRow + 2;
+            mRightColumn = Mathf.Min(this.Grid.GetNumberOfColumns() - 1, mRightColumn);
+            mBottomRow = Mathf.Min(this.Grid.GetNumberOfRows() - 1, mBottomRow);
         }
 
         if (mLeftColumn < 0)
