@@ -130,6 +130,7 @@ public class GalaxyRemoteUserTokenController : MonoBehaviour
                 bw.Write(data, 0, data.Length);
                 Debug.LogWarningFormat("[GalaxyRemoteUserTokenController] auto-resolving by use data from bot team:{0}", botTeam.Name);
             }
+            Utility.LoadTeam(team, teamFilePath);
         }
 
         // Moves the loaded ship far off to the side (x = 100000) so it stays out of the visible
