@@ -246,6 +246,7 @@ public class HangarCargoMngUIPage : UIPage
         selectedCargo = null;
         cursor.gameObject.SetActive(false);
         SetCargoDetail(null);
+        sellButton.Disable();
 
         //ship cargo
         for (int i = 0; i < ship.Cargo.GetSize(); i++)
