@@ -338,8 +338,7 @@ public class InGameMenuController : BellaRoBaseMonoBehavior
         }
 
         this.mNavigateBackArgument.Argument = argument;
-        // Input is locked here, but DefaultNavigateBackBehavior turns it back on only when a page
-        // is popped; the disallowed and close paths leave it as set here.
+        // Input is locked here, and DefaultNavigateBackBehavior turns it back on in every path.
         this.DisableInput();
         return this.StartCoroutine(this.DefaultNavigateBackBehavior(this.mCurrentPage.IsAllowBack));
     }
@@ -350,6 +349,7 @@ public class InGameMenuController : BellaRoBaseMonoBehavior
         if (isAllowBack == false)
         {
             Debug.Log("InGameMenuController - Back button is not allowed");
+            this.EnableInput();
             yield break;
         }
 
@@ -418,6 +418,7 @@ public class InGameMenuController : BellaRoBaseMonoBehavior
         }
         else
         {
+            this.EnableInput();
             this.Close();
         }
     }
