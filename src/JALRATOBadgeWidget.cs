@@ -21,6 +21,7 @@ public class JALRATOBadgeWidget : MonoBehaviour
             this.gameObject.SetActive(true);
             this.LblBadgeNumber.gameObject.SetActive(true);
             this.BadgeBackground.gameObject.SetActive(true);
+            StopAllCoroutines();
 
             if(animated)
             {
