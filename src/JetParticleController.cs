@@ -35,6 +35,7 @@ public class JetParticleController : MonoBehaviour
         }
 
         mIsTurningOn = true;
+        StopAllCoroutines();
         StartCoroutine(TurnOnAllParticles());
     }
 
