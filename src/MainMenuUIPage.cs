@@ -85,6 +85,10 @@ public class MainMenuUIPage : UIPage
             InGameMenuController.Current.Next (MenuPageType.CashStore, null);
             // Sets general flag 4 on the player profile whenever the cash store is opened.
             Game.Current.CurrentPlayerProfile.SetGeneralFlag (4UL);
+            if(PlayerPrefsWrapper.ShowNewShopBadge) {
+                PlayerPrefsWrapper.ShowNewShopBadge = false;
+                NewShopBadge.SetActive(false);
+            }
         } else if (sender == BttnMaintenance) {
             Debug.Log("[MainMenuUI] Open Maintenance");
             mMaintenancePageArg.Team = Game.Current.Team;
@@ -195,9 +199,8 @@ public class MainMenuUIPage : UIPage
             DisableButton (BttnCustomiseModule);
         }
 
-        // Opening the menu clears the shop "new" flag, so the shop badge is hidden by the refresh
-        // below.
-        PlayerPrefsWrapper.ShowNewShopBadge = false;
+        // The shop "new" flag is cleared when the cash store is opened, so a pending notice is
+        // shown by the refresh below.
         // Subscribed on every open and removed in OnClose; each open needs a matching close or the
         // handler runs more than once per notification.
         AdventureBookManager.Instance.OnNotificationChanged += OnAdventureBookNotificationChanged;
