@@ -36,6 +36,7 @@ public class MaintenanceUIPage : UIPage {
 	private Vector3 mSavedShipLocalScale;
 	private bool mSavedShipIsActive;
 	private bool mSavedShipIsInteriorVisible;
+	private bool[] mSavedCrewIsActive;
 
 	private bool mIsShowWaitingPageAfterStart;
 
@@ -382,8 +383,10 @@ public class MaintenanceUIPage : UIPage {
 				}
 			}
 
-			// Crew objects are hidden and are not re-enabled in OnClose.
+			// Crew objects are hidden and their active state is restored in OnClose.
+			this.mSavedCrewIsActive = new bool[this.mTeam.CrewsOnBoard.Count];
 			for (int i = 0; i < this.mTeam.CrewsOnBoard.Count; i++) {
+				this.mSavedCrewIsActive[i] = this.mTeam.CrewsOnBoard[i].gameObject.activeSelf;
 				this.mTeam.CrewsOnBoard[i].gameObject.SetActive(false);
 			}
 
@@ -447,6 +450,10 @@ public class MaintenanceUIPage : UIPage {
 				EngineModule engine = module as EngineModule;
 				engine.RestoreFromTemporaryStopJetParticle();
 			}
+		}
+
+		for (int i = 0; i < this.mTeam.CrewsOnBoard.Count && i < this.mSavedCrewIsActive.Length; i++) {
+			this.mTeam.CrewsOnBoard[i].gameObject.SetActive(this.mSavedCrewIsActive[i]);
 		}
 
 		this.mTeam = null;
