@@ -37,8 +37,8 @@ public class MissionSceneController : MonoBehaviour
 				answers[i] = q.Answers[i].Answer;
 			}
 
-			// Once an answer was picked, a repeated question scene keeps the old answers and does
-			// not rebind the callback.
+			// A new question scene re-arms answering, so its answers and callback are bound.
+			_isAlreadyAnswer = false;
 			if (!_isAlreadyAnswer) {
 				DialogUI.Current.SetAnswers (answers);
 				DialogUI.Current.SelectAnswer = DialogUIDidSelectAnswer;
