@@ -1123,6 +1123,9 @@ public class ModuleInstallUIPage : UIPage
                 RoomGuageController guageController = RoomGuageController.Create();
                 guageController.Watch(mSelectedModule.Room);
 
+                ReloadAvailableModuleItems();
+                mItemListController.SetItems(mAvailableModuleItems);
+
                 // A newly built turret is switched off right away, as OnOpen does for existing
                 // turrets, so it stays inactive on this screen.
                 if (mSelectedModule.RoomType == BellaRo.Room.Turret)
@@ -1359,7 +1362,7 @@ public class ModuleInstallUIPage : UIPage
     }
 
     /// <summary>
-    /// Waits two frames and 0.2 s, letting the ship-view switch started in __OnOpen__ finish.
+    /// Waits two frames, 0.2 s, and then until the ship-view switch started in __OnOpen__ finishes.
     /// SwitchToModuleView returns without doing anything while that switch is still running.
     /// </summary>
     private IEnumerator ImmediatelySwitchToModuleViewWhenOpen(BellaRo.Module module, BellaRo.ModuleItem selectedModuleItemAtTheBegin)
@@ -1367,6 +1370,10 @@ public class ModuleInstallUIPage : UIPage
         yield return null;
         yield return null;
         yield return new WaitForSeconds(0.2f);
+        while (mIsUpdatingSwitchView)
+        {
+            yield return null;
+        }
         mSelectedModule = module;
         SwitchToModuleView(module, selectedModuleItemAtTheBegin, 0.2f);
     }
