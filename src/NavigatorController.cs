@@ -230,6 +230,12 @@ public class NavigatorController : BellaRoBaseMonoBehavior {
     public void SetTargetPosition(Vector3 position)
     {
         mTargetPosition = position;
+        if (mState == STATE_PIN && !mCachedBoxCollider.enabled)
+        {
+            Signal.transform.localPosition = new Vector3(1, 0, 0);
+            mCachedBoxCollider.enabled = true;
+            SignalParticleSystem.startSize = 3f;
+        }
         mState = STATE_NAVIGATE;
 
     }
@@ -250,9 +256,8 @@ public class NavigatorController : BellaRoBaseMonoBehavior {
     {
         mTargetBeacon = beacon;
         // Uses the same 0.03 beacon-to-world factor as the remote user markers.
-        mTargetPosition = new Vector3(beacon.x * 0.03f, beacon.y * 0.03f, 0);
+        SetTargetPosition(new Vector3(beacon.x * 0.03f, beacon.y * 0.03f, 0));
         info = information;
-        mState = STATE_NAVIGATE;
     }
    
     /// <summary>
