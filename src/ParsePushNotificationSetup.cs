@@ -49,8 +49,18 @@ public class ParsePushNotificationSetup : MonoBehaviour
 
                     ParseInstallation.CurrentInstallation["androidId"] = android_id;
                     Debug.LogFormat ("[ParsePushNotificationSetup] detect CurrentInstallation... deviceToken: {0}", ParseInstallation.CurrentInstallation.DeviceToken);
-                    // Not awaited, so the flag below is set even if this save later fails.
-                    ParseInstallation.CurrentInstallation.SaveAsync();
+                    // Awaited, so the flag below is set only if this save succeeds.
+                    Task saveTask = ParseInstallation.CurrentInstallation.SaveAsync();
+                    while (!saveTask.IsCompleted)
+                    {
+                        yield return null;
+                    }
+
+                    if (saveTask.IsFaulted || saveTask.IsCanceled)
+                    {
+                        Debug.LogWarningFormat("[ParsePushNotificationSetup] save with device token did not complete: {0}", saveTask.Status);
+                        yield break;
+                    }
                     Debug.LogFormat ("[ParsePushNotificationSetup] saved installation");
 
                     PlayerPrefs.SetInt("InstallationSaved", 1);
