@@ -164,9 +164,9 @@ public class PreparationUI : MonoBehaviour
                     dv = 0.02f;
                 }
 
-                // Nothing caps the step at the target, so the bar may go past it before the next
+                // The step is capped at the target, so the bar stops there for the next
                 // Approximately check.
-                ProgressBar.value += dv * Time.deltaTime;
+                ProgressBar.value = Mathf.MoveTowards(ProgressBar.value, tv, dv * Time.deltaTime);
                 ProgressLabel.text = string.Format("{0}%", Mathf.FloorToInt(ProgressBar.value * 100));
             }
 
