@@ -149,7 +149,7 @@ public class RedeemDialog : MonoBehaviour
         // a new submit start.
         if (mCoroutineValidateAndSubmitRedeemCode != null)
         {
-            StopCoroutine(mCoroutineValidateAndSubmitRedeemCode);
+            XUnityDispatcher.CurrentDispatcher().StopCoroutine(mCoroutineValidateAndSubmitRedeemCode);
             mCoroutineValidateAndSubmitRedeemCode = null;
         }
 
@@ -193,8 +193,7 @@ public class RedeemDialog : MonoBehaviour
             return;
         }
 
-        // The routine is started through XCore.S, not on this component, so StopCoroutine on this
-        // component may not reach it.
+        // The routine runs on the dispatcher of XCore.S, so a cancel stops it there.
         mCoroutineValidateAndSubmitRedeemCode = XCore.S(ValidateAndSubmitRedeemCodeRoutine(redeemCode));
     }
 
