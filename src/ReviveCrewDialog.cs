@@ -59,6 +59,14 @@ public class ReviveCrewDialog : BellaRoBaseMonoBehavior
         InputWrapper.SetEnableOnly((byte)InputMask.ReservedForOverlay);
 
         mNumberOfTotalCrews = crewDatas.Length;
+        if (mCrewThumbnails != null)
+        {
+            foreach (GameObject oldThumbnail in mCrewThumbnails)
+            {
+                if (oldThumbnail != null)
+                    Destroy(oldThumbnail);
+            }
+        }
         mCrewThumbnails = new GameObject[mNumberOfTotalCrews];
 
         // Under 2000 gold, only RIP is shown and it is centred; otherwise both buttons sit 150
@@ -86,6 +94,7 @@ public class ReviveCrewDialog : BellaRoBaseMonoBehavior
                 // Thumbnails are cloned from a template under the same parent, and the template is
                 // then hidden.
                 GameObject _crewThumbnail = (GameObject)Instantiate(FirstCrewThumbnail);
+                _crewThumbnail.SetActive(true);
                 _crewThumbnail.transform.parent = FirstCrewThumbnail.transform.parent;
                 _crewThumbnail.transform.localScale = Vector3.one;
                 CharacterType characterType = CrewData.GetCharacterTypeFromCrewStyle(crewDatas[i].Style);
