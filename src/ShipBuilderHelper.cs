@@ -84,6 +84,10 @@ public class ShipBuilderHelper : MonoBehaviour
             go.SetActive(false);
         }
 
+        // Every ship found was active before the save, so show them all again.
+        for (int j = 0; j < drawers.Count; j++)
+            drawers[j].gameObject.SetActive(true);
+
         mIsInProgress = false;
     }
 
