@@ -23,10 +23,12 @@ public class SpecialOfferTableViewCellController : JALRATOTableViewCellControlle
 	private object cacheData;
 
 	private string iapKey;
+	private Color buyBackgroundColor;
 
 	// Use this for initialization
 	protected override void Awake() {
 		base.Awake();
+		buyBackgroundColor = ButtonBuyBackground.color;
 	}
 
 	/// <summary>
@@ -66,6 +68,8 @@ public class SpecialOfferTableViewCellController : JALRATOTableViewCellControlle
 					OfferNoTimeLimitGroup.gameObject.SetActive(false);
 					OfferTimeLimitGroup.gameObject.SetActive(false);
 				} else {
+					ButtonBuyBackground.color = buyBackgroundColor;
+					this.EnableBuyButton();
 					if (offerItem.OfferType == SpecialOffer.OfferType.ForeverOffer) {
 						OfferNoTimeLimitGroup.gameObject.SetActive(true);
 						OfferTimeLimitGroup.gameObject.SetActive(false);
