@@ -54,8 +54,8 @@ public class StarMapController : MonoBehaviour
 
 
     /// <summary>
-    /// A second instance destroys its own object but still runs the rest of Awake and becomes the
-    /// static instance, so Instance points at the newest one.
+    /// A second instance destroys its own object and skips the rest of Awake, so Instance keeps
+    /// pointing at the first one.
     /// </summary>
     void Awake()
     {
@@ -63,6 +63,7 @@ public class StarMapController : MonoBehaviour
         {
             Debug.LogWarning("Duplicate StarMapController");
             Destroy(gameObject);
+            return;
         }
 
         instance = this;
