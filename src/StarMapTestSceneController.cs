@@ -75,7 +75,7 @@ public class StarMapTestSceneController : MonoBehaviour
     {
         Beacon beacon;
         int index = 0;
-        // Counts tries, but the loop below does not stop when it runs out; it only decides whether
+        // Counts tries; the loop below stops when it runs out, and it also decides whether
         // a bookmark is added.
         int timeLimit = GalaxyController.Current.BeaconControllersInCamera.Count;
         do
@@ -86,7 +86,7 @@ public class StarMapTestSceneController : MonoBehaviour
 
             timeLimit -= 1;
         }
-        while (beacon.GetPlanetType() != 1 && !GalaxyController.Current.Galaxy.HasBookmarked(beacon));
+        while (timeLimit > 0 && beacon.GetPlanetType() != 1 && !GalaxyController.Current.Galaxy.HasBookmarked(beacon));
 
         if (timeLimit > 0)
         {
