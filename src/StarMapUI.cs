@@ -86,6 +86,19 @@ public class StarMapUI : BellaRoBaseMonoBehavior
 	}
 
 	/// <summary>
+	/// Reads a release on the same layer as QuickFix_GetMouseButtonDown.
+	/// </summary>
+	bool QuickFix_GetMouseButtonUp()
+	{
+		bool result = InputWrapper.GetMouseButtonUp(0, mInputLayer);
+		if (Game.Current != null && Game.Current.CurrentPlayerProfile.OverallProgress >= 2.4f)
+		{
+			result = InputWrapper.GetMouseButtonUp(0, 1);
+		}
+		return result;
+	}
+
+	/// <summary>
 	/// Only the first instance becomes Current and any later copy destroys itself. The return skips
 	/// all wiring, so a duplicate never subscribes to button events.
 	/// </summary>
@@ -231,9 +244,9 @@ public class StarMapUI : BellaRoBaseMonoBehavior
 				}
 			}
 
-			// This is the same press query as above, so both blocks run on one frame. The press
-			// beacon is therefore recorded before it is compared.
-			if (QuickFix_GetMouseButtonDown())
+			// This block runs on release, so the beacon recorded at press time is compared with
+			// the beacon under the pointer when the button is let go.
+			if (QuickFix_GetMouseButtonUp())
 			{
 				
 				if (UICamera.isOverUI) {
