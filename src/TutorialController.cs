@@ -755,7 +755,7 @@ public class TutorialController : MonoBehaviour
         yield return StartCoroutine(ShowHintPointerAt(StarMapUI.Current.BttnTravelAccept.GetComponent<NGUIButtonEvent>(), 3));
         
         // Wait for travel
-        while(Game.Current.CurrentPlayerProfile.CurrentBeacon != beacon.Beacon)
+        while(beacon != null && Game.Current.CurrentPlayerProfile.CurrentBeacon != beacon.Beacon)
             yield return null;
 
         Battle.Current.UnlockChangeScene();
@@ -930,7 +930,7 @@ public class TutorialController : MonoBehaviour
         // Find a empty room to push crew
         crew = null;
         // Looks for the first crew member who is not in a weapon room. If every crew member is in
-        // one, crew stays null and the shield step below fails on it.
+        // one, crew stays null and the shield step below is skipped.
         for(int i = 0; i < Game.Current.Team.CrewsOnBoard.Count; i++)
         {
             var c = Game.Current.Team.CrewsOnBoard[i];
@@ -949,7 +949,7 @@ public class TutorialController : MonoBehaviour
         BattleUI.Current.GetWeaponTaskCard(weapon).DisableDrag();
 
         // Go check block
-        if(crew.Block.RoomType != (int)RoomType.Shield)
+        if(crew != null && crew.Block.RoomType != (int)RoomType.Shield)
         {
             yield return StartCoroutine(ShowHintMessage("Sending your crew to the [00ffff]Shield room[-] will [00ff00]speed up[-] your shield recharge rate.", -1, 0.1875f, false));
             yield return StartCoroutine(ShowHintPointerAt(crew, 3));
@@ -960,7 +960,7 @@ public class TutorialController : MonoBehaviour
             HideHintMessage();
             yield return null;
         }
-        else
+        else if(crew != null)
         {
             mHintPointer.PointAt(crew, 3);
             yield return StartCoroutine(ShowHintMessage("Manning the [00ffff]Shield[-] will [00ff00]speed up[-] your ship's shield recharge rate.", -1, 0.1875f, true));
@@ -1425,8 +1425,8 @@ public class TutorialController : MonoBehaviour
                 yield return StartCoroutine(ShowHintPointerAt(crew, 3));
                 yield return StartCoroutine(ShowHintPointerAtRoom(room, true, 3));
             }
-            // If every crew member is in a weapon room, crew is null here and this loop fails.
-            while(crew.Block.RoomType != (int)RoomType.Bridge)
+            // If every crew member is in a weapon room, crew is null here and this loop is skipped.
+            while(crew != null && crew.Block.RoomType != (int)RoomType.Bridge)
                 yield return null;
 
             HideHintMessage();
@@ -1465,12 +1465,12 @@ public class TutorialController : MonoBehaviour
         yield return new WaitForSeconds(1);
         InputWrapper.SetDisable(1);
 
-        if(Game.Current.Team.Ship.Modules[0].IsManned == false)
+        if(crew != null && Game.Current.Team.Ship.Modules[0].IsManned == false)
         {
             CameraSplit.Current.LockCameraFocus();
 
             // A second crew member is needed when the first one is in the bridge.
-            if(crew.Block.Module.Room.RoomType == (int)RoomType.Bridge)
+            if(crew.Block.Module.Room.RoomType == (int)RoomType.Bridge && Game.Current.Team.CrewsOnBoard.Count > 1)
                 crew = Game.Current.Team.CrewsOnBoard[1];
             
             if(CameraSplit.Current.IsFocusLeft == false)
@@ -1537,6 +1537,8 @@ public class TutorialController : MonoBehaviour
 
         // HideMaintenanceHint
         StopCoroutine("UseMaintenanceTutorial");
+        Battle.Current.UnlockChangeScene();
+        Game.Current.IsAllowSaveData = true;
         mHintPointer.Detach();
         HideHintMessage();
         IsTutorialFinish = true;
