@@ -53,7 +53,7 @@ public class TutorialUI : BellaRoBaseMonoBehavior {
 
         // Converts screen pixels to UI units, so the maximum width covers the screen plus a
         // 200-unit margin.
-        float multiplier = mUIRoot.activeHeight / mUICamera.pixelHeight;
+        float multiplier = (float)mUIRoot.activeHeight / mUICamera.pixelHeight;
         mMaxSpriteBackgroundWidth = mUIRoot.manualWidth * multiplier;
         mMaxSpriteBackgroundWidth += 200; // I add this because the tween is action needs precision
     }
@@ -139,6 +139,8 @@ public class TutorialUI : BellaRoBaseMonoBehavior {
 
     public void ShowMessage(string message, float timeout, bool showBilnkingDot = false, float yOffsetRatio = NORMAL_MESSAGE_SIZE) {
         mMessageTimeoutCountdown = timeout;
+        mTaskTimerCountdown = 0;
+        mIsTaskStillCountdown = false;
         LabelMessage.text = message;
 
         Vector3 pos = MessageTab.transform.localPosition;
