@@ -124,6 +124,10 @@ public class TwoStepRatingDialogUI : MonoBehaviour
                                                            Application.OpenURL(string.Format("mailto:support@gamestudio.example?subject=Panthera%20Frontier%20version%20{0}%20feedback%20&body=From%20AccountID:%20{1}%0A", GameVersionControl.VERSION, username));
                                                            mDialogCallback(DialogResultGiveFeedback);
                                                        }
+                                                       else
+                                                       {
+                                                           mDialogCallback(DialogResultCancel);
+                                                       }
                                                    });
     }
 
