@@ -175,6 +175,7 @@ public class VisitableBeacon : MonoBehaviour
                 this.gameObject.name = "Beacon-" + aAncientLocation.ThumbnailSpriteName;
                 // Set material
                 ancientLocationBeaconKey = aAncientLocation.ThumbnailSpriteName;
+                mColorIndex = GetColorIndexFromBeaconKey(beacon.key);
                 MeshRenderer aMeshRenderer = this.GetComponent<MeshRenderer>();
                 MeshFilter aMeshFilter = this.GetComponent<MeshFilter>();
                 // The thumbnail sprite name must match the name of one of the
