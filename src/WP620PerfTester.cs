@@ -125,7 +125,7 @@ public class WP620PerfTester: MonoBehaviour
                     else if (Team.Ship.Modules[i].RoomType == 4)
                     {
                         BellaRo.EngineModule engineModule = Team.Ship.Modules[i] as BellaRo.EngineModule;
-                        engineModule.JetMount.gameObject.SetActive(false);
+                        engineModule.JetMount.gameObject.SetActive(true);
                     }
                 }
 
