@@ -56,7 +56,7 @@ namespace XSystem
 
 			// Unlike POST, GET keeps a sessionToken the caller already set.
 			if (!headers.ContainsKey("sessionToken"))
-				headers["sessionToken"] = XSession.Current() != null ? XSession.Current().Token() : string.Empty;
+				headers["sessionToken"] = (XSession.Current() != null ? XSession.Current().Token() : null) ?? string.Empty;
 
 			if (!string.IsNullOrEmpty(XConfiguration.APIKey()))
 				headers["apiKey"] = XConfiguration.APIKey();
