@@ -122,6 +122,29 @@ public class CrewTests : EngineTest
 		Assert.Equal(Settings.ROOM_ENGINE, loaded.Block.Module.RoomType);
 	}
 
+	// A crew knocked out before the save is read back knocked out, and a revive brings it back on board, able to walk.
+	[Fact]
+	public void SavedTeamReadsBackAKnockedOutCrewKnockedOut()
+	{
+		AddCrew("Milo");
+		Crew crew = AddCrew("Cleo");
+		crew.HealthDamages = crew.Health;
+		string path = Path.Combine(SaveFolder, "team");
+		Directory.CreateDirectory(SaveFolder);
+		Utility.SaveTeam(mTeam, path);
+
+		var team = new Team();
+		Utility.LoadTeam(team, path);
+		Assert.Equal(new[] { "Milo" }, team.CrewsOnBoard.ConvertAll(c => c.CrewName));
+		Assert.Equal(1, team.GetNumberOfUnConciousCrews());
+		team.ReviveAllUnconciousCrews();
+		Crew revived = team.CrewsOnBoard[1];
+		Assert.Equal("Cleo", revived.CrewName);
+		revived.MoveTo(team.Ship.BlockAt(0, 2));
+		Host.Wait(5f);
+		Assert.Same(team.Ship.BlockAt(0, 2), revived.Block);
+	}
+
 	[Fact]
 	public void WayRunsOverLaddersOnlyAndAvoidsBlocksOfOtherCrew()
 	{
