@@ -96,6 +96,25 @@ public class HangarTests : EngineTest
 		Assert.Equal(bought.Ship.ShipName, Game.Current.Team.Ship.ShipName);
 	}
 
+	// The tutorial's move of every crew member to the chosen ship, the hangar's crew slots full.
+	[Fact]
+	public void TransferringAllCrewKeepsThoseNoSlotTakesAboard()
+	{
+		Team team = Game.Current.Team, bought = AddStoreShip();
+		CrewData lynx = CrewDataDB.CachedCrewDataDB.QueryByDatabaseKey("Lynx01");
+		while (team.CrewsOnBoard.Count < team.Ship.CrewSlot) Game.Current.CreateAndAddCrewFromCrewData(lynx, team);
+		int crews = team.CrewsOnBoard.Count + bought.CrewsOnBoard.Count;
+		Guid old = Hangar.Current.GetTeamGuids(0);
+		Hangar.Current.CrewSlots = Hangar.Current.NumberOfTotalCrews;
+		HangarShipMngUIPage page = ArriveAndOpen<HangarShipMngUIPage>(Settings.PLANET_HANGAR);
+		Click(page.BttnMoveRight);
+		page.TransferAllCrewToNewTeam();
+		Team saved = new Team();
+		Hangar.Current.LoadTeam(saved, old);
+		Assert.Equal(crews, saved.CrewsOnBoard.Count + Game.Current.Team.CrewsOnBoard.Count + Hangar.Current.NumberOfTotalCrews);
+		Assert.Equal(Hangar.Current.CrewSlots, Hangar.Current.NumberOfTotalCrews);
+	}
+
 	[Fact]
 	public void SellingAShipPaysForItAndMovesItsCrewToTheHangar()
 	{
