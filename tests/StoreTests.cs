@@ -216,6 +216,18 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Same(menu, InGameMenuController.Current.CurrentPage);
 	}
 
+	// A location restored from the server's backup as claimed, none of its planets discovered on this device: the claim saves the book.
+	[Fact]
+	public void AncientLocationRestoredAsClaimedIsSavedAndLoadedBack()
+	{
+		var book = OpenBook();
+		var location = book.AncientLocation_GetLocationAtIndex(0);
+		book.SetAncientLocationMission(location.Key, AdventureBookBackupManager.MissionProgress.Claimed, 0);
+		location.ResetClaim();
+		book.Load();
+		Assert.True(location.WasClaimed());
+	}
+
 	// Once the story has opened the book, an ancient location's quest marks it discovered (script command 901): the HUD, hidden
 	// during the quest's dialog, pops the book's notification balloon up as it shows again, for a few seconds.
 	[Fact]
