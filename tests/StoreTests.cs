@@ -135,6 +135,26 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void GachaTenCallChargesTheDialogsPriceForElevenDraws()
+	{
+		GajapongUIPage page = OpenPage<GajapongUIPage>(UIPage.MenuPageType.Gajapong, null);
+		PlayerProfile profile = Game.Current.CurrentPlayerProfile;
+		profile.EarnGem(2500 - profile.Gem);
+		Hangar.Current.CrewSlots = 20;
+		int crew = Game.Current.Team.CrewsOnBoard.Count + Hangar.Current.NumberOfTotalCrews;
+		Click(page.BttnCall10Times.gameObject);
+		Host.Wait(1);
+		Assert.StartsWith("Pay 2500 catmium", ConfirmDialogUI.Instance.regularMessage.text);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		// The ship cannot hold all eleven, so the rest go to the hangar.
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(1);
+		Assert.Equal(crew + 11, Game.Current.Team.CrewsOnBoard.Count + Hangar.Current.NumberOfTotalCrews);
+		Assert.Equal(0, profile.Gem);
+	}
+
+	[Fact]
 	public void GachaDetailListsThePrizesWithTheirDropRates()
 	{
 		LoadGame();
