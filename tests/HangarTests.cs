@@ -185,6 +185,24 @@ public class HangarTests : EngineTest
 	}
 
 	[Fact]
+	public void CrewTransferKeepsAMoveToTheHangarWhenItsSlotsAreBought()
+	{
+		int crews = Game.Current.Team.CrewsOnBoard.Count;
+		CrewTransferUIPage page = OpenFromHangar<CrewTransferUIPage>(ship => ship.BttnCrewTransfer);
+		Drag(Cells(page.shipTable)[0], page.hangarTable);
+		// What the cash store does once a hangar crew slot is bought.
+		Hangar.Current.IncreaseCrewSlot(1);
+		page.Refresh();
+		Assert.Equal(crews - 1, Cells(page.shipTable).Length);
+		InGameMenuController.Current.Back(null);
+		Host.Wait(1);
+		Team saved = new Team();
+		Hangar.Current.LoadTeam(saved, Hangar.Current.GetTeamGuids(0));
+		Assert.Equal(crews - 1, saved.CrewsOnBoard.Count);
+		Assert.Equal(1, Hangar.Current.NumberOfTotalCrews);
+	}
+
+	[Fact]
 	public void CrewTransferSellsTheSelectedCrew()
 	{
 		int crews = Game.Current.Team.CrewsOnBoard.Count, gold = Profile.Gold;
