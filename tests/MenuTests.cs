@@ -450,4 +450,18 @@ public class MenuTests : EngineTest
 		Assert.False(InGameMenuController.Current.NavigationPanel.gameObject.activeSelf);
 		Assert.Equal(Battle.SceneMode.StarMap, Battle.Current.Mode);
 	}
+
+	// Closed by its back button, the menu gives the input back: the star map under it closes by its own back button.
+	[Fact]
+	public void StarMapTakesInputAgainOnceTheMenuOverItIsClosed()
+	{
+		Battle.Current.OpenStarMap();
+		Host.Wait(2);
+		OpenMainMenu();
+		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
+		Host.Wait(2);
+		Click(StarMapUI.Current.NavigationPanel.BttnBack);
+		Host.Wait(2);
+		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
+	}
 }
