@@ -384,6 +384,33 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Same(page, InGameMenuController.Current.CurrentPage);
 	}
 
+	// Cargo slots bought from the hangar cargo's own button with a module chosen to sell: back on the page nothing is chosen, and its
+	// sell button is off.
+	[Fact]
+	public void CargoSlotsBoughtFromTheHangarCargoLeaveNothingToSell()
+	{
+		GoOnline();
+		LoadBattle();
+		Game.Current.CurrentPlayerProfile.EarnGem(100);
+		Game.Current.Team.Ship.Cargo.AddItem(ModuleItemDB.CachedAllModuleItemsDB.GetModuleItemAtIndex(0));
+		InGameMenuController.Current.Open(UIPage.MenuPageType.HangarCargoMng, new HangarCargoMngUIPage.HangarCargoMngUIPageArgument { Ship = Game.Current.Team.Ship });
+		Host.Wait(3);
+		var cargo = (HangarCargoMngUIPage)InGameMenuController.Current.CurrentPage;
+		Click(UnityEngine.Object.FindObjectsOfType<DragDropItemController>().First(item => item.data != null && item.gameObject.activeInHierarchy).gameObject);
+		Assert.True(cargo.sellButton.IsEnable());
+		Click(cargo.addCargoSlotButton.gameObject);
+		Host.Wait(3);
+		var page = (CashStoreUIPage)InGameMenuController.Current.CurrentPage;
+		Click(Cell(page, 0).button.gameObject);
+		Host.Wait(1);
+		Click(ConfirmDialogUI.GetConfirmButton().gameObject);
+		Host.Wait(3);
+		Click("InGameMenuController/NavigationPanel/BttnBack");
+		Host.Wait(2);
+		Assert.Same(cargo, InGameMenuController.Current.CurrentPage);
+		Assert.False(cargo.sellButton.IsEnable());
+	}
+
 	[Fact]
 	public void AccountPageNamesThePlayerShowsStatsAndResetsProgressAfterTwoConfirmations()
 	{
