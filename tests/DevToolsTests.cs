@@ -129,6 +129,24 @@ public class DevToolsTests : EngineTest
 		Assert.Equal(2, back.CrewsOnBoard.Count);
 	}
 
+	// The ships come back after a save, so the next request finds and saves them again.
+	[Fact]
+	public void ShipBuilderHelperSavesTheShipsAgainOnTheNextRequest()
+	{
+		StartTool<ShipBuilderHelper>();
+		Host.Wait(2);
+		Game.Current.Team.Ship.GetComponent<ShipDrawer>().FileName = "Built";
+		Command("inspect ShipBuilderHelper.SaveAllShipsInScene true");
+		Host.Wait(2);
+		string teamFile = Path.Combine(FileManager.GetGameDataShipDataFolder(), "Built.team");
+		File.Delete(teamFile);
+		Command("inspect ShipBuilderHelper.SaveAllShipsInScene true");
+		Host.Wait(2);
+
+		Assert.True(Game.Current.Team.Ship.gameObject.activeSelf);
+		Assert.True(File.Exists(teamFile));
+	}
+
 	// The adventure-book tester's keys: B backs the book up on the server, R restores it over the local book.
 	[Fact]
 	public void AdventureBookBackupTesterRestoresTheBookItBackedUp()
