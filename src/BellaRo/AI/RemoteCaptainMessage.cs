@@ -188,9 +188,9 @@ namespace BellaRo.AI
 			float targetBlockPositionY = Convert.ToSingle(dict["target_block_position_y"]);
 			TargetBlockPosition = new Vector2(targetBlockPositionX, targetBlockPositionY);
 
-			ChallengeForCanDodgeBullet = (float)Convert.ToSingle(dict["challenge_for_can_dodge_bullet"]);
-			ChallengeForOnBulletHit = (float)Convert.ToSingle(dict["challenge_for_on_bullet_hit"]);
-			ChallengeForShieldAgainstBullet = (float)Convert.ToSingle(dict["challenge_for_shield_against_bullet"]);
+			ChallengeForCanDodgeBullet = Convert.ToSingle(dict["challenge_for_can_dodge_bullet"]);
+			ChallengeForOnBulletHit = Convert.ToSingle(dict["challenge_for_on_bullet_hit"]);
+			ChallengeForShieldAgainstBullet = Convert.ToSingle(dict["challenge_for_shield_against_bullet"]);
 		}
 
 		public override Dictionary<string, object> ToDictionary() {

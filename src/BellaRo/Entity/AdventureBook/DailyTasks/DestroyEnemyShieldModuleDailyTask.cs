@@ -88,7 +88,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks {
     }
 
     public void IncreaseNumberOfActionDone() {
-      int old = (int)this.mNumberOfActionDone;
+      int old = this.mNumberOfActionDone;
       // Stops at 255 so the byte does not wrap to 0.
       if (this.mNumberOfActionDone < byte.MaxValue) {
         this.mNumberOfActionDone++;

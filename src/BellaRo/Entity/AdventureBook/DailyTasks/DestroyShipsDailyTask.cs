@@ -74,7 +74,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks {
     }
 
     public virtual void IncreaseNumberOfDestroyedShip() {
-      int old = (int)this.mNumberOfShipsHaveBeenDestroyed;
+      int old = this.mNumberOfShipsHaveBeenDestroyed;
       // Stops at 255 so the byte does not wrap.
       if (this.mNumberOfShipsHaveBeenDestroyed < 255) {
         this.mNumberOfShipsHaveBeenDestroyed ++;

@@ -22,7 +22,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks {
     /// Same 255 cap as the base; only the log text differs.
     /// </summary>
     public override void IncreaseNumberOfDestroyedShip() {
-      int old = (int)this.mNumberOfShipsHaveBeenDestroyed;
+      int old = this.mNumberOfShipsHaveBeenDestroyed;
       if (this.mNumberOfShipsHaveBeenDestroyed < 255) {
         this.mNumberOfShipsHaveBeenDestroyed ++;
       }

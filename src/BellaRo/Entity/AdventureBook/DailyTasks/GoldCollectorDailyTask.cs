@@ -55,7 +55,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks {
     }
 
     public void IncreaseNumberOfCollectedGold(int amount) {
-      int old = (int) this.mNumberOfGoldHasBeenCollected;
+      int old = this.mNumberOfGoldHasBeenCollected;
       // Clamped to the goal once reached: 80 plus 50 toward 100 is stored as 100. A negative
       // amount lowers the total.
       this.mNumberOfGoldHasBeenCollected += amount;

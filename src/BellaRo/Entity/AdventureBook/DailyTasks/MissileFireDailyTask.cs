@@ -86,7 +86,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks {
     }
 
     public void IncreaseNumberOfActionDone() {
-      int old = (int)this.mNumberOfActionDone;
+      int old = this.mNumberOfActionDone;
       // Guard keeps the byte from wrapping past 255.
       if (this.mNumberOfActionDone < byte.MaxValue) {
         this.mNumberOfActionDone++;

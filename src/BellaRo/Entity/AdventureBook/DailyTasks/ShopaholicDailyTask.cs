@@ -106,7 +106,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks {
       // The entry is stored even when the count is already 255, so list and count can then differ.
       this.mEnteredShopBeacons.Add(newShop);
 
-      int old = (int) this.mNumberOfShopHasBeenEntered;
+      int old = this.mNumberOfShopHasBeenEntered;
       // Guard keeps the byte from wrapping past 255.
       if (this.mNumberOfShopHasBeenEntered < byte.MaxValue) {
         this.mNumberOfShopHasBeenEntered ++;

@@ -259,8 +259,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks
             if (reward.RewardType == AdventureBookReward.REWARD_TYPE_GEM)
             {
                 const byte itemCode = Settings.GAME_RESOURCE_TYPE_GEMS;
-                // The reward amount is truncated to int for display.
-                int amount = (int) reward.Amount;
+                int amount = reward.Amount;
 
                 GameResourceItem gameResourceItem = new GameResourceItem(itemCode, amount);
 
@@ -270,7 +269,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks
             if (reward.RewardType == AdventureBookReward.REWARD_TYPE_GOLD)
             {
                 const byte itemCode = Settings.GAME_RESOURCE_TYPE_GOLD;
-                int amount = (int) reward.Amount;
+                int amount = reward.Amount;
 
                 GameResourceItem gameResourceItem = new GameResourceItem(itemCode, amount);
 
