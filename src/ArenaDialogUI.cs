@@ -53,7 +53,7 @@ public class ArenaDialogUI : MonoBehaviour {
     private static void CreateOnce() {
         if (mInstance == null) {
             GameObject prefab = Resources.Load("Prefab/UI/InGameMenu/ArenaDialogUI") as GameObject;
-            GameObject go = GameObject.Instantiate(prefab, new Vector3(-2000, 0, 0), Quaternion.identity) as GameObject;
+            GameObject go = GameObject.Instantiate(prefab, new Vector3(-2000, 0, 0), Quaternion.identity);
             mInstance = go.GetComponent<ArenaDialogUI>();
             mInstance.Initialize();
         }

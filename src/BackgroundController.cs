@@ -112,7 +112,7 @@ public class BackgroundController : MonoBehaviour
 		for (float x = 125 ; x <= width ; x+=250) {
 			for (float y = 125 ; y <=  height ; y+=250) {
 				var background = BackgroundStars;
-				var eff = (GameObject)UnityEngine.Object.Instantiate(background, mBody.position, Quaternion.identity); 
+				var eff = UnityEngine.Object.Instantiate(background, mBody.position, Quaternion.identity); 
 				eff.transform.parent = mTile;
 				eff.transform.localScale = new Vector3(2.5f,2.5f,1f);
 				eff.transform.localPosition = new Vector3(x/unitWidth, y/unitWidth, 3f);
@@ -174,7 +174,7 @@ public class BackgroundController : MonoBehaviour
 				par = StarsPrefabs[((typeSource/8)  % StarsPrefabs.Length)]; 
 				scale = 6;
 				z = 3 + Generate(index + 3) % 5;
-				GameObject eff = (GameObject)UnityEngine.Object.Instantiate(par, mBody.position, Quaternion.identity); 
+				GameObject eff = UnityEngine.Object.Instantiate(par, mBody.position, Quaternion.identity); 
 				eff.transform.parent = mContainer;
 				eff.transform.localPosition = new Vector3(x , y, z); 
 				eff.transform.localScale = new Vector3(scale,scale,1f);
@@ -194,7 +194,7 @@ public class BackgroundController : MonoBehaviour
 				// % binds tighter than *, so z is 13 + 2 * (n % 5), giving 13 to 21. Nebulae
 				// therefore always sit behind the stars, whose z runs from 3 to 7.
 				z = 3 + Generate(index + 3) % 5 * 2 + 10;
-				GameObject eff = (GameObject)UnityEngine.Object.Instantiate(par, mBody.position, Quaternion.identity); 
+				GameObject eff = UnityEngine.Object.Instantiate(par, mBody.position, Quaternion.identity); 
 				eff.transform.parent = mContainer;
 				eff.transform.localPosition = new Vector3(x , y, z);
 				eff.transform.localScale = new Vector3(scale,scale,1f);
@@ -442,7 +442,7 @@ public class BackgroundController : MonoBehaviour
 
 		GameObject effect = new GameObject ("PropEffect");
 		// Intantiate object.
-		effect = (GameObject)UnityEngine.Object.Instantiate (prefab, Vector3.zero, Quaternion.identity);
+		effect = UnityEngine.Object.Instantiate (prefab, Vector3.zero, Quaternion.identity);
 		
 		effect.transform.localScale = new Vector3 (1f, 1f, 1f);
 		effect.transform.parent = this.gameObject.transform;

@@ -294,7 +294,7 @@ public class Battle : MonoBehaviour
         mCurrentBulletMissedObjectIndex = 0;
         for (int i = 0; i < BULLET_MISSED_OBJECT_TOTAL; i++)
         {
-            GameObject bulletMissedObject = GameObject.Instantiate(BulletMissedObjectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject bulletMissedObject = GameObject.Instantiate(BulletMissedObjectPrefab, Vector3.zero, Quaternion.identity);
             bulletMissedObject.transform.parent = Container;
 
             //// start as deactivated object
@@ -715,7 +715,7 @@ public class Battle : MonoBehaviour
     {
         GameObject dialogPrefab = Resources.Load("Prefab/UI/InGameMenu/GoToHangarButtonTutorialDialog") as GameObject;
 
-        GameObject dgGo = Instantiate(dialogPrefab) as GameObject;
+        GameObject dgGo = Instantiate(dialogPrefab);
         dgGo.transform.position = new Vector3(1000, 0, 0);
         GoToHangarButtonDialog dg = dgGo.GetComponent<GoToHangarButtonDialog>();
 
@@ -734,7 +734,7 @@ public class Battle : MonoBehaviour
         #region Setup CrewTrap
 
         GameObject reviveCrewDialogPrefab = Resources.Load<GameObject>("Prefab/UI/InGameMenu/ReviveCrewDialog");
-        GameObject reviveCrewDialogGameObject = Instantiate(reviveCrewDialogPrefab, new Vector3(-20, 12, 0), Quaternion.identity) as GameObject;
+        GameObject reviveCrewDialogGameObject = Instantiate(reviveCrewDialogPrefab, new Vector3(-20, 12, 0), Quaternion.identity);
         ReviveCrewDialog reviveCrewDialog = reviveCrewDialogGameObject.GetComponent<ReviveCrewDialog>();
         reviveCrewDialogGameObject.SetActive(false);
 
@@ -1094,7 +1094,7 @@ public class Battle : MonoBehaviour
     void CreateCrewMarker()
     {
         GameObject crewMarkerPrefab = Resources.Load("Prefab/Entity/CrewMarker") as GameObject;
-        mCrewMarker = GameObject.Instantiate(crewMarkerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        mCrewMarker = GameObject.Instantiate(crewMarkerPrefab, Vector3.zero, Quaternion.identity);
         mCrewMarker.transform.parent = Container;
 
         //// deactivated initially
@@ -1196,7 +1196,7 @@ public class Battle : MonoBehaviour
         if (mBlockHighlightController == null)
         {
             GameObject highlightPrefab = Resources.Load("Prefab/Room/BlockHighlightController") as GameObject;
-            GameObject highlightGameObject = GameObject.Instantiate(highlightPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject highlightGameObject = GameObject.Instantiate(highlightPrefab, Vector3.zero, Quaternion.identity);
             mBlockHighlightController = highlightGameObject.GetComponent<BlockHighlightController>();
         }
 
@@ -3547,7 +3547,7 @@ public class Battle : MonoBehaviour
 
     public void ShowRepairIcon(Module module)
     {
-        GameObject icon = GameObject.Instantiate(mRepairIconPrefab) as GameObject;
+        GameObject icon = GameObject.Instantiate(mRepairIconPrefab);
         icon.transform.parent = RepairIconGroup.transform;
         icon.transform.localScale = Vector3.one;
 
@@ -3557,7 +3557,7 @@ public class Battle : MonoBehaviour
 
     public void ShowExtinguishIcon(Block block)
     {
-        GameObject icon = GameObject.Instantiate(mExtinguishIconPrefab) as GameObject;
+        GameObject icon = GameObject.Instantiate(mExtinguishIconPrefab);
         icon.transform.parent = RepairIconGroup.transform;
         icon.transform.localScale = Vector3.one;
 
@@ -3614,7 +3614,7 @@ public class Battle : MonoBehaviour
 
         Vector3 pos = EnemyTeam.Ship.Center;
         pos.z = -2;
-        _enemyExplosionParticle = GameObject.Instantiate(Resources.Load("Prefab/Entity/ShipExplosion 3") as GameObject, pos, Quaternion.Euler(new Vector3(-90, 0, 0))) as GameObject;
+        _enemyExplosionParticle = GameObject.Instantiate(Resources.Load("Prefab/Entity/ShipExplosion 3") as GameObject, pos, Quaternion.Euler(new Vector3(-90, 0, 0)));
 
         for (int i = 0; i < 8; i++)
         {

@@ -325,7 +325,7 @@ public class BattleUI : BellaRoBaseMonoBehavior
 		Vector3 weaponCardPosition = WeaponCardProxy.localPosition;
 		for (int i = 0; i < 4; i++)
 		{
-			weaponCard = Instantiate(WeaponCardPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			weaponCard = Instantiate(WeaponCardPrefab, Vector3.zero, Quaternion.identity);
 			weaponCard.transform.parent = WeaponCardProxy.parent;
 			weaponCard.transform.localPosition = weaponCardPosition;
 			weaponCard.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -337,7 +337,7 @@ public class BattleUI : BellaRoBaseMonoBehavior
 		}
 		Destroy(WeaponCardProxy.gameObject);
 		
-		weaponCard = Instantiate(SkillCardPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		weaponCard = Instantiate(SkillCardPrefab, Vector3.zero, Quaternion.identity);
 		weaponCard.transform.parent = CloakCardProxy.parent;
 		weaponCard.transform.localPosition = CloakCardProxy.localPosition;
 		weaponCard.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -346,7 +346,7 @@ public class BattleUI : BellaRoBaseMonoBehavior
 		mCloakCard.UnsetModule();
 		Destroy(CloakCardProxy.gameObject);
 		
-		weaponCard = Instantiate(SkillCardPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		weaponCard = Instantiate(SkillCardPrefab, Vector3.zero, Quaternion.identity);
 		weaponCard.transform.parent = JumpCardProxy.parent;
 		weaponCard.transform.localPosition = JumpCardProxy.localPosition;
 		weaponCard.transform.localScale = new Vector3(1f, 1f, 1f);

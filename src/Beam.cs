@@ -262,7 +262,7 @@ public class Beam : BellaRo.Bullet
 						explosionPos.z -= 6f;
 						if (explosionPrefab != null)
 						{
-							GameObject visualDamageGO = (GameObject)GameObject.Instantiate(explosionPrefab, explosionPos, Quaternion.identity);
+							GameObject visualDamageGO = GameObject.Instantiate(explosionPrefab, explosionPos, Quaternion.identity);
 							if (i == 0)
 							{
 								visualDamageGO.GetComponent<PlayOnDemand>().PlaySound();

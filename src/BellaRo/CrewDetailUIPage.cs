@@ -50,7 +50,7 @@ namespace BellaRo {
             // the real crew.
             mCrewData.Style = 101;
 
-            GameObject o = UnityEngine.Object.Instantiate(CrewData.GetCrewSpritePrefab(mCrewData.Style)) as GameObject;
+            GameObject o = UnityEngine.Object.Instantiate(CrewData.GetCrewSpritePrefab(mCrewData.Style));
             mCrewSprite = o.GetComponent<FrameAnimator>();
             mCrewSprite.body.parent = CrewSpriteContainer;
             mCrewSprite.body.localPosition = Vector3.zero;
@@ -97,7 +97,7 @@ namespace BellaRo {
             if (mCrewSprite != null)
                 Destroy(mCrewSprite.gameObject);
 
-            GameObject o = UnityEngine.Object.Instantiate(CrewData.GetCrewSpritePrefab(mCrewData.Style)) as GameObject;
+            GameObject o = UnityEngine.Object.Instantiate(CrewData.GetCrewSpritePrefab(mCrewData.Style));
             mCrewSprite = o.GetComponent<FrameAnimator>();
             mCrewSprite.body.parent = CrewSpriteContainer;
             mCrewSprite.body.localPosition = Vector3.zero;

@@ -132,7 +132,7 @@ namespace BellaRo
 
             if (mJetParticle == null && mJetParticlePrefab != null)
             {
-                mJetParticle = MonoBehaviour.Instantiate(mJetParticlePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                mJetParticle = MonoBehaviour.Instantiate(mJetParticlePrefab, Vector3.zero, Quaternion.identity);
                 mJetParticle.transform.parent = JetMount;
                 mJetParticle.transform.localPosition = Vector3.zero;
                 mJetParticle.transform.rotation = Quaternion.identity;
