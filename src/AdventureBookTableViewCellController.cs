@@ -525,16 +525,16 @@ public class AdventureBookTableViewCellController : JALRATOTableViewCellControll
 	{
 		if (reward.RewardType == AdventureBookReward.REWARD_TYPE_GEM)
 		{
-			byte golditemconstant = 2;
+			byte resourceType = 2;
 			int amount = reward.Amount;
-			GameResourceItem item = new GameResourceItem(golditemconstant, amount);
+			GameResourceItem item = new GameResourceItem(resourceType, amount);
 			return item;
 		}
 		if (reward.RewardType == AdventureBookReward.REWARD_TYPE_GOLD)
 		{
-			byte golditemconstant = 1;
+			byte resourceType = 1;
 			int amount = reward.Amount;
-			GameResourceItem item = new GameResourceItem(golditemconstant, amount);
+			GameResourceItem item = new GameResourceItem(resourceType, amount);
 			return item;
 		}
 		if (reward.RewardType == AdventureBookReward.REWARD_TYPE_MODULE)
