@@ -525,14 +525,14 @@ public class AdventureBookTableViewCellController : JALRATOTableViewCellControll
 	{
 		if (reward.RewardType == AdventureBookReward.REWARD_TYPE_GEM)
 		{
-			byte resourceType = 2;
+			byte resourceType = GameResourceItem.TYPE_MAIN_GEM;
 			int amount = reward.Amount;
 			GameResourceItem item = new GameResourceItem(resourceType, amount);
 			return item;
 		}
 		if (reward.RewardType == AdventureBookReward.REWARD_TYPE_GOLD)
 		{
-			byte resourceType = 1;
+			byte resourceType = GameResourceItem.TYPE_MAIN_GOLD;
 			int amount = reward.Amount;
 			GameResourceItem item = new GameResourceItem(resourceType, amount);
 			return item;

@@ -624,8 +624,8 @@ public class Battle : MonoBehaviour
             for (int i = 0; i < playerTeam.CrewsOnBoard.Count; i++)
             {
                 playerTeam.CrewsOnBoard[i].HealthDamages = 0;
-                // Resets every crew's state to the value 7 after the game over.
-                playerTeam.CrewsOnBoard[i].State = 7;
+                // Resets every crew's state to Idle after the game over.
+                playerTeam.CrewsOnBoard[i].State = CrewState.Idle;
             }
             playerTeam.Ship.HealthDamages = 0;
             playerTeam.Ship.ShieldDamages = 0;

@@ -43,7 +43,7 @@ public class Beam : BellaRo.Bullet
 		if (TargetBlock != null)
 		{
 			BellaRo.Block block = TargetBlock;
-			if (block.RoomType != 0)
+			if (block.RoomType != BellaRo.Room.TYPE_NONE)
 			{
 				if (!mTargetBlocks.Contains(block))
 				{
@@ -53,7 +53,7 @@ public class Beam : BellaRo.Bullet
 			block = TargetBlock.Neighbour(0);
 			while (block != null)
 			{
-				if (block.RoomType != 0)
+				if (block.RoomType != BellaRo.Room.TYPE_NONE)
 				{
 					if (!mTargetBlocks.Contains(block))
 					{
@@ -65,7 +65,7 @@ public class Beam : BellaRo.Bullet
 			block = TargetBlock.Neighbour(1);
 			while (block != null)
 			{
-				if (block.RoomType != 0)
+				if (block.RoomType != BellaRo.Room.TYPE_NONE)
 				{
 					if (!mTargetBlocks.Contains(block))
 					{

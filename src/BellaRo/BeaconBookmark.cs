@@ -29,7 +29,7 @@ namespace BellaRo
 		/// </summary>
 		public bool IsAnyTypeOfBookmarkMission()
 		{
-            return this.BookmarkType == 2 || this.BookmarkType == 3;
+            return this.BookmarkType == Settings.BOOKMARK_TYPE_MISSION || this.BookmarkType == Settings.BOOKMARK_TYPE_DAILY_QUEST_MISSION;
 		}
 		
 		

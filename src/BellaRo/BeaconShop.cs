@@ -90,7 +90,7 @@ namespace BellaRo
 				// Only family 1, module items, can be rebuilt. Each item's type comes before its
 				// data, so the reader knows what to create.
 				int itemFamily = Item.ExtractItemFamilyFromItemType (itemType);
-				if (itemFamily == 1) {
+				if (itemFamily == Settings.ITEM_FAMILY_MODULE) {
 					byte moduleType = ModuleItem.ExtractModuleTypeFromItemType (itemType);
 					var moduleData = ModuleData.CreateModuleData (moduleType);
 					item = ModuleItem.CreateFromModuleData (moduleType, moduleData, 0);

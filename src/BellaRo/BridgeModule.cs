@@ -120,10 +120,10 @@ namespace BellaRo
 			bool operating = false;
 			for (int i = 0; i < this.Ship.Team.CrewsOnBoard.Count; ++i)
 			{
-				// The bridge operates when any crew member standing in it is not in state 9, or
+				// The bridge operates when any crew member standing in it is not asleep, or
 				// when autopilot is on. Autopilot is only checked inside the loop, so it has no
 				// effect when nobody is on board.
-				if ((this.Ship.Team.CrewsOnBoard[i].Block.Module == this && this.Ship.Team.CrewsOnBoard[i].State != 9) || IsAutoPilot())
+				if ((this.Ship.Team.CrewsOnBoard[i].Block.Module == this && this.Ship.Team.CrewsOnBoard[i].State != CrewState.Sleep) || IsAutoPilot())
 				{
 	                operating = true;
 	                break;
@@ -285,12 +285,12 @@ namespace BellaRo
 	    /// <param name="considerIsInMaintenance">Whether or not to take in account whether team is in maintenance. Setting this to false will still check for other conditions that prevents jumping</param>
 	    public bool CanDoJumping(out int reason, bool considerIsInMaintenance)
 	    {
-	        // Modules with room type 4 are treated as EngineModule. A type-4 module of another
+	        // Modules with the engine room type are treated as EngineModule. Such a module of another
 	        // class makes m null and throws.
 	        bool atLeastOneEngineIsOperating = false;
 	        for (int i = 0; i < this.Ship.Modules.Count; ++i)
 	        {
-	            if (this.Ship.Modules[i].RoomType != 4)
+	            if (this.Ship.Modules[i].RoomType != Room.TYPE_ENGINE)
 	                continue;
 
 	            EngineModule m = this.Ship.Modules[i] as EngineModule;

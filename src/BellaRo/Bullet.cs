@@ -100,7 +100,7 @@ namespace BellaRo
 				HasReachedTarget = true;
 				mState = 1;
 				// Shots at empty cells (room type 0) always count as misses.
-				if (ship.CanDodgeBullet(this) || TargetBlock.RoomType == 0)
+				if (ship.CanDodgeBullet(this) || TargetBlock.RoomType == Room.TYPE_NONE)
 				{
 					MissedTarget = true;
 					mState = 1;
@@ -142,12 +142,12 @@ namespace BellaRo
 		
 								if (selectedCamera != null)
 								{
-									if (BulletType == 1)
+									if (BulletType == Settings.BULLET_TYPE_GUN)
 									{
 										// Damage numbers appear only for bullet types 1 and 2.
 										BattleUI.Current.ShowDamageDisplay(selectedCamera, Target, HullDamage, 1);
 									}
-									else if (BulletType == 2)
+									else if (BulletType == Settings.BULLET_TYPE_MISSILE)
 									{
 										BattleUI.Current.ShowDamageDisplay(selectedCamera, Target, HullDamage, 2);
 									}

@@ -305,10 +305,10 @@ namespace BellaRo
 			bool operating = false;
 			for (int i = 0; i < this.Ship.Team.CrewsOnBoard.Count; ++i)
 			{
-				// Counts crew standing in this module who are not in state 9. Unlike the bridge,
+				// Counts crew standing in this module who are not asleep. Unlike the bridge,
 				// there is no autopilot.
 				if (this.Ship.Team.CrewsOnBoard[i].Block.Module != this) continue;
-				if (this.Ship.Team.CrewsOnBoard[i].State == 9)
+				if (this.Ship.Team.CrewsOnBoard[i].State == CrewState.Sleep)
 					continue;
 				operating = true;
 				break;
