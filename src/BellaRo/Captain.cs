@@ -55,28 +55,28 @@ namespace BellaRo
             switch (captainType)
             {
                 case 0: // none
-                case 1: // normal
+                case Settings.CAPTAIN_TYPE_TRAINING_CAPTAIN: // normal
                 default:
                     captain = new WolfCaptain();
                     break;
 
-                case 2: // challenging
+                case Settings.CAPTAIN_TYPE_WOLF_CAPTAIN: // challenging
                     captain = new WolfCaptain();
                     break;
 
-                case 3: // AI commander
+                case Settings.CAPTAIN_TYPE_PIRATE_CAPTAIN: // AI commander
                     captain = new PirateCaptain();
                     break;
 
-                case 4: // elite
+                case Settings.CAPTAIN_TYPE_REBEL_CAPTAIN: // elite
                     captain = new RebelCaptain();
                     break;
 
-                case 10: // ship evaluation
+                case Settings.CAPTAIN_TYPE_SHIP_EVALUATE_CAPTAIN: // ship evaluation
                     captain = new ShipEvaluateCaptain();
                     break;
 
-                case 101: // remote
+                case Settings.CAPTAIN_TYPE_REMOTE: // remote
                     captain = new BellaRo.AI.RemoteCaptain();
                     break;
             }

@@ -1798,9 +1798,9 @@ namespace BellaRo
                         for (int i = modules.Count - 1; i >= 0; --i)
                         {
                             Module module = modules[i];
-                            // Only modules of room type 14 are cast and checked for the prisoner
+                            // Only prison modules are cast and checked for the prisoner
                             // name.
-                            if (module.RoomType != 14)
+                            if (module.RoomType != Settings.ROOM_PRISON)
                             {
                                 continue;
                             }
@@ -1832,8 +1832,8 @@ namespace BellaRo
                         for (int i = modules.Count - 1; i >= 0; --i)
                         {
                             Module module = modules[i];
-                            // Only modules of room type 15 are cast and checked for the VIP name.
-                            if (module.RoomType != 15)
+                            // Only VIP modules are cast and checked for the VIP name.
+                            if (module.RoomType != Settings.ROOM_VIP)
                             {
                                 continue;
                             }

@@ -29,11 +29,11 @@ namespace BellaRo
 		{
 			base.Initialize(ship, captain);
 			this.mWaitingInfirmaryModulesForCrew = new List<InfirmaryModule>(2);
-			// Index 0 of ship.Modules is never checked, so a room of type 13 in that slot is not
+			// Index 0 of ship.Modules is never checked, so an infirmary room in that slot is not
 			// used as an infirmary.
 			for (int i = 1; i < ship.Modules.Count; i++)
 			{
-				if (ship.Modules[i].RoomType == 13)
+				if (ship.Modules[i].RoomType == Room.TYPE_INFIRMARY)
 				{
 					// Each infirmary room is added twice so that two crew can be assigned to one
 					// room at the same time; InCharge removes one entry per assigned crew.

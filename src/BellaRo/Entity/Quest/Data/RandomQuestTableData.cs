@@ -318,65 +318,65 @@ namespace BellaRo.Entity.Quest.Data{
 				
 				byte moduleType = 0;
 				// Maps each name to a room type byte from 1 to 18, and anything else falls back to
-				// 4, the same value Engine gives.
+				// ROOM_ENGINE, the same value Engine gives.
 				switch(this.ParamString)
 				{
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_BARRACK 	:	
-						moduleType = 1;
+						moduleType = Settings.ROOM_BARRACK;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_BRIDGE 	:	
-						moduleType = 2;
+						moduleType = Settings.ROOM_BRIDGE;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_WEAPON 	:	
-						moduleType = 3;
+						moduleType = Settings.ROOM_WEAPON;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_ENGINE	:	
-						moduleType = 4;
+						moduleType = Settings.ROOM_ENGINE;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_CANTEEN	:	
-						moduleType = 5;
+						moduleType = Settings.ROOM_CANTEEN;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_ENGINEERING: 
-						moduleType = 6;
+						moduleType = Settings.ROOM_ENGINEERING;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_CARGO	:	
-						moduleType = 7;
+						moduleType = Settings.ROOM_CARGO;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_SHIELD 	:	
-						moduleType = 8;
+						moduleType = Settings.ROOM_SHIELD;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_RADAR 	:	
-						moduleType = 9;
+						moduleType = Settings.ROOM_RADAR;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_CLOAK 	:	
-						moduleType = 10;
+						moduleType = Settings.ROOM_CLOAK;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_TRAINING 	:	
-						moduleType = 11;
+						moduleType = Settings.ROOM_TRAINING;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_LIBRARY 	:	
-						moduleType = 12;
+						moduleType = Settings.ROOM_LIBRARY;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_INFIRMARY 	:	
-						moduleType = 13;
+						moduleType = Settings.ROOM_INFIRMARY;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_PRISON 	:	
-						moduleType = 14;
+						moduleType = Settings.ROOM_PRISON;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_VIP 	:	
-						moduleType = 15;
+						moduleType = Settings.ROOM_VIP;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_RESEARCH 	:	
-						moduleType = 16;
+						moduleType = Settings.ROOM_RESEARCH;
 						 break;					
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_FOUNDRY 	:	
-						moduleType = 17;
+						moduleType = Settings.ROOM_FOUNDRY;
 						 break;
 					case RQuestBaseCondition.MODULE_TYPE_PARAM_ARTILLERY 	:	
-						moduleType = 18;
+						moduleType = Settings.ROOM_ARTILLERY;
 						 break;	
 					default:
-						moduleType = 4;
+						moduleType = Settings.ROOM_ENGINE;
 						break;
 				}
 				
@@ -417,24 +417,24 @@ namespace BellaRo.Entity.Quest.Data{
 					return false;
 				}
 				
-				byte weaponBulletType = 1;
+				byte weaponBulletType = Settings.BULLET_TYPE_GUN;
 				
 				switch(ParamString)
 				{
 					case RQuestBaseCondition.WEAPON_KIND_GUN:
-						weaponBulletType = 1;
+						weaponBulletType = Settings.BULLET_TYPE_GUN;
 						break;
 					case RQuestBaseCondition.WEAPON_KIND_MISSILE:
-						weaponBulletType = 2;
+						weaponBulletType = Settings.BULLET_TYPE_MISSILE;
 						break;
 					case RQuestBaseCondition.WEAPON_KIND_BEAM:
-						weaponBulletType = 3;
+						weaponBulletType = Settings.BULLET_TYPE_BEAM;
 						break;
 					case RQuestBaseCondition.WEAPON_KIND_BOMB:
-						weaponBulletType = 4;
+						weaponBulletType = Settings.BULLET_TYPE_BOMB;
 						break;
 					case RQuestBaseCondition.WEAPON_KIND_CLUSTER_MISSILE:
-						weaponBulletType = 5;
+						weaponBulletType = Settings.BULLET_TYPE_CLUSTER_MISSILE;
 						break;
 					default:break;
 						
@@ -443,9 +443,9 @@ namespace BellaRo.Entity.Quest.Data{
 				bool met = false;
 				for (int i = 0; i < Game.Current.Team.Ship.Modules.Count; i++) {
 					Module moduleItem = Game.Current.Team.Ship.Modules[i];
-					// Room type 3 is the one Weapon maps to above, and such modules are cast to
+					// ROOM_WEAPON is the one Weapon maps to above, and such modules are cast to
 					// WeaponModule.
-					if(moduleItem.RoomType == 3)
+					if(moduleItem.RoomType == Settings.ROOM_WEAPON)
 					{
 						WeaponModule weaponModule = moduleItem as WeaponModule;
 						
