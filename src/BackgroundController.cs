@@ -262,7 +262,7 @@ public class BackgroundController : MonoBehaviour
 
 		int planetType = currentBeacon.GetPlanetType();
 
-		if(planetType == 1)
+		if(planetType == Settings.PLANET_BLANK)
 		{
 			BeaconBookmark bookmark = null;
 			bool isAnyBookmark = GalaxyController.Current.Galaxy.TryGetBookmark(currentBeacon, out bookmark);
@@ -363,13 +363,13 @@ public class BackgroundController : MonoBehaviour
 				}
 			}
 			
-		} else if(planetType == 3)
+		} else if(planetType == Settings.PLANET_HANGAR)
 		{ 
 			PlacePropAt<FloatingAnimator>(LeftSideShipPosition, -5, 0, 1f, propSprites.hangar);
-		} else if(planetType == 2)
+		} else if(planetType == Settings.PLANET_SHOP)
 		{
 			PlacePropAt<FloatingAnimator>(LeftSideShipPosition, -5, -3, 1f, propSprites.shop);
-		} else if(planetType == 4)
+		} else if(planetType == Settings.PLANET_STARGATE)
 		{
 			PlacePropAt<FloatingAnimator>(LeftSideShipPosition, 0, -6, 1f, starGatePrefab);
 		}

@@ -141,18 +141,18 @@ namespace BellaRo
 		public int GetPlanetType() 
 		{
 			if(index == SPECIAL_BEACON_INDEX_PLANET_BLANK) {
-				return 1;
+				return Settings.PLANET_BLANK;
 			} else if(index == SPECIAL_BEACON_INDEX_PLANET_SHOP && Game.Current.CurrentPlayerProfile.IsUnlockShop) {
-				return 2;
+				return Settings.PLANET_SHOP;
 			} else if(index == SPECIAL_BEACON_INDEX_PLANET_HANGAR && Game.Current.CurrentPlayerProfile.IsUnlockHangar) {
-				return 3;
+				return Settings.PLANET_HANGAR;
 			} else if(index == SPECIAL_BEACON_INDEX_PLANET_STARGATE && Game.Current.CurrentPlayerProfile.IsUnlockStarGate) {
-				return 4;
+				return Settings.PLANET_STARGATE;
 			} else if(index == SPECIAL_BEACON_INDEX_PLANET_ARENA && Game.Current.CurrentPlayerProfile.OverallProgress >= 5f) {
-				return 5;
+				return Settings.PLANET_ARENA;
 			}
 
-			return 1;
+			return Settings.PLANET_BLANK;
 		}
 
 		public int GetBeaconType()

@@ -261,17 +261,17 @@ namespace BellaRo
                         counter[0]++;
                         Beacon bc = GetCellBeacon(cellId, iBeacon);
 
-                        if (bc.GetPlanetType() == 3)
+                        if (bc.GetPlanetType() == Settings.PLANET_HANGAR)
                         {
                             counter[1]++;
                         }
-                        else if (bc.GetPlanetType() == 5)
+                        else if (bc.GetPlanetType() == Settings.PLANET_ARENA)
                         {
                             counter[2]++;
                         }
-                        else if (bc.GetPlanetType() == 2)
+                        else if (bc.GetPlanetType() == Settings.PLANET_SHOP)
                         {
-                            // A type-2 beacon is counted only when it is not hidden by the shop
+                            // A shop beacon is counted only when it is not hidden by the shop
                             // rule or the galaxy has already visited it.
                             if (Beacon.HideShopBeaconCondition(bc) && !GalaxyController.Current.Galaxy.IsBeaconVisited(bc))
                             { }
@@ -280,7 +280,7 @@ namespace BellaRo
                                 counter[3]++;
                             }
                         }
-                        else if (bc.GetPlanetType() == 4)
+                        else if (bc.GetPlanetType() == Settings.PLANET_STARGATE)
                         {
                             counter[4]++;
                         }
