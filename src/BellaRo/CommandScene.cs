@@ -318,7 +318,7 @@ namespace BellaRo
         public CommandScene()
         {
             // Marks this scene as a command scene for the base MissionScene.
-            SceneType = 2;
+            SceneType = GameConstant.SceneType.CommandScene;
         }
 
         /// <summary>
@@ -2926,11 +2926,10 @@ namespace BellaRo
                 case COMMAND_ADD_ENEMY_TOKEN:
                     {
                         bool hasEnemyToken = false;
-                        // A token of type 11 counts as an enemy token. Only one may exist, so a
-                        // second add is refused.
+                        // Only one enemy token may exist, so a second add is refused.
                         for (int i = 0; i < Game.Current.Tokens.Count; ++i)
                         {
-                            if (Game.Current.Tokens[i].TokenType == 11)
+                            if (Game.Current.Tokens[i].TokenType == Settings.TOKEN_TYPE_ENEMY)
                             {
                                 hasEnemyToken = true;
                                 break;
@@ -2985,7 +2984,7 @@ namespace BellaRo
                         for (int i = 0; i < Game.Current.Tokens.Count; ++i)
                         {
                             // Only an enemy token on the player token's beacon is set out.
-                            if (Game.Current.Tokens[i].TokenType == 11 && Game.Current.Tokens[i].Beacon == Game.Current.PlayerToken.Beacon)
+                            if (Game.Current.Tokens[i].TokenType == Settings.TOKEN_TYPE_ENEMY && Game.Current.Tokens[i].Beacon == Game.Current.PlayerToken.Beacon)
                             {
                                 enemyToken = Game.Current.Tokens[i] as GalaxyEnemyToken;
                                 break;

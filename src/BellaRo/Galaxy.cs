@@ -696,7 +696,7 @@ namespace BellaRo
                 {
                     Beacon bacon = foundBeacons[i];
 
-                    if (bacon.GetBeaconType() == 3)
+                    if (bacon.GetBeaconType() == Settings.BEACON_PLANET)
                     {
                         if (bacon.GetPlanetType() != Settings.PLANET_BLANK)
                         {

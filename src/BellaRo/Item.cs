@@ -384,19 +384,19 @@ namespace BellaRo
                 if (this.mAmount != value)
                 {
                     this.mAmount = value;
-                    if (this.ResourceType == 1)
+                    if (this.ResourceType == TYPE_MAIN_GOLD)
                     {
                         this.Name = this.mAmount + " Gold";
                     }
-                    else if (this.ResourceType == 2)
+                    else if (this.ResourceType == TYPE_MAIN_GEM)
                     {
                         this.Name = this.mAmount + " Catmium";
                     }
-                    else if (this.ResourceType == 3)
+                    else if (this.ResourceType == TYPE_MAIN_FUEL)
                     {
                         this.Name = this.mAmount + " Fuel";
                     }
-                    else if (this.ResourceType == 4)
+                    else if (this.ResourceType == TYPE_MAIN_MISSILE)
                     {
                         // Singular only for exactly 1: "1 Missile", "3 Missiles".
                         this.Name = this.mAmount + ((this.mAmount == 1) ? " Missile" : " Missiles");
@@ -417,19 +417,19 @@ namespace BellaRo
         {
             string thumbnailSpriteName = string.Empty;
 
-            if (this.ResourceType == 1)
+            if (this.ResourceType == TYPE_MAIN_GOLD)
             {
                 thumbnailSpriteName = "gold_regular";
             }
-            else if (this.ResourceType == 2)
+            else if (this.ResourceType == TYPE_MAIN_GEM)
             {
                 thumbnailSpriteName = "currency_gem";
             }
-            else if (this.ResourceType == 3)
+            else if (this.ResourceType == TYPE_MAIN_FUEL)
             {
                 thumbnailSpriteName = "re_fuel";
             }
-            else if (this.ResourceType == 4)
+            else if (this.ResourceType == TYPE_MAIN_MISSILE)
             {
                 thumbnailSpriteName = "re_missile";
             }
@@ -439,7 +439,7 @@ namespace BellaRo
         {
             string iconSpriteName = string.Empty;
 
-            if (this.ResourceType == 4)
+            if (this.ResourceType == TYPE_MAIN_MISSILE)
             {
                 iconSpriteName = "icon_weapon_missile";
             }

@@ -345,19 +345,19 @@ namespace BellaRo.Entity.AdventureBook {
 		public void GiveReward(AdventureBookReward reward, Action<bool, string> callback) {
 			OnGaveReward = callback;
 			
-			if (reward.RewardType == 2) {
+			if (reward.RewardType == AdventureBookReward.REWARD_TYPE_GEM) {
 				_gemEarnAmount = reward.Amount;
 				Game.Current.CurrentPlayerProfile.EarnGem(reward.Amount);
 				OnGaveReward(true, string.Format("Gave {0}", "Catmium"));
 			}
-			else if (reward.RewardType == 1) {
+			else if (reward.RewardType == AdventureBookReward.REWARD_TYPE_GOLD) {
 				Game.Current.CurrentPlayerProfile.EarnGold(reward.Amount);
 				OnGaveReward(true, "Gave gold");
 			}
-			else if (reward.RewardType == 5) {
+			else if (reward.RewardType == AdventureBookReward.REWARD_TYPE_SHIP) {
 				throw new NotImplementedException("Give reward as Ship did not implement");
 			}
-			else if (reward.RewardType == 3) {
+			else if (reward.RewardType == AdventureBookReward.REWARD_TYPE_MODULE) {
 				if (!RewardModuleItemDatabase.GetInstance().IsLoaded) {
 					RewardModuleItemDatabase.GetInstance().Load();
 				}
@@ -374,7 +374,7 @@ namespace BellaRo.Entity.AdventureBook {
 				Game.Current.Team.Ship.Cargo.IsAllowExceedItems = false;
 				OnGaveReward(true, "Gave Module");
 			}
-			else if (reward.RewardType == 4) {
+			else if (reward.RewardType == AdventureBookReward.REWARD_TYPE_BLUEPRINT) {
 				string shipName = reward.ModuleOrShipName;
 				Debug.Log("[BluePrint] - UnLock Store Ship By ID : " + shipName);
 				ShipStore.Current.UnLockStoreShipByName(shipName);
