@@ -105,13 +105,13 @@ namespace BellaRo
 			{
 				return null;
 			}
-			int num = Mathf.Min(amount, this.mCrews.Count);
-			if (num == 0)
+			int count = Mathf.Min(amount, this.mCrews.Count);
+			if (count == 0)
 			{
 				return null;
 			}
-			Crew[] array = new Crew[num];
-			for (int i = 0; i < num; i++)
+			Crew[] dismissedCrews = new Crew[count];
+			for (int i = 0; i < count; i++)
 			{
 				// Always taking index 0 works because the crew is removed from mCrews at the end
 				// of each pass.
@@ -121,9 +121,9 @@ namespace BellaRo
 				this.mCrewState.Remove(crew);
 				this.mCrewTimer.Remove(crew);
 				this.mCrews.Remove(crew);
-				array[i] = crew;
+				dismissedCrews[i] = crew;
 			}
-			return array;
+			return dismissedCrews;
 		}
 
 		public override Crew DismissByCrew(Crew crew)
@@ -193,46 +193,46 @@ namespace BellaRo
 				else
 				{
 					InfirmaryModule infirmaryModule = this.mCrewInfirmaryMapping[crew];
-					int num = this.mCrewState[crew];
-					float num2 = this.mCrewTimer[crew];
+					int state = this.mCrewState[crew];
+					float timer = this.mCrewTimer[crew];
 					// State 0 sends the crew to the first block of the room and starts a 4 second
 					// allowance for arriving; state 1 waits for arrival, state 2 waits for full
 					// healing.
-					if (num == 0)
+					if (state == 0)
 					{
 						if (crew.Block.Module != infirmaryModule)
 						{
 							crew.MoveTo(infirmaryModule.Room.Blocks[0]);
 						}
-						num = 1;
-						num2 = 4f;
+						state = 1;
+						timer = 4f;
 					}
-					else if (num == 1)
+					else if (state == 1)
 					{
 						// Only the first two blocks of the room count as arrival, matching the two
 						// slots per room.
 						if (crew.Block == infirmaryModule.Room.Blocks[0] || crew.Block == infirmaryModule.Room.Blocks[1])
 						{
-							num = 2;
+							state = 2;
 						}
 						else
 						{
-							num2 -= deltaTime;
-							if (num2 < 0f)
+							timer -= deltaTime;
+							if (timer < 0f)
 							{
 								// When the 4 seconds run out the crew is released, so crew that
 								// cannot reach the room do not stay blocked.
 								this.mFinishTaskCrews.Add(crew);
-								num2 = 0f;
+								timer = 0f;
 							}
 						}
 					}
-					else if (num == 2 && crew.HealthDamages <= 0f && !this.mFinishTaskCrews.Contains(crew))
+					else if (state == 2 && crew.HealthDamages <= 0f && !this.mFinishTaskCrews.Contains(crew))
 					{
 						this.mFinishTaskCrews.Add(crew);
 					}
-					this.mCrewState[crew] = num;
-					this.mCrewTimer[crew] = num2;
+					this.mCrewState[crew] = state;
+					this.mCrewTimer[crew] = timer;
 					// The checks at the start of the loop run again here, because the crew may
 					// have fallen asleep or unconscious during this frame.
 					if (crew.IsUnconcious() || crew.IsSleep())
@@ -281,19 +281,19 @@ namespace BellaRo
 		public override int DistanceToTask(Crew crew)
 		{
 			// int.MaxValue means no free infirmary slot can be reached.
-			int num = 2147483647;
+			int minDistance = 2147483647;
 			for (int i = 0; i < this.mWaitingInfirmaryModulesForCrew.Count; i++)
 			{
 				if (crew.CanMoveTo(this.mWaitingInfirmaryModulesForCrew[i].Room.Blocks[0]))
 				{
-					int num2 = crew.DistanceToBlock(this.mWaitingInfirmaryModulesForCrew[i].Room.Blocks[0]);
-					if (num > num2)
+					int distance = crew.DistanceToBlock(this.mWaitingInfirmaryModulesForCrew[i].Room.Blocks[0]);
+					if (minDistance > distance)
 					{
-						num = num2;
+						minDistance = distance;
 					}
 				}
 			}
-			return num;
+			return minDistance;
 		}
 
 		public override void ReportDebugStatus(out string highlighted, out string normal)
