@@ -281,7 +281,7 @@ namespace BellaRo
 		public override int DistanceToTask(Crew crew)
 		{
 			// int.MaxValue means no free infirmary slot can be reached.
-			int minDistance = 2147483647;
+			int minDistance = int.MaxValue;
 			for (int i = 0; i < this.mWaitingInfirmaryModulesForCrew.Count; i++)
 			{
 				if (crew.CanMoveTo(this.mWaitingInfirmaryModulesForCrew[i].Room.Blocks[0]))
