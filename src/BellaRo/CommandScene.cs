@@ -375,8 +375,8 @@ namespace BellaRo
             int intValue1 = 0;
             int intValue2 = 0;
             float floatValue = 0;
-            string str1 = null;
-            string str2 = null;
+            string text = null;
+            string text2 = null;
 
             // Each bit tells whether one field is present: 0x1 first int, 0x2 second int, 0x4
             // float, 0x8 Text, 0x10 Text2. A missing number stays 0 and a missing string stays
@@ -399,19 +399,19 @@ namespace BellaRo
 
             if ((availableData & 0x8) == 0x8)
             {
-                str1 = reader.ReadString();
+                text = reader.ReadString();
             }
 
             if ((availableData & 0x10) == 0x10)
             {
-                str2 = reader.ReadString();
+                text2 = reader.ReadString();
             }
 
             // The ints are stored as floats. Values above 2^24 lose precision: 16777217 reads back
             // as 16777216.
             Value = new Vector3(intValue1, intValue2, floatValue);
-            Text = str1;
-            Text2 = str2;
+            Text = text;
+            Text2 = text2;
         }
 
         /// <summary>
