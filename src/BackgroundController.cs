@@ -167,14 +167,14 @@ public class BackgroundController : MonoBehaviour
 			// typeSource % 4 gives 0 for a star and 3 for a nebula. Types 1 and 2 place nothing,
 			// so roughly half of the beacons are left empty.
 			int type = typeSource % 4;
-			GameObject par = null;
+			GameObject prefab = null;
 			if (type == 0) { 
 				// Dividing by 8 before the modulo keeps the prefab pick apart from the low bits
 				// already used for the type.
-				par = StarsPrefabs[((typeSource/8)  % StarsPrefabs.Length)]; 
+				prefab = StarsPrefabs[((typeSource/8)  % StarsPrefabs.Length)]; 
 				scale = 6;
 				z = 3 + Generate(index + 3) % 5;
-				GameObject eff = UnityEngine.Object.Instantiate(par, mBody.position, Quaternion.identity); 
+				GameObject eff = UnityEngine.Object.Instantiate(prefab, mBody.position, Quaternion.identity); 
 				eff.transform.parent = mContainer;
 				eff.transform.localPosition = new Vector3(x , y, z); 
 				eff.transform.localScale = new Vector3(scale,scale,1f);
@@ -189,12 +189,12 @@ public class BackgroundController : MonoBehaviour
 			}
 			
 			if (type == 3) {
-				par = NebulaPrefabs[((typeSource/8) % NebulaPrefabs.Length)];  
+				prefab = NebulaPrefabs[((typeSource/8) % NebulaPrefabs.Length)];  
 				scale = 8 + Generate(index + 4) % 3;
 				// % binds tighter than *, so z is 13 + 2 * (n % 5), giving 13 to 21. Nebulae
 				// therefore always sit behind the stars, whose z runs from 3 to 7.
 				z = 3 + Generate(index + 3) % 5 * 2 + 10;
-				GameObject eff = UnityEngine.Object.Instantiate(par, mBody.position, Quaternion.identity); 
+				GameObject eff = UnityEngine.Object.Instantiate(prefab, mBody.position, Quaternion.identity); 
 				eff.transform.parent = mContainer;
 				eff.transform.localPosition = new Vector3(x , y, z);
 				eff.transform.localScale = new Vector3(scale,scale,1f);

@@ -715,13 +715,13 @@ public class Battle : MonoBehaviour
     {
         GameObject dialogPrefab = Resources.Load("Prefab/UI/InGameMenu/GoToHangarButtonTutorialDialog") as GameObject;
 
-        GameObject dgGo = Instantiate(dialogPrefab);
-        dgGo.transform.position = new Vector3(1000, 0, 0);
-        GoToHangarButtonDialog dg = dgGo.GetComponent<GoToHangarButtonDialog>();
+        GameObject dialogGameObject = Instantiate(dialogPrefab);
+        dialogGameObject.transform.position = new Vector3(1000, 0, 0);
+        GoToHangarButtonDialog dialog = dialogGameObject.GetComponent<GoToHangarButtonDialog>();
 
-        yield return StartCoroutine(dg.Show());
+        yield return StartCoroutine(dialog.Show());
 
-        Destroy(dgGo);
+        Destroy(dialogGameObject);
     }
 
     /// <summary>
@@ -4102,8 +4102,8 @@ public class Battle : MonoBehaviour
     /// <param name="bountyHunter"></param>
     public void AddRewardAsAdventureBookAchieveItemWithBountyHunter(BellaRo.Entity.AdventureBook.BountyHunter bountyHunter)
     {
-        AdventureBookAchieveItem ptd = AdventureBookAchieveItem.CreateFromBountyHunter(bountyHunter);
-        mRewardAdventureBookAchieveItems.Add(ptd);
+        AdventureBookAchieveItem achieveItem = AdventureBookAchieveItem.CreateFromBountyHunter(bountyHunter);
+        mRewardAdventureBookAchieveItems.Add(achieveItem);
     }
 
     /// <summary>
@@ -4112,14 +4112,14 @@ public class Battle : MonoBehaviour
     /// <param name="location"></param>
     public void AddRewardAsAdventureBookAchieveItemWithAncientLocation(BellaRo.Entity.AdventureBook.AncientLocation location)
     {
-        AdventureBookAchieveItem ptd = AdventureBookAchieveItem.CreateFromAncientLocation(location);
-        mRewardAdventureBookAchieveItems.Add(ptd);
+        AdventureBookAchieveItem achieveItem = AdventureBookAchieveItem.CreateFromAncientLocation(location);
+        mRewardAdventureBookAchieveItems.Add(achieveItem);
     }
 
     public void AddRewardAsAdventureBookAchieveItemWithTreaure(BellaRo.Entity.AdventureBook.Treasure treasure)
     {
-        AdventureBookAchieveItem ptd = AdventureBookAchieveItem.CreateFromTreasure(treasure);
-        mRewardAdventureBookAchieveItems.Add(ptd);
+        AdventureBookAchieveItem achieveItem = AdventureBookAchieveItem.CreateFromTreasure(treasure);
+        mRewardAdventureBookAchieveItems.Add(achieveItem);
     }
 
     /// <summary>
