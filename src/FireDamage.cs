@@ -156,7 +156,7 @@ public class FireDamage : Agent {
 	bool Spread(byte direction) {
 		Block nextBlock = Block.Neighbour (direction);
 		// Spreads only into an occupied room tile that is not already burning or frozen.
-		if (nextBlock != null && nextBlock.RoomType != 0 && !nextBlock.IsOnFire && !nextBlock.IsFreezed){
+		if (nextBlock != null && nextBlock.RoomType != Settings.ROOM_NONE && !nextBlock.IsOnFire && !nextBlock.IsFreezed){
 			Block.Ship.AddFireDamage (nextBlock, 1);
 			return true;
 		} else {

@@ -351,11 +351,11 @@ namespace BellaRo
 			// take 1 block, and every other type takes 2.
 			if(roomType == EmptySpaceModule.UNIVERSAL_ROOM_TYPE) roomType = roomStyle;
 			switch(roomType){
-			case 1: return 1;
-			case 4: return 1;
-			case 12: return 1;
-			case 14: return 1;
-			case 3: return 1;
+			case Settings.ROOM_BARRACK: return 1;
+			case Settings.ROOM_ENGINE: return 1;
+			case Settings.ROOM_LIBRARY: return 1;
+			case Settings.ROOM_PRISON: return 1;
+			case Settings.ROOM_WEAPON: return 1;
 			default: return 2;
 			}
 		}
@@ -418,7 +418,7 @@ namespace BellaRo
 			{
 				newModule.HealthDamages = 0;
 			}
-			if (newModule.RoomType == 8)
+			if (newModule.RoomType == Settings.ROOM_SHIELD)
 			{
 				ShieldDamages = 0.0f;
 			}
@@ -427,22 +427,22 @@ namespace BellaRo
 			bool bReloadShield = false;
 			bool bReloadInfirmary = false;
 
-			if (newModule.RoomType == 8)
+			if (newModule.RoomType == Settings.ROOM_SHIELD)
 			{
 				bReloadShield = true;
 			}
-			else if (newModule.RoomType == 13)
+			else if (newModule.RoomType == Settings.ROOM_INFIRMARY)
 			{
 				bReloadInfirmary = true;
 			}
 			else if (newModule.RoomType == EmptySpaceModule.UNIVERSAL_ROOM_TYPE)
 			{
 				EmptySpaceModule emptyModule = newModule as EmptySpaceModule;
-				if (emptyModule.SubtitueRoomType == 8)
+				if (emptyModule.SubtitueRoomType == Settings.ROOM_SHIELD)
 				{
 					bReloadShield = true;
 				}
-				else if (emptyModule.SubtitueRoomType == 13)
+				else if (emptyModule.SubtitueRoomType == Settings.ROOM_INFIRMARY)
 				{
 					bReloadInfirmary = true;
 				}
@@ -1068,11 +1068,11 @@ namespace BellaRo
 			int evasion = Evasion;
 			for (int i = Modules.Count - 1; i >= 0; i--)
 			{
-				if (Modules[i].RoomType == 2)
+				if (Modules[i].RoomType == Settings.ROOM_BRIDGE)
 				{
 					evasion += (Modules[i] as BridgeModule).MannedShipEvasion;
 				}
-				else if (Modules[i].RoomType == 4)
+				else if (Modules[i].RoomType == Settings.ROOM_ENGINE)
 				{
 					evasion += (Modules[i] as EngineModule).EvasionBonus;
 				}
@@ -1501,7 +1501,7 @@ namespace BellaRo
 		{
 			for (int i = 0; i < Modules.Count; i++)
 			{
-				if (Modules[i].RoomType == 3)
+				if (Modules[i].RoomType == Settings.ROOM_WEAPON)
 				{
 					(Modules[i] as WeaponModule).RemoveAllCrosshairs();
 					(Modules[i] as WeaponModule).ClearAutoTarget();
@@ -1548,7 +1548,7 @@ namespace BellaRo
 	                    // Debug switch: each non-empty block that is not burning has a 50% chance
 	                    // to catch fire at heat 8. This runs for a single update, then the switch
 	                    // turns itself off.
-	                    if (Blocks[i].RoomType != 0)
+	                    if (Blocks[i].RoomType != Settings.ROOM_NONE)
 	                    {
 	                        float rand = UnityEngine.Random.value;
 	                        if (rand > 0.5f)

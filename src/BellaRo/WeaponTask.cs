@@ -61,7 +61,7 @@ namespace BellaRo
             {
                 // Room type 3 is treated as a weapon room, so the cast below relies on every such
                 // module being a WeaponModule.
-                if (ship.Modules[i].RoomType == 3)
+                if (ship.Modules[i].RoomType == Settings.ROOM_WEAPON)
                 {
                     WeaponModule weapon = (WeaponModule) ship.Modules[i];
 
