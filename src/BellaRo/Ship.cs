@@ -602,7 +602,7 @@ namespace BellaRo
 		{
 			// Only element types 0 and 2 damage the module itself. The other elements apply only
 			// their effects below.
-			if (bullet.ElementType == 0 || bullet.ElementType == 2)
+			if (bullet.ElementType == WeaponModuleData.ELEMENT_NONE || bullet.ElementType == WeaponModuleData.ELEMENT_FIRE)
 			{
 				if (block.Module != null)
 				{
@@ -612,7 +612,7 @@ namespace BellaRo
 
 			// Bullet type 3 hurts only crew on the block that was hit. Other bullets hurt everyone
 			// in the room.
-			if (bullet.BulletType == 3)
+			if (bullet.BulletType == WeaponModuleData.BULLET_TYPE_BEAM)
 			{
 				for (int i = 0; i < Team.CrewsOnBoard.Count; i++)
 				{
@@ -637,7 +637,7 @@ namespace BellaRo
 			}
 
 
-			if(bullet.ElementType == 2)
+			if(bullet.ElementType == WeaponModuleData.ELEMENT_FIRE)
 			{
 				int randNum = 0;
 				randNum = UnityEngine.Random.Range(0,100);
@@ -659,7 +659,7 @@ namespace BellaRo
 					AddFireDamage(block, bullet.InitialHeatStrength);
 				}
 			} 
-			else if(bullet.ElementType == 3)
+			else if(bullet.ElementType == WeaponModuleData.ELEMENT_GAS)
 			{
 				//put everyone to sleep
 				for (int i = Team.CrewsOnBoard.Count - 1; i >= 0; i--)
@@ -699,7 +699,7 @@ namespace BellaRo
 					}
 				}
 			}
-			else if (bullet.ElementType == 4)
+			else if (bullet.ElementType == WeaponModuleData.ELEMENT_ICE)
 			{
 				//start the ice and remove all fires
 				for (int i = (block.Module.Room.Blocks.Count - 1); i >= 0; i--)
@@ -712,7 +712,7 @@ namespace BellaRo
 				}
 				AddIceDamage(block, bullet.IceDamageDuration);
 			}
-			else if (bullet.ElementType == 1)
+			else if (bullet.ElementType == WeaponModuleData.ELEMENT_ELECTRIC)
 			{
 				if (block.Module.RoomType != EmptySpaceModule.UNIVERSAL_ROOM_TYPE)
 				{

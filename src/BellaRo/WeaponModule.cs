@@ -370,27 +370,27 @@ namespace BellaRo
 				
 				// Here the branches test the field BulletStyle rather than the parameter; both
 				// branches of each pair load the same path.
-				if (bulletType == 1) {
+				if (bulletType == WeaponModuleData.BULLET_TYPE_GUN) {
 					if (this.BulletStyle == 0)
 						path = "Prefab/Entity/Bullet/Gun 1";
 					else
 						path = "Prefab/Entity/Bullet/Gun 1";
-                } else if (bulletType == 2) {
+                } else if (bulletType == WeaponModuleData.BULLET_TYPE_MISSILE) {
 					if (this.BulletStyle == 0)
 						path = "Prefab/Entity/Bullet/Missile 1";
 					else
 						path = "Prefab/Entity/Bullet/Missile 1";
-				} else if (bulletType == 3) {
+				} else if (bulletType == WeaponModuleData.BULLET_TYPE_BEAM) {
 					if (this.BulletStyle == 0)
 						path = "Prefab/Entity/Bullet/Beam 1";
 					else
 						path = "Prefab/Entity/Bullet/Beam 1";
-				} else if (bulletType == 4) {
+				} else if (bulletType == WeaponModuleData.BULLET_TYPE_BOMB) {
 					if (this.BulletStyle == 0)
 						path = "Prefab/Entity/Bullet/Bomb 1";
 					else
 						path = "Prefab/Entity/Bullet/Bomb 1";
-                } else if (bulletType == 5) {
+                } else if (bulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE) {
 					if (this.BulletStyle == 0)
 						path = "Prefab/Entity/Bullet/ClusterMissile 1";
 					else
@@ -703,14 +703,14 @@ namespace BellaRo
 				// Recharge only trigggered when the last shot was released.
 				this.mNumberOfShot = this.ShotPerCharge;
 
-				if (5 == this.BulletType)
+				if (WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE == this.BulletType)
 				{
 					this.mNumberOfShot = 1;	// cluster missile only fire one time each charge.
 				}
 			}
 
-			if (this.BulletType == 1 || this.BulletType == 2 || this.BulletType == 4 ||
-				this.BulletType == 3 || this.BulletType == 5)
+			if (this.BulletType == WeaponModuleData.BULLET_TYPE_GUN || this.BulletType == WeaponModuleData.BULLET_TYPE_MISSILE || this.BulletType == WeaponModuleData.BULLET_TYPE_BOMB ||
+				this.BulletType == WeaponModuleData.BULLET_TYPE_BEAM || this.BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE)
 			{
 				this.CreateCrosshairIfNotExist();
 			}
@@ -718,7 +718,7 @@ namespace BellaRo
             // Missiles, bombs and cluster missiles use one missile per Fire call, not per shot,
             // after the burst is already set up; with no missiles left nothing is used but the
             // burst still fires.
-            if (this.BulletType == 5 || this.BulletType == 2 || this.BulletType == 4)
+            if (this.BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE || this.BulletType == WeaponModuleData.BULLET_TYPE_MISSILE || this.BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
             {
                 if (this.Ship.Team.Missiles <= 0)
                 {
@@ -759,7 +759,7 @@ namespace BellaRo
 
 			// Each type loads its own prefab and component; any other value, 1 included, loads the
 			// gun prefab with style 0.
-			if (this.BulletType == 3)
+			if (this.BulletType == WeaponModuleData.BULLET_TYPE_BEAM)
 			{
 				// Beam should have the judgement, this allow designers to modify it without change code.
 				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
@@ -780,19 +780,19 @@ namespace BellaRo
 
 				bul = bsg;
 			}
-			else if (this.BulletType == 2)
+			else if (this.BulletType == WeaponModuleData.BULLET_TYPE_MISSILE)
 			{
 				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
 				bul = obj.GetComponent<Missile>();
 			}
-			else if (this.BulletType == 4)
+			else if (this.BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
 			{
 				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
 				bul = obj.GetComponent<Bomb>() as Bomb;
 			}
-			else if (this.BulletType == 5)
+			else if (this.BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE)
 			{
 				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
@@ -800,7 +800,7 @@ namespace BellaRo
 			}
 			else
 			{
-				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(1, 0), this.mWeapon.MouthPoint.position, Quaternion.identity);
+				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(WeaponModuleData.BULLET_TYPE_GUN, 0), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
 				bul = obj.GetComponent<Bullet>();
 			}
@@ -825,7 +825,7 @@ namespace BellaRo
 
 			if (null != this.mCrosshair)
 			{
-				if (this.BulletType == 5)
+				if (this.BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE)
 				{
 					bul.TargetBlock = mTargetBlock;
 					(bul as ClusterMissile).SubMissileAmount = this.ShotPerCharge;
@@ -865,7 +865,7 @@ namespace BellaRo
 				// depth offset.
 				bul.Target = this.mTargetBlock.Position + new Vector3(UnityEngine.Random.value * 1.0f, UnityEngine.Random.value * 1.16f, 0.0f);
 
-				if (this.BulletType == 5)
+				if (this.BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE)
 				{
 					(bul as ClusterMissile).SubMissileAmount = this.ShotPerCharge;
 				}
@@ -972,7 +972,7 @@ namespace BellaRo
                     SystemAudio.Instance.UICancel();
                     TutorialUI.Current.ShowMessage("Weapon module [FF0000]cannot[-] be operated now. Please send crew to Weapon room.", 2f, false, 0.1875f);
                 }
-                else if (this.BulletType == 2 || this.BulletType == 5 || this.BulletType == 4)
+                else if (this.BulletType == WeaponModuleData.BULLET_TYPE_MISSILE || this.BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE || this.BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
                 {
                     if (this.Team.Missiles <= 0)
                     {
@@ -1027,15 +1027,15 @@ namespace BellaRo
 
 			if (this.IsBroken)
 			{
-				if (BulletType == 1)
+				if (BulletType == WeaponModuleData.BULLET_TYPE_GUN)
 					displayImageName = "weapon_1_broken";
-				else if (BulletType == 2)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_MISSILE)
 					displayImageName = "weapon_2_broken";
-				else if (BulletType == 3)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_BEAM)
 					displayImageName = "weapon_3_broken";
-				else if (BulletType == 4)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
 					displayImageName = "weapon_4_broken";
-				else if (BulletType == 5)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE)
 					displayImageName = "weapon_5_broken";
 				else
 					displayImageName = "weapon_1_broken";
@@ -1043,30 +1043,30 @@ namespace BellaRo
 				return displayImageName;
 			} else if (this.IsOperating && Battle.Current.IsInBattle())
 			{
-				if (BulletType == 1)
+				if (BulletType == WeaponModuleData.BULLET_TYPE_GUN)
 					displayImageName = "weapon_1";
-				else if (BulletType == 2)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_MISSILE)
 					displayImageName = "weapon_2";
-				else if (BulletType == 3)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_BEAM)
 					displayImageName = "weapon_3";
-				else if (BulletType == 4)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
 					displayImageName = "weapon_4";
-				else if (BulletType == 5)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE)
 					displayImageName = "weapon_5";
 				else
 					displayImageName = "weapon_1";
 			}
 			else 
 			{
-				if (BulletType == 1)
+				if (BulletType == WeaponModuleData.BULLET_TYPE_GUN)
 					displayImageName = "weapon_1_down";
-				else if (BulletType == 2)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_MISSILE)
 					displayImageName = "weapon_2_down";
-				else if (BulletType == 3)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_BEAM)
 					displayImageName = "weapon_3_down";
-				else if (BulletType == 4)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
 					displayImageName = "weapon_4_down";
-				else if (BulletType == 5)
+				else if (BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE)
 					displayImageName = "weapon_5_down";
 				else
 					displayImageName = "weapon_1_down";
@@ -1090,7 +1090,7 @@ namespace BellaRo
 				calculatedIsOperating = true;
 
             // A missile weapon without missiles cannot operate
-            if (this.BulletType == 2 || this.BulletType == 5 || this.BulletType == 4)
+            if (this.BulletType == WeaponModuleData.BULLET_TYPE_MISSILE || this.BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE || this.BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
             {
                 if (this.Team.Missiles <= 0)
                 {

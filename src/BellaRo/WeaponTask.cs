@@ -304,7 +304,7 @@ namespace BellaRo
                         else
                         {
                             // If this is ion weapon, aim at the room which has crew if exists
-                            if (weapons.BulletType == 4)
+                            if (weapons.BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
                             {
                                 enemyModule = TaskBasedCaptain.FindMannedModule(this.mCaptain.EnemyTeam.Ship);
                             }
