@@ -191,7 +191,7 @@ using UnityEngine.SceneManagement;
             BeaconBookmark bookmark = null;
             // Beacon type 1 is drawn as a nebula and 2 as a star; every other type goes through
             // the planet and bookmark rules below.
-            if (beaconType == 1)
+            if (beaconType == Settings.BEACON_NEBULA)
             {
                 // Integer division by 16 makes 16 consecutive keys share one nebula prefab. For
                 // example, key 37 with 2 nebula prefabs gives 37/16 = 2, and 2 % 2 = 0, so prefab
@@ -200,7 +200,7 @@ using UnityEngine.SceneManagement;
                 prefab = NebulaPrefabs[index];
                 type = 6 + index;
             }
-            else if(beaconType == 2)
+            else if(beaconType == Settings.BEACON_STARS)
             {
                 int index = (beacon.key / 16) % (StarsPrefabs.Length);
                 prefab = StarsPrefabs[index];
@@ -227,7 +227,7 @@ using UnityEngine.SceneManagement;
                     }
                     else
                     {
-                        if (bookmark.BookmarkType == 2)
+                        if (bookmark.BookmarkType == Settings.BOOKMARK_TYPE_MISSION)
                         {
                             type = 1;
                             prefab = MissionBeaconPrefab;
@@ -239,12 +239,12 @@ using UnityEngine.SceneManagement;
                         }
                     }
                 }
-                else if (planetType == 1)
+                else if (planetType == Settings.PLANET_BLANK)
                 {
                     type = 0;
                     prefab = BeaconPrefab;
                 }
-                else if (planetType == 4)
+                else if (planetType == Settings.PLANET_STARGATE)
                 {
                     type = 4;
                     prefab = StarGateBeaconPrefab;
@@ -259,17 +259,17 @@ using UnityEngine.SceneManagement;
                         StarMapUI.Current.SyncNavigatorControllerLabels();
                     }
                 }
-                else if (planetType == 3)
+                else if (planetType == Settings.PLANET_HANGAR)
                 {
                     type = 2;
                     prefab = HangarBeaconPrefab;
                 }
-                else if (planetType == 5)
+                else if (planetType == Settings.PLANET_ARENA)
                 {
                     type = 5;
                     prefab = ArenaBeaconPrefab;
                 }
-                else if (planetType == 2)
+                else if (planetType == Settings.PLANET_SHOP)
                 {
                     bool hideShop = false;
 
@@ -337,7 +337,7 @@ using UnityEngine.SceneManagement;
             // Pooled objects keep their last scale, so the scale is reset before any per-key
             // scaling is applied.
             newBeacon.ResetToOriginalScale();
-            if (newBeacon.Beacon.GetPlanetType() == 1 && !isBookmarked)
+            if (newBeacon.Beacon.GetPlanetType() == Settings.PLANET_BLANK && !isBookmarked)
             {
                 // key % 10 runs from 0 to 9, so the scale runs from 1.0 to 1.585. For example, key
                 // 47 gives 1 + 0.065 * 7 = 1.455. Bookmarked planets keep their original size.
@@ -1118,12 +1118,12 @@ using UnityEngine.SceneManagement;
 			for (int i = 0; i < Game.Current.Tokens.Count; i++)
 			{
 				var token = Game.Current.Tokens[i];
-				if (token.TokenType == 11)
+				if (token.TokenType == Settings.TOKEN_TYPE_ENEMY)
 				{
 					var controller = CreateEnemyTokenController(token as GalaxyEnemyToken);
 					controller.transform.parent = StarMapController.Instance.transform;
                 }
-                if (token.TokenType == 12)
+                if (token.TokenType == Settings.TOKEN_TYPE_REMOTE_USER)
                 {
 
                     var controller = CreateRemoteUserTokenController(token as GalaxyRemoteUserToken);

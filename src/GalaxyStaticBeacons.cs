@@ -180,19 +180,19 @@ public class GalaxyStaticBeacons
             for (int i = 0; i < pair.Value.Count; i++) {
                 Beacon beacon = pair.Value[i];
 
-                if (beacon.GetPlanetType() == 3) {
+                if (beacon.GetPlanetType() == Settings.PLANET_HANGAR) {
                     mHangarNodeCount++;
                 }
                 else
-                    if (beacon.GetPlanetType() == 5) {
+                    if (beacon.GetPlanetType() == Settings.PLANET_ARENA) {
                         mArenaNodeCount++;
                     }
                     else
-                        if (beacon.GetPlanetType() == 2) {
+                        if (beacon.GetPlanetType() == Settings.PLANET_SHOP) {
                             mShopNodeCount++;
                         }
                         else
-                            if (beacon.GetPlanetType() == 4) {
+                            if (beacon.GetPlanetType() == Settings.PLANET_STARGATE) {
                                 mStargateNodeCount++;
                             }
 
