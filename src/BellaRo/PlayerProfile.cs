@@ -106,7 +106,7 @@ namespace BellaRo
             IsUnlockHangar = false;
             IsUnlockStarGate = false;
 
-            BeaconShopUnlockKeys = new bool[20];
+            BeaconShopUnlockKeys = new bool[Settings.NUMBER_OF_BEACON_SHOP_UNLOCK_KEYS];
 
             IsMuteBGM = false;
             IsMuteSoundEffect = false;
@@ -168,7 +168,7 @@ namespace BellaRo
             IsUnlockHangar = false;
 
             // A fresh 20-element array, so WriteData can still write 20 keys.
-            BeaconShopUnlockKeys = new bool[20];
+            BeaconShopUnlockKeys = new bool[Settings.NUMBER_OF_BEACON_SHOP_UNLOCK_KEYS];
 
             HasPlayedOpeningCutScene = false;
             mHasAlreadyBoughtGem = false;
@@ -208,7 +208,7 @@ namespace BellaRo
             for (int i = 0; i < beaconShopUnlockKeyCount; ++i)
             {
                 bool key = reader.ReadBoolean();
-                if (i < 20) BeaconShopUnlockKeys[i] = key;
+                if (i < Settings.NUMBER_OF_BEACON_SHOP_UNLOCK_KEYS) BeaconShopUnlockKeys[i] = key;
             }
 
             IsUnlockHangar = reader.ReadBoolean();
@@ -337,8 +337,8 @@ namespace BellaRo
 
             // The count is fixed at 20 to match the array size set by the constructor and Reset. A
             // shorter array here would throw while writing.
-            writer.Write( (int)20);
-            for(int i = 0; i < 20; ++i)
+            writer.Write( Settings.NUMBER_OF_BEACON_SHOP_UNLOCK_KEYS);
+            for(int i = 0; i < Settings.NUMBER_OF_BEACON_SHOP_UNLOCK_KEYS; ++i)
             {
                 writer.Write(BeaconShopUnlockKeys[i]);
             }
