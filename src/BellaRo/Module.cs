@@ -452,7 +452,7 @@ namespace BellaRo
         public virtual void OnReceiveDamage(byte damage)
         {
             Debug.Log("Module damaged: " + damage);
-            bool oirBroken = IsBroken;
+            bool wasBroken = IsBroken;
 
             int h = HealthDamages + damage;
             if (h >= Health)
@@ -464,7 +464,7 @@ namespace BellaRo
 
             // Plays the disabled sound only when this hit crosses the limit, not on further hits
             // to a broken room.
-            if (Capability <= MINIMUM_CAPABILITY_TO_OPERATE && !oirBroken)
+            if (Capability <= MINIMUM_CAPABILITY_TO_OPERATE && !wasBroken)
             {
                 CommonAudio.Instance.RoomDisabled(SfxPlayer);
             }
@@ -476,7 +476,7 @@ namespace BellaRo
         public virtual void SetDamage(byte damage)
         {
             Debug.Log("Set damaged: " + damage);
-            bool oirBroken = IsBroken;
+            bool wasBroken = IsBroken;
 
             int h = HealthDamages + damage;
             if (h >= Health)

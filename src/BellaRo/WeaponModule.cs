@@ -359,12 +359,12 @@ namespace BellaRo
 			GameObject resPrefab = null;
 			// Type in the high byte and style in the low byte, so type 2 with style 1 gives key
 			// 0x0201; styles above 255 cannot occur because both are bytes.
-			int url = (bulletType << 8) | bulletStyle;
+			int cacheKey = (bulletType << 8) | bulletStyle;
 
 			if (null == s_mCacheBulletPrefab)
 				s_mCacheBulletPrefab = new Dictionary<int, GameObject>();
 				
-			if (!s_mCacheBulletPrefab.TryGetValue (url, out resPrefab)) 
+			if (!s_mCacheBulletPrefab.TryGetValue (cacheKey, out resPrefab)) 
 			{
 				string path = string.Empty;
 				
@@ -408,8 +408,8 @@ namespace BellaRo
 					s_mCacheBulletPrefab.Remove (s_mLastCacheBulletPrefabKey);
 				}
 				
-				s_mCacheBulletPrefab.Add(url, resPrefab);
-				s_mLastCacheBulletPrefabKey = url;
+				s_mCacheBulletPrefab.Add(cacheKey, resPrefab);
+				s_mLastCacheBulletPrefabKey = cacheKey;
 			}						
 			/******************************************************/
 			return resPrefab;
@@ -764,21 +764,21 @@ namespace BellaRo
 				// Beam should have the judgement, this allow designers to modify it without change code.
 				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
-				Beam bsg = obj.GetComponent<Beam>();
-				bsg.Owner = this;
+				Beam beam = obj.GetComponent<Beam>();
+				beam.Owner = this;
 				if (BeamChargeTime > 0.0f)
 				{
 					// if override the charge time in module data.
-					bsg.ChargeTime = BeamChargeTime;
+					beam.ChargeTime = BeamChargeTime;
 				} 
 				else 
 				{
 					// BEAM charge time will delay a few frame before release the beam, otherwise, beam will fire fast soon when
 						// player release the beam when CHARGING is finished.
-					bsg.ChargeTime = DEFAULT_BEAM_CHARGE_TIME;
+					beam.ChargeTime = DEFAULT_BEAM_CHARGE_TIME;
 				}
 
-				bul = bsg;
+				bul = beam;
 			}
 			else if (this.BulletType == WeaponModuleData.BULLET_TYPE_MISSILE)
 			{
@@ -1156,9 +1156,9 @@ namespace BellaRo
 
 			if (null == this.mCrosshair)
 			{
-				GameObject cso = (GameObject) GameObject.Instantiate(this.CrosshairPrefab, Vector3.zero, Quaternion.identity);
-				cso.transform.parent = this.Ship.transform;
-				this.mCrosshair = cso.GetComponent<Crosshair>();
+				GameObject crosshairObject = (GameObject) GameObject.Instantiate(this.CrosshairPrefab, Vector3.zero, Quaternion.identity);
+				crosshairObject.transform.parent = this.Ship.transform;
+				this.mCrosshair = crosshairObject.GetComponent<Crosshair>();
 				this.mCrosshair.gameObject.SetActive(false);
 			}
 		}
