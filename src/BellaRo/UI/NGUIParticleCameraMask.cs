@@ -50,9 +50,9 @@ namespace BellaRo.UI {
 
             // localCorners index 0 is bottom-left and index 2 is top-right; the edge midpoints are
             // worked out from these two.
-            Vector3[] corn = TargetPanelSprite.localCorners;
-            Vector3 corn1 = corn[0];
-            Vector3 corn3 = corn[2];
+            Vector3[] corners = TargetPanelSprite.localCorners;
+            Vector3 bottomLeft = corners[0];
+            Vector3 topRight = corners[2];
 
             //create masking sprite
             if (IsMaskedTop)
@@ -61,7 +61,7 @@ namespace BellaRo.UI {
                 mMaskSpriteTop.name = "mask-top";
                 mMaskSpriteTop.transform.parent = TargetPanelSprite.transform;
                 // Centred horizontally on the top edge, with z -40 in front of the panel.
-                mMaskSpriteTop.transform.localPosition = new Vector3((corn1.x + corn3.x) / 2, (corn3.y), -40);
+                mMaskSpriteTop.transform.localPosition = new Vector3((bottomLeft.x + topRight.x) / 2, (topRight.y), -40);
                 mMaskSpriteTop.transform.localScale = Vector3.one;
             }
 
@@ -70,7 +70,7 @@ namespace BellaRo.UI {
                 mMaskSpriteBottom = CreateMaskSprite();
                 mMaskSpriteBottom.name = "mask-bottom";
                 mMaskSpriteBottom.transform.parent = TargetPanelSprite.transform;
-                mMaskSpriteBottom.transform.localPosition = new Vector3((corn1.x + corn3.x) / 2, (corn1.y), -40);
+                mMaskSpriteBottom.transform.localPosition = new Vector3((bottomLeft.x + topRight.x) / 2, (bottomLeft.y), -40);
 
                 position = mMaskSpriteBottom.transform.localPosition;
                 position.z = -40;
@@ -87,7 +87,7 @@ namespace BellaRo.UI {
                 mMaskSpriteRight = CreateMaskSprite();
                 mMaskSpriteRight.name = "mask-right";
                 mMaskSpriteRight.transform.parent = TargetPanelSprite.transform;
-                mMaskSpriteRight.transform.localPosition = new Vector3((corn3.x), (corn1.y + corn3.y) / 2, -40);
+                mMaskSpriteRight.transform.localPosition = new Vector3((topRight.x), (bottomLeft.y + topRight.y) / 2, -40);
                 mMaskSpriteRight.transform.localRotation = Quaternion.Euler(0, 0, -90);
                 mMaskSpriteRight.transform.localScale = Vector3.one;
             }
@@ -97,7 +97,7 @@ namespace BellaRo.UI {
                 mMaskSpriteLeft = CreateMaskSprite();
                 mMaskSpriteLeft.name = "mask-left";
                 mMaskSpriteLeft.transform.parent = TargetPanelSprite.transform;
-                mMaskSpriteLeft.transform.localPosition = new Vector3((corn1.x), (corn1.y + corn3.y) / 2, -40);
+                mMaskSpriteLeft.transform.localPosition = new Vector3((bottomLeft.x), (bottomLeft.y + topRight.y) / 2, -40);
                 mMaskSpriteLeft.transform.localRotation = Quaternion.Euler(0, 0, 90);
                 mMaskSpriteLeft.transform.localScale = Vector3.one;
             }
@@ -105,30 +105,30 @@ namespace BellaRo.UI {
 
         void Update()
         {
-            Vector3[] corn = TargetPanelSprite.localCorners;
-            Vector3 corn1 = corn[0];
-            Vector3 corn3 = corn[2];
+            Vector3[] corners = TargetPanelSprite.localCorners;
+            Vector3 bottomLeft = corners[0];
+            Vector3 topRight = corners[2];
 
             // Edges are re-placed only after the mask's transform has changed; a resize of the
             // panel alone does not move them here.
             if (IsMaskedTop && mMaskSpriteTop.transform.hasChanged)
             {
-                mMaskSpriteTop.transform.localPosition = new Vector3((corn1.x + corn3.x) / 2, (corn3.y), -40);
+                mMaskSpriteTop.transform.localPosition = new Vector3((bottomLeft.x + topRight.x) / 2, (topRight.y), -40);
             }
 
             if (IsMaskedBottom && mMaskSpriteBottom.transform.hasChanged)
             {
-                mMaskSpriteBottom.transform.localPosition = new Vector3((corn1.x + corn3.x) / 2, (corn1.y), -40);
+                mMaskSpriteBottom.transform.localPosition = new Vector3((bottomLeft.x + topRight.x) / 2, (bottomLeft.y), -40);
             }
 
             if (IsMaskedRight && mMaskSpriteRight.transform.hasChanged)
             {
-                mMaskSpriteRight.transform.localPosition = new Vector3((corn3.x), (corn1.y + corn3.y) / 2, -40);
+                mMaskSpriteRight.transform.localPosition = new Vector3((topRight.x), (bottomLeft.y + topRight.y) / 2, -40);
             }
 
             if (IsMaskedLeft && mMaskSpriteLeft.transform.hasChanged)
             {
-                mMaskSpriteLeft.transform.localPosition = new Vector3((corn1.x), (corn1.y + corn3.y) / 2, -40);
+                mMaskSpriteLeft.transform.localPosition = new Vector3((bottomLeft.x), (bottomLeft.y + topRight.y) / 2, -40);
             }
         }
 
