@@ -80,24 +80,22 @@ public class GalaxyCellController : MonoBehaviour, ResourcePoolElement
 
         this.BottomLeft = p1;
 
-        // Despite the names, rx1/ry1 hold the x overlap and rx2/ry2 hold the y overlap of the cell
-        // with the camera rectangle.
-        float rx1 = Mathf.Max(p1.x, cameraBoundaryBottomLeft.x);
-        float ry1 = Mathf.Min(p2.x, cameraBoundaryTopRight.x);
-        float rx2 = Mathf.Max(p1.y, cameraBoundaryBottomLeft.y);
-        float ry2 = Mathf.Min(p2.y, cameraBoundaryTopRight.y);
+        float overlapMinX = Mathf.Max(p1.x, cameraBoundaryBottomLeft.x);
+        float overlapMaxX = Mathf.Min(p2.x, cameraBoundaryTopRight.x);
+        float overlapMinY = Mathf.Max(p1.y, cameraBoundaryBottomLeft.y);
+        float overlapMaxY = Mathf.Min(p2.y, cameraBoundaryTopRight.y);
 
-        if (rx1 >= ry1 || rx2 >= ry2)
+        if (overlapMinX >= overlapMaxX || overlapMinY >= overlapMaxY)
         {
             this.Visibility = 0f;
             return;
         }
 
-        float er = (ry1 - rx1) * (ry2 - rx2);
+        float overlapArea = (overlapMaxX - overlapMinX) * (overlapMaxY - overlapMinY);
 
         // Overlap area divided by cell area; for example a 15 x 15 cell with a 7.5 x 15 overlap
         // gives 0.5.
-        this.Visibility = Mathf.Clamp01(er / cellWorldSize / cellWorldSize);
+        this.Visibility = Mathf.Clamp01(overlapArea / cellWorldSize / cellWorldSize);
     }
     
     public void ReloadAlpha()
