@@ -118,7 +118,7 @@ public class Bomb : BellaRo.Bullet
 							worldPos.y += 0.58f;
 							if (HitShipExplosion != null && Game.Current.IsAllowDisplayEffect)
 							{
-								GameObject go = (GameObject)GameObject.Instantiate(HitShipExplosion, worldPos, Quaternion.identity);
+								GameObject go = GameObject.Instantiate(HitShipExplosion, worldPos, Quaternion.identity);
 								// The explode sound plays once per room block.
 								SfxPlayer.Play(bombExplode);
 							}

@@ -95,7 +95,7 @@ public class CargoUIPage : UIPage
             // reactivated.
             if (shipCargo.Count == i)
             {
-                GameObject go = (GameObject)Object.Instantiate(cargoItemPrefab);
+                GameObject go = Object.Instantiate(cargoItemPrefab);
                 itemCrtl = go.GetComponent<DragDropItemController>();
                 itemCrtl.enableDrag = false;
                 itemCrtl.interactable = false;
@@ -130,7 +130,7 @@ public class CargoUIPage : UIPage
                 DragDropItemController itemCrtl;
                 if (shipCargo.Count == i)
                 {
-                    GameObject go = (GameObject)Object.Instantiate(cargoItemPrefab);
+                    GameObject go = Object.Instantiate(cargoItemPrefab);
                     itemCrtl = go.GetComponent<DragDropItemController>();
                     itemCrtl.enableDrag = false;
                     itemCrtl.interactable = false;

@@ -167,7 +167,7 @@ public class CrewManagementUIPage : UIPage
             p.x = ((i % 4) * 140f);
             p.y = (i / 4) == 0 ? 0 : -140;
 
-            GameObject crewContainer = (GameObject)GameObject.Instantiate(this.FirstCrewThumbnailGO, Vector3.zero, Quaternion.identity);
+            GameObject crewContainer = GameObject.Instantiate(this.FirstCrewThumbnailGO, Vector3.zero, Quaternion.identity);
             crewContainer.transform.parent = this.CrewThumbnailContainer;
             crewContainer.transform.localPosition = p;
             crewContainer.transform.localScale = FirstCrewThumbnailGO.transform.localScale;
@@ -177,7 +177,7 @@ public class CrewManagementUIPage : UIPage
         // Create Crew 
         for (int i = 0; i < this.mCrewThumbnailSprites.Length; i++)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(this.crewItemPrefab);
+            GameObject go = GameObject.Instantiate(this.crewItemPrefab);
             DragDropItemController crew = go.GetComponent<DragDropItemController>();
             crew.pressAndHoldDelay = 0.2f;
             crew.interactable = false;
@@ -574,7 +574,7 @@ public class CrewManagementUIPage : UIPage
             }
 
             // CrewModel.
-            GameObject p = (GameObject)GameObject.Instantiate(CrewData.GetCrewSpritePrefab(crew.Style));
+            GameObject p = GameObject.Instantiate(CrewData.GetCrewSpritePrefab(crew.Style));
             this.mCrewSprite = p.GetComponent<FrameAnimator>();
 
             this.mCrewSprite.body.parent = this.CrewSpriteContainer;

@@ -596,7 +596,7 @@ public class GajapongUIPage : UIPage
             }
 
             GameObject prefab = BellaRo.CrewData.GetCrewSpritePrefab(result.Style);
-            GameObject temp = (GameObject)Instantiate(prefab);
+            GameObject temp = Instantiate(prefab);
             this.mCrewSprite = temp.GetComponent<FrameAnimator>();
             this.mCrewSprite.body.parent = this.CrewSpriteContainer;
             this.mCrewSprite.body.localPosition = Vector3.zero;
@@ -1271,7 +1271,7 @@ public class GajapongUIPage : UIPage
             }
 
             GameObject prefab = BellaRo.CrewData.GetCrewSpritePrefab(this.mTempCrew.Style);
-            this.mTempGameObject = (GameObject)Instantiate(prefab);
+            this.mTempGameObject = Instantiate(prefab);
             this.mCrewSprite = this.mTempGameObject.GetComponent<FrameAnimator>();
             this.mCrewSprite.body.parent = this.CrewSpriteContainer;
             this.mCrewSprite.body.localPosition = Vector3.zero;

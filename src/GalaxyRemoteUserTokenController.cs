@@ -139,7 +139,7 @@ public class GalaxyRemoteUserTokenController : MonoBehaviour
 
         var ship = team.Ship;
         var body = ship.Drawer.ShipBody.GetComponent<ShipBodyController>();
-        GameObject shipAvatar = (GameObject)GameObject.Instantiate(body.Visual);
+        GameObject shipAvatar = GameObject.Instantiate(body.Visual);
         shipAvatar.transform.parent = ShipAvatar.transform.parent;
         shipAvatar.transform.localPosition = new Vector3(0,0,0);
         // The copy goes on layer 11, so it is seen only by cameras whose culling mask includes

@@ -468,7 +468,7 @@ namespace BellaRo
 				GameObject resPrefab = Resources.Load(resPath) as GameObject;
 				
 				/***** Set weapon *****/
-				GameObject weaponController = (GameObject)GameObject.Instantiate(resPrefab, this.mBody.position, this.mBody.rotation);
+				GameObject weaponController = GameObject.Instantiate(resPrefab, this.mBody.position, this.mBody.rotation);
 				this.mWeapon = weaponController.GetComponent<WeaponController>();
 				this.mWeapon.gameObject.transform.parent = this.Chassis;
 				// Fixed mounting offset on the chassis; FlipMannedEffect sets its own offset
@@ -762,7 +762,7 @@ namespace BellaRo
 			if (this.BulletType == WeaponModuleData.BULLET_TYPE_BEAM)
 			{
 				// Beam should have the judgement, this allow designers to modify it without change code.
-				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
+				GameObject obj = UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
 				Beam beam = obj.GetComponent<Beam>();
 				beam.Owner = this;
@@ -782,25 +782,25 @@ namespace BellaRo
 			}
 			else if (this.BulletType == WeaponModuleData.BULLET_TYPE_MISSILE)
 			{
-				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
+				GameObject obj = UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
 				bul = obj.GetComponent<Missile>();
 			}
 			else if (this.BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
 			{
-				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
+				GameObject obj = UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
-				bul = obj.GetComponent<Bomb>() as Bomb;
+				bul = obj.GetComponent<Bomb>();
 			}
 			else if (this.BulletType == WeaponModuleData.BULLET_TYPE_CLUSTER_MISSILE)
 			{
-				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
+				GameObject obj = UnityEngine.Object.Instantiate(GetBulletPrefab(BulletType, this.BulletStyle), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
-				bul = obj.GetComponent<ClusterMissile>() as ClusterMissile;
+				bul = obj.GetComponent<ClusterMissile>();
 			}
 			else
 			{
-				GameObject obj = (GameObject) UnityEngine.Object.Instantiate(GetBulletPrefab(WeaponModuleData.BULLET_TYPE_GUN, 0), this.mWeapon.MouthPoint.position, Quaternion.identity);
+				GameObject obj = UnityEngine.Object.Instantiate(GetBulletPrefab(WeaponModuleData.BULLET_TYPE_GUN, 0), this.mWeapon.MouthPoint.position, Quaternion.identity);
 				obj.transform.parent = Battle.Current.transform;
 				bul = obj.GetComponent<Bullet>();
 			}
@@ -1156,7 +1156,7 @@ namespace BellaRo
 
 			if (null == this.mCrosshair)
 			{
-				GameObject crosshairObject = (GameObject) GameObject.Instantiate(this.CrosshairPrefab, Vector3.zero, Quaternion.identity);
+				GameObject crosshairObject = GameObject.Instantiate(this.CrosshairPrefab, Vector3.zero, Quaternion.identity);
 				crosshairObject.transform.parent = this.Ship.transform;
 				this.mCrosshair = crosshairObject.GetComponent<Crosshair>();
 				this.mCrosshair.gameObject.SetActive(false);
