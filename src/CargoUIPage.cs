@@ -264,8 +264,7 @@ public class CargoUIPage : UIPage
     {
         SystemAudio.Instance.UIOk();
 
-        var obj1 = ConfirmDialogUI.Instance;
-        obj1.Show(
+        ConfirmDialogUI.Instance.Show(
             "[FF0000]Discard[-] this item?",
             ConfirmDialogUI.ConfirmTemplate.Regular,
             OnConfirmDiscardItem,
