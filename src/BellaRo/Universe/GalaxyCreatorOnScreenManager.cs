@@ -166,26 +166,26 @@ namespace BellaRo.Universe
 
                 if (menuIndex >= 0 && menuIndex <= 4)
                 {
-                    byte planetType = 250;
+                    byte planetType = Beacon.SPECIAL_BEACON_INDEX_PLANET_BLANK;
                     if (menuIndex == 0)
                     {
-                        planetType = 250;
+                        planetType = Beacon.SPECIAL_BEACON_INDEX_PLANET_BLANK;
                     }
                     else if (menuIndex == 1)
                     {
-                        planetType = 251;
+                        planetType = Beacon.SPECIAL_BEACON_INDEX_PLANET_SHOP;
                     }
                     else if (menuIndex == 2)
                     {
-                        planetType = 252;
+                        planetType = Beacon.SPECIAL_BEACON_INDEX_PLANET_HANGAR;
                     }
                     else if (menuIndex == 3)
                     {
-                        planetType = 253;
+                        planetType = Beacon.SPECIAL_BEACON_INDEX_PLANET_STARGATE;
                     }
                     else if (menuIndex == 4)
                     {
-                        planetType = 254;
+                        planetType = Beacon.SPECIAL_BEACON_INDEX_PLANET_ARENA;
                     }
 
                     Vector3 w = mStarmapController.ControlledCamera.ScreenToWorldPoint(new Vector3(mClickedRightMousePosition.x, mClickedRightMousePosition.y, mStarmapController.ControlledCamera.nearClipPlane));
