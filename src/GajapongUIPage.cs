@@ -129,7 +129,7 @@ public class GajapongUIPage : UIPage
         if (mIsCallingForTen)
         {
             int callOnceCountMax = 0;
-            if (this.mCurrentGajapongType == 0)
+            if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
             {
                 // Both types use 11: a ten-call always stores eleven results, so the reveal count
                 // has to match the array length.
@@ -240,7 +240,7 @@ public class GajapongUIPage : UIPage
 
     private void ReloadGajapongMachine()
     {
-        if (this.mCurrentGajapongType == 0)
+        if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
         {
             // setup crew
             this.mMachineController.SetMachineType(GajapongMachineController.MachineType.Crew);
@@ -250,7 +250,7 @@ public class GajapongUIPage : UIPage
             this.MachineNameLabel.text = "Epic Crew";
             this.MachineDescriptionLabel.text = "Randomly call a super rare crew member";
         }
-        else if (this.mCurrentGajapongType == 1)
+        else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_WEAPON)
         {
             // setup weapon
             this.mMachineController.SetMachineType(GajapongMachineController.MachineType.Weapon);
@@ -260,7 +260,7 @@ public class GajapongUIPage : UIPage
             this.MachineNameLabel.text = "Elemental Weapons";
             this.MachineDescriptionLabel.text = "Randomly draw a super rare weapon";
         }
-        else if (this.mCurrentGajapongType == 2)
+        else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_MODULE)
         {
             // setup module
             this.mMachineController.SetMachineType(GajapongMachineController.MachineType.Module);
@@ -482,7 +482,7 @@ public class GajapongUIPage : UIPage
         if (Game.Current != null && Game.Current.Team.Ship != null
             && BellaRo.Hangar.Current != null)
         {
-            if (this.mCurrentGajapongType == 0)
+            if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
             {
                 // Check crew slot.
                 if (Game.Current.Team.CrewsOnBoard.Count + 1 > Game.Current.Team.Ship.CrewSlot)
@@ -490,8 +490,8 @@ public class GajapongUIPage : UIPage
                     sendTo = 2;
                 }
             }
-            else if (this.mCurrentGajapongType == 2 ||
-                this.mCurrentGajapongType == 1)
+            else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_MODULE ||
+                this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_WEAPON)
             {
                 // Check cargo's slot of the ship.
                 if (Game.Current.Team.Ship.Cargo.GetNumberOfAvailableSlots() <= 0)
@@ -503,12 +503,12 @@ public class GajapongUIPage : UIPage
 
         if(sendTo == 2)
         {
-            if (this.mCurrentGajapongType == 0)
+            if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
             {
                 message = "Ship Crew slot are not enough. New crew will be sent to Hangar. \nWould you like to continue?";
             }
-            else if (this.mCurrentGajapongType == 2 ||
-                this.mCurrentGajapongType == 1)
+            else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_MODULE ||
+                this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_WEAPON)
             {
                 message = "Ship Cargo slots are full already. New item will be placed at Hangar's Cargo. \nWould you like to continue?";
             }
@@ -529,7 +529,7 @@ public class GajapongUIPage : UIPage
 
             // Hangar capacity is checked only after the player agrees to overflow, so a full ship
             // and full hangar leads to the unlock-slot offer rather than a draw.
-            if (this.mCurrentGajapongType == 0)
+            if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
             {
                 if (!BellaRo.Hangar.Current.CanAddCrew())
                 {
@@ -546,7 +546,7 @@ public class GajapongUIPage : UIPage
                     yield break;
                 }
             }
-            else if (this.mCurrentGajapongType == 2 || this.mCurrentGajapongType == 1)
+            else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_MODULE || this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_WEAPON)
             {
                 if (BellaRo.Hangar.Current.Cargo.GetNumberOfAvailableSlots() <= 0)
                 {
@@ -567,7 +567,7 @@ public class GajapongUIPage : UIPage
 
         // Draw
 
-        if (this.mCurrentGajapongType == 0)
+        if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
         {
             // Draw crew
 
@@ -653,7 +653,7 @@ public class GajapongUIPage : UIPage
                 }
             }
         }
-        else if (this.mCurrentGajapongType == 2)
+        else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_MODULE)
         {
             // Draw module
             // Get gacha result
@@ -695,7 +695,7 @@ public class GajapongUIPage : UIPage
                 }
             }
         }
-        else if (this.mCurrentGajapongType == 1)
+        else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_WEAPON)
         {
             // Draw weapon
             // Get gacha result
@@ -798,7 +798,7 @@ public class GajapongUIPage : UIPage
             int numberOfCargoSlot = Game.Current.Team.Ship.Cargo.GetNumberOfAvailableSlots();
             int numberOfCargoSlotOnHangar = BellaRo.Hangar.Current.Cargo.GetNumberOfAvailableSlots();
 
-            if (this.mCurrentGajapongType == 0)
+            if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
             {
                 // Crew
                 if ((numberOfCrewSlot + numberOfCrewSlotOnHangar) < 11)
@@ -834,7 +834,7 @@ public class GajapongUIPage : UIPage
                     }
                 }
             }
-            else if (this.mCurrentGajapongType == 2 || this.mCurrentGajapongType == 1)
+            else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_MODULE || this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_WEAPON)
             {
                 // Module or weapon
                 if ((numberOfCargoSlot + numberOfCargoSlotOnHangar) < 11)
@@ -882,7 +882,7 @@ public class GajapongUIPage : UIPage
         }
 
         // Draw
-        if (this.mCurrentGajapongType == 0)
+        if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
         {
             // Draw crew
             this.mGajaponResult_Rank = new string[11];
@@ -955,7 +955,7 @@ public class GajapongUIPage : UIPage
                 }
             }
         }
-        else if(this.mCurrentGajapongType == 2)
+        else if(this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_MODULE)
         {
             // Draw module
             this.mGajaponResult_ModuleAndWeapon = new BellaRo.ModuleItem[11];
@@ -1005,7 +1005,7 @@ public class GajapongUIPage : UIPage
                 }
             }
         }
-        else if (this.mCurrentGajapongType == 1)
+        else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_WEAPON)
         {
             // Draw weapon
             this.mGajaponResult_ModuleAndWeapon = new BellaRo.ModuleItem[11];
@@ -1161,7 +1161,7 @@ public class GajapongUIPage : UIPage
         this.GajapongMachine.gameObject.SetActive(false);
         this.DrawedModeGroup.SetActive(true);
 
-        if (this.mCurrentGajapongType == 0)
+        if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
         {
             this.CrewSpriteContainer.gameObject.SetActive(true);
             this.SpriteItemIcon.gameObject.SetActive(false);
@@ -1239,7 +1239,7 @@ public class GajapongUIPage : UIPage
         this.DrawedModeGroup.SetActive(false);
         this.GajapongMachine.SetActive(true);
 
-        if (this.mCurrentGajapongType == 0)
+        if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
         {
             this.CrewSpriteContainer.gameObject.SetActive(false);
         }
@@ -1255,7 +1255,7 @@ public class GajapongUIPage : UIPage
     {
         yield return null;
 
-        if (this.mCurrentGajapongType == 0)
+        if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
         {
             // Crew
             this.mTempCrew = this.mGajaponResult_Crew[this.mCurrentGajapongCall];
@@ -1281,7 +1281,7 @@ public class GajapongUIPage : UIPage
             // index: styles 0-20 give 0, 21-41 give 1, 42-62 give 2.
             this.mCrewSprite.ColorPalette = (int)(this.mTempCrew.Style / 21);
         }
-        else if (this.mCurrentGajapongType == 2)
+        else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_MODULE)
         {
             // Module
             this.mTempModule = this.mGajaponResult_ModuleAndWeapon[this.mCurrentGajapongCall];
@@ -1294,7 +1294,7 @@ public class GajapongUIPage : UIPage
             this.SpriteItemIcon.spriteName = this.mTempModule.GetThumbnailSpriteName();
             BellaRo.Utilities.Utility.ResizeUISpriteToFitSize(this.SpriteItemIcon, 300, 300);
         }
-        else if (this.mCurrentGajapongType == 1)
+        else if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_WEAPON)
         {
             // Weapon
             this.mTempModule = this.mGajaponResult_ModuleAndWeapon[this.mCurrentGajapongCall];
@@ -1383,7 +1383,7 @@ public class GajapongUIPage : UIPage
         this.GajapongMachine.gameObject.SetActive(false);
         this.DrawedModeGroup.SetActive(true);
 
-        if (this.mCurrentGajapongType == 0)
+        if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
         {
             this.CrewSpriteContainer.gameObject.SetActive(true);
             this.SpriteItemIcon.gameObject.SetActive(false);
@@ -1445,7 +1445,7 @@ public class GajapongUIPage : UIPage
         this.DrawedModeGroup.SetActive(false);
         this.GajapongMachine.SetActive(true);
         
-        if (this.mCurrentGajapongType == 0)
+        if (this.mCurrentGajapongType == BellaRo.Settings.GAJAPONG_TYPE_CREW)
         {
             this.CrewSpriteContainer.gameObject.SetActive(false);
         }
