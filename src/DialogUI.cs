@@ -135,7 +135,7 @@ public class DialogUI : BellaRoBaseMonoBehavior
 		// Clicking only ends a plain text scene, and only when the mission scene type is 3.
 		if(mDisplayMode == DISPLAY_MODE_TEXT
 			&& InputWrapper.GetMouseButtonDown(0, 1)
-			&& BellaRo.MissionManager.Current.Scene.SceneType == 3)
+			&& BellaRo.MissionManager.Current.Scene.SceneType == BellaRo.GameConstant.SceneType.TextScene)
 		{
             if (EndScene != null)
             {

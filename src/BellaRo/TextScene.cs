@@ -12,7 +12,7 @@ namespace BellaRo
 		public TextScene()
 		{
 			// Scene type 3 marks a text scene.
-			SceneType = 3;
+			SceneType = GameConstant.SceneType.TextScene;
 		}
 
 		public override string GetSceneDebugInfo()
