@@ -212,7 +212,7 @@ public class CargoUIPage : UIPage
         item.sprite.MakePixelPerfect();
         // Type 3 thumbnails are scaled to 35% of their pixel-perfect size. Other types are halved,
         // then fitted within 60 by 60.
-        if (data.GetModuleType() == 3)
+        if (data.GetModuleType() == ModuleType.Weapon)
         {
             item.sprite.width = Mathf.FloorToInt(0.35f * item.sprite.width);
             item.sprite.height = Mathf.FloorToInt(0.35f * item.sprite.height);
