@@ -171,15 +171,15 @@ namespace BellaRo
 			// Factions other than 1, 2 or 3 still end up empty here and only get the warning.
 			if (string.IsNullOrEmpty(teamName))
 			{
-				if (faction == 2)
+				if (faction == Settings.SHIP_FACTION_PIRATE)
 				{
 					teamName = "RD-PS-104";
 				}
-				else if (faction == 1)
+				else if (faction == Settings.SHIP_FACTION_REBEL)
 				{
 					teamName = "RD-RS-102";
 				}
-				else if (faction == 3)
+				else if (faction == Settings.SHIP_FACTION_WOLF)
 				{
 					teamName = "RD-WS-101";
 				}
@@ -295,15 +295,15 @@ namespace BellaRo
 
 			if (string.IsNullOrEmpty(teamName))
 			{
-				if (faction == 2)
+				if (faction == Settings.SHIP_FACTION_PIRATE)
 				{
 					teamName = "RD-PS-104";
 				}
-				else if (faction == 1)
+				else if (faction == Settings.SHIP_FACTION_REBEL)
 				{
 					teamName = "RD-RS-102";
 				}
-				else if (faction == 3)
+				else if (faction == Settings.SHIP_FACTION_WOLF)
 				{
 					teamName = "RD-WS-101";
 				}
