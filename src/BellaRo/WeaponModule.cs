@@ -335,7 +335,7 @@ namespace BellaRo
 
 			// Crew in state 9 give no bonus; the same state also keeps them from operating the
 			// room in UpdateIsOperatingStatus.
-			if (this.mMannedCrew != null && this.mMannedCrew.State != 9)
+			if (this.mMannedCrew != null && this.mMannedCrew.State != CrewState.Sleep)
 			{
 				// A lower rate means a shorter charge: with RechargeRate 10 and a bonus of 0.2 the
 				// charge takes 8.
@@ -1086,7 +1086,7 @@ namespace BellaRo
 			bool calculatedIsOperating = false;
 			if ((this.Option & AUTO_OPERATE) > 0)
 				calculatedIsOperating = true;
-			else if (this.Room.Blocks[0].HasConsole && this.mMannedCrew != null && this.mMannedCrew.State != 9)
+			else if (this.Room.Blocks[0].HasConsole && this.mMannedCrew != null && this.mMannedCrew.State != CrewState.Sleep)
 				calculatedIsOperating = true;
 
             // A missile weapon without missiles cannot operate
