@@ -95,7 +95,7 @@ public class CargoUIPage : UIPage
             // reactivated.
             if (shipCargo.Count == i)
             {
-                GameObject go = (GameObject)Object.Instantiate(cargoItemPrefab);
+                GameObject go = Object.Instantiate(cargoItemPrefab);
                 itemCrtl = go.GetComponent<DragDropItemController>();
                 itemCrtl.enableDrag = false;
                 itemCrtl.interactable = false;
@@ -130,7 +130,7 @@ public class CargoUIPage : UIPage
                 DragDropItemController itemCrtl;
                 if (shipCargo.Count == i)
                 {
-                    GameObject go = (GameObject)Object.Instantiate(cargoItemPrefab);
+                    GameObject go = Object.Instantiate(cargoItemPrefab);
                     itemCrtl = go.GetComponent<DragDropItemController>();
                     itemCrtl.enableDrag = false;
                     itemCrtl.interactable = false;
@@ -212,7 +212,7 @@ public class CargoUIPage : UIPage
         item.sprite.MakePixelPerfect();
         // Type 3 thumbnails are scaled to 35% of their pixel-perfect size. Other types are halved,
         // then fitted within 60 by 60.
-        if (data.GetModuleType() == 3)
+        if (data.GetModuleType() == ModuleType.Weapon)
         {
             item.sprite.width = Mathf.FloorToInt(0.35f * item.sprite.width);
             item.sprite.height = Mathf.FloorToInt(0.35f * item.sprite.height);
@@ -264,8 +264,7 @@ public class CargoUIPage : UIPage
     {
         SystemAudio.Instance.UIOk();
 
-        var obj1 = ConfirmDialogUI.Instance;
-        obj1.Show(
+        ConfirmDialogUI.Instance.Show(
             "[FF0000]Discard[-] this item?",
             ConfirmDialogUI.ConfirmTemplate.Regular,
             OnConfirmDiscardItem,

@@ -61,7 +61,7 @@ namespace BellaRo
             {
                 // Room type 3 is treated as a weapon room, so the cast below relies on every such
                 // module being a WeaponModule.
-                if (ship.Modules[i].RoomType == 3)
+                if (ship.Modules[i].RoomType == Settings.ROOM_WEAPON)
                 {
                     WeaponModule weapon = (WeaponModule) ship.Modules[i];
 
@@ -304,7 +304,7 @@ namespace BellaRo
                         else
                         {
                             // If this is ion weapon, aim at the room which has crew if exists
-                            if (weapons.BulletType == 4)
+                            if (weapons.BulletType == WeaponModuleData.BULLET_TYPE_BOMB)
                             {
                                 enemyModule = TaskBasedCaptain.FindMannedModule(this.mCaptain.EnemyTeam.Ship);
                             }
