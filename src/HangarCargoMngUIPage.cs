@@ -175,7 +175,7 @@ public class HangarCargoMngUIPage : UIPage
         item.sprite.MakePixelPerfect();
 
         //resize items
-        if (data.GetModuleType() == (int)ModuleType.Weapon)
+        if (data.GetModuleType() == ModuleType.Weapon)
         {
             item.sprite.width = Mathf.FloorToInt(item.sprite.width * .45f);
             item.sprite.height = Mathf.FloorToInt(item.sprite.height * .45f);

@@ -361,7 +361,7 @@ public class HintPointerController : MonoBehaviour
 			mAttachedButton.OnClicked += AttachedButton_OnClicked;
 			
 			// enable only the button's input layer, clear limits and all, save them first
-			mAttachedButton.InputLayer = (byte)InputLayerMask.POINTER;
+			mAttachedButton.InputLayer = InputLayerMask.POINTER;
 		}
 		else
 		{
@@ -472,7 +472,7 @@ public class HintPointerController : MonoBehaviour
 			mAttachedButton.OnClicked += AttachedButton_OnClicked;
 			
 			// enable only the button's input layer, clear limits and all, save them first
-			mAttachedButton.InputLayer = (byte)InputLayerMask.POINTER;
+			mAttachedButton.InputLayer = InputLayerMask.POINTER;
 		}
 		else
 		{
@@ -688,7 +688,7 @@ public class HintPointerController : MonoBehaviour
         mAttachedJALRATOTableViewCell = cellController;
 
         // enable only the button's input layer, clear limits and all, save them first
-        cellController.InputLayer = (byte)InputLayerMask.POINTER;
+        cellController.InputLayer = InputLayerMask.POINTER;
         InputWrapper.SetDisable(InputLayerMask.ALL);
         InputWrapper.SetEnable(InputLayerMask.POINTER);
 
@@ -1085,7 +1085,7 @@ public class HintPointerController : MonoBehaviour
             // supports adjustment.
             if (mAttachedJALRATOTableViewCell is IInputLayerAdjustable)
             {
-                ((IInputLayerAdjustable)mAttachedJALRATOTableViewCell).InputLayer = (byte)InputLayerMask.GAME;
+                ((IInputLayerAdjustable)mAttachedJALRATOTableViewCell).InputLayer = InputLayerMask.GAME;
             }
             mCachedTransform.parent = null;
         }
@@ -1136,7 +1136,7 @@ public class HintPointerController : MonoBehaviour
 			// event instead.
 			if( InputWrapper.GetMouseButtonDown(0, InputLayerMask.POINTER))
             {
-				Vector3 touchPosition = (Vector3)InputWrapper.MousePosition;
+				Vector3 touchPosition = InputWrapper.MousePosition;
 
                 if (mCurrentAttachedObjectType == HintPointerAttachObjectType.Crew)
 				{
@@ -1161,7 +1161,7 @@ public class HintPointerController : MonoBehaviour
             else if (InputWrapper.GetMouseButtonUp(0, InputLayerMask.POINTER))
             {
 
-                Vector3 touchPosition = (Vector3)InputWrapper.MousePosition;
+                Vector3 touchPosition = InputWrapper.MousePosition;
                 
                 // Rooms react on release rather than on press, unlike the other types above.
                 if (mCurrentAttachedObjectType == HintPointerAttachObjectType.Room)

@@ -60,7 +60,7 @@ public class TechnicalInfoDialog : BellaRoBaseMonoBehavior
         }
         else if (InputWrapper.GetMouseButtonDown(0, 4))
         {
-            var mousePos = (Vector3)InputWrapper.MousePosition;
+            var mousePos = InputWrapper.MousePosition;
             var ray = this.DialogUICamera.ScreenPointToRay(mousePos);
             // A tap counts as inside only if some ray hit has the DialogCollider tag; any other
             // tap closes the dialog.

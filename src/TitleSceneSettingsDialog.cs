@@ -45,7 +45,7 @@ public class TitleSceneSettingsDialog : MonoBehaviour
         }
         else if (InputWrapper.GetMouseButtonDown(0, (int)INPUT_LAYER.POPUP_DIALOG_INPUT_LAYER))
         {
-            var mousePos = (Vector3)InputWrapper.MousePosition;
+            var mousePos = InputWrapper.MousePosition;
             var ray = this.DialogUICamera.ScreenPointToRay(mousePos);
             var hits = Physics.RaycastAll(ray, 1000f);
 			var isTouchedInBox = false;
