@@ -375,9 +375,9 @@ public class MaintenanceUIPage : UIPage {
 
 			for (int i = 0; i < this.mShip.Modules.Count; i++) {
 				Module module = this.mShip.Modules[i];
-				// Room type 4 modules are cast to EngineModule and their jet particles are paused
+				// Engine room modules are cast to EngineModule and their jet particles are paused
 				// while the ship sits in the preview.
-				if (module.RoomType == 4) {
+				if (module.RoomType == Room.ROOMTYPE_ENGINE) {
 					EngineModule engine = module as EngineModule;
 					engine.TemporaryStopJetParticle();
 				}
@@ -446,7 +446,7 @@ public class MaintenanceUIPage : UIPage {
 
 		for (int i = 0; i < this.mShip.Modules.Count; i++) {
 			Module module = this.mShip.Modules[i];
-			if (module.RoomType == 4) {
+			if (module.RoomType == Room.ROOMTYPE_ENGINE) {
 				EngineModule engine = module as EngineModule;
 				engine.RestoreFromTemporaryStopJetParticle();
 			}

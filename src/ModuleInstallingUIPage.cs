@@ -497,9 +497,9 @@ public class ModuleInstallingUIPage : UIPage
             mAvailableModuleItemEntries.Add(entry);
         }
 
-        // Room types 2 and engine never get an empty choice, so they must always hold a module.
+        // Bridge and engine rooms never get an empty choice, so they must always hold a module.
         // Every other room gets an empty entry at slot 0, which pushes the fitted item to slot 1.
-        if (module.RoomType != 2 && module.RoomType != BellaRo.Room.ROOMTYPE_ENGINE)
+        if (module.RoomType != Settings.ROOM_BRIDGE && module.RoomType != BellaRo.Room.ROOMTYPE_ENGINE)
         {
             AddEntry(null);
         }
@@ -516,7 +516,7 @@ public class ModuleInstallingUIPage : UIPage
 
             AddEntry(item);
 
-            mEquippedIndex      = (module.RoomType == 2 || module.RoomType == BellaRo.Room.ROOMTYPE_ENGINE) ? 0 : 1;
+            mEquippedIndex      = (module.RoomType == Settings.ROOM_BRIDGE || module.RoomType == BellaRo.Room.ROOMTYPE_ENGINE) ? 0 : 1;
         }
         else
         {
@@ -1034,11 +1034,11 @@ public class ModuleInstallingUIPage : UIPage
         // selecting another room, deselecting and navigating back until the player picks a valid
         // module.
         mChangingModuleAllowance = ALLOW;
-        if(mSelectedRoomType == 14)
+        if(mSelectedRoomType == Settings.ROOM_PRISON)
         {
             // prisoner
         }
-        else if(mSelectedRoomType == 15)
+        else if(mSelectedRoomType == Settings.ROOM_VIP)
         {
             // VIP
         }
@@ -1297,7 +1297,7 @@ public class ModuleInstallingUIPage : UIPage
             
             Block block         = mShip.FindBlock( mShip.WorldToShipPosition( p ) );
             // Room type 0 means a block with no room, so it is treated like clicking off the ship.
-            if (block != null && block.RoomType != 0)
+            if (block != null && block.RoomType != Settings.ROOM_NONE)
             {
                 if (mSelectedModule == null || block.Module != mSelectedModule)
                 {

@@ -49,8 +49,8 @@ public class ShipDrawer : MonoBehaviour
 		if (!mRoomPrefabs.TryGetValue(_roomStyleAndType, out _gameObject))
 		{
 			string _prebafName = string.Empty;
-			// Type 90 rooms pick their prefab by style instead, loaded from the EmptyRoom folder.
-			if (roomType == 90)
+			// Empty-space rooms pick their prefab by style instead, loaded from the EmptyRoom folder.
+			if (roomType == Room.ROOMTYPE_EMPTY)
 			{
 				string _roomTypeString = Room.GetRoomTypeAsString(roomStyle);
 				_prebafName = string.Format("Prefab/EmptyRoom/{0}", _roomTypeString);
@@ -172,7 +172,7 @@ public class ShipDrawer : MonoBehaviour
 		{
 			Block _block = mShip.Blocks[blockIndex];
 			_block.Room = null;
-			_block.RoomType = 0;
+			_block.RoomType = Settings.ROOM_NONE;
 		}
 
 		for (int roomIndex = mShip.Rooms.Count - 1; roomIndex >= 0; roomIndex--)
@@ -337,7 +337,7 @@ public class ShipDrawer : MonoBehaviour
 				Block _block = mShip.BlockAt(row, column);
 				
 				// NO NEED TO DRAW EMPTY SPACE
-				if (_block.RoomType == 0)
+				if (_block.RoomType == Settings.ROOM_NONE)
 				{
 					_preBlockRoom = null;
 					continue;

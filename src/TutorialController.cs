@@ -1230,8 +1230,8 @@ public class TutorialController : MonoBehaviour
                                 new Vector3(-10, -50, 0f), // first offset
                                 null);   // second offset
         // Each pass waits for one swipe to change the module and then for the drag to end,
-        // repeating until the room holds the type 3 module.
-        while(room.RoomType != 3) // Waiting
+        // repeating until the room holds the weapon module.
+        while(room.RoomType != (int)RoomType.Weapon) // Waiting
         {
             while(page.Tutorial_ModuleChanged() == false) // Wait for player swipe
                 yield return null;

@@ -115,14 +115,14 @@ public class WP620PerfTester: MonoBehaviour
                         drawer.RoomBackground.SetActive(true);
                     }
 
-                    // Only modules of room type 3 are cast to WeaponModule, and only type 4 to
+                    // Only weapon room modules are cast to WeaponModule, and only engine room ones to
                     // EngineModule.
-                    if (Team.Ship.Modules[i].RoomType == 3)
+                    if (Team.Ship.Modules[i].RoomType == Room.ROOMTYPE_WEAPON)
                     {
                         BellaRo.WeaponModule weaponModule = Team.Ship.Modules[i] as BellaRo.WeaponModule;
                         (weaponModule.Drawer as WeaponModuleDrawer).WeaponController.gameObject.SetActive(true);
                     }
-                    else if (Team.Ship.Modules[i].RoomType == 4)
+                    else if (Team.Ship.Modules[i].RoomType == Room.ROOMTYPE_ENGINE)
                     {
                         BellaRo.EngineModule engineModule = Team.Ship.Modules[i] as BellaRo.EngineModule;
                         engineModule.JetMount.gameObject.SetActive(true);
@@ -165,7 +165,7 @@ public class WP620PerfTester: MonoBehaviour
             {
                 for (int i = 0; i < Team.Ship.Modules.Count; i++)
                 {
-                    if (Team.Ship.Modules[i].RoomType == 3)
+                    if (Team.Ship.Modules[i].RoomType == Room.ROOMTYPE_WEAPON)
                     {
                         BellaRo.WeaponModule weaponModule = Team.Ship.Modules[i] as BellaRo.WeaponModule;
                         (weaponModule.Drawer as WeaponModuleDrawer).WeaponController.gameObject.SetActive(false);
@@ -177,7 +177,7 @@ public class WP620PerfTester: MonoBehaviour
             {
                 for (int i = 0; i < Team.Ship.Modules.Count; i++)
                 {
-                    if (Team.Ship.Modules[i].RoomType == 4)
+                    if (Team.Ship.Modules[i].RoomType == Room.ROOMTYPE_ENGINE)
                     {
                         BellaRo.EngineModule engineModule = Team.Ship.Modules[i] as BellaRo.EngineModule;
                         engineModule.JetMount.gameObject.SetActive(false);
