@@ -11,6 +11,6 @@ public class Missile : Bullet {
 		mBody = transform;
 		BreachChance = 100;
 		// Must match the type the Bullet trigger checks.
-		BulletType = 2;  //Must use same as Bullet trigger
+		BulletType = Settings.BULLET_TYPE_MISSILE;  //Must use same as Bullet trigger
 	}
 }

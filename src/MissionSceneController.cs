@@ -18,13 +18,13 @@ public class MissionSceneController : MonoBehaviour
 		}
 
 		switch (obj.SceneType) {
-		case 2:
+		case GameConstant.SceneType.CommandScene:
 			CommandScene command = obj as CommandScene;
 			// A command scene re-arms answering for the next question scene.
 			_isAlreadyAnswer = false;
 
 			break;
-		case 1:
+		case GameConstant.SceneType.QuestionScene:
 			QuestionScene q = obj as QuestionScene;
 			DialogUI.Current.SetDisplayMode(2);
 			DialogUI.Current.ResetProtocols();
@@ -45,7 +45,7 @@ public class MissionSceneController : MonoBehaviour
 			}
 			
 			break;
-		case 3:
+		case GameConstant.SceneType.TextScene:
 			// Text scenes also reset the answered flag.
 			_isAlreadyAnswer = false;
 			TextScene t = obj as TextScene;

@@ -281,9 +281,9 @@ public class NavigatorController : BellaRoBaseMonoBehavior {
         // update navi behave
         if(mBeaconBookmark != null)
         {
-            // Bookmark type 3 never shows the particle. Other types show it only for main story
-            // quests.
-            if(mBeaconBookmark.BookmarkType == 3)
+            // Daily quest bookmarks never show the particle. Other types show it only for main
+            // story quests.
+            if(mBeaconBookmark.BookmarkType == Settings.BOOKMARK_TYPE_DAILY_QUEST_MISSION)
             {
                 HideSignalParticle ();
             }

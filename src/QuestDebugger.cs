@@ -372,12 +372,12 @@ public class QuestDebugger : MonoBehaviour
                         var nextScene = mCurrentMissionScene.Next;
                         if (nextScene != null)
                         {
-                            // Scene type 2 is cast to CommandScene here; the command number is
-                            // checked against 801.
-                            if (nextScene.SceneType == 2)
+                            // A command scene is cast to CommandScene here; the command number is
+                            // checked against COMMAND_RANDOM_THEN_START_MISSION.
+                            if (nextScene.SceneType == GameConstant.SceneType.CommandScene)
                             {
                                 int command = (nextScene as BellaRo.CommandScene).Command;
-                                if(command == 801)   // COMMAND_RANDOM_THEN_START_MISSION = 801
+                                if(command == BellaRo.CommandScene.COMMAND_RANDOM_THEN_START_MISSION)
                                 {
                                     Debug.Log("Detect Next scene is COMMAND_RANDOM_THEN_START_MISSION");
                                     this.SetPlayingState(PlayingState.Step);

@@ -80,13 +80,13 @@ public class StarMapTestSceneController : MonoBehaviour
         int timeLimit = GalaxyController.Current.BeaconControllersInCamera.Count;
         do
         {
-            // Picks random visible beacons until one has planet type 1 or is already bookmarked.
+            // Picks random visible beacons until one is a blank planet or is already bookmarked.
             index = UnityEngine.Random.Range(0, GalaxyController.Current.BeaconControllersInCamera.Count);
             beacon = GalaxyController.Current.BeaconControllersInCamera[index].Beacon;
 
             timeLimit -= 1;
         }
-        while (timeLimit > 0 && beacon.GetPlanetType() != 1 && !GalaxyController.Current.Galaxy.HasBookmarked(beacon));
+        while (timeLimit > 0 && beacon.GetPlanetType() != Settings.PLANET_BLANK && !GalaxyController.Current.Galaxy.HasBookmarked(beacon));
 
         if (timeLimit > 0)
         {
