@@ -331,20 +331,20 @@ public class StarMapController : MonoBehaviour
     {
         this.HideAllBeaconBallons();
 
-        List<BeaconController> ccc = GalaxyController.Current.BeaconControllersInCamera;
+        List<BeaconController> beaconsInCamera = GalaxyController.Current.BeaconControllersInCamera;
 
-        for (int i = 0; i < ccc.Count; ++i)
+        for (int i = 0; i < beaconsInCamera.Count; ++i)
         {
-            if (ccc[i].Beacon.GetPlanetType() == GSFSchema.Planet.PBG_Planet_Type.Normal)
+            if (beaconsInCamera[i].Beacon.GetPlanetType() == GSFSchema.Planet.PBG_Planet_Type.Normal)
             {
                 // Normal beacons get no balloon
                 continue;
             }
-            else if (ccc[i].Beacon.GetPlanetType() == GSFSchema.Planet.PBG_Planet_Type.Shop)
+            else if (beaconsInCamera[i].Beacon.GetPlanetType() == GSFSchema.Planet.PBG_Planet_Type.Shop)
             {
-                if (!GalaxyController.Current.Galaxy.IsBeaconVisited(ccc[i].Beacon))
+                if (!GalaxyController.Current.Galaxy.IsBeaconVisited(beaconsInCamera[i].Beacon))
                 {
-                    if (BellaRo.Beacon.HideShopBeaconCondition(ccc[i].Beacon))
+                    if (BellaRo.Beacon.HideShopBeaconCondition(beaconsInCamera[i].Beacon))
                     {
                         // Hide shop balloon for the first time visit
                         // OR have not unlock yet
@@ -363,9 +363,9 @@ public class StarMapController : MonoBehaviour
 
             // Normal-type beacons are skipped above, so they never reach this point even though
             // AcquireBeaconBalloon has a path for them.
-            BeaconBalloonController newBalloon = this.AcquireBeaconBalloon(ccc[i].Beacon);
+            BeaconBalloonController newBalloon = this.AcquireBeaconBalloon(beaconsInCamera[i].Beacon);
             newBalloon.gameObject.SetActive(true);
-            Vector3 balloonPos = ccc[i].transform.position;
+            Vector3 balloonPos = beaconsInCamera[i].transform.position;
             // Places the balloon 0.3 units above the beacon, with z fixed at -0.1 so it sits in
             // front of it.
             balloonPos.y += 0.3f;
