@@ -34,8 +34,7 @@ namespace UnityEngine
 		internal static object Parse(string json)
 		{
 			int i = 0;
-			object value = Value(json, ref i);
-			return value;
+			return Value(json, ref i);
 		}
 
 		static void Space(string s, ref int i) { while (i < s.Length && char.IsWhiteSpace(s[i])) i++; }
