@@ -88,7 +88,7 @@ namespace Parse
 		{
 			get
 			{
-				string unused = ParseStore.Folder;
+				_ = ParseStore.Folder;
 				if (sCurrent == null || sGeneration != ParseStore.Generation)
 				{
 					sGeneration = ParseStore.Generation;

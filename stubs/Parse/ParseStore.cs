@@ -42,7 +42,7 @@ namespace Parse
 
 		private static Dictionary<string, object> Table(string name)
 		{
-			string unused = Folder;
+			_ = Folder;
 			object table;
 			if (!sRoot.TryGetValue(name, out table)) sRoot[name] = table = new Dictionary<string, object>();
 			return (Dictionary<string, object>)table;

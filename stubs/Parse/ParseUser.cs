@@ -39,7 +39,7 @@ namespace Parse
 			{
 				lock (sLock)
 				{
-					string unused = ParseStore.Folder;
+					_ = ParseStore.Folder;
 					if (sCurrentUserGeneration != ParseStore.Generation)
 					{
 						sCurrentUserGeneration = ParseStore.Generation;
