@@ -11,7 +11,6 @@ namespace GooglePlayGames
 	public class PlayGamesPlatform
 	{
 		private static PlayGamesPlatform sInstance;
-		private static PlayGamesClientConfiguration sConfiguration = PlayGamesClientConfiguration.DefaultConfiguration;
 
 		public static PlayGamesPlatform Instance { get { return sInstance ?? (sInstance = new PlayGamesPlatform()); } }
 
@@ -23,7 +22,6 @@ namespace GooglePlayGames
 
 		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
 		{
-			sConfiguration = configuration;
 			Debug.Log("[PlayGamesPlatform] InitializeInstance");
 		}
 	}
