@@ -22,7 +22,6 @@ public class AudioTests : EngineTest
 		Host.Wait(6);
 	}
 
-	// The player's "click" command.
 	[Fact]
 	public void MutingSoundEffectsStopsThemAndLastsAcrossRestart()
 	{
