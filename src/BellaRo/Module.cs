@@ -476,7 +476,6 @@ namespace BellaRo
         public virtual void SetDamage(byte damage)
         {
             Debug.Log("Set damaged: " + damage);
-            bool wasBroken = IsBroken;
 
             int h = HealthDamages + damage;
             if (h >= Health)
