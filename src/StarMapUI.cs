@@ -72,17 +72,24 @@ public class StarMapUI : BellaRoBaseMonoBehavior
 	}
 
 	/// <summary>
-	/// Reads a press on the set input layer. Once overall progress reaches 2.4 it reads layer 1
-	/// instead, so SetInputLayer stops having any effect from then on.
+	/// The set input layer. Once overall progress reaches 2.4 it is layer 1 instead, so
+	/// SetInputLayer stops having any effect from then on.
+	/// </summary>
+	byte QuickFix_InputLayer()
+	{
+		if (Game.Current != null && Game.Current.CurrentPlayerProfile.OverallProgress >= 2.4f)
+		{
+			return 1;
+		}
+		return mInputLayer;
+	}
+
+	/// <summary>
+	/// Reads a press on QuickFix_InputLayer.
 	/// </summary>
 	bool QuickFix_GetMouseButtonDown()
 	{
-		bool result = InputWrapper.GetMouseButtonDown(0, mInputLayer);
-		if (Game.Current != null && Game.Current.CurrentPlayerProfile.OverallProgress >= 2.4f)
-		{
-			result = InputWrapper.GetMouseButtonDown(0, 1);
-		}
-		return result;
+		return InputWrapper.GetMouseButtonDown(0, QuickFix_InputLayer());
 	}
 
 	/// <summary>
@@ -90,12 +97,7 @@ public class StarMapUI : BellaRoBaseMonoBehavior
 	/// </summary>
 	bool QuickFix_GetMouseButtonUp()
 	{
-		bool result = InputWrapper.GetMouseButtonUp(0, mInputLayer);
-		if (Game.Current != null && Game.Current.CurrentPlayerProfile.OverallProgress >= 2.4f)
-		{
-			result = InputWrapper.GetMouseButtonUp(0, 1);
-		}
-		return result;
+		return InputWrapper.GetMouseButtonUp(0, QuickFix_InputLayer());
 	}
 
 	/// <summary>
