@@ -542,6 +542,16 @@ using UnityEngine.SceneManagement;
             mCameraTargetZ = Mathf.Clamp(targetZ, MIN_Z, MAX_Z);
         }
 
+        /// <summary>
+        /// Zooms by scale through the orthographic size for an orthographic camera, and through z
+        /// otherwise.
+        /// </summary>
+        private void UpdateCameraTarget(float scale)
+        {
+            if (ControlledCamera.orthographic) UpdateCameraTargetOrthoSize(scale);
+            else UpdateCameraTargetZ(scale);
+        }
+
         private void UpdateCameraTargetOrthoSize(float scale)
         {
              float currentOrthoSize = ControlledCamera.orthographicSize;
@@ -710,8 +720,7 @@ using UnityEngine.SceneManagement;
 					if (endDistance > 50f)
 					{
 						mShouldReloadBeaconControllersInCamera = true;
-                        if (ControlledCamera.orthographic) UpdateCameraTargetOrthoSize(scale);
-                        else UpdateCameraTargetZ(scale);
+                        UpdateCameraTarget(scale);
                     }
                 }
                 
@@ -900,16 +909,13 @@ using UnityEngine.SceneManagement;
 
 		public void ZoomIn()
 		{
-            if (ControlledCamera.orthographic) UpdateCameraTargetOrthoSize(1.5f);
-            else UpdateCameraTargetZ(1.5f);
+            UpdateCameraTarget(1.5f);
         }
 
         public void ZoomOut()
         {
-            // This is ZoomIn's 1.5 reversed only roughly: 1 / 1.5 is about 0.67, not 0.8. Both
-            // use the orthographic size path for an orthographic camera and the z path otherwise.
-            if (ControlledCamera.orthographic) UpdateCameraTargetOrthoSize(0.8f);
-            else UpdateCameraTargetZ(0.8f);		
+            // This is ZoomIn's 1.5 reversed only roughly: 1 / 1.5 is about 0.67, not 0.8.
+            UpdateCameraTarget(0.8f);
 		}
 
 		public void SetCameraPositionToPlayerToken()
