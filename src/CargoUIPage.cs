@@ -148,7 +148,8 @@ public class CargoUIPage : UIPage
         }
 
         // Slots left over from an earlier, larger opening are removed so they are not shown.
-        while (shipCargo.Count > Mathf.Max(cargoSize, cargoCount))
+        int numberOfSlots = Mathf.Max(cargoSize, cargoCount);
+        while (shipCargo.Count > numberOfSlots)
         {
             cursor.parent = mainPanel.transform;
             DragDropItemController extraItem = shipCargo[shipCargo.Count - 1];
@@ -165,7 +166,7 @@ public class CargoUIPage : UIPage
             // Scrolling is enabled only when the rows do not fit the view. Example: a size of 12
             // with 4 columns gives 3 rows. In a 300-pixel view, scrolling turns on only if a row
             // is taller than 100. A partial last row counts as a full row.
-            int numberOfRows = (Mathf.Max(cargoSize, cargoCount) + table.col - 1) / table.col;
+            int numberOfRows = (numberOfSlots + table.col - 1) / table.col;
             int heightOfRow = cargoItemPrefab.GetComponent<UISprite>().height;
             scrollView.enabled = heightOfRow > table.dragPanel.GetComponent<UIPanel>().GetViewSize().y / numberOfRows;
         }
