@@ -439,6 +439,7 @@ public class MenuTests : EngineTest
 	}
 
 	// The star map has a navigation panel of its own: the menu's back button over it closes the menu, not the star map.
+	// Closed so, the menu gives the input back: the star map under it closes by its own back button.
 	[Fact]
 	public void MenuBackOverTheStarMapClosesOnlyTheMenu()
 	{
@@ -449,17 +450,6 @@ public class MenuTests : EngineTest
 		Host.Wait(2);
 		Assert.False(InGameMenuController.Current.NavigationPanel.gameObject.activeSelf);
 		Assert.Equal(Battle.SceneMode.StarMap, Battle.Current.Mode);
-	}
-
-	// Closed by its back button, the menu gives the input back: the star map under it closes by its own back button.
-	[Fact]
-	public void StarMapTakesInputAgainOnceTheMenuOverItIsClosed()
-	{
-		Battle.Current.OpenStarMap();
-		Host.Wait(2);
-		OpenMainMenu();
-		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
-		Host.Wait(2);
 		Click(StarMapUI.Current.NavigationPanel.BttnBack);
 		Host.Wait(2);
 		Assert.Equal(Battle.SceneMode.Battle, Battle.Current.Mode);
