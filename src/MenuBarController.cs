@@ -23,7 +23,7 @@ public class MenuBarController : BellaRoBaseMonoBehavior {
 
 	public override void DeferUpdate( float deltaTime )
 	{
-		// Fuel is read from Game.Current.Team, so both labels wait until a team exists.
+		// Fuel is read from Game.Current.Team, so all labels wait until a team exists.
 		if (Game.Current != null &&
 			Game.Current.Team != null )
 		{
@@ -41,6 +41,19 @@ public class MenuBarController : BellaRoBaseMonoBehavior {
 					this.LblGolds.text = this.Golds.ToString("#,#");
 				}
 
+			}
+
+			if (this.Gems != Game.Current.CurrentPlayerProfile.Gem )
+			{
+				this.Gems = Game.Current.CurrentPlayerProfile.Gem;
+				if (this.Gems == 0)
+				{
+					this.LblGems.text = "0";
+				}
+				else
+				{
+					this.LblGems.text = this.Gems.ToString("#,#");
+				}
 			}
 
 			if (this.Fuel != Game.Current.Team.Fuel )

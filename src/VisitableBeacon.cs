@@ -101,12 +101,12 @@ public class VisitableBeacon : MonoBehaviour
         {
             s_colorIndexedMaterial = new Dictionary<int, Material>();
             // The normal and fadable sets are built as separate copies so that
-            // SetAlphaForFadableMaterial can change one without touching the other. Every entry
-            // starts as white.
+            // SetAlphaForFadableMaterial can change one without touching the other. Entry i takes
+            // colour i of the palette.
             for (int i = 0; i < VisitableBeacon.NUMBER_OF_COLORS; i++)
             {
                 Material newMaterialWithIndexedColor = new Material(s_beaconPlanetBaseMaterial);
-				newMaterialWithIndexedColor.color = DEFAULT_BEACON_PLANET_COLOR;
+				newMaterialWithIndexedColor.color = s_beaconPlanetColorSets[i];
                 s_colorIndexedMaterial.Add(i, newMaterialWithIndexedColor);
             }
 
@@ -114,7 +114,7 @@ public class VisitableBeacon : MonoBehaviour
             for (int i = 0; i < VisitableBeacon.NUMBER_OF_COLORS; i++)
             {
                 Material newMaterialWithIndexedColor = new Material(s_beaconPlanetBaseMaterial);
-				newMaterialWithIndexedColor.color = DEFAULT_BEACON_PLANET_COLOR;
+				newMaterialWithIndexedColor.color = s_beaconPlanetColorSets[i];
                 s_colorIndexedFadableMaterial.Add(i, newMaterialWithIndexedColor);
             }
 

@@ -105,6 +105,9 @@ public class TravelTests : EngineTest
 		Host.Wait(1);
 		OpenStarMap();
 		Assert.NotEqual("Exploration  0.00%", StarMapUI.Current.ExploreLabel.text);
+		// A visited beacon takes its colour from the palette, not the unvisited white.
+		BeaconController visited = GalaxyController.Current.BeaconControllersInCamera.First(controller => controller.Beacon.name == "Quest1-2");
+		Assert.NotEqual(Color.white, visited.GetComponent<MeshRenderer>().sharedMaterial.color);
 	}
 
 	// Travel range: a beacon past the jump radius opens no travel dialog; one within it does.
