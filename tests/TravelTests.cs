@@ -212,7 +212,8 @@ public class TravelTests : EngineTest
 		Assert.Equal("Gate", Profile.LastStargateBeacon.name);
 	}
 
-	// A shop, then an arena: no mission plays, the planet's button is offered; the shop becomes the checkpoint.
+	// A shop, then an arena: no mission plays, the planet's button is offered; the shop becomes the checkpoint. Once the
+	// story unlocks the arena (progress 5.25), the exploration count holds every arena beacon, the visited one once.
 	[Fact]
 	public void ShopAndArenaArrivalsOfferTheirButton()
 	{
@@ -224,10 +225,15 @@ public class TravelTests : EngineTest
 		Assert.False(MissionManager.Current.IsPlaying);
 		Assert.True(BattleUI.Current.BttnShopOrHangar.enabled);
 		Assert.Equal("Market", Profile.CheckpointBeacon.name);
+		Profile.OverallProgress = 5.5f;
+		int explored = GalaxyController.Current.Galaxy.TotalVisited();
+		Profile.OverallProgress = 5f;
 		BattleUI.Current.BttnShopOrHangar.enabled = false;
 		TravelFromBattle("Colosseum");
 		Assert.False(MissionManager.Current.IsPlaying);
 		Assert.True(BattleUI.Current.BttnShopOrHangar.enabled);
+		Profile.OverallProgress = 5.5f;
+		Assert.Equal(explored, GalaxyController.Current.Galaxy.TotalVisited());
 	}
 
 	// An unvisited blank planet with no bookmark plays a random quest of the sector's table, bookmarked there, for 24 hours.

@@ -468,9 +468,9 @@ namespace BellaRo
                 return false;
             }
 
-            // Stargate, hangar and shop beacons never enter the history; TotalVisited counts them
-            // through the unlock flags instead.
-            if (beacon.GetPlanetType() == Settings.PLANET_STARGATE || beacon.GetPlanetType() == Settings.PLANET_HANGAR || beacon.GetPlanetType() == Settings.PLANET_SHOP)
+            // Stargate, hangar, shop and arena beacons never enter the history; TotalVisited counts
+            // them through the unlock flags instead.
+            if (beacon.GetPlanetType() == Settings.PLANET_STARGATE || beacon.GetPlanetType() == Settings.PLANET_HANGAR || beacon.GetPlanetType() == Settings.PLANET_SHOP || beacon.GetPlanetType() == Settings.PLANET_ARENA)
             {
                 return false;
             }
