@@ -28,6 +28,7 @@ public class ShipStore
     private List<string> mBluePrintUnLockedList;
     private List<string> mBluePrintNameList;
     private bool mIsLoaded = false;
+    private bool mIsBluePrintLoaded = false;
 
     private static ShipStore mInstance;
 
@@ -115,6 +116,7 @@ public class ShipStore
                 mBluePrintNameList.Add(reader.ReadString());
             }
         }
+        mIsLoaded = true;
     }
 
     /// <summary>
@@ -168,7 +170,7 @@ public class ShipStore
         }
         // Set in both branches so later unlock calls do not reload and overwrite in-memory
         // changes.
-        mIsLoaded = true;
+        mIsBluePrintLoaded = true;
     }
 
     public bool LoadTeam(Team team, Guid guid)
@@ -198,16 +200,16 @@ public class ShipStore
 
     public void UnLockStoreShipByName(string name)
     {
+        // Loading before the check and the add keeps unlocks already on disk from being lost or
+        // added twice when the list is saved again.
+        if (!mIsBluePrintLoaded) {
+            LoadBluePrint();
+        }
         if (mBluePrintUnLockedList.Contains(name))
         {
             return;//already unlock
         }
 
-        // Loading before adding keeps unlocks already on disk from being lost when the list is
-        // saved again.
-        if (!mIsLoaded) {
-            LoadBluePrint();
-        }
         UnlockBluePrintByName(name);
     }
 
@@ -230,14 +232,14 @@ public class ShipStore
 
     public string GetBluePrintNameAt(int index)
     {
+        if (!mIsLoaded) {
+            Load();
+        }
         if (index < 0 ||
             index >= mBluePrintNameList.Count)
         {
             // Out-of-range indexes give the placeholder name instead of throwing.
             return "Anonymous";
-        }
-        if (!mIsLoaded) {
-            Load();
         }
         
         return mBluePrintNameList[index];

@@ -225,4 +225,25 @@ public class GameTests : EngineTest
 		Hangar.Current.Load();
 		Assert.Equal(2, Hangar.Current.NumberOfTotalTeams);
 	}
+
+	// The store's lookups load its ship list first, also after a blueprint unlock and beside an added unsaved ship,
+	// and a blueprint unlocked again in a later launch keeps one page.
+	[Fact]
+	public void ShipStoreLooksUpItsShipsAndUnlocksEachBlueprintOnce()
+	{
+		StartGame();
+		System.Action relaunch = () => typeof(ShipStore).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		Assert.Equal("Comet", ShipStore.Current.GetBluePrintNameAt(1));
+		relaunch();
+		ShipStore.Current.UnLockStoreShipByName("Comet");
+		Assert.Equal(1, BluePrintItem.CreateFromBluePrintName("Comet").GetShipIndex);
+		relaunch();
+		ShipStore.Current.UnLockStoreShipByName("Comet");
+		ShipStore.Current.LoadBluePrint();
+		Assert.Single(ShipStore.Current.GetBluePrintUnLockedList);
+
+		ShipStore.Current.Load();
+		ShipStore.Current.AddNewTeamFromFile(ShipStore.Current.GetFullPathSavedTeamFileName(ShipStore.Current.GetTeamGuidAt(0)), "Nova", "Nova");
+		Assert.Equal(2, ShipStore.Current.GetShipIndexByShipName("Nova"));
+	}
 }
