@@ -278,6 +278,12 @@ public class AdventureBookUIPage : UIPage
 		BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.OnNotificationChanged -= OnAdventureBookNotificationChanged;
 	}
 
+	// Start adds the daily handler once, and the manager outlives the page.
+	void OnDestroy()
+	{
+		BellaRo.Entity.AdventureBook.AdventureBookManager.Instance.OnDailyTasksUpdated -= Instance_OnDailyTasksUpdated;
+	}
+
 	public override void OnBeforeNavigate (UIPage.MenuPageType toPage)
 	{
 		base.OnBeforeNavigate (toPage);

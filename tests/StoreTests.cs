@@ -236,6 +236,28 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Same(menu, InGameMenuController.Current.CurrentPage);
 	}
 
+	// A player past the hangar tutorial gets four tasks of the tier matrix; the game over of a lost ship restarts the battle scene,
+	// and the book's page goes with it. The day's four tasks done, the next tier still comes to the book.
+	[Fact]
+	public void NextDailyTierComesAfterTheBookPageWentWithItsScene()
+	{
+		LoadBattle();
+		var book = BellaRo.Entity.AdventureBook.AdventureBookManager.Instance;
+		Game.Current.CurrentPlayerProfile.OverallProgress = Settings.PLAYER_PROGRESS_WHEN_FINISH_HANGAR_TUTORIAL;
+		Game.Current.SaveData();
+		book.Load();
+		Host.Wait(1);
+		InGameMenuController.Current.Open(UIPage.MenuPageType.AdventureBook, null);
+		Host.Wait(3);
+		SceneManager.Instance.ChangeScene("Battle");
+		Host.Wait(4);
+		int tasks = book.GetNumberOfTotalDailyTasks();
+		for (int i = 0; i < tasks; i++) book.GetDailyTaskAtIndex(i).ForceCompleted();
+		book.CountDailyMissionComplete();
+		book.CheckDailyCompleteAndAddNextTierMission();
+		Assert.Equal(tasks + 4, book.GetNumberOfTotalDailyTasks());
+	}
+
 	// A location restored from the server's backup as claimed, none of its planets discovered on this device: the claim saves the book.
 	[Fact]
 	public void AncientLocationRestoredAsClaimedIsSavedAndLoadedBack()
