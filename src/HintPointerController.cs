@@ -128,14 +128,14 @@ public class HintPointerController : MonoBehaviour
 
 	public void AttachTo( Crew crew, HintPointerCallback callback, byte pointDirection )
 	{
-		mCurrentAttachedObjectType = HintPointerAttachObjectType.Crew;
-		mAttachedCrew = crew;
-
 		// set direction
 		SetPointerDirection(pointDirection);
 
 		// lets detach always first. and pass the callback
 		ManageAttach( callback );
+
+		mCurrentAttachedObjectType = HintPointerAttachObjectType.Crew;
+		mAttachedCrew = crew;
 
 		// gather data to walk in pointer towards direction
 		Block block = crew.Block;
@@ -178,6 +178,9 @@ public class HintPointerController : MonoBehaviour
 		// set direction
 		SetPointerDirection(pointDirection);
 
+		// lets detach always first
+		ManageAttach( null );
+
 		// Starts from extreme values so that the first block always replaces them. With no blocks
 		// the bounds stay at MaxValue and MinValue.
 		Vector3 leftBottomPosition = new Vector3( float.MaxValue, float.MaxValue, 00 );
@@ -211,9 +214,6 @@ public class HintPointerController : MonoBehaviour
 
 		// set active
 		SetActiveVisual( Visual );
-
-		// lets detach always first
-		ManageAttach( null );
 	}
 
 	public void AttachTo( Room room, HintPointerCallback callback, byte pointDirection )
@@ -294,6 +294,9 @@ public class HintPointerController : MonoBehaviour
 		// set direction
 		SetPointerDirection(pointDirection);
 
+		// lets detach always first
+		ManageAttach( null );
+
 		// main 
 		Transform widgetTrans = widget.transform;
 		mCachedTransform.parent = widgetTrans.parent;
@@ -331,9 +334,6 @@ public class HintPointerController : MonoBehaviour
 		uiTexture.depth = 100;
 		uiTexture.enabled = false;
 		uiTexture.enabled = true;
-
-		// lets detach always first
-		ManageAttach( null );
 	}
 
 	/// <summary>
@@ -877,6 +877,9 @@ public class HintPointerController : MonoBehaviour
     /// <param name="parent">Parent to add the hint.</param>
 	public void ShowUISwipeGestureHintBetween( Transform widgetTransform1, Transform widgetTransform2, Vector3 offset, Transform parent = null )
 	{
+		// don't forget to attach manage this, to detach all already attached pointers
+		ManageAttach( null );
+
 		SetActiveVisual( VisualAsTexture );
 		UITexture uiTexture = VisualAsTexture.GetComponent<UITexture>();
 		uiTexture.width = 100;
@@ -941,9 +944,6 @@ public class HintPointerController : MonoBehaviour
 		position1Local = mCachedTransform.parent.InverseTransformPoint( position1Local );
 		position2Local = widgetTransform2.parent != null ? widgetTransform2.parent.TransformPoint( position2Local ) : position2Local;
 		position2Local = mCachedTransform.parent.InverseTransformPoint( position2Local );
-		
-		// don't forget to attach manage this, to detach all already attached pointers
-		ManageAttach( null );
 		
 		// return all tweens back from their equipped state
 		TweenPosition[] tweens = gameObject.GetComponentsInChildren<TweenPosition>();

@@ -77,6 +77,31 @@ public class BattleTests : EngineTest
 		Assert.True(shield.IsManned);
 	}
 
+	// A hint pointer moved on to a new target while still attached to another first lets the last one go, then takes the
+	// new one: the crew it points at reaches its callback, a label or a room keeps it beside
+	// its target, a swipe hint keeps its panel.
+	[Fact]
+	public void HintPointerMovedOnWhileAttachedTakesItsNewTarget()
+	{
+		EnterBattle();
+		HintPointerController pointer = UnityEngine.Object.Instantiate(TutorialController.Current.HintPointerPrefab).GetComponent<HintPointerController>();
+		Crew crew = Game.Current.Team.CrewsOnBoard[0];
+		Room room = Game.Current.Team.Ship.FindRoom(Settings.ROOM_SHIELD);
+		object clicked = null;
+		pointer.AttachTo(room, null, 3);
+		pointer.AttachTo(crew, (hint, attached) => clicked = attached, 3);
+		TapInShip(crew.Block.Position);
+		Assert.Same(crew, clicked);
+		pointer.PointAt(BattleUI.Current.PlayerEvadeLabel, 1);
+		Assert.Same(BattleUI.Current.PlayerEvadeLabel.transform.parent, pointer.transform.parent);
+		pointer.ShowUISwipeGestureHintBetween(BattleUI.Current.PlayerHullLabel.transform, BattleUI.Current.PlayerEvadeLabel.transform, Vector3.zero);
+		Host.Step();
+		Assert.NotNull(pointer.transform.parent?.GetComponent<UIPanel>());
+		pointer.PointAt(room, 3);
+		Assert.Same(room.Module.transform, pointer.transform.parent);
+		pointer.Detach();
+	}
+
 	// The player mans the weapon and drags the weapon card onto the enemy's weapon room (on screen once the enemy
 	// side is in focus) each time it has charged. The enemy explodes, its reaction scene and the reward panel show,
 	// and the collected reward is saved.
