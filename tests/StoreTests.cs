@@ -236,6 +236,17 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Same(menu, InGameMenuController.Current.CurrentPage);
 	}
 
+	// A wolf ship destroyed counts for the day's wolf task, which the ship reports look up by its type.
+	[Fact]
+	public void DestroyedWolfShipCountsForTheWolfTask()
+	{
+		var book = OpenBook();
+		var wolf = new BellaRo.Entity.AdventureBook.DailyTasks.DestroyWolfShipsDailyTask(new BellaRo.Entity.AdventureBook.Data.DailyTaskTierMatrixTierInfo { Requirement = 1 });
+		((System.Collections.Generic.List<BellaRo.Entity.AdventureBook.DailyTasks.BaseDailyTask>)typeof(BellaRo.Entity.AdventureBook.AdventureBookManager).GetField("mDailyTasks", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(book)).Add(wolf);
+		book.DailyTask_ReportShipWasDestroyed(Settings.SHIP_FACTION_WOLF, "RD-WS-103");
+		Assert.True(wolf.IsCompleted());
+	}
+
 	// A player past the hangar tutorial gets four tasks of the tier matrix; the game over of a lost ship restarts the battle scene,
 	// and the book's page goes with it. The day's four tasks done, the next tier still comes to the book.
 	[Fact]

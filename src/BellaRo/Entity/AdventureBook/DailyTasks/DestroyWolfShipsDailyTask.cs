@@ -3,10 +3,6 @@ using UnityEngine;
 using BellaRo.Entity.AdventureBook.Data;
 
 namespace BellaRo.Entity.AdventureBook.DailyTasks {
-  /// <summary>
-  /// Reports the pirate task type, so it is treated as a pirate ship task wherever the type is
-  /// checked.
-  /// </summary>
   public class DestroyWolfShipsDailyTask : DestroyShipsDailyTask {
     public DestroyWolfShipsDailyTask() {
     }
@@ -14,7 +10,7 @@ namespace BellaRo.Entity.AdventureBook.DailyTasks {
     }
     public override AdventureBookDailyTaskTypeEnum TaskType {
       get {
-        return AdventureBookDailyTaskTypeEnum.DestroyPirateShip;
+        return AdventureBookDailyTaskTypeEnum.DestroyWolfShip;
       }
     }
 
