@@ -700,11 +700,11 @@ public class ModuleInstallingUIPage : UIPage
         {
             mModuleEntryPool[ queueKey ] = new Queue<ModuleItemEntry>();
         }
-        // Pooled entries skip the sprite sizing below and keep their old item reference, set when
-        // they were first created.
+        // Pooled entries skip the sprite sizing below but take the new item reference.
         if (mModuleEntryPool[ queueKey ].Count > 0)
         {
             entity = mModuleEntryPool[ queueKey ].Dequeue();
+            entity.item = moduleItem;
             entity.transform.parent = moduleEntryContainer;
             entity.slotSprite.spriteName = "module_item";
             entity.gameObject.SetActive(true);

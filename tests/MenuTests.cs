@@ -220,13 +220,20 @@ public class MenuTests : EngineTest
 		string fitted = weapon.ItemName;
 		ModuleItem laser = ModuleItemDB.CachedAllModuleItemsDB.QueryAllWeaponItems().First(item => item.Name != fitted);
 		ship.Cargo.AddItem(laser);
-		Click(OpenMenuAfterTheFirstMission().BttnCustomiseModule);
+		MainMenuUIPage menu = OpenMenuAfterTheFirstMission();
+		Click(menu.BttnCustomiseModule);
 		ModuleInstallingUIPage page = Assert.IsType<ModuleInstallingUIPage>(InGameMenuController.Current.CurrentPage);
+		// The room looked at once and left; reopened after it took damage, it offers its fitted laser as it is now.
+		TapAt(page.shipCamera, weapon.transform.position + new Vector3(0.5f, 0.3f, 0));
+		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
+		weapon.HealthDamages = 1;
+		Click(menu.BttnCustomiseModule);
 		TapAt(page.shipCamera, weapon.transform.position + new Vector3(0.5f, 0.3f, 0));
 		// The weapon room's slots: empty, the fitted laser, the cargo's laser.
 		DragCarouselTo(page, 2);
 		TapAt(page.shipCamera, weapon.transform.position + new Vector3(0.5f, 3f, 0));
 		Assert.Equal(fitted, ship.Cargo.GetItemAt(0).Name);
+		Assert.Equal(1, ((ModuleItem)ship.Cargo.GetItemAt(0)).Data.HealthDamages);
 		Click(InGameMenuController.Current.NavigationPanel.BttnBack);
 		Assert.IsType<MainMenuUIPage>(InGameMenuController.Current.CurrentPage);
 		Team saved = new Team();
