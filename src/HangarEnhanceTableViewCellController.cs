@@ -30,6 +30,8 @@ public class HangarEnhanceTableViewCellController : JALRATOTableViewCellControll
 		}
 
 		Content.SetActive (true);
+		LblITemName.text = item.Name;
+		LblPrice.text = item.Price.ToString();
 		string spriteName = item.GetThumbnailSpriteName();
 		ItemThumbnailSprite.spriteName = spriteName;
 		// Thumbnails are fitted within 150 by 200.
