@@ -9,7 +9,6 @@ public class VisitableBeacon : MonoBehaviour
     /// process then shares.
     /// </summary>
     static bool s_isAlreadySetupColorIndexedMaterial = false;
-    static Color DEFAULT_BEACON_PLANET_COLOR = new Color(1f, 1f, 1f, 1f);
 
     /////////////////////////////////////////////       Beacon Planet Color sets    ///////////////////////////////////////////
     // Red 0: 242/255, 66/255, 84/255
